@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public class AnimationClipOverrides : List<KeyValuePair<AnimationClip, AnimationClip>>
+{
+	public AnimationClip this[string name]
+	{
+		get
+		{
+			// Throws InvalidOperationException if no key clip has this name; the first match wins
+			// on duplicate names.
+			return ((IEnumerable<KeyValuePair<AnimationClip, AnimationClip>>)this).First((KeyValuePair<AnimationClip, AnimationClip> x) => ((Object)x.Key).name.Equals(name)).Value;
+		}
+		set
+		{
+			// Setting an unknown name is silently ignored and adds no entry; only the first
+			// matching pair is replaced.
+			int num = FindIndex((KeyValuePair<AnimationClip, AnimationClip> x) => ((Object)x.Key).name.Equals(name));
+			if (num != -1)
+			{
+				base[num] = new KeyValuePair<AnimationClip, AnimationClip>(base[num].Key, value);
+			}
+		}
+	}
+
+	public AnimationClipOverrides(int capacity)
+		: base(capacity)
+	{
+	}
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Epic.OnlineServices.Auth
+{
+
+	/// <summary>
+	/// Public form gets wrapped info; the internal Cdecl form gets the native pointer.
+	/// </summary>
+	public delegate void OnVerifyUserAuthCallback(VerifyUserAuthCallbackInfo data);
+
+	[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+	internal delegate void OnVerifyUserAuthCallbackInternal(IntPtr data);
+}

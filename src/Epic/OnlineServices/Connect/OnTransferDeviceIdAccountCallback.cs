@@ -1,0 +1,14 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Epic.OnlineServices.Connect
+{
+	/// <summary>
+	/// Public form gets wrapped info; the internal Cdecl form below receives the raw native
+	/// pointer.
+	/// </summary>
+	public delegate void OnTransferDeviceIdAccountCallback(TransferDeviceIdAccountCallbackInfo data);
+
+	[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+	internal delegate void OnTransferDeviceIdAccountCallbackInternal(IntPtr data);
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Epic.OnlineServices.Connect
+{
+
+	/// <summary>
+	/// Public form gets wrapped info; the internal Cdecl form receives the native pointer.
+	/// </summary>
+	public delegate void OnUnlinkAccountCallback(UnlinkAccountCallbackInfo data);
+
+	[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+	internal delegate void OnUnlinkAccountCallbackInternal(IntPtr data);
+}

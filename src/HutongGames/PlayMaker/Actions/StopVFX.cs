@@ -1,0 +1,42 @@
+using HutongGames.PlayMaker;
+using UnityEngine;
+
+namespace HutongGames.PlayMaker.Actions
+{
+    /// <summary>
+    /// Stops the particle system on the given object and can optionally destroy the object
+    /// afterwards.
+    /// </summary>
+    [ActionCategory(ActionCategory.Audio)]
+    public class StopVFX : FsmStateAction
+    {
+        public FsmGameObject ParticleEffect;
+        
+        public FsmBool DestroyEffect = false;
+
+        public override void OnEnter()
+        {
+            
+            base.OnEnter();
+
+            // A null ParticleEffect value is dereferenced before the component check.
+            var particles = ParticleEffect.Value.GetComponent<ParticleSystem>();
+
+            if (!particles)
+            {
+                Debug.LogWarning("No particle system on " + ParticleEffect + ". Finishing action: StopVFX");
+                Finish();
+                return;
+            }
+            
+            particles.Stop();
+
+            if (DestroyEffect.Value)
+            {
+                Object.Destroy(ParticleEffect.Value);
+            }
+            
+            Finish();
+        }
+    }    
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+
+namespace HutongGames.PlayMaker
+{
+    [ActionCategory("ZENMEREN/Grid")]
+    public class ChangeMultiplierEdgeWeightZoneAction : FsmStateAction
+    {
+        [Tooltip("The target danger edge objects")]
+        public FsmGameObject[] TargetEdgeWeightZones = new FsmGameObject[1];
+        public FsmFloat NewMultiplier = 0;
+
+        public override void OnEnter()
+        {
+            base.OnEnter();
+
+            foreach (FsmGameObject edgeObject in TargetEdgeWeightZones)
+            {
+                // Reads Value directly, so an array entry with no object assigned is not guarded
+                // here.
+                EdgeWeightMultiplierZone edgeWeightZone = edgeObject.Value.GetComponent<EdgeWeightMultiplierZone>();
+                if (edgeWeightZone) {
+                    edgeWeightZone.Multiplier = NewMultiplier.Value;
+                }
+            }
+            Finish();
+        }
+    }
+}

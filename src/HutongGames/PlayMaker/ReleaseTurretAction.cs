@@ -1,0 +1,35 @@
+using UnityEngine;
+namespace HutongGames.PlayMaker
+{
+    [ActionCategory(ActionCategory.GameLogic)]
+    public class ReleaseTurretAction : FsmStateAction
+    {
+        public FsmOwnerDefault Turret;
+
+        private TurretWeaponComponent _turret;
+        
+        public override void OnEnter()
+        {
+            base.OnEnter();
+            _turret = Fsm.GetOwnerDefaultTarget(Turret).GetComponent<TurretWeaponComponent>();
+
+            if (!_turret)
+            {
+                Debug.LogError("No turret found to release");
+                Finish();
+                return;
+            }
+
+            // An uncontrolled turret is not an error; the action just finishes.
+            if (!_turret.CurrentController)
+            {
+                Finish();
+                return;
+            }
+            
+            // The release goes through the controlling weapon manager, not the turret.
+            _turret.CurrentController.TryReleaseTurret();
+            Finish();
+        }
+    }
+}
