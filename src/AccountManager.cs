@@ -1,7 +1,6 @@
 using Photon.Pun;
 using Photon.Realtime;
 using Galaxy.Api;
-using Steamworks;
 using UnityEngine;
 
 public static class AccountManager

@@ -4,13 +4,6 @@ using Photon.Pun;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
-public enum AimSmoothingMethod
-{
-    SmoothDamp,
-    SmoothLerp,
-    NoSmoothing//higher values indicate faster aim speed.
-}
-
 [DisallowMultipleComponent]
 public class AimingComponent : EntitySubComponent
 {

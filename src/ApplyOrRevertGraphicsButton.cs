@@ -12,11 +12,13 @@ public class ApplyOrRevertGraphicsButton : UIButton {
 		// Video options take effect first so the player sees them before answering the prompt.
 		Options.ApplyVideoOptions();
 
-		MessageBox.Create( _messageBoxDescription, () => {
-				Options.AppliedConfirmed();
-			}, () => {
+		// Closing the box reverts, as declining does.
+		UnityEngine.Events.UnityAction revert = () => {
 				Options.RevertSettings();
 				Options.ApplyVideoOptions();
-			} );
+			};
+		MessageBox.Create( _messageBoxDescription, () => {
+				Options.AppliedConfirmed();
+			}, revert, revert );
 	}
 }

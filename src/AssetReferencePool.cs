@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Examples;
 using Photon.Pun;
 using UnityEngine;
 using UnityEngine.AddressableAssets;

@@ -7,7 +7,6 @@ using System.Linq;
 using Photon.Pun;
 
 using FMODUnity;
-using QFSW.QC;
 
 /// <summary>
 /// Serialized voice line: the events it answers, its key groups and its timing, weight and chance

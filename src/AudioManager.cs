@@ -741,7 +741,7 @@ public class AudioManager : ZENMERENNetworkBehaviour
 
     public static void LoadBanksAsync(UnityAction<bool> resultCallback, params string[] banks)
     {
-        LoadBanksAsyncEnumerator(resultCallback, banks).AssistCoroutine();
+        CoroutineAssistant.AssistCoroutine(LoadBanksAsyncEnumerator(resultCallback, banks));
     }
 
     /// <summary>

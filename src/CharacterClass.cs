@@ -40,11 +40,3 @@ public class CharacterClass : ScriptableObject
     }
 }
 
-public enum CharacterClassId
-{
-    FlashGit,
-    BeastSnagga,
-    Stormboy,
-    Weirdboy,
-    Mekk
-}

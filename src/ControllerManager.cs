@@ -94,7 +94,7 @@ public class ControllerManager : MonoBehaviour
 		// If back button is pressed, handle going back on the UI system
 		foreach (Player rePlayer in ReInput.players.Players)
 		{
-			if (rePlayer.GetButtonDown(ControlMapActionType.MenuBack))
+			if (rePlayer.GetButtonDown(RewiredConsts.Action.Back))
 			{
 				UIWindow window = UIWindow.GetTopLevelWindow();
 
@@ -142,7 +142,7 @@ public class ControllerManager : MonoBehaviour
 			}
 
 			// The pause press is ignored while any connection is still preparing a cutscene.
-			if (rePlayer.GetButtonDown(ControlMapActionType.Pause) && !GGWPUNLevelLoadManager.LoadingLevel
+			if (rePlayer.GetButtonDown(RewiredConsts.Action.Pause) && !GGWPUNLevelLoadManager.LoadingLevel
 				&& !Cutscenes.IsPlaying
 				&& GGWPUNCustomPlayerProperties.AllConnectionsProperty(CustomPlayerProperty.PREPARING_CUTSCENE, false))
 			{

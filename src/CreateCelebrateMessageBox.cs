@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using GGWPCommon;
 using Photon.Pun;
 using UnityEngine;
 using UnityEngine.Events;

@@ -75,7 +75,7 @@ public class CreateRoomWindow : OnlineContextUIWindow
                 }
                 else
                 {
-                    MessageBox.Create(GlobalReferences.GenericConnectionFailMessage);
+                    MessageBox.Create(GlobalReferences.GenericConnectionFailMessage, null, null);
                 }
             }));
         });

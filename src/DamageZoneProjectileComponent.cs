@@ -1,12 +1,5 @@
 using UnityEngine;
 
-public enum DamageZoneDirection : int
-{
-    FromResultant = 0,
-    InDirection,
-    CenterToEdge
-}
-
 /// <summary>
 /// Trigger area that only reports proxies entering and leaving. The manager linked under PoolID
 /// handles damage and timing.

@@ -33,11 +33,11 @@ public class EnterRoomKeyWindow : OnlineContextUIWindow
                 {
                     if (GGWPUNRoomManager.LastPhotonErrorCode == ErrorCode.GameFull)
                     {
-                        MessageBox.Create(GlobalReferences.RoomFullErrorMessage);
+                        MessageBox.Create(GlobalReferences.RoomFullErrorMessage, null, null);
                     }
                     else
                     {
-                        MessageBox.Create(GlobalReferences.GenericConnectionFailMessage);
+                        MessageBox.Create(GlobalReferences.GenericConnectionFailMessage, null, null);
                     }
                 }
             }));

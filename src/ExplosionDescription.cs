@@ -27,7 +27,7 @@ public class ExplosionDescription
 
     [HideInInspectorIfAttribute(new string[] { "OnlyAffectOtherTeams" })]
     [BitMask(typeof(EntityTeam))]
-    public EntityTeam TeamFilter = EntityTeam.ET_TEAM_All;
+    public EntityTeam TeamFilter = (EntityTeam)31;
     [Header("Affected entity filter")]
     public bool SourceIsImmune = false;
     [Tooltip("This will still damage the source if SourceIsImmune is false")]

@@ -144,7 +144,7 @@ public class GGWPUNLevelLoadManager : IOnEventCallback
             UIWindow.OpenWindow(GlobalReferences.DefaultMainMenuWindow);
         }
         if (!string.IsNullOrEmpty(errorMessage.Message.mTerm))
-            MessageBox.Create(errorMessage);
+            MessageBox.Create(errorMessage, null, null);
     }
 
     public static void ReturnToLobby()

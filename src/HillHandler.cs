@@ -1,5 +1,4 @@
 using System.Linq;
-using GGWPCommon;
 using Photon.Pun;
 using UnityEngine;
 using UnityEngine.Experimental.Rendering.Universal;

@@ -260,7 +260,7 @@ public class InteractableComponent : NetworkedEntityTrigger
 		if (interactor.HasMovementController)
 		{
 			// Zero movement while holding; removed by UnLinkEvents.
-			interactor.MovementController.AddMovementModifier(this, Vector2.zero, bSkipReferenceCheck: false, 0f, 1f);
+			interactor.MovementController.AddMovementModifier(this, Vector2.zero, allowInfiniteJumps: false, 0f, 1f);
 		}
 		if (interactor.HasHealthComponent && DamageInteruptsAction)
 		{

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using GGWPCommon;
-using GGWPFacade;
 using Photon.Pun;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using GGWPCommon;
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "NewVersusSettings", menuName = "Custom/King Of The Hill")]

@@ -161,7 +161,7 @@ public abstract class LevelManager : ZENMERENNetworkBehaviour
 
         object[] initData = EntitySubComponent.CreateInitData(team, owner, levelLoadSpawn);
 
-        CoreEntity _newPlayer = GGWPUNUtility.PUNInstantiate(PlayerCharacterToSpawn, position, Quaternion.identity, instantiationData: initData);
+        CoreEntity _newPlayer = GGWPUNUtility.PUNInstantiate(PlayerCharacterToSpawn, position, Quaternion.identity, data: initData);
         owner.AssignPlayerCharacter(_newPlayer);
 
         return _newPlayer;

@@ -1,5 +1,3 @@
-using GGWPCommon;
-using PlayerManagement;
 using TMPro;
 using UnityEngine;
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using FMODUnity;
-using ProfileManager;
+using static ProfileManager;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Photon.Pun;
 using UnityEngine;
-using HarmonyCommon.Music;
-using HarmonyCommon.Sensing;
 
 [RequireComponent(typeof(PhysicsComponent))]
 [DisallowMultipleComponent]
@@ -728,7 +726,7 @@ public class MovementController : EntitySubComponent
                         CoreEntity coreEntity = healthComponentProxy.HealthComponent.CoreEntity;
                         _shoulderBashGrazedEntities.Add(coreEntity);
 
-                        FXSurface.PlayImpact(healthComponentProxy.GetComponent<FXSurface>(), hit.point, hit.normal, FXImpactProjectileType.Force, healthComponentProxy.WeakPoint ? FXImpactType.Critical : FXImpactType.Standard);
+                        FXSurface.PlayImpact(healthComponentProxy.GetComponent<FXSurface>(), hit.point, hit.normal, FXImpactProjectileType.Force, healthComponentProxy.WeakPoint ? FXImpactType.CriticalImpact : FXImpactType.NormalImpact);
                         ActualShoulderBashGrazeDamage.Hit(healthComponentProxy, CoreEntity, GetBashImpactDirection(coreEntity));
                     }
 
@@ -782,7 +780,7 @@ public class MovementController : EntitySubComponent
                     {
                         _shoulderBashGrazedEntities.Add(coreEntity);
 
-                        FXSurface.PlayImpact(healthComponentProxy.GetComponent<FXSurface>(), hit.point, hit.normal, FXImpactProjectileType.Force, healthComponentProxy.WeakPoint ? FXImpactType.Critical : FXImpactType.Standard);
+                        FXSurface.PlayImpact(healthComponentProxy.GetComponent<FXSurface>(), hit.point, hit.normal, FXImpactProjectileType.Force, healthComponentProxy.WeakPoint ? FXImpactType.CriticalImpact : FXImpactType.NormalImpact);
                         ActualShoulderBashGrazeDamage.Hit(healthComponentProxy, CoreEntity, GetBashImpactDirection(coreEntity));
                     }
                     else if (ShoulderBashCollidesStopsOnEntityCollision)
@@ -842,7 +840,7 @@ public class MovementController : EntitySubComponent
                     CoreEntity coreEntity = healthComponentProxy.HealthComponent.CoreEntity;
                     _shoulderBashGrazedEntities.Add(coreEntity);
 
-                    FXSurface.PlayImpact(healthComponentProxy.GetComponent<FXSurface>(), hit.point, hit.normal, FXImpactProjectileType.Force, healthComponentProxy.WeakPoint ? FXImpactType.Critical : FXImpactType.Standard);
+                    FXSurface.PlayImpact(healthComponentProxy.GetComponent<FXSurface>(), hit.point, hit.normal, FXImpactProjectileType.Force, healthComponentProxy.WeakPoint ? FXImpactType.CriticalImpact : FXImpactType.NormalImpact);
                     // Entities already grazed during this bash do not take the final damage.
                     ActualShoulderBashFinalDamage.Hit(healthComponentProxy, CoreEntity, GetBashImpactDirection(coreEntity));
                 }

@@ -70,7 +70,7 @@ public class NetworkedDoor : NetworkedEntityTrigger
         }
 
         // Every team is forced into the filter, so any entity can open the door.
-        TeamFilter = EntityTeam.Indie | EntityTeam.Team1 | EntityTeam.Team2 | EntityTeam.Team3 | EntityTeam.Team4;
+        TeamFilter = EntityTeam.ET_TEAM_0_Environment | EntityTeam.ET_TEAM_1_Players | EntityTeam.ET_TEAM_2_Enemies | EntityTeam.ET_TEAM_3 | EntityTeam.ET_TEAM_4;
         // Forced local-only, because entries from other clients arrive over RPC instead of through
         // local physics.
         if (!LocalOnly)

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using CustomUtilities;
 
 /// <summary>
 /// Current game version used for networking.

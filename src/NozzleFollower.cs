@@ -1,6 +1,5 @@
 using FMOD.Studio;
 using FMODUnity;
-using QFSW.QC.Actions;
 using Spine;
 using Spine.Unity;
 using System;

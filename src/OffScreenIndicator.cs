@@ -1,4 +1,3 @@
-using Source.UnityExtensions;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -25,7 +25,7 @@ public override void OnButtonPress() {
 protected void OnWindowCreated( UIWindow window ) {
     // A null window in the callback means the open failed; the message only shows when enabled.
     if ( _showMessageOnFailure && window == null ) {
-        MessageBox.Create( _failureMessage );
+        MessageBox.Create( _failureMessage, null, null );
     }
 }
 }

@@ -1,4 +1,3 @@
-using FENSALIX.Utility;
 using Rewired;
 using System;
 using System.Collections;
@@ -20,7 +19,7 @@ public static class Options
     /// Holds the same defaults as DEFAULT_TOGGLEVALUE and should be changed together with it. Every
     /// ToggleOptions member needs an entry in both, or loading throws.
     /// </summary>
-    private static EnumDictionary<ToggleOptions, bool> _toggleValue = new EnumDictionary<ToggleOptions, bool>()
+    private static SerializableEnumDictionary<ToggleOptions, bool> _toggleValue = new SerializableEnumDictionary<ToggleOptions, bool>()
     {
         {ToggleOptions.Subtitles,true },
         {ToggleOptions.Gore,true },
@@ -30,7 +29,7 @@ public static class Options
         {ToggleOptions.HorizontalAimSnap, true},
     };
 
-    public static readonly EnumDictionary<ToggleOptions, bool> DEFAULT_TOGGLEVALUE = new EnumDictionary<ToggleOptions, bool>()
+    public static readonly SerializableEnumDictionary<ToggleOptions, bool> DEFAULT_TOGGLEVALUE = new SerializableEnumDictionary<ToggleOptions, bool>()
     {
         {ToggleOptions.Subtitles,true },
         {ToggleOptions.Gore,true },
@@ -141,7 +140,7 @@ public static class Options
     /// Every SliderOptions member needs an entry here and in DEFAULT_SLIDERVALUE, or loading
     /// throws.
     /// </summary>
-    private static EnumDictionary<SliderOptions, int> _sliderValue = new EnumDictionary<SliderOptions, int>()
+    private static SerializableEnumDictionary<SliderOptions, int> _sliderValue = new SerializableEnumDictionary<SliderOptions, int>()
     {
         {SliderOptions.CustomFramerate,120 },
         {SliderOptions.MouseSensitivity,1 },
@@ -149,7 +148,7 @@ public static class Options
         {SliderOptions.ControllerVibrationIntensity, 6 }
     };
 
-    public static readonly EnumDictionary<SliderOptions, int> DEFAULT_SLIDERVALUE = new EnumDictionary<SliderOptions, int>()
+    public static readonly SerializableEnumDictionary<SliderOptions, int> DEFAULT_SLIDERVALUE = new SerializableEnumDictionary<SliderOptions, int>()
     {
         {SliderOptions.CustomFramerate,120 },
         {SliderOptions.MouseSensitivity,1 },
@@ -172,7 +171,7 @@ public static class Options
         return _sliderValue[option];
     }
 
-    private static EnumDictionary<AudioTypes, float> _audioVolumes = new EnumDictionary<AudioTypes, float>()
+    private static SerializableEnumDictionary<AudioTypes, float> _audioVolumes = new SerializableEnumDictionary<AudioTypes, float>()
     {
         {AudioTypes.Master, DEFAULT_Volume },
         {AudioTypes.Music, DEFAULT_Volume },
@@ -185,7 +184,7 @@ public static class Options
     /// These name the volume parameters per audio type. The saved volume keys come from the enum
     /// names instead.
     /// </summary>
-    public static EnumDictionary<AudioTypes, string> AudioVolumeParamName = new EnumDictionary<AudioTypes, string>()
+    public static SerializableEnumDictionary<AudioTypes, string> AudioVolumeParamName = new SerializableEnumDictionary<AudioTypes, string>()
     {
         {AudioTypes.Master, "MasterVolume"},
         {AudioTypes.Music, "MusicVolume"},

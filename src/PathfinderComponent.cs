@@ -410,16 +410,16 @@ public class PathfinderComponent : EntitySubComponent
             GridTransformComponent targetGridTransform = _targetTransform.GetComponent<GridTransformComponent>();
             if (targetGridTransform)
             {
-                pathFound = GridPathfinder.GetPath(GridTransform, targetGridTransform, EdgeTypeWeights, ref _tempClosedList, noLoopCountRestriction: NoLoopCountRestriction);
+                pathFound = GridPathfinder.GetPath(GridTransform, targetGridTransform, EdgeTypeWeights, ref _tempClosedList, unlimitedLoops: NoLoopCountRestriction);
             }
             else
             {
-                pathFound = GridPathfinder.GetPath(GridTransform, _targetTransform.position, EdgeTypeWeights, ref _tempClosedList, noLoopCountRestriction: NoLoopCountRestriction);
+                pathFound = GridPathfinder.GetPath(GridTransform, _targetTransform.position, EdgeTypeWeights, ref _tempClosedList, unlimitedLoops: NoLoopCountRestriction);
             }
         }
         else
         {
-            pathFound = GridPathfinder.GetPath(GridTransform, target, EdgeTypeWeights, ref _tempClosedList, noLoopCountRestriction: NoLoopCountRestriction);
+            pathFound = GridPathfinder.GetPath(GridTransform, target, EdgeTypeWeights, ref _tempClosedList, unlimitedLoops: NoLoopCountRestriction);
         }
 
         if (pathFound)

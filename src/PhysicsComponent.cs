@@ -1,12 +1,8 @@
-using VelnoNor.Common.Data.Packet.PhotonCustom;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using DarkTonic.MasterAudio;
-using UModHelper;
 using UnityEngine;
 using Object = UnityEngine.Object;
-using RotaryHeart.Lib.SerializableDictionary;
 using Stopwatch = System.Diagnostics.Stopwatch;
 using Photon.Pun;
 

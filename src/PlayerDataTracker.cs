@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
-using QFSW.QC;
 
 public class PlayerDataTracker : EntitySubComponent
 {

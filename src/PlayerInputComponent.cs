@@ -166,11 +166,11 @@ public class PlayerInputComponent : ZENMERENNetworkBehaviour
         // overwritten.
         if (_playerCharacter && !_playerCharacter.Paused && !_movingOnScreen && RewiredPlayerController != null)
         {
-            MovementInput = new Vector2(RewiredPlayerController.GetAxis((int)RewiredActions.MoveHorizontal), RewiredPlayerController.GetAxis((int)RewiredActions.MoveVertical));
+            MovementInput = new Vector2(RewiredPlayerController.GetAxis((int)RewiredConsts.Action.HorizontalMovement), RewiredPlayerController.GetAxis((int)RewiredConsts.Action.VerticalMovement));
 
             if (IsUsingGamepad)
             {
-                AnalogStickInput = new Vector2(RewiredPlayerController.GetAxis((int)RewiredActions.MouseHorizontal), RewiredPlayerController.GetAxis((int)RewiredActions.MouseVertical));
+                AnalogStickInput = new Vector2(RewiredPlayerController.GetAxis((int)RewiredConsts.Action.AimHorizontal), RewiredPlayerController.GetAxis((int)RewiredConsts.Action.AimVertical));
 
                 // FreezeScreenPosition keeps the previous aim, while the stick value is still
                 // updated in AnalogStickInput.
@@ -181,7 +181,7 @@ public class PlayerInputComponent : ZENMERENNetworkBehaviour
             {
                 // The mouse is a virtual cursor built from scaled deltas and clamped to the
                 // screen, not the OS cursor position.
-                MouseDelta = new Vector2(RewiredPlayerController.GetAxis((int)RewiredActions.MouseHorizontal), RewiredPlayerController.GetAxis((int)RewiredActions.MouseVertical)) * Options.GetSliderValue(SliderOptions.MouseSensitivity);
+                MouseDelta = new Vector2(RewiredPlayerController.GetAxis((int)RewiredConsts.Action.AimHorizontal), RewiredPlayerController.GetAxis((int)RewiredConsts.Action.AimVertical)) * Options.GetSliderValue(SliderOptions.MouseSensitivity);
 
                 if (!FreezeScreenPosition)
                     MouseScreenPosition = new Vector2(Mathf.Clamp(MouseScreenPosition.x + MouseDelta.x, 0, Screen.width), Mathf.Clamp(MouseScreenPosition.y + MouseDelta.y, 0, Screen.height));
@@ -247,18 +247,18 @@ public class PlayerInputComponent : ZENMERENNetworkBehaviour
         {
             if (RewiredPlayerController != null)
             {
-                if (RewiredPlayerController.GetButtonDown((int)RewiredActions.Interact))
+                if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.Interact))
                     OnPressedInteract?.Invoke(_player);
 
-                if (RewiredPlayerController.GetButtonUp((int)RewiredActions.Interact))
+                if (RewiredPlayerController.GetButtonUp((int)RewiredConsts.Action.Interact))
                     OnReleaseInteract?.Invoke(_player);
 
                 // Back fires on release, matching the UI path, so one press does not both close a
                 // window and trigger game back.
-                if (RewiredPlayerController.GetButtonUp((int)RewiredActions.Back))
+                if (RewiredPlayerController.GetButtonUp((int)RewiredConsts.Action.Back))
                     OnPressedBack?.Invoke(_player);
 
-                if (RewiredPlayerController.GetButtonDown((int)RewiredActions.SecondaryInteraction))
+                if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.SecondaryInteract))
                     OnSecondaryInteraction?.Invoke(_player);
             }
 
@@ -304,30 +304,30 @@ public class PlayerInputComponent : ZENMERENNetworkBehaviour
         if (LoadingScreen.IsVisible || RewiredPlayerController == null)
             return;
 
-        if (RewiredPlayerController.GetButtonDown((int)RewiredActions.UINext))
+        if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.NextTab))
             OnUINext?.Invoke(_player);
 
-        if (RewiredPlayerController.GetButtonDown((int)RewiredActions.UIPrevious))
+        if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.PreviousTab))
             OnUIPrevious?.Invoke(_player);
 
-        if (RewiredPlayerController.GetButtonDown((int)RewiredActions.UIActionOpenHatMenu))
+        if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.OpenHatMenu))
             OnUIOpenHatMenu?.Invoke(_player);
 
-        if (RewiredPlayerController.GetButtonDown((int)RewiredActions.UIActionReady))
+        if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.Ready))
             OnUIReady?.Invoke(_player);
 
-        if (RewiredPlayerController.GetButtonDown((int)RewiredActions.UIActionAdditionalSettings))
+        if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.OpenAdditionalSettings))
             OnUIAdditionalSettings?.Invoke(_player);
 
-        if (RewiredPlayerController.GetButtonDown((int)RewiredActions.UIHorizontal))
+        if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.UIHorizontal))
             OnUIHorizontalRight?.Invoke(_player);
 
-        if (RewiredPlayerController.GetNegativeButtonDown((int)RewiredActions.UIHorizontal))
+        if (RewiredPlayerController.GetNegativeButtonDown((int)RewiredConsts.Action.UIHorizontal))
             OnUIHorizontalLeft?.Invoke(_player);
 
         // With blocking objects registered, Back goes to listeners instead of closing the top
         // window; while paused, the window is not closed here.
-        if (RewiredPlayerController.GetButtonUp((int)RewiredActions.Back))
+        if (RewiredPlayerController.GetButtonUp((int)RewiredConsts.Action.Back))
         {
             if (ObjectsPreventingWindowBack.Count > 0)
             {
@@ -371,14 +371,14 @@ public class PlayerInputComponent : ZENMERENNetworkBehaviour
         if (_playerCharacter == null || _playerCharacter.WaaaghComponent == null)
             return;
 
-        if (RewiredPlayerController.GetButtonDown((int)RewiredActions.RightBumper))
+        if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.Start_WAAAGH))
             _playerCharacter.WaaaghComponent.StartWaaagh();
 
         // The two checks cover either press order of trigger plus D-pad up, so the combo works
         // whichever is pressed last.
-        if (RewiredPlayerController.GetButtonDown((int)RewiredActions.RightTrigger) && RewiredPlayerController.GetButton((int)RewiredActions.DpadUp))
+        if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.StartWAAAGHRight) && RewiredPlayerController.GetButton((int)RewiredConsts.Action.StartWAAAGHLeft))
             _playerCharacter.WaaaghComponent.StartWaaagh();
-        if (RewiredPlayerController.GetButtonDown((int)RewiredActions.DpadUp) && RewiredPlayerController.GetButton((int)RewiredActions.RightTrigger))
+        if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.StartWAAAGHLeft) && RewiredPlayerController.GetButton((int)RewiredConsts.Action.StartWAAAGHRight))
             _playerCharacter.WaaaghComponent.StartWaaagh();
     }
 
@@ -393,32 +393,32 @@ public class PlayerInputComponent : ZENMERENNetworkBehaviour
         if (_playerCharacter.MovementController == null)
             return;
 
-        if (RewiredPlayerController.GetButtonDown((int)RewiredActions.Jump))
+        if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.Jump))
         {
             // Jump while crouching drops through a passable floor instead of jumping.
-            if (RewiredPlayerController.GetButton((int)RewiredActions.Crouch))
+            if (RewiredPlayerController.GetButton((int)RewiredConsts.Action.Crouch))
                 _playerCharacter.MovementController.OnFallThroughFloorTrigger();
             else
                 _playerCharacter.MovementController.OnJumpInputDown();
         }
 
-        if (RewiredPlayerController.GetButtonUp((int)RewiredActions.Jump))
+        if (RewiredPlayerController.GetButtonUp((int)RewiredConsts.Action.Jump))
             _playerCharacter.MovementController.OnJumpInputUp();
 
-        if (RewiredPlayerController.GetButtonDown((int)RewiredActions.Crouch))
+        if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.Crouch))
         {
             // Crouching while airborne with jump held also drops through, then crouch is still
             // applied.
-            if (RewiredPlayerController.GetButton((int)RewiredActions.Jump) && !_playerCharacter.PhysicsComponent.Grounded)
+            if (RewiredPlayerController.GetButton((int)RewiredConsts.Action.Jump) && !_playerCharacter.PhysicsComponent.Grounded)
                 _playerCharacter.MovementController.OnFallThroughFloorTrigger();
 
             _playerCharacter.MovementController.OnCrouchInputDown();
         }
 
-        if (RewiredPlayerController.GetButtonUp((int)RewiredActions.Crouch))
+        if (RewiredPlayerController.GetButtonUp((int)RewiredConsts.Action.Crouch))
             _playerCharacter.MovementController.OnCrouchInputUp();
 
-        if (RewiredPlayerController.GetButtonDown((int)RewiredActions.ShoulderBash))
+        if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.Dash))
             _playerCharacter.MovementController.OnShoulderBashInputTriggered();
     }
 
@@ -427,26 +427,26 @@ public class PlayerInputComponent : ZENMERENNetworkBehaviour
         if (_disableWeaponActionsInput)
             return;
 
-        if (RewiredPlayerController.GetButtonDown((int)RewiredActions.Shoot))
+        if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.Shoot))
             _playerCharacter.WeaponManagerComponent.TryRangedAttack(0);
 
-        if (RewiredPlayerController.GetButtonUp((int)RewiredActions.Shoot))
+        if (RewiredPlayerController.GetButtonUp((int)RewiredConsts.Action.Shoot))
             _playerCharacter.WeaponManagerComponent.StopFiringWeapon(0);
 
-        if (RewiredPlayerController.GetButtonDown((int)RewiredActions.MeleeAttack))
+        if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.UseMeleeWeapon))
             _playerCharacter.WeaponManagerComponent.TryMeleeAttack();
 
         // Releasing melee stops weapon slot 0, the same slot used by Shoot.
-        if (RewiredPlayerController.GetButtonUp((int)RewiredActions.MeleeAttack))
+        if (RewiredPlayerController.GetButtonUp((int)RewiredConsts.Action.UseMeleeWeapon))
             _playerCharacter.WeaponManagerComponent.StopFiringWeapon(0);
 
-        if (RewiredPlayerController.GetButtonDown((int)RewiredActions.ThrowAttack))
+        if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.ThrowGrenade))
             _playerCharacter.WeaponManagerComponent.TryThrowAttack();
 
-        if (RewiredPlayerController.GetButtonUp((int)RewiredActions.ThrowAttack))
+        if (RewiredPlayerController.GetButtonUp((int)RewiredConsts.Action.ThrowGrenade))
             _playerCharacter.WeaponManagerComponent.FinishAttackOverrideGrenade();
 
-        if (RewiredPlayerController.GetButtonDown((int)RewiredActions.Reload))
+        if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.ReloadWeapon))
             _playerCharacter.WeaponManagerComponent.StartReloadingActiveWeapon();
     }
 
@@ -459,7 +459,7 @@ public class PlayerInputComponent : ZENMERENNetworkBehaviour
         {
             // On gamepad the same button short-press swaps weapons and long-press opens the wheel,
             // so the swap fires only on short-press release.
-            if (RewiredPlayerController.GetButtonShortPressUp((int)RewiredActions.SwapWeapons))
+            if (RewiredPlayerController.GetButtonShortPressUp((int)RewiredConsts.Action.NextWeapon))
             {
                 _playerCharacter.PlayerWeaponManagerComponent.CloseWeaponWheel();
                 _playerCharacter.WeaponManagerComponent.NextWeapon();
@@ -467,10 +467,10 @@ public class PlayerInputComponent : ZENMERENNetworkBehaviour
         }
         else
         {
-            if (RewiredPlayerController.GetButtonUp((int)RewiredActions.SwapWeapons))
+            if (RewiredPlayerController.GetButtonUp((int)RewiredConsts.Action.NextWeapon))
                 _playerCharacter.WeaponManagerComponent.NextWeapon();
 
-            if (RewiredPlayerController.GetButtonUp((int)RewiredActions.SwapWeaponsReverse))
+            if (RewiredPlayerController.GetButtonUp((int)RewiredConsts.Action.PreviousWeapon))
                 _playerCharacter.WeaponManagerComponent.PreviousWeapon();
         }
 
@@ -478,19 +478,19 @@ public class PlayerInputComponent : ZENMERENNetworkBehaviour
         {
             if (IsUsingGamepad)
             {
-                if (RewiredPlayerController.GetButtonLongPressDown((int)RewiredActions.OpenWeaponWheel))
+                if (RewiredPlayerController.GetButtonLongPressDown((int)RewiredConsts.Action.OpenWeaponWheel))
                 {
                     _playerCharacter.PlayerWeaponManagerComponent.ToggleWeaponWheel();
                 }
             }
             else
             {
-                if (RewiredPlayerController.GetButtonDown((int)RewiredActions.OpenWeaponWheel))
+                if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.OpenWeaponWheel))
                     _playerCharacter.PlayerWeaponManagerComponent.ToggleWeaponWheel();
 
                 // On mouse and keyboard a long hold closes the wheel on release; a tap only
                 // toggles it.
-                if (RewiredPlayerController.GetButtonLongPressUp((int)RewiredActions.OpenWeaponWheel))
+                if (RewiredPlayerController.GetButtonLongPressUp((int)RewiredConsts.Action.OpenWeaponWheel))
                     _playerCharacter.PlayerWeaponManagerComponent.CloseWeaponWheel();
             }
         }
@@ -503,19 +503,19 @@ public class PlayerInputComponent : ZENMERENNetworkBehaviour
         if (_disableWeaponQuickSwappingInput)
             return;
 
-        if (RewiredPlayerController.GetButtonDown((int)RewiredActions.QuickWeaponSlugga))
+        if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.EquipSlugga))
             _playerCharacter.WeaponManagerComponent.EquipWeapon(_playerCharacter.WeaponManagerComponent.GetEquippedWeapon(WeaponCategory.Slugga));
 
-        if (RewiredPlayerController.GetButtonDown((int)RewiredActions.QuickWeaponShoota))
+        if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.EquipShoota))
             _playerCharacter.WeaponManagerComponent.EquipWeapon(_playerCharacter.WeaponManagerComponent.GetEquippedWeapon(WeaponCategory.Shoota));
 
-        if (RewiredPlayerController.GetButtonDown((int)RewiredActions.QuickWeaponBoomstikk))
+        if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.EquipBoomstikk))
             _playerCharacter.WeaponManagerComponent.EquipWeapon(_playerCharacter.WeaponManagerComponent.GetEquippedWeapon(WeaponCategory.Boomstikk));
 
-        if (RewiredPlayerController.GetButtonDown((int)RewiredActions.QuickWeaponRokkitLauncha))
+        if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.EquipRokkitlauncha))
             _playerCharacter.WeaponManagerComponent.EquipWeapon(_playerCharacter.WeaponManagerComponent.GetEquippedWeapon(WeaponCategory.RokkitLauncha));
 
-        if (RewiredPlayerController.GetButtonDown((int)RewiredActions.QuickWeaponBurna))
+        if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.EquipBurna))
             _playerCharacter.WeaponManagerComponent.EquipWeapon(_playerCharacter.WeaponManagerComponent.GetEquippedWeapon(WeaponCategory.Burna));
     }
 

@@ -251,7 +251,7 @@ public class PlayerLoadoutManager : ZENMERENNetworkBehaviour
 	private void OnSwitchWeapons(Weapon oldWeapon, Weapon newWeapon, int slot)
 	{
 		// Unarmed, thrown and melee categories are ignored, so the cache keeps the last real gun.
-		if(newWeapon && newWeapon.Category != WeaponCategory.Unarmed && newWeapon.Category != WeaponCategory.PhysicsProjectile && newWeapon.Category != WeaponCategory.Melee)
+		if(newWeapon && newWeapon.Category != WeaponCategory.None && newWeapon.Category != WeaponCategory.PhysicsProjectile && newWeapon.Category != WeaponCategory.Melee)
 		{
 			CachedEquippedWeapon = newWeapon.Category;
 		}
@@ -304,7 +304,7 @@ public class PlayerLoadoutManager : ZENMERENNetworkBehaviour
 		{
 			if(!usableWeapons.Contains(kvp.Value))
 			{
-				if(kvp.Key != WeaponCategory.Unarmed)
+				if(kvp.Key != WeaponCategory.None)
 				{
 					categories.Add(kvp.Key);
 				}

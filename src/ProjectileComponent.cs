@@ -21,7 +21,7 @@ public class ProjectileComponent : MonoBehaviour, IImplementResetting
     [Header("FX")]
     [Tooltip("The effect to spawn when the projectile hits something")]
     [SerializeField] protected FXDescription _onHitEffect = null;
-    [SerializeField] protected FXImpactProjectileType _projectileType = FXImpactProjectileType.Bullet;
+    [SerializeField] protected FXImpactProjectileType _projectileType = FXImpactProjectileType.NormalBullet;
     [SerializeField] protected List<GameObject> ChildrenToDetachOnDestroy;
     private IImplementResetting[] _attachedResetComponents = null;
     protected WaitForSeconds _trailWaitCoroutine = null;
@@ -99,8 +99,8 @@ public class ProjectileComponent : MonoBehaviour, IImplementResetting
         // to true.
         FXSurface.PlayImpact(hitFXSurface, impactPos, impactNormal, impactSource._projectileType, hitProxy
                 && hitProxy.WeakPoint
-                ? FXImpactType.CriticalHit
-                : FXImpactType.Hit, 
+                ? FXImpactType.CriticalImpact
+                : FXImpactType.NormalImpact, 
                 impactSource.Owner ? impactSource.Owner.HasOwner : true);
 
         var projectileImpactEventRef = FXSurfaceLibrary.GetProjectileImpactEventRef();

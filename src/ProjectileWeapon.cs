@@ -16,7 +16,7 @@ public class ProjectileWeapon : Weapon
     [SerializeField]
     protected bool _checkIfNozzleIsObstructed = true;
     [SerializeField, HideInInspectorIfNot("_checkIfNozzleIsObstructed"), BitMask(typeof(EntityTeam))]
-    private EntityTeam _nozzleObstructedteamFilter = EntityTeam.ET_TEAM_0_Environment | EntityTeam.ET_TEAM_1_Enemy | EntityTeam.ET_TEAM_2_Player | EntityTeam.ET_TEAM_3_Projectiles;
+    private EntityTeam _nozzleObstructedteamFilter = EntityTeam.ET_TEAM_0_Environment | EntityTeam.ET_TEAM_2_Enemies | EntityTeam.ET_TEAM_1_Players | EntityTeam.ET_TEAM_3;
     
     protected float OBSTRUCTED_CHECK_DISTANCE = 1.0f;
     

@@ -14,6 +14,6 @@ public class ReturnToMainMenuButton : UIButton
         {
             GGWPUNLevelLoadManager.ReturnToMainMenu();
             return;
-        });
+        }, null, null);
     }
 }

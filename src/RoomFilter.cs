@@ -20,7 +20,7 @@ public struct RoomFilter
         filterWhere = "C0 LIKE \"%" + (Name ?? string.Empty).Replace("\"", "\"\"") + "%\"";
 
         // Filter by gamemode
-        if (GameMode != GameModeFilterSetting.Both)
+        if (GameMode != GameModeFilterSetting.All)
         {
             filterWhere += " AND ";
             switch (GameMode)

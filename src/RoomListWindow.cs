@@ -33,7 +33,7 @@ public class RoomListWindow : UIWindow
         {
             canOpenCLBK?.Invoke(false);
             LoadingScreen.Close();
-            MessageBox.Create(GlobalReferences.GenericConnectionFailMessage);
+            MessageBox.Create(GlobalReferences.GenericConnectionFailMessage, null, null);
             yield break;
         }
 
@@ -42,7 +42,7 @@ public class RoomListWindow : UIWindow
         LoadingScreen.Close();
         if (!success)
         {
-            MessageBox.Create(GlobalReferences.GenericConnectionFailMessage);
+            MessageBox.Create(GlobalReferences.GenericConnectionFailMessage, null, null);
         }
         canOpenCLBK?.Invoke(success);
     }

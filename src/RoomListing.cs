@@ -138,7 +138,7 @@ public class RoomListing : MonoBehaviour
             {
                 // A full room gets its own message; every other failure shows the generic
                 // connection error.
-                MessageBox.Create(GGWPUNRoomManager.LastPhotonErrorCode == ErrorCode.GameFull ? GlobalReferences.RoomFullErrorMessage : GlobalReferences.GenericConnectionFailMessage);
+                MessageBox.Create(GGWPUNRoomManager.LastPhotonErrorCode == ErrorCode.GameFull ? GlobalReferences.RoomFullErrorMessage : GlobalReferences.GenericConnectionFailMessage, null, null);
             }
         }));
     }

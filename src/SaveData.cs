@@ -1,4 +1,3 @@
-using FENSALIX.Utility;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;

@@ -59,10 +59,10 @@ public class SaveDataDefines
     /// Derived from type names, so renaming EnumDropdown, FullScreenMode or FramerateSetting
     /// changes the key and loses the saved value.
     /// </summary>
-    public static readonly string Options_WindowMode = $"{nameof(EnumDropdown)}_{typeof(FullScreenMode)}";
+    public static readonly string Options_WindowMode = $"EnumDropdown_{typeof(FullScreenMode)}";
     public static readonly string Options_Vsync = "VsyncEnabled";
     public static readonly string Options_MaxFramerate = "MaxFramerate";
-    public static readonly string Options_Framerate = $"{nameof(EnumDropdown)}_{typeof(FramerateSetting)}";
+    public static readonly string Options_Framerate = $"EnumDropdown_{typeof(FramerateSetting)}";
     /// <summary>
     /// Options saves volumes under AudioTypes names such as Master and Effects, not under these
     /// keys.

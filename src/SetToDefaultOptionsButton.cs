@@ -7,6 +7,6 @@ public class SetToDefaultOptionsButton : UIButton
 	public override void OnButtonPress() {
 		MessageBox.Create( MessageBoxDescription, () => {
 			Options.RestoreDefault();
-		});
+		}, null, null );
 	}
 }

@@ -1,5 +1,4 @@
 using System.Linq;
-using WelbeTec;
 using I2.Loc;
 using Rewired;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ZENMERENSimulation;
 using UnityEngine;
 using Spine.Unity;
 using Spine.Unity.AttachmentTools;

@@ -1,13 +1,6 @@
 using UnityEngine;
 using Photon.Pun;
 
-public enum RotationType
-{
-    RandomDirection,
-    FixedRotation,
-    MatchedParentRotation
-};
-
 /// <summary>
 /// Spawns copies of a prefab where this object is destroyed, unless the application is quitting or
 /// a level is loading.

@@ -1,8 +1,5 @@
 using System;
 using System.Collections;
-using GGWPCommon;
-using GGWPFacade;
-using QFSW.QC.Utilities;
 using Rewired;
 using Rewired.Data;
 using UnityEngine;

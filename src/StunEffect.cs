@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Serialization;
-using QFSW.QC;
 
 [CreateAssetMenu(menuName = "Custom/DamageTypeEffect/Stun")]
 public class StunEffect : DamageTypeEffect

@@ -57,12 +57,12 @@ public class TabToggleGroup : MonoBehaviour
 
         foreach (Player player in ReInput.players.Players)
         {
-            if (player.GetButtonDown((int)PlayerInputActionNames.NextTab))
+            if (player.GetButtonDown((int)RewiredConsts.Action.NextTab))
             {
                 OpenNextTab();
             }
 
-            if (player.GetButtonDown((int)PlayerInputActionNames.PreviousTab))
+            if (player.GetButtonDown((int)RewiredConsts.Action.PreviousTab))
             {
                 OpenPreviousTab();
             }

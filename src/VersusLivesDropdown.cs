@@ -1,5 +1,3 @@
-using GGWPCommon;
-using PlayerManagement;
 using UnityEngine;
 
 public class VersusLivesDropdown : VersusDropdown<Versus_Lives>

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using GGNetworking;
 using Photon.Pun;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using QFSW.QC;
 using UnityEngine;
 using UnityEngine.UI;
 [RequireComponent(typeof(UnityEngine.UI.Button))]

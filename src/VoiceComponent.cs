@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using AOT;
 using FMODUnity;
 using Photon.Pun;
-using QFSW.QC;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;

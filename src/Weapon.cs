@@ -1,9 +1,7 @@
-using GGWPUN;
 using I2.Loc;
 using System;
 using System.Collections;
 using System.Linq;
-using SpineExtensions;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -6,7 +6,7 @@ public struct WeaponAction
 	/// <summary>
 	/// Shared value of type None with every other field at zero.
 	/// </summary>
-	public static readonly WeaponAction NullAction = new WeaponAction(WeaponActionType.None);
+	public static readonly WeaponAction NullAction = new WeaponAction(WeaponActionType.Invalid);
 
 	public int ShotsFired;
 

@@ -338,7 +338,7 @@ public class WeaponManagerComponent : EntitySubComponent
     {
         var savedCategory = DefaultSelectedWeaponCategory;
         
-        if (Owner.Loadout.CachedEquippedWeapon != WeaponCategory.Invalid)
+        if (Owner.Loadout.CachedEquippedWeapon != WeaponCategory.None)
         {
             savedCategory = Owner.Loadout.CachedEquippedWeapon;
         }
@@ -355,7 +355,7 @@ public class WeaponManagerComponent : EntitySubComponent
 
         if (EquippedMeleeWeapon != null)
         {
-            if (savedCategory == WeaponCategory.Melee || savedCategory == WeaponCategory.Invalid)
+            if (savedCategory == WeaponCategory.Melee || savedCategory == WeaponCategory.None)
             {
                 EquipWeapon(EquippedMeleeWeapon);
                 return;
@@ -364,7 +364,7 @@ public class WeaponManagerComponent : EntitySubComponent
 
         if (EquippedPhysicsProjectiles != null) 
         {
-            if (savedCategory == WeaponCategory.PhysicsProjectile || savedCategory == WeaponCategory.Invalid)
+            if (savedCategory == WeaponCategory.PhysicsProjectile || savedCategory == WeaponCategory.None)
             {
                 EquipWeapon(EquippedPhysicsProjectiles);
                 return;

@@ -4,7 +4,6 @@ using Photon.Realtime;
 using Rewired;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using static NetworkBootstrapper;
 
 //** NOTE: This script should be attached to a prefab that is not placed natively in a unity scene (i.e. Player One, Player Two etc.). Instead the scene
 //** should be bootstrapped with these various prefabs instantiated at runtime.

@@ -72,6 +72,7 @@ public enum CharacterClanId
     Clan_Goffs,
     Clan_DeathSkullz,
     Clan_EvilSunz,
+    Count,
 }
 
 [Serializable]
@@ -154,6 +155,7 @@ public enum Difficulty_Internal
 [Serializable]
 public enum Direction
 {
+    ED_None = 0,
     ED_Up = 1,
     ED_Down = 2,
     ED_Left = 4,
@@ -167,6 +169,7 @@ public enum EDamageType
     EDT_Fire,
     EDT_Shock,
     EDT_Acid,
+    NONE,
 }
 
 /// <summary>
@@ -320,6 +323,11 @@ public static class ZENMERENRoomPropertyDefines
     public const string GAMESTATUS          = "C6";
 }
 
+
+public enum GameModeType
+{
+    CAMPAIGN = 0,
+}
 
 public enum GameModeFilterSetting
 {
@@ -634,6 +642,7 @@ public enum ToggleOptions
 /// </summary>
 public enum VersusMode
 {
+    None = 0,
     DeathMatch = 1,
     KingOfTheHill = 2,
     Juggernaut = 3,

@@ -16,6 +16,6 @@ public class QuitButton : UIButton
         {
             Application.Quit();
             return;
-        });
+        }, null, null);
     }
 }

@@ -1,4 +1,3 @@
-using Game.Shared.Code;
 using HutongGames.PlayMaker;
 using UnityEngine;
 

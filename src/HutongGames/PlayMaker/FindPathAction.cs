@@ -49,7 +49,7 @@ namespace HutongGames.PlayMaker
                 result = _component.FindPath(PlayerTarget.Value.transform.position);
                 switch (result)
                 {
-                    case PathResult.Success:
+                    case PathResult.Succeeded:
                     {
                         Fsm.Event(FoundPath);
                         this.Finish();
@@ -67,7 +67,7 @@ namespace HutongGames.PlayMaker
                     result = _component.FindPath(Target.Value);
                 switch (result)
                 {
-                    case PathResult.Success:
+                    case PathResult.Succeeded:
                     {
                         Fsm.Event(FoundPath);
                         this.Finish();

@@ -1,5 +1,3 @@
-using Game.Shared.Code;
-using Game.Shared.Code.Data;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using UnityEngine;

@@ -2,7 +2,8 @@ using HutongGames.PlayMaker;
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace HutongGames.PlayMaker;
+namespace HutongGames.PlayMaker
+{
 
 [AddComponentMenu("PlayMaker/UI/UI Vector2 Value Changed Event")]
 public class PlayMakerUiVector2ValueChangedEvent : PlayMakerUiEventBase
@@ -46,4 +47,5 @@ public class PlayMakerUiVector2ValueChangedEvent : PlayMakerUiEventBase
 		base.Fsm.EventData.Vector2Data = value;
 		SendEvent(FsmEvent.UiVector2ValueChanged);
 	}
+}
 }

@@ -1,5 +1,4 @@
 using System;
-using UGUIUtilities;
 using UnityEngine;
 
 namespace HutongGames.PlayMaker

@@ -436,7 +436,7 @@ namespace HutongGames.PlayMaker
                 for (var i = 0; i < SpawnDifficulty.Length; i++)
                 {
                     //Allow spawning for all difficulties less then the max
-                    if (SpawnDifficulty[i] <= Difficulty_Internal.Survivor)
+                    if (SpawnDifficulty[i] <= Difficulty_Internal.Ultra)
                     {
                         var entity = WeightedEnemyValues[i].Enemy?.GetComponent<CoreEntity>();
                         if (entity != null && entity.CombatWeight <= _additionalCombatValue && entity.CombatWeight > 0)

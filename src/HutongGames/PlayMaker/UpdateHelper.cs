@@ -1,6 +1,7 @@
 using HutongGames.PlayMaker;
 
-namespace HutongGames.PlayMaker;
+namespace HutongGames.PlayMaker
+{
 
 public class UpdateHelper
 {
@@ -12,4 +13,5 @@ public class UpdateHelper
 	public static void SetDirty(Fsm fsm)
 	{
 	}
+}
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Game.Shared.Code;
 using HutongGames.PlayMaker;
 using UnityEngine;
 

@@ -1,4 +1,5 @@
-namespace HutongGames.PlayMaker.Actions;
+namespace HutongGames.PlayMaker.Actions
+{
 
 public class CheckpointActivatedAction : FsmStateAction
 {
@@ -42,4 +43,5 @@ public class CheckpointActivatedAction : FsmStateAction
 		base.Fsm.Event(EventOnActivation);
 		Finish();
 	}
+}
 }

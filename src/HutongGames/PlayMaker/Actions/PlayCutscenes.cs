@@ -2,7 +2,8 @@ using System.Collections;
 using HutongGames.PlayMaker;
 using UnityEngine;
 
-namespace HutongGames.PlayMaker.Actions;
+namespace HutongGames.PlayMaker.Actions
+{
 
 [ActionCategory("Cutscenes")]
 public class PlayCutscenes : FsmStateAction
@@ -36,4 +37,5 @@ public class PlayCutscenes : FsmStateAction
 		Finish();
 		base.Fsm.Event(EventOnFinished);
 	}
+}
 }

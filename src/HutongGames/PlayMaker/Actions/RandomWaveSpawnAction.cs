@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using Photon.Pun;
 using UnityEngine;
 
-namespace HutongGames.PlayMaker.Actions;
+namespace HutongGames.PlayMaker.Actions
+{
 
 [ActionCategory(ActionCategory.Physics)]
 public class RandomWaveSpawnAction : FsmStateAction
@@ -262,4 +263,5 @@ public class RandomWaveSpawnAction : FsmStateAction
 			_createdWave.ClearBuffer();
 		}
 	}
+}
 }

@@ -1,4 +1,5 @@
-namespace HutongGames.PlayMaker.Actions;
+namespace HutongGames.PlayMaker.Actions
+{
 
 [ActionCategory(ActionCategory.Physics)]
 public class ResetWaveAction : FsmStateAction
@@ -14,4 +15,5 @@ public class ResetWaveAction : FsmStateAction
 		}
 		(Wave?.Value as Wave)?.MarkWaveNotCleared();
 	}
+}
 }
