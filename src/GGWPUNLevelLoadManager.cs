@@ -64,6 +64,8 @@ public class GGWPUNLevelLoadManager : IOnEventCallback
             GGWPUNRoomManager.SetCustomProperty(CAMPAIGN_STATE_PROPERTY, "Loading");
             // Lock lobby for the duration of the load
             GGWPUNRoomManager.SetRoomOpen(false);
+            // The event reaches the others only, so the host loads here, synced with them.
+            CoroutineAssistant.AssistCoroutine(LoadLevelInternal(level, true, loadingScreenInfo));
         }
         else
         {
@@ -155,10 +157,8 @@ public class GGWPUNLevelLoadManager : IOnEventCallback
         {
             GGWPUNUtility.RaiseEvent(RETURN_TO_LOBBY_EVENT, new object[] { });
         }
-        else
-        {
-            CoroutineAssistant.AssistCoroutine(ReturnToLobbyInternal());
-        }
+        // The event reaches the others only, so the host returns here too.
+        CoroutineAssistant.AssistCoroutine(ReturnToLobbyInternal());
     }
 
     private static IEnumerator ReturnToLobbyInternal()

@@ -49,7 +49,7 @@ public class GameSettings
     {
         get
         {
-            return _selectedLevel;
+            return _selectedVersusLevel;
         }
         set
         {
