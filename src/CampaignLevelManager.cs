@@ -364,7 +364,7 @@ public class CampaignLevelManager : LevelManager
 		if (GGWPUNConnectionManager.IsInOfflineMode)
 		{
 			//The camera should be focusing on the last player character to die
-			var lastVisibleEntity = GetLastVisiblePlayerCharacter();
+			var lastVisibleEntity = GetLastVisiblePlayerCharacter(false);
 
 			// If no character is visible, the spawn location stays at Vector2.zero.
 			if (lastVisibleEntity != null)

@@ -44,12 +44,12 @@ public class ChainedProjectileComponent : NetworkedProjectileComponent
         base.RPCSetOwner(owner, slot);
         if (Owner && Owner.AnimationComponent)
         {
-            var nozzle = Owner.AnimationComponent.GetNozzleTransform(slot);
+            var nozzle = Owner.AnimationComponent.GetNozzleTransform(slot, 0);
             if (nozzle)
             {
                 transform.SetParent(nozzle);
             }
-            var attach = Owner.AnimationComponent.GetNozzleFollower(slot);
+            var attach = Owner.AnimationComponent.GetNozzleFollower(slot, 0);
             if (attach)
             {
                 transform.localPosition = attach.OffsetPosition;
@@ -164,7 +164,7 @@ public class ChainedProjectileComponent : NetworkedProjectileComponent
 
                 // The first link measures from the nozzle; later links from the last chained
                 // entity's sense point or position.
-                Vector2 startPosition = Owner.AnimationComponent.GetNozzlePosition(Source.WeaponSlot);
+                Vector2 startPosition = Owner.AnimationComponent.GetNozzlePosition(Source.WeaponSlot, 0);
                 if(_chainedEntities.Count > 0)
                 {
                     startPosition = _chainedEntities[_chainedEntities.Count - 1].HasAimingComponent  

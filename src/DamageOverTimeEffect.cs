@@ -52,7 +52,7 @@ public class DamageOverTimeEffect : DamageTypeEffect
         if (_lastHitTime + DamageInterval < Time.time)
         {
             Damage.DamageWeaponHash = _lastDamageWeaponHash;
-            Damage.Hit(_owner.HealthComponent);
+            Damage.Hit(_owner.HealthComponent, null);
             _lastHitTime = Time.time;
             _amtDone++;
 

@@ -113,7 +113,7 @@ public class DisconnectChildrenOnDeath : EntitySubComponent
                                 // not burned; burned bodies keep their joints.
                                 if (lastProxyHit.DestroyOnKillingBlow && Options.GetToggleValue(ToggleOptions.Gore))
                                 {
-                                    customRagdoll.DisableBoneAttachments(breakDirector);
+                                    customRagdoll.DisableBoneAttachments(breakDirector, true);
                                     lastProxyHit.OnDestroyFX.SpawnFX(lastProxyHit.transform.position, lastProxyHit.transform.rotation);
                                 }
                             }

@@ -245,7 +245,7 @@ public class EntityTrigger : MonoBehaviour
 					return;
 				}
 				PlayerInfoCardMessage playerInfoCardMessage = PlayerInformationBar.ShowPlayerInformationCard(entity.Owner, GlobalReferences.DefaultPlayerCard.GetComponent<PlayerInfoCardMessage>(), this, GlobalReferences.DefaultWaitingForPlayersText.mTerm);
-				PlayerInformationBar.SetPlayerInformationCardType(entity.Owner);
+				PlayerInformationBar.SetPlayerInformationCardType(entity.Owner, false);
 				if ((bool)playerInfoCardMessage)
 				{
 					playerInfoCardMessage.SetMessage(GlobalReferences.DefaultWaitingForPlayersText);

@@ -57,6 +57,11 @@ public class FXDescription
         SpawnFX(originPoint, originDirection, Vector2.one, out vfxInstance, out _, parent);
     }
 
+    public void SpawnFX(Vector2 originPoint, Quaternion originDirection, out EventInstance sfxInstance, Transform parent = null)
+    {
+        SpawnFX(originPoint, originDirection, Vector2.one, out _, out sfxInstance, parent);
+    }
+
     public void SpawnFX(Vector2 originPoint, Quaternion originDirection, out GameObject vfxInstance, out EventInstance sfxInstance, Transform parent = null)
     {
         SpawnFX(originPoint, originDirection, Vector2.one, out vfxInstance, out sfxInstance, parent);
@@ -65,10 +70,10 @@ public class FXDescription
     /// <summary>
     /// Sets the named FMOD parameter on the sound before it starts.
     /// </summary>
-    public void SpawnFX(Vector2 originPoint, Quaternion originDirection, string parameterName, float parameterValue)
+    public void SpawnFX(Vector2 originPoint, Quaternion originDirection, string parameterName, float parameterValue, Transform parent = null)
     {
-        VFX.SpawnWeightedObject(originPoint, originDirection, Vector2.one);
-        SpawnSFX(originPoint, originDirection, Vector2.one, null, parameterName, parameterValue);
+        VFX.SpawnWeightedObject(originPoint, originDirection, Vector2.one, parent);
+        SpawnSFX(originPoint, originDirection, Vector2.one, parent, parameterName, parameterValue);
         Shake();
     }
 

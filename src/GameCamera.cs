@@ -435,7 +435,7 @@ public class GameCamera : MonoBehaviour
                             }
                             else
                             {
-                                aim = player.AimingComponent.GetRawAimPos();
+                                aim = player.AimingComponent.GetRawAimPos(0);
                             }
 
                             // The aim is clamped to the ellipse set by AimDirectionOffset.
@@ -934,7 +934,7 @@ public class GameCamera : MonoBehaviour
         {
             // The aim is frozen at the moment of the call; calling again while frozen keeps the
             // first value.
-            Instance._playerCharacterAimToIgnore.Add(playerCharacter, playerCharacter.AimingComponent.GetRawAimPos());
+            Instance._playerCharacterAimToIgnore.Add(playerCharacter, playerCharacter.AimingComponent.GetRawAimPos(0));
         }
     }
 

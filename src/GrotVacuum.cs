@@ -44,9 +44,9 @@ public class GrotVacuum : WeaponMod
 			{
 				// Pull force is refreshed every frame toward the current nozzle position, which
 				// moves with aim.
-				pull.UpdatePullForce(_owner.AnimationComponent.GetNozzlePosition(WeaponSlot), PullForce);
+				pull.UpdatePullForce(_owner.AnimationComponent.GetNozzlePosition(WeaponSlot, 0), PullForce);
 
-				var grotDist = Vector2.Distance(_owner.AnimationComponent.GetNozzlePosition(WeaponSlot), pull.transform.position);
+				var grotDist = Vector2.Distance(_owner.AnimationComponent.GetNozzlePosition(WeaponSlot, 0), pull.transform.position);
 
 				// Reassigned per pull, so only the pull that ends the loop by being close enough
 				// leaves it true.
@@ -100,14 +100,14 @@ public class GrotVacuum : WeaponMod
 	{
 		foreach (PullableComponent pullObject in FindObjectsOfType<PullableComponent>())
 		{
-			if (Vector2.Distance(pullObject.transform.position, _owner.AnimationComponent.GetNozzlePosition(WeaponSlot)) < PullRadius)
+			if (Vector2.Distance(pullObject.transform.position, _owner.AnimationComponent.GetNozzlePosition(WeaponSlot, 0)) < PullRadius)
 			{
 				// Objects already pulled are skipped so they are not added twice, whether to this
 				// list or another vacuum's.
 				if(!pullObject.Pulled)
 				{
 					_pulls.Add(pullObject);
-					pullObject.StartPull(_owner.AnimationComponent.GetNozzlePosition(WeaponSlot), PullForce);
+					pullObject.StartPull(_owner.AnimationComponent.GetNozzlePosition(WeaponSlot, 0), PullForce);
 				}
 				
 			}
@@ -138,7 +138,7 @@ public class GrotVacuum : WeaponMod
 		_holdingGrot = false;
 
 		//Is an object in the way ?
-		var rayCheck = Physics2D.Raycast(_owner.AimingComponent.SensePosition, _owner.AnimationComponent.GetAimDirection(WeaponSlot), Vector2.Distance(_owner.AimingComponent.GetCurrentAimPos(_ownerWeapon.WeaponSlot), _owner.AnimationComponent.GetNozzlePosition(WeaponSlot)), PhysicsDefines.ImpassableLayerOnlyMask);
+		var rayCheck = Physics2D.Raycast(_owner.AimingComponent.SensePosition, _owner.AnimationComponent.GetAimDirection(WeaponSlot, 0), Vector2.Distance(_owner.AimingComponent.GetCurrentAimPos(_ownerWeapon.WeaponSlot), _owner.AnimationComponent.GetNozzlePosition(WeaponSlot, 0)), PhysicsDefines.ImpassableLayerOnlyMask);
 
 		//Where to spawn the grot is by default the mouse position
 		var spawnPos = _owner.AimingComponent.GetCurrentAimPos(_ownerWeapon.WeaponSlot);
@@ -151,7 +151,7 @@ public class GrotVacuum : WeaponMod
 
 		var phys = GGWPUNUtility.PUNInstantiate(AngryGrot, spawnPos, Quaternion.identity).GetComponent<PhysicsComponent>();
 
-		var force = _owner.AnimationComponent.GetAimDirection(WeaponSlot) * ShootForce;
+		var force = _owner.AnimationComponent.GetAimDirection(WeaponSlot, 0) * ShootForce;
 
 		phys.ApplyForce(force);
 

@@ -86,7 +86,7 @@ public class JuggernautManagerExtension : VersusManagerExtension
         }
 
         //End the Game
-        if (_teamTime[_currentJuggernautTeam] > JuggernautSettings.MaxTimeBasedEvent)
+        if (_teamTime[_currentJuggernautTeam] > (int)JuggernautSettings.MaxTimeBasedEvent)
         {
             CelebrateWinner(VersusLevelManager.TeamToClan(_currentJuggernautTeam));
         }

@@ -16,7 +16,7 @@ public class KnockbackOnFire : WeaponMod
         {
             // Pushes opposite the aim direction; KnockbackPower scales x and y separately, so (5,
             // 2) gives a stronger horizontal push.
-            _owner.MovementController.Knockback(-_owner.AnimationComponent.GetAimDirection(WeaponSlot) * KnockbackPower, false);
+            _owner.MovementController.Knockback(-_owner.AnimationComponent.GetAimDirection(WeaponSlot, 0) * KnockbackPower, false);
         }
     }
 

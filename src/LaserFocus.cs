@@ -167,7 +167,7 @@ public class LaserFocus : WeaponMod
 
         // Damage lands on whatever the most recent UpdateClient cast collected; pulses do not cast
         // on their own.
-        Damage.Hit(_hitHealthcomponentProxies, _owner, _owner.AnimationComponent.GetAimDirection(WeaponSlot));
+        Damage.Hit(_hitHealthcomponentProxies, _owner, _owner.AnimationComponent.GetAimDirection(WeaponSlot, 0));
     }
 
     private void EndBeam(int slot)

@@ -159,7 +159,7 @@ public abstract class LevelManager : ZENMERENNetworkBehaviour
         }
         Debug.Log("Spawning player character for " + owner.name + "(" + owner.photonView.CreatorActorNr + ") at " + position);
 
-        object[] initData = EntitySubComponent.CreateInitData(team, owner, levelLoadSpawn);
+        object[] initData = EntitySubComponent.CreateInitData(team, owner, levelLoadSpawn, -1);
 
         CoreEntity _newPlayer = GGWPUNUtility.PUNInstantiate(PlayerCharacterToSpawn, position, Quaternion.identity, data: initData);
         owner.AssignPlayerCharacter(_newPlayer);

@@ -740,7 +740,7 @@ public class PathfinderComponent : EntitySubComponent
         if (nextEdge == null || !GridManager.IsWalkEdge(nextEdge.Type))
         {
             nextEdge = null;
-            Edge[] edges = currentEdge.EndNode.GetUsableEdges();
+            List<Edge> edges = currentEdge.EndNode.GetUsableEdges();
             foreach (Edge edge in edges)
             {
                 if (GridManager.IsWalkEdge(edge.Type) && !edge.IsStairs)

@@ -29,7 +29,7 @@ public class PitfallVolume : EntityTrigger
         {
             if (entity.HasHealthComponent)
             {
-                DamageOnTeleport.Hit(entity);
+                DamageOnTeleport.Hit(entity, null);
 
                 // If the fall damage kills the entity, it is not teleported.
                 if (entity.HealthComponent.CurrentHealth <= 0)

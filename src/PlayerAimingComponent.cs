@@ -111,10 +111,10 @@ public class PlayerAimingComponent : AimingComponent
             if (proxy)
             {
                 //Prefer aown hit
-                Vector2 targetPosition = GetProjectedPosition(proxy, GetActiveWeaponProjectileSpeed(), GetNozzlePosition());
+                Vector2 targetPosition = GetProjectedPosition(proxy, GetActiveWeaponProjectileSpeed(), GetNozzlePosition(0, 0));
                 if (Vector2.Angle(directionRay, (targetPosition - SensePosition).normalized)  < proxy.AllowedAngleOffsetToTarget)
                 {
-                    target = Vector2.Lerp(GetCurrentAimPos(), proxy.AutoAimPosition, Time.deltaTime * AutoAimLerpSpeed);
+                    target = Vector2.Lerp(GetCurrentAimPos(0), proxy.AutoAimPosition, Time.deltaTime * AutoAimLerpSpeed);
                     return;
                 }
             }
@@ -135,13 +135,13 @@ public class PlayerAimingComponent : AimingComponent
         // A score of zero means no proxy qualified, so the target is left as given.
         if (currentTargetScore > 0.0f)
         {
-            target = Vector2.Lerp(GetCurrentAimPos(), targetTransformPosition, Time.deltaTime * AutoAimLerpSpeed);
+            target = Vector2.Lerp(GetCurrentAimPos(0), targetTransformPosition, Time.deltaTime * AutoAimLerpSpeed);
         }
     }
 
     public void GetBestTargetFromList(EntityTeam team, Vector2 direction, ref float currentTargetScore, ref Vector2 currentAdjustedTargetPosition)
     {
-        List<CoreEntity> currentList = CoreEntity.All[team];
+        HashSet<CoreEntity> currentList = CoreEntity.All[team];
         foreach (CoreEntity entity in currentList)
         {
             if (GameCamera.IsWithinCameraBounds(entity, 0.0f))
@@ -167,7 +167,7 @@ public class PlayerAimingComponent : AimingComponent
         Vector2 targetDirection;
         int rayMask = PhysicsDefines.GetTeamProjectileLayerCollisionMask(EntityTeam);
        
-        Vector2 nozzlePosition = GetNozzlePosition();
+        Vector2 nozzlePosition = GetNozzlePosition(0, 0);
         foreach (HealthComponentProxy proxy in entity.HealthComponent.HealthComponentProxies)
         {
             // A proxy with no positive allowed angle opts out of aim assist.
@@ -255,7 +255,7 @@ public class PlayerAimingComponent : AimingComponent
     /// </summary>
     public virtual Vector2 CalculateAimPosMouse()
     {
-        AimAtTarget(Owner.InputComponent.AimInput);
+        AimAtTarget(Owner.InputComponent.AimInput, 0);
         return CurrentAimDirection[0]; 
     }
 
@@ -276,7 +276,7 @@ public class PlayerAimingComponent : AimingComponent
                 rawDirection = HandleLerpedGamepadAimDirection();
                 break;
         }
-        AimAtTarget(SensePosition + rawDirection);
+        AimAtTarget(SensePosition + rawDirection, 0);
         return CurrentAimDirection[0];
     }
 

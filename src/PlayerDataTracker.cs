@@ -138,11 +138,11 @@ public class PlayerDataTracker : EntitySubComponent
         _weaponWheelOpen = open;
         _weaponSwapDisabled = true;
 
-        _oldWeapon = WeaponManagerComponent.GetActiveWeapon();
+        _oldWeapon = WeaponManagerComponent.GetActiveWeapon(WeaponManagerComponent.DEFAULT_WEAPON_SLOT);
 
         if (!_weaponWheelOpen)
         {
-            CommunicateWeaponSwap(_oldWeapon, WeaponManagerComponent.GetActiveWeapon());
+            CommunicateWeaponSwap(_oldWeapon, WeaponManagerComponent.GetActiveWeapon(WeaponManagerComponent.DEFAULT_WEAPON_SLOT));
         }
     }
 

@@ -431,14 +431,14 @@ public class PlayerInputComponent : ZENMERENNetworkBehaviour
             _playerCharacter.WeaponManagerComponent.TryRangedAttack(0);
 
         if (RewiredPlayerController.GetButtonUp((int)RewiredConsts.Action.Shoot))
-            _playerCharacter.WeaponManagerComponent.StopFiringWeapon(0);
+            _playerCharacter.WeaponManagerComponent.StopFiringWeapon(0, false);
 
         if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.UseMeleeWeapon))
             _playerCharacter.WeaponManagerComponent.TryMeleeAttack();
 
         // Releasing melee stops weapon slot 0, the same slot used by Shoot.
         if (RewiredPlayerController.GetButtonUp((int)RewiredConsts.Action.UseMeleeWeapon))
-            _playerCharacter.WeaponManagerComponent.StopFiringWeapon(0);
+            _playerCharacter.WeaponManagerComponent.StopFiringWeapon(0, false);
 
         if (RewiredPlayerController.GetButtonDown((int)RewiredConsts.Action.ThrowGrenade))
             _playerCharacter.WeaponManagerComponent.TryThrowAttack();
@@ -652,7 +652,7 @@ public class PlayerInputComponent : ZENMERENNetworkBehaviour
         _playerCharacter.PathfinderComponent.OnFailedToFindPath += FailedToPathBackOnScreen;
 
         if (_playerCharacter.WeaponManagerComponent.WantsToFire(0))
-            _playerCharacter.WeaponManagerComponent.StopFiringWeapon(0);
+            _playerCharacter.WeaponManagerComponent.StopFiringWeapon(0, false);
 
         _movingOnScreen = true;
     }

@@ -223,7 +223,7 @@ public class PlayerLoadoutManager : ZENMERENNetworkBehaviour
 
 		if (GameSettings.IsVersus)
 		{
-			ProfileManager.UpdateVersusWeaponLoadout(Owner);
+			ProfileManager.UpdateVersusWeaponLoadout(Owner, null);
 		}
 		else
 		{

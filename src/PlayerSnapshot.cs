@@ -17,7 +17,7 @@ public class PlayerSnapshot
         // Requires an owner, loadout, weapon manager and health component on the player.
         Index = player.Owner.LocalPlayerIndex;
         Class = player.Owner.Loadout.CharacterClass;
-        Weapon = player.WeaponManagerComponent.GetActiveWeapon();
+        Weapon = player.WeaponManagerComponent.GetActiveWeapon(WeaponManagerComponent.DEFAULT_WEAPON_SLOT);
         Position = player.transform.position;
         Health = player.HealthComponent.CurrentHealth;
     }

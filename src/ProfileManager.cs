@@ -440,7 +440,7 @@ public static class ProfileManager
                 {
                     if (SavedWeaponLoadout[i] == null || SavedWeaponLoadout[i].Count == 0)
                     {
-                        SavedWeaponLoadout[i] = new WeaponLoadout(WeaponCategory.Shoota, WeaponCategory.Slugga, WeaponCategory.Boomstikk, WeaponCategory.RokkitLauncha, WeaponCategory.Burna);
+                        SavedWeaponLoadout[i] = new WeaponLoadout(new WeaponCategory[] { WeaponCategory.Shoota, WeaponCategory.Slugga, WeaponCategory.Boomstikk, WeaponCategory.RokkitLauncha, WeaponCategory.Burna });
                         SavedWeaponLoadout[i].Copy(SavedWeaponLoadout[0]);
                     }
                 }
@@ -449,7 +449,7 @@ public static class ProfileManager
             // Last fallback so no slot is ever left null after loading.
             if (SavedWeaponLoadout[i] == null)
             {
-                SavedWeaponLoadout[i] = new WeaponLoadout(WeaponCategory.Shoota, WeaponCategory.Slugga, WeaponCategory.Boomstikk, WeaponCategory.RokkitLauncha, WeaponCategory.Burna);
+                SavedWeaponLoadout[i] = new WeaponLoadout(new WeaponCategory[] { WeaponCategory.Shoota, WeaponCategory.Slugga, WeaponCategory.Boomstikk, WeaponCategory.RokkitLauncha, WeaponCategory.Burna });
             }
         }
     }

@@ -40,14 +40,14 @@ public class SkinSlotController : PlayerLoadoutComponent
         _activeClass = classId;
 
         // Body skin depends on both class and clan, so a change to either looks up the pair again.
-        SetSkinOnSlot(SkinSlot.Slot_Body, GlobalReferences.CharacterClasses[_activeClass].ClanSkinDictionary[_activeClan].BodySkin.GetSkin());
+        SetSkinOnSlot(SkinSlot.Slot_Body, GlobalReferences.CharacterClasses[_activeClass].ClanSkinDictionary[_activeClan].BodySkin.GetSkin(false));
     }
 
     public void SetCharacterClanSkin(CharacterClanId clanId)
     {
         _activeClan = clanId;
 
-        SetSkinOnSlot(SkinSlot.Slot_Body, GlobalReferences.CharacterClasses[_activeClass].ClanSkinDictionary[_activeClan].BodySkin.GetSkin());
+        SetSkinOnSlot(SkinSlot.Slot_Body, GlobalReferences.CharacterClasses[_activeClass].ClanSkinDictionary[_activeClan].BodySkin.GetSkin(false));
     }
 
     public void SetCharacterHatIndex(int hatIndex)

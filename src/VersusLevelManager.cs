@@ -67,7 +67,7 @@ public class VersusLevelManager : LevelManager
                 int index = UnityEngine.Random.Range(0, _playerSpawnpoints.Count);
                 if (_playerSpawnpoints[index])
                 {
-                    CoreEntity firstPlayer = SpawnPlayerCharacter(_playerSpawnpoints[index].transform.position, player, ClanToTeam(player.Loadout.Clan));
+                    CoreEntity firstPlayer = SpawnPlayerCharacter(_playerSpawnpoints[index].transform.position, player, ClanToTeam(player.Loadout.Clan), true);
                     firstPlayer.HealthComponent.BeInvulnerable(_settings.InvincibleTimeOnRespawn);
                 }
                 else
@@ -75,7 +75,7 @@ public class VersusLevelManager : LevelManager
                     // The randomly picked entry was empty, so the first non-null spawn point is
                     // used; if every entry is null, Find returns null and the .transform access
                     // throws.
-                    CoreEntity firstPlayer = SpawnPlayerCharacter(_playerSpawnpoints.Find(spawnPoint => spawnPoint != null).transform.position, player, ClanToTeam(player.Loadout.Clan));
+                    CoreEntity firstPlayer = SpawnPlayerCharacter(_playerSpawnpoints.Find(spawnPoint => spawnPoint != null).transform.position, player, ClanToTeam(player.Loadout.Clan), true);
                     firstPlayer.HealthComponent.BeInvulnerable(_settings.InvincibleTimeOnRespawn);
                 }
             }
@@ -83,7 +83,7 @@ public class VersusLevelManager : LevelManager
             {
                 // Players after the first are placed with GetBestSpawnPoint, which measures
                 // against characters that have already spawned.
-                CoreEntity nextPlayer = SpawnPlayerCharacter(GetBestSpawnPoint(), player, ClanToTeam(player.Loadout.Clan));
+                CoreEntity nextPlayer = SpawnPlayerCharacter(GetBestSpawnPoint(), player, ClanToTeam(player.Loadout.Clan), true);
                
                 // Trigger the spawning invulnerability
                 if (nextPlayer && nextPlayer.HealthComponent && _settings)
@@ -227,7 +227,7 @@ public class VersusLevelManager : LevelManager
             return;
         }
 
-        CoreEntity character = SpawnPlayerCharacter(GetBestSpawnPoint(), owner, ClanToTeam(owner.Loadout.Clan));
+        CoreEntity character = SpawnPlayerCharacter(GetBestSpawnPoint(), owner, ClanToTeam(owner.Loadout.Clan), false);
         character.HealthComponent.BeInvulnerable(_settings.InvincibleTimeOnRespawn);
     }
 

@@ -854,7 +854,7 @@ public class WeaponManagerComponent : EntitySubComponent
             return;
         }
         EquippedClassWeapon =  Instantiate(prefab);
-        EquippedClassWeapon.SetOwner(CoreEntity);
+        EquippedClassWeapon.SetOwner(CoreEntity, DEFAULT_WEAPON_SLOT);
     }
     
     [PunRPC]
@@ -1083,7 +1083,7 @@ public class WeaponManagerComponent : EntitySubComponent
                     return;
                 }
                 weaponToEquip = Instantiate(prefab);
-                weaponToEquip.SetOwner(CoreEntity);
+                weaponToEquip.SetOwner(CoreEntity, slot);
             }
         }
 

@@ -127,7 +127,7 @@ public class WeaponPickup : ZENMERENNetworkBehaviour
         {
             // Lowers the clip from full to the ammo left. For example, a clip of 12 with 4 left
             // changes it by -8.
-            interactor.WeaponManagerComponent.GetActiveWeapon().ChangeAmmoInClip(-(_weapon.ClipSize - _ammoLeft));
+            interactor.WeaponManagerComponent.GetActiveWeapon(WeaponManagerComponent.DEFAULT_WEAPON_SLOT).ChangeAmmoInClip(-(_weapon.ClipSize - _ammoLeft));
         }
 
         if (OnPickupFX != null && OnPickupFX.HasContent())

@@ -106,7 +106,7 @@ public class WeaponWheelWindow : OwnedEntityUI
 
 		if (Owner.GetComponent<AimLineRenderComponent>())
 		{
-			Owner.GetComponent<AimLineRenderComponent>().SetAimTargetEnabled(false);
+			Owner.GetComponent<AimLineRenderComponent>().SetAimTargetEnabled(false, 0);
 		}
 
 		_inputComponent = Owner.Owner.InputComponent;
@@ -277,7 +277,7 @@ public class WeaponWheelWindow : OwnedEntityUI
         {
 			AimLineRenderComponent aim = Owner.GetComponent<AimLineRenderComponent>();
 			if (aim)
-				aim.SetAimTargetEnabled(true);
+				aim.SetAimTargetEnabled(true, 0);
 
             if (Owner.Owner && Owner.Owner.InputComponent)
 			{

@@ -83,7 +83,7 @@ public static class ZENMERENUtility
     /// <summary>
     /// Only ancestors are checked, never transform itself, and the nearest match up the tree wins.
     /// </summary>
-    public static Transform GetParentWithName(Transform transform, string name)
+    public static Transform GetParentWithName(this Transform transform, string name)
     {
         while (transform.parent)
         {

@@ -15,7 +15,7 @@ namespace HutongGames.PlayMaker
             enter += _vent.Entry;
             enter.x += VentEntraceOffset.x * -(int) _vent.Facing;
             enter.y += VentEntraceOffset.y;
-            _owner.PhysicsComponent.Teleport(enter);
+            _owner.PhysicsComponent.Teleport(enter, true);
             _component.AimAtTarget((Vector2)_vent.transform.position + _vent.Entry, 0);
         }
     }

@@ -16,7 +16,7 @@ namespace HutongGames.PlayMaker
             exit.x += VentEntraceOffset.x * -(int) _vent.Facing;
             exit.y += VentEntraceOffset.y;
             
-            _owner.PhysicsComponent.Teleport(exit);
+            _owner.PhysicsComponent.Teleport(exit, true);
             _component.AimAtTarget(exit + new Vector2((int) _vent.Facing * -1, 0), 0);
         }
     }

@@ -163,11 +163,11 @@ namespace HutongGames.PlayMaker
                 {
                     if (PlayerTarget.Value.GetComponent<AimingComponent>())
                     {
-                        _component.AimingComponent.AimAtTarget(PlayerTarget.Value.GetComponent<AimingComponent>().SensePosition);
+                        _component.AimingComponent.AimAtTarget(PlayerTarget.Value.GetComponent<AimingComponent>().SensePosition, 0, false);
                     }
                     else
                     {
-                        _component.AimingComponent.AimAtTarget(PlayerTarget.Value.transform.position);
+                        _component.AimingComponent.AimAtTarget(PlayerTarget.Value.transform.position, 0, false);
                     }
                 }
                 else if (AimToMovingDirection.Value && _component.MovingToTarget)
@@ -207,7 +207,7 @@ namespace HutongGames.PlayMaker
                     }
 
                     // Aims at a point 3 units from the sense position along the stored direction.
-                    _component.AimingComponent.AimAtTarget(_aimDirection * 3 + _component.AimingComponent.SensePosition);
+                    _component.AimingComponent.AimAtTarget(_aimDirection * 3 + _component.AimingComponent.SensePosition, 0, false);
                 }
             }
         }

@@ -550,10 +550,10 @@ namespace HutongGames.PlayMaker
                     // difficulty; UpdateWaveEntities resumes it.
                     if (MinMaxAsCombatValue)
                     {
-                        _spawning = MaxCombatValueInWaveBasedOnDifficulty[GameManager.GetCurrentInternalDifficulty()] <= 0 || _createdWave.LiveCombatValueLeft < MaxCombatValueInWaveBasedOnDifficulty[GameManager.GetCurrentInternalDifficulty()];
+                        _spawning = MaxCombatValueInWaveBasedOnDifficulty[(int)GameManager.GetCurrentInternalDifficulty()] <= 0 || _createdWave.LiveCombatValueLeft < MaxCombatValueInWaveBasedOnDifficulty[(int)GameManager.GetCurrentInternalDifficulty()];
                     }
                     else {
-                        _spawning = MaxAmountInWaveBasedOnDifficulty[GameManager.GetCurrentInternalDifficulty()] <= 0 || _createdWave.LiveEntitiesLeft < MaxAmountInWaveBasedOnDifficulty[GameManager.GetCurrentInternalDifficulty()];
+                        _spawning = MaxAmountInWaveBasedOnDifficulty[(int)GameManager.GetCurrentInternalDifficulty()] <= 0 || _createdWave.LiveEntitiesLeft < MaxAmountInWaveBasedOnDifficulty[(int)GameManager.GetCurrentInternalDifficulty()];
                     }
                 }
 
@@ -577,13 +577,13 @@ namespace HutongGames.PlayMaker
         {
             if (MinMaxAsCombatValue)
             {
-                if (_createdWave.LiveCombatValueLeft <= MinCombatValueInWaveBasedOnDifficulty[GameManager.GetCurrentInternalDifficulty()] && _currentSpawnId < _totalNumberOfEntitiesToSpawn)
+                if (_createdWave.LiveCombatValueLeft <= MinCombatValueInWaveBasedOnDifficulty[(int)GameManager.GetCurrentInternalDifficulty()] && _currentSpawnId < _totalNumberOfEntitiesToSpawn)
                 {
                     _spawning = true;
                 }
             }
             else {
-                if (_createdWave.LiveEntitiesLeft <= MinAmountInWaveBasedOnDifficulty[GameManager.GetCurrentInternalDifficulty()] && _currentSpawnId < _totalNumberOfEntitiesToSpawn)
+                if (_createdWave.LiveEntitiesLeft <= MinAmountInWaveBasedOnDifficulty[(int)GameManager.GetCurrentInternalDifficulty()] && _currentSpawnId < _totalNumberOfEntitiesToSpawn)
                 {
                     _spawning = true;
                 }

@@ -53,7 +53,7 @@ namespace HutongGames.PlayMaker
             // Faces the direction of the directional input while waiting.
             if (_component.HasAimingComponent && _component.MovementController.DirectionalInput != Vector2.zero)
             {
-                _component.AimingComponent.AimAtTarget(_component.AimingComponent.SensePosition + _component.MovementController.DirectionalInput);
+                _component.AimingComponent.AimAtTarget(_component.AimingComponent.SensePosition + _component.MovementController.DirectionalInput, 0, false);
             }
         }
     }

@@ -188,7 +188,7 @@ namespace HutongGames.PlayMaker
 					// Without input, the entity faces the side of its horizontal velocity.
 					aimDirection = new Vector2(_coreEntity.PhysicsComponent.GetVelocity(true).normalized.x,0);
 				}
-				_coreEntity.AimingComponent.AimAtTarget(aimDirection * AIM_LENGTH + _coreEntity.AimingComponent.SensePosition);
+				_coreEntity.AimingComponent.AimAtTarget(aimDirection * AIM_LENGTH + _coreEntity.AimingComponent.SensePosition, 0, false);
 			}
 		}
 

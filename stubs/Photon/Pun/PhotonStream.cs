@@ -1,0 +1,44 @@
+// Stand-in for Photon PUN's PhotonStream: a writing stream collects the values sent, a reading stream gives them back in order.
+using System.Collections.Generic;
+
+namespace Photon.Pun
+{
+    public class PhotonStream
+    {
+        private readonly List<object> _values = new List<object>();
+        private int _readIndex;
+
+        public PhotonStream(bool write, object[] incomingData)
+        {
+            IsWriting = write;
+            if (incomingData != null)
+            {
+                _values.AddRange(incomingData);
+            }
+        }
+
+        public bool IsWriting { get; private set; }
+
+        public void SendNext(object obj)
+        {
+            if (IsWriting)
+            {
+                _values.Add(obj);
+            }
+        }
+
+        public object ReceiveNext()
+        {
+            if (IsWriting || _readIndex >= _values.Count)
+            {
+                return null;
+            }
+            return _values[_readIndex++];
+        }
+
+        public object[] ToArray()
+        {
+            return _values.ToArray();
+        }
+    }
+}

@@ -1,0 +1,18 @@
+// Stand-in for the Unity engine's TextAsset (holds its text).
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        private readonly string _text;
+
+        internal TextAsset(string text)
+        {
+            _text = text ?? "";
+        }
+
+        public string text
+        {
+            get { return _text; }
+        }
+    }
+}

@@ -1,0 +1,22 @@
+// Stand-in for the Unity engine's UnityEngine.UI.Navigation: the explicit neighbours a selectable
+// moves to; kept as data only.
+namespace UnityEngine.UI
+{
+    public struct Navigation
+    {
+        public enum Mode
+        {
+            None = 0,
+            Horizontal = 1,
+            Vertical = 2,
+            Automatic = 3,
+            Explicit = 4
+        }
+
+        public Mode mode { get; set; }
+        public Selectable selectOnUp { get; set; }
+        public Selectable selectOnDown { get; set; }
+        public Selectable selectOnLeft { get; set; }
+        public Selectable selectOnRight { get; set; }
+    }
+}
