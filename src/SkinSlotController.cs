@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Spine.Unity;
-using Spine.Unity.AttachmentTools;
 
 /// <summary>
 /// Builds one combined Spine skin from per-slot skin names (body, weapon, hat) and re-applies it

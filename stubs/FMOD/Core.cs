@@ -25,27 +25,26 @@ namespace FMOD
     [Serializable]
     public struct GUID
     {
-        public int Data1;
-        public int Data2;
-        public int Data3;
-        public int Data4;
+        internal int Data1;
+        internal int Data2;
+        internal int Data3;
+        internal int Data4;
 
         public bool IsNull => Data1 == 0 && Data2 == 0 && Data3 == 0 && Data4 == 0;
     }
 
     public struct VECTOR
     {
-        public float x;
-        public float y;
-        public float z;
+        internal float x;
+        internal float y;
+        internal float z;
     }
 
     public struct ATTRIBUTES_3D
     {
-        public VECTOR position;
-        public VECTOR velocity;
-        public VECTOR forward;
-        public VECTOR up;
+        internal VECTOR position;
+        internal VECTOR forward;
+        internal VECTOR up;
     }
 
     [StructLayout(LayoutKind.Sequential)]

@@ -49,7 +49,6 @@ namespace FMODUnity
         public static EventReference PathToEventReference(string path)
         {
             EventReference reference = new EventReference();
-            reference.Path = path;
             if (!string.IsNullOrEmpty(path))
             {
                 byte[] hash;
@@ -154,12 +153,11 @@ namespace FMODUnity
         }
     }
 
-    /// <summary>A reference to an event by id (and path).</summary>
+    /// <summary>A reference to an event by id.</summary>
     [Serializable]
     public struct EventReference
     {
         public GUID Guid;
-        public string Path;
 
         public bool IsNull => Guid.IsNull;
     }

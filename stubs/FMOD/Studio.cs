@@ -42,7 +42,6 @@ namespace FMOD.Studio
     [StructLayout(LayoutKind.Sequential)]
     public struct PROGRAMMER_SOUND_PROPERTIES
     {
-        public IntPtr name;
         public IntPtr sound;
         public int subsoundIndex;
     }
@@ -91,9 +90,9 @@ namespace FMOD.Studio
     /// <summary>An event (plain: it has no content, so its length is 0).</summary>
     public struct EventDescription
     {
-        public IntPtr handle;
+        internal IntPtr handle;
 
-        public EventDescription(IntPtr ptr)
+        internal EventDescription(IntPtr ptr)
         {
             handle = ptr;
         }
@@ -126,7 +125,7 @@ namespace FMOD.Studio
     /// <summary>An instance of an event: valid until released; started it is PLAYING, stopped STOPPED.</summary>
     public struct EventInstance
     {
-        public IntPtr handle;
+        internal IntPtr handle;
 
         public EventInstance(IntPtr ptr)
         {
@@ -180,6 +179,12 @@ namespace FMOD.Studio
 
             Handles.Remove(handle);
             return RESULT.OK;
+        }
+
+        /// <summary>Forgets the handle (the instance itself is not released).</summary>
+        public void clearHandle()
+        {
+            handle = IntPtr.Zero;
         }
 
         public RESULT getPlaybackState(out PLAYBACK_STATE state)
@@ -312,9 +317,9 @@ namespace FMOD.Studio
     /// <summary>A mixer bus: its volume, pause and mute are kept.</summary>
     public struct Bus
     {
-        public IntPtr handle;
+        internal IntPtr handle;
 
-        public Bus(IntPtr ptr)
+        internal Bus(IntPtr ptr)
         {
             handle = ptr;
         }
@@ -366,9 +371,9 @@ namespace FMOD.Studio
     /// <summary>A bank (plain: loading completes at once and reads no data).</summary>
     public struct Bank
     {
-        public IntPtr handle;
+        internal IntPtr handle;
 
-        public Bank(IntPtr ptr)
+        internal Bank(IntPtr ptr)
         {
             handle = ptr;
         }

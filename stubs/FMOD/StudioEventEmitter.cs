@@ -11,9 +11,7 @@ namespace FMODUnity
     {
         None,
         ObjectStart,
-        ObjectDestroy,
-        ObjectEnable,
-        ObjectDisable
+        ObjectDestroy
     }
 
     public class StudioEventEmitter : MonoBehaviour
@@ -34,16 +32,6 @@ namespace FMODUnity
         protected virtual void Start()
         {
             HandleGameEvent(EmitterGameEvent.ObjectStart);
-        }
-
-        protected virtual void OnEnable()
-        {
-            HandleGameEvent(EmitterGameEvent.ObjectEnable);
-        }
-
-        protected virtual void OnDisable()
-        {
-            HandleGameEvent(EmitterGameEvent.ObjectDisable);
         }
 
         protected virtual void OnDestroy()

@@ -10,10 +10,7 @@ namespace Rewired
     {
         public ActionIdPropertyAttribute(Type type)
         {
-            this.type = type;
         }
-
-        public Type type { get; }
     }
 }
 

@@ -12,7 +12,7 @@ namespace Rewired
             this.type = type;
         }
 
-        public int id { get; }
+        internal int id { get; }
 
         public ControllerType type { get; }
 

@@ -11,15 +11,12 @@ namespace Rewired
 
     public enum ControllerElementType
     {
-        Axis,
         Button
     }
 
     public enum AxisType
     {
-        None,
-        Normal,
-        Split
+        Normal
     }
 
     public enum Pole

@@ -24,17 +24,14 @@ namespace Rewired
         private readonly Dictionary<int, ActionState> _actions = new Dictionary<int, ActionState>();
         private readonly List<Action<InputActionEventData>> _inputEventDelegates = new List<Action<InputActionEventData>>();
 
-        internal Player(int id, string name, string descriptiveName)
+        internal Player(int id, string descriptiveName)
         {
             this.id = id;
-            this.name = name;
             this.descriptiveName = descriptiveName;
             controllers = new ControllerHelper(this);
         }
 
         public int id { get; }
-
-        public string name { get; }
 
         public string descriptiveName { get; }
 
@@ -46,7 +43,8 @@ namespace Rewired
 
         /// <summary>
         /// Stand-in only (not in the library): presses (true) or releases (false) an action of this player.
-        /// The ...Down/...Up forms hold for the next frame to start (set it between frames).
+        /// The state reads back at once; the ...Down/...Up forms read true from this call to the end of
+        /// the next frame, so set it between frames (EngineLoop.RunFrame calls).
         /// </summary>
         public void SetButton(int actionId, bool pressed)
         {
@@ -124,12 +122,6 @@ namespace Rewired
             return state != null && state.Value > 0f;
         }
 
-        public bool GetButton(string actionName)
-        {
-            ActionState state = GetState(actionName);
-            return state != null && state.Value > 0f;
-        }
-
         public bool GetButtonDown(int actionId)
         {
             return IsDown(GetState(actionId, false));
@@ -143,11 +135,6 @@ namespace Rewired
         public bool GetButtonUp(int actionId)
         {
             return IsUp(GetState(actionId, false));
-        }
-
-        public bool GetButtonUp(string actionName)
-        {
-            return IsUp(GetState(actionName));
         }
 
         public bool GetNegativeButtonDown(int actionId)

@@ -52,7 +52,7 @@ namespace Rewired
             foreach (KeyValuePair<int, FieldInfo> entry in _playerFields)
             {
                 PlayerIdFieldInfoAttribute info = entry.Value.GetCustomAttribute<PlayerIdFieldInfoAttribute>();
-                Player player = new Player(entry.Key, entry.Value.Name, info.friendlyName);
+                Player player = new Player(entry.Key, info.friendlyName);
                 if (entry.Key == SystemPlayerId)
                 {
                     system = player;
@@ -63,7 +63,7 @@ namespace Rewired
                 }
             }
 
-            _players = new PlayerHelper(system ?? new Player(SystemPlayerId, "System", "System"), players);
+            _players = new PlayerHelper(system ?? new Player(SystemPlayerId, "System"), players);
             EngineLoop.FrameStarted -= OnFrameStarted;
             EngineLoop.FrameStarted += OnFrameStarted;
         }

@@ -1,7 +1,6 @@
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using Spine.Unity;
-using Spine.Unity.Modules;
 
 namespace HutongGames.PlayMaker
 {

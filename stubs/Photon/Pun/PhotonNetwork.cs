@@ -1,7 +1,8 @@
-// Stand-in for Photon PUN's PhotonNetwork: runs the game's network code in this one process. There is no address, no socket and
-// no server: the "server" is the list of rooms this process made, kept (and listed when visible) for the run. What a real client gets back from the server (state changes,
-// callbacks, events, properties) is queued and handed out on a later frame (EngineLoop.FrameStarted), or by
-// NetworkingClient.Service(); in offline mode it happens at once, as PUN does offline.
+// Stand-in for Photon PUN's PhotonNetwork: runs the game's network code in this one process. There is no address, no
+// socket and no server: the "server" is the list of rooms this process made, kept (and listed when visible) for the run.
+// What a real client gets back from the server (state changes, callbacks, events, properties) is queued and handed out on
+// a later frame (EngineLoop.FrameStarted) or by NetworkingClient.Service(); in offline mode it happens at once, as PUN
+// does offline.
 using System;
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
@@ -83,7 +84,7 @@ namespace Photon.Pun
         {
             get
             {
-                return _offlineMode || (_state != ClientState.PeerCreated && _state != ClientState.Disconnected && _state != ClientState.ConnectingToMasterServer);
+                return _offlineMode || (_state != ClientState.PeerCreated && _state != ClientState.Disconnected && _state != ClientState.Disconnecting && _state != ClientState.ConnectingToMasterServer);
             }
         }
 
@@ -289,7 +290,7 @@ namespace Photon.Pun
                 Debug.LogWarning("ConnectUsingSettings() disabled the offline mode. No longer offline.");
                 OfflineMode = false;
             }
-            if (_state != ClientState.PeerCreated && _state != ClientState.Disconnected)
+            if (_state != ClientState.PeerCreated && _state != ClientState.Disconnected && _state != ClientState.Disconnecting)
             {
                 Debug.LogWarning("ConnectUsingSettings() failed. Can only connect while in state 'Disconnected'. Current state: " + _state);
                 return false;
@@ -319,18 +320,22 @@ namespace Photon.Pun
                 Raise<IConnectionCallbacks>(target => target.OnDisconnected(DisconnectCause.DisconnectByClientLogic));
                 return;
             }
-            if (_state == ClientState.PeerCreated || _state == ClientState.Disconnected)
+            if (_state == ClientState.PeerCreated || _state == ClientState.Disconnected || _state == ClientState.Disconnecting)
             {
                 return;
             }
 
+            // The connection is closed at once (a new one may be started right away); the callbacks come later.
             _state = ClientState.Disconnecting;
             Deliver(() =>
             {
                 bool wasInRoom = CurrentRoom != null;
                 LeaveCurrentRoom();
-                CloudRegion = null;
-                _state = ClientState.Disconnected;
+                if (_state == ClientState.Disconnecting)
+                {
+                    CloudRegion = null;
+                    _state = ClientState.Disconnected;
+                }
                 if (wasInRoom)
                 {
                     Raise<IMatchmakingCallbacks>(target => target.OnLeftRoom());
@@ -724,7 +729,7 @@ namespace Photon.Pun
             {
                 return Array.IndexOf(targetActors, LocalPlayer.ActorNumber) >= 0;
             }
-            return receivers == ReceiverGroup.All || (receivers == ReceiverGroup.MasterClient && IsMasterClient);
+            return receivers == ReceiverGroup.All;
         }
 
         private static void OnEvent(EventData eventData)

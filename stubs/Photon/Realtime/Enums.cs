@@ -41,7 +41,6 @@ namespace Photon.Realtime
     public enum ReceiverGroup : byte
     {
         Others = 0,
-        All = 1,
-        MasterClient = 2
+        All = 1
     }
 }

@@ -3,8 +3,8 @@ namespace Photon.Realtime
 {
     public class TypedLobby
     {
-        public string Name;
-        public LobbyType Type;
+        internal string Name;
+        internal LobbyType Type;
 
         public TypedLobby(string name, LobbyType type)
         {

@@ -21,7 +21,7 @@ namespace Photon.Realtime
 
         public Hashtable CustomProperties { get; private set; }
 
-        public bool IsMasterClient
+        internal bool IsMasterClient
         {
             get { return Room != null && Room.MasterClientId == ActorNumber; }
         }

@@ -1,12 +1,12 @@
 // Stand-in for the Rewired input library's UnityUI integration RewiredStandaloneInputModule, the UI
-// input module fed by Rewired players (plain: it keeps its settings; no pointer or device events are
-// processed).
+// input module fed by Rewired players (plain: it keeps its settings; the UI stand-in has no pointer,
+// submit or move events, so processing sends nothing).
 using UnityEngine;
 using UnityEngine.EventSystems;
 
 namespace Rewired.Integration.UnityUI
 {
-    public class RewiredStandaloneInputModule : UIBehaviour
+    public class RewiredStandaloneInputModule : BaseInputModule
     {
         [SerializeField]
         private string horizontalAxis = "UIHorizontal";
@@ -55,6 +55,11 @@ namespace Rewired.Integration.UnityUI
 
         /// <summary>The id of the vertical navigation action (-1 when no action has that name).</summary>
         public int VerticalActionId => ActionId(verticalAxis);
+
+        /// <summary>Called by the EventSystem every frame; there are no UI events to send.</summary>
+        public override void Process()
+        {
+        }
 
         private static int ActionId(string actionName)
         {
