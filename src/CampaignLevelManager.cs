@@ -353,7 +353,7 @@ public class CampaignLevelManager : LevelManager
 		{
 			// Remote owners are asked through an RPC to run this method on their own client; the
 			// position and team arguments are ignored on the receiving side.
-			TargetRPC(nameof(RPCRespawnPlayerCharacter), player);
+			TargetRPC(nameof(RPCRespawnPlayerCharacter), player, Vector2.zero, player, PlayerCharacterToSpawn.EntityTeam);
 			return;
 		}
 
