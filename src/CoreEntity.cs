@@ -541,10 +541,19 @@ public class CoreEntity : EntitySubComponent
     public static Dictionary<EntityTeam, HashSet<CoreEntity>> All { get; protected set; }
 
     public static Dictionary<string, HashSet<CoreEntity>> AllTagBased { get; protected set; }
+
+    static CoreEntity()
+    {
+        All = new Dictionary<EntityTeam, HashSet<CoreEntity>>();
+        foreach (EntityTeam team in Enum.GetValues(typeof(EntityTeam)))
+        {
+            All[team] = new HashSet<CoreEntity>();
+        }
+        AllTagBased = new Dictionary<string, HashSet<CoreEntity>>();
+    }
     
     protected void RegisterWithTeam()
     {
-        // Assumes All has been created elsewhere; a null dictionary throws here.
         if (!All.ContainsKey(EntityTeam) || All[EntityTeam] == null)
         {
             All[EntityTeam] = new HashSet<CoreEntity>();

@@ -82,6 +82,9 @@ public class GameManager : MonoBehaviour
         }
 
         LogVerbose($"Creating Game manager");
+        // A new manager starts with empty player tables, so the counts start again too.
+        PlayerCount = 0;
+        LocalPlayerCount = 0;
         _instance = Instantiate(GlobalReferences.GameManagerPrefab);
         // Kept across scene loads, so it must be removed through DestroyGame.
         DontDestroyOnLoad(_instance.gameObject);

@@ -186,8 +186,9 @@ public static class ProfileManager
     {
         RemoveCurrency(Currency);
         UnlockedWeapons.Clear();
-        // SaveUnlockedWeapons reloads the starting weapons and the saved string before writing.
-        // The set is therefore not left empty, and entries still in the saved string return.
+        // SaveUnlockedWeapons reloads the starting weapons and the saved string before writing, so
+        // the saved string goes first and only the starting weapons return.
+        SaveData.DeleteKey(SaveDataDefines.UnlockedWeapons);
         SaveUnlockedWeapons();
         LevelProgress.LevelProgress.Clear();
         SaveLevelProgress();
@@ -200,7 +201,8 @@ public static class ProfileManager
 
         UnlockedHatCollection.Clear();
         // As with weapons, saving reloads starting hats and the hats already saved before it
-        // writes.
+        // writes, so the saved hats go first.
+        SaveData.DeleteKey(SaveDataDefines.UnlockedHats);
         SaveUnlockedHats();
 
         Checkpoint.LastActivatedCheckpointID = -1;
@@ -285,9 +287,11 @@ public static class ProfileManager
             if (int.TryParse(weaponHashString, out weaponHash))
             {
                 Weapon loadedWeapon = GGWPUNWeaponReferenceManager.GetWeaponObjectForHash(weaponHash);
-                // The lookup result is added as is; SaveUnlockedWeapons skips null entries when
-                // writing.
-                UnlockedWeapons.Add(loadedWeapon);
+                // A hash that no weapon has any more gives null, which is left out.
+                if (loadedWeapon)
+                {
+                    UnlockedWeapons.Add(loadedWeapon);
+                }
             }
         }
     }
@@ -570,7 +574,8 @@ public static class ProfileManager
 
         foreach (string hatIndex in unlockedWeapons)
         {
-            if (int.TryParse(hatIndex, out var hatInt))
+            // An index that no hat has any more gives null, which is left out.
+            if (int.TryParse(hatIndex, out var hatInt) && (HatDescription)hatInt)
             {
                 UnlockedHatCollection.Add((HatDescription)hatInt);
             }

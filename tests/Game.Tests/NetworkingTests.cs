@@ -8,6 +8,7 @@ using Photon.Realtime;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -47,6 +48,7 @@ public class NetworkingTests : GameTest
         GameObject player = Prefab("Player");
         player.AddComponent<PhotonView>().AssetReferenceGuid = PlayerGuid;
         player.AddComponent<ZENMERENPlayer>();
+        player.AddComponent<PlayerInputComponent>();
         AddressablesStandIn.Register(PlayerGuid, player);
 
         GameObject canvas = Prefab("Canvas");
@@ -75,9 +77,21 @@ public class NetworkingTests : GameTest
         AddressablesStandIn.Register("LevelCollection", levels);
         AddressablesStandIn.RegisterScene("MainMenu", "MainMenu");
 
+        // What the boot leaves running: the input manager, in the main menu.
+        new GameObject("InputManager").AddComponent<Rewired.InputManager>();
         SceneManagerStandIn.NameActiveScene("MainMenu");
         GameSettings.IsVersus = false;
         GameSettings.SelectedCampaignLevel = LevelCollection.CampaignLevels[0];
+        Set(_globals, "_defaultOnlineCampaignLobby", Prefab("OnlineCampaignLobby").AddComponent<UIWindow>());
+        Set(_globals, "_defaultOnlineVersusLobby", Prefab("OnlineVersusLobby").AddComponent<UIWindow>());
+
+        GGWPUNLobbyManager.NameFilter = "";
+        GGWPUNLobbyManager.GameModeFilter = GameModeFilterSetting.All;
+        GGWPUNLobbyManager.ShowFull = true;
+        GGWPUNLobbyManager.ShowPrivate = true;
+
+        // The region the player chose last time is kept by the game between runs; these tests start from "best".
+        Run(GGWPUNConnectionManager.ChangeRegion(AvailableRegions.best), 5);
     }
 
     // ---- Job 1: connection and region ----
@@ -92,6 +106,65 @@ public class NetworkingTests : GameTest
         Assert.True(GGWPUNConnectionManager.IsConnected);
         Assert.Equal("00000000-0000-0000-0000-000000000000", PhotonNetwork.PhotonServerSettings.AppSettings.AppIdRealtime);
         Assert.Equal("net-test", PhotonNetwork.PhotonServerSettings.AppSettings.AppVersion);
+    }
+
+    [Fact]
+    public void RegionDropdownReconnectsToTheChosenRegion()
+    {
+        Run(GGWPUNConnectionManager.TryConnectToMasterServer(false, null), 10);
+        // The dropdown as the menu scene holds it: set up while its menu is inactive, then shown.
+        GameObject menu = new GameObject("Menu");
+        menu.SetActive(false);
+        TMPro.TMP_Dropdown live = Child<TMPro.TMP_Dropdown>(menu, "RegionDropdown");
+        live.gameObject.AddComponent<RegionSelectionDropdown>().CustomDropdownLabels = RegionSelectionDropdown.CustomEnumLabel.New<RegionSelectionDropdown.CustomEnumLabel>();
+        menu.SetActive(true);
+        Assert.Equal((int)AvailableRegions.best, live.value);
+
+        live.value = (int)AvailableRegions.us;
+        Assert.False(live.interactable);
+        EngineLoop.RunFrames(10);
+
+        Assert.True(live.interactable);
+        Assert.True(GGWPUNConnectionManager.IsConnected);
+        Assert.Equal(AvailableRegions.us, GGWPUNConnectionManager.CurrentRegion);
+        Assert.Equal("us", PhotonNetwork.PhotonServerSettings.AppSettings.FixedRegion);
+        Assert.Equal('U', GGWPUNConnectionManager.GetRegionCharacterIdentifier());
+        Assert.Equal(AvailableRegions.us, SaveData.GetEnum(SaveDataDefines.SelectedRegion, AvailableRegions.best));
+    }
+
+    [Theory]
+    [InlineData('E', AvailableRegions.eu)]
+    [InlineData('S', AvailableRegions.sa)]
+    [InlineData('L', AvailableRegions.best)]
+    [InlineData('X', AvailableRegions.best)]
+    public void ARoomKeysRegionCharacterSelectsItsRegion(char regionCharacter, AvailableRegions expected)
+    {
+        Run(GGWPUNConnectionManager.ChangeRegion(regionCharacter), 10);
+
+        Assert.Equal(expected, GGWPUNConnectionManager.CurrentRegion);
+        Assert.False(PhotonNetwork.IsConnected);
+    }
+
+    [Fact]
+    public void TheRoomKeyStartsWithTheRegionCharacterOfTheConnection()
+    {
+        Run(GGWPUNConnectionManager.ChangeRegion('A'), 10);
+        Run(GGWPUNRoomManager.TryCreateRoom(false, true, new ZENMERENRoomProperties(false, true, "Room"), null), 20);
+
+        Assert.StartsWith("A", PhotonNetwork.CurrentRoom.Name);
+    }
+
+    [Fact]
+    public void DisconnectingLeavesTheRoomAndEndsTheGame()
+    {
+        Run(GGWPUNRoomManager.TryCreateRoom(false, true, new ZENMERENRoomProperties(false, true, "Room"), null), 20);
+
+        GGWPUNConnectionManager.TryDisconnect();
+        EngineLoop.RunFrames(3);
+
+        Assert.False(PhotonNetwork.IsConnected);
+        Assert.False(GameManager.Initialized);
+        Assert.Null(OpenMessage());
     }
 
     [Fact]
@@ -123,7 +196,413 @@ public class NetworkingTests : GameTest
         Assert.True(GGWPUNRoomManager.IsInLobby);
     }
 
+    [Fact]
+    public void CreateRoomWindowCreatesTheRoomAndOpensTheCoopLobby()
+    {
+        SaveData.SetBool(SaveDataDefines.RoomCreation_Versus, false);
+        SaveData.SetBool(SaveDataDefines.RoomCreation_Public, true);
+        GameObject prefab = Prefab("CreateRoomWindow");
+        CreateRoomWindow window = prefab.AddComponent<CreateRoomWindow>();
+        Set(window, "_openWindowOnCreateCoop", Prefab("CoopLobby").AddComponent<UIWindow>());
+        Set(window, "_openWindowOnCreateVersus", Prefab("VersusLobby").AddComponent<UIWindow>());
+        Set(window, "_publicGameSetting", Child<Toggle>(prefab, "Public"));
+        Set(window, "_versusSetting", Child<Toggle>(prefab, "Versus"));
+        Set(window, "_allowHotJoinToggle", Child<Toggle>(prefab, "HotJoin"));
+        Set(window, "_roomNameInputField", Child<TMPro.TMP_InputField>(prefab, "Name"));
+        Set(window, "_createButton", Child<Button>(prefab, "Create"));
+
+        UIWindow.OpenWindow(window);
+        EngineLoop.RunFrames(3);
+        Live("CreateRoomWindow(Clone)/Name").GetComponent<TMPro.TMP_InputField>().text = "Friday night";
+        Live("CreateRoomWindow(Clone)/Create").GetComponent<Button>().onClick.Invoke();
+        EngineLoop.RunFrames(20);
+
+        Assert.True(PhotonNetwork.InRoom);
+        Assert.Matches("^L[ABCDEFGHJKLMNPQRSTUVWXYZ1-9]{4}$", PhotonNetwork.CurrentRoom.Name);
+        Assert.Equal("Friday night", GGWPUNRoomManager.GetCustomProperty<string>("C0"));
+        Assert.Equal(Application.version, GGWPUNRoomManager.GetCustomProperty<string>("C1"));
+        Assert.Equal("Standalone", GGWPUNRoomManager.GetCustomProperty<string>("C2"));
+        Assert.Equal("Campaign1", GGWPUNRoomManager.GetCustomProperty<string>("C3"));
+        Assert.Equal(0, GGWPUNRoomManager.GetCustomProperty<int>("C5"));
+        Assert.Equal("Lobby", GGWPUNRoomManager.GetCustomProperty<string>("C6"));
+        Assert.Equal(1, GameManager.PlayerCount);
+        Assert.NotNull(Live("CoopLobby(Clone)"));
+        Assert.Null(Live("CreateRoomWindow(Clone)"));
+    }
+
+    [Fact]
+    public void EnterRoomKeyWindowJoinsTheRoomByItsKeyAndOpensTheLobby()
+    {
+        string key = HostAndLeaveRoom();
+
+        OpenEnterRoomKeyWindow(key);
+        EngineLoop.RunFrames(20);
+
+        Assert.True(PhotonNetwork.InRoom);
+        Assert.Equal(key, PhotonNetwork.CurrentRoom.Name);
+        Assert.Equal(1, GameManager.PlayerCount);
+        Assert.NotNull(Live("OnlineCampaignLobby(Clone)"));
+        Assert.Null(Live("EnterRoomKeyWindow(Clone)"));
+    }
+
+    [Theory]
+    [InlineData("")]
+    [InlineData("LAB")]
+    [InlineData("LZZZZ")]
+    public void AWrongRoomKeyGetsTheConnectionFailedMessage(string key)
+    {
+        HostAndLeaveRoom();
+
+        OpenEnterRoomKeyWindow(key);
+        EngineLoop.RunFrames(20);
+
+        Assert.False(PhotonNetwork.InRoom);
+        Assert.Equal("failed", OpenMessage());
+        Assert.NotNull(Live("EnterRoomKeyWindow(Clone)"));
+    }
+
+    [Fact]
+    public void JoiningARandomRoomFindsAnOpenRoomWithTheSameSettings()
+    {
+        string key = HostAndLeaveRoom();
+
+        bool? joined = null;
+        Run(GGWPUNRoomManager.TryJoinRandomRoom(new ZENMERENRoomProperties(false, true, "Room"), success => joined = success), 20);
+
+        Assert.True(joined);
+        Assert.Equal(key, PhotonNetwork.CurrentRoom.Name);
+    }
+
+    [Fact]
+    public void JoiningARandomRoomFailsWhenNoRoomHasTheSameSettings()
+    {
+        HostAndLeaveRoom();
+
+        bool? joined = null;
+        Run(GGWPUNRoomManager.TryJoinRandomRoom(new ZENMERENRoomProperties(false, true, "Other room"), success => joined = success), 20);
+
+        Assert.False(joined);
+        Assert.False(PhotonNetwork.InRoom);
+    }
+
+    // ---- Job 4: hot-join and kick ----
+
+    [Fact]
+    public void JoiningARunningGameWaitsForTheHostAndGivesUpAfterTheTimeout()
+    {
+        string key = HostRunningGameAndLeave();
+
+        bool? joined = null;
+        Run(GGWPUNRoomManager.TryJoinRoom(key, success => joined = success), 20);
+        Assert.True(joined);
+        Assert.True(GGWPUNRoomManager.WaitingForHotJoin);
+        Assert.Null(Live("OnlineCampaignLobby(Clone)"));
+
+        EngineLoop.RunFrames(60 * 21);
+
+        Assert.False(GGWPUNRoomManager.WaitingForHotJoin);
+        Assert.False(PhotonNetwork.InRoom);
+        Assert.Equal("kicked", OpenMessage());
+    }
+
+    // A room whose game has left the lobby, kept on the stand-in's server after its host left.
+    private static string HostRunningGameAndLeave()
+    {
+        Run(GGWPUNRoomManager.TryCreateRoom(false, true, new ZENMERENRoomProperties(false, true, "Room"), null), 20);
+        GGWPUNRoomManager.SetCustomProperty("C6", "Playing");
+        EngineLoop.RunFrames(2);
+        string key = PhotonNetwork.CurrentRoom.Name;
+        GGWPUNRoomManager.LeaveRoom();
+        EngineLoop.RunFrames(3);
+        return key;
+    }
+
+    // ---- Job 3: room list and filters ----
+
+    [Fact]
+    public void RoomListWindowListsTheRoomsAndJoinsTheChosenOne()
+    {
+        string alpha = HostAndLeaveRoom("Alpha");
+        HostAndLeaveRoom("Beta", true);
+
+        OpenRoomListWindow();
+
+        Assert.Equal(new[] { "Alpha", "Beta" }, ListedRooms());
+        Assert.True(PhotonNetwork.InLobby);
+        Live("RoomListWindow(Clone)/Content/RoomListing(Clone)").GetComponent<RoomListing>().JoinRoom();
+        EngineLoop.RunFrames(20);
+
+        Assert.True(PhotonNetwork.InRoom);
+        Assert.Equal(alpha, PhotonNetwork.CurrentRoom.Name);
+    }
+
+    [Fact]
+    public void TheNameFilterAndTheRefreshButtonListOnlyMatchingRooms()
+    {
+        HostAndLeaveRoom("Alpha");
+        HostAndLeaveRoom("Beta");
+        OpenRoomListWindow();
+
+        Live("RoomListWindow(Clone)/NameFilter").GetComponent<TMPro.TMP_InputField>().onSubmit.Invoke("lph");
+        EngineLoop.RunFrames(3);
+        Assert.Equal(new[] { "Alpha" }, ListedRooms());
+
+        GGWPUNLobbyManager.NameFilter = "";
+        Live("RoomListWindow(Clone)/Refresh").GetComponent<Button>().onClick.Invoke();
+        EngineLoop.RunFrames(3);
+        Assert.Equal(new[] { "Alpha", "Beta" }, ListedRooms());
+    }
+
+    [Theory]
+    [InlineData(GameModeFilterSetting.All, "Alpha,Beta")]
+    [InlineData(GameModeFilterSetting.Campaign, "Alpha")]
+    [InlineData(GameModeFilterSetting.Versus, "Beta")]
+    public void TheGameModeFilterSeparatesCoopAndVersusRooms(GameModeFilterSetting mode, string expected)
+    {
+        HostAndLeaveRoom("Alpha");
+        HostAndLeaveRoom("Beta", true);
+        OpenRoomListWindow();
+
+        GGWPUNLobbyManager.GameModeFilter = mode;
+        GGWPUNLobbyManager.UpdateRoomList();
+        EngineLoop.RunFrames(3);
+
+        Assert.Equal(expected.Split(','), ListedRooms());
+    }
+
+    [Fact]
+    public void HidingPrivateGamesLeavesOutClosedRooms()
+    {
+        Run(GGWPUNRoomManager.TryCreateRoom(false, true, new ZENMERENRoomProperties(false, true, "Closed"), null), 20);
+        GGWPUNRoomManager.SetRoomOpen(false);
+        GGWPUNRoomManager.LeaveRoom();
+        EngineLoop.RunFrames(3);
+        HostAndLeaveRoom("Open");
+        OpenRoomListWindow();
+        Assert.Equal(new[] { "Closed", "Open" }, ListedRooms());
+
+        Live("RoomListWindow(Clone)/ShowPrivate").GetComponent<Toggle>().isOn = false;
+        GGWPUNLobbyManager.UpdateRoomList();
+        EngineLoop.RunFrames(3);
+
+        Assert.Equal(new[] { "Open" }, ListedRooms());
+    }
+
+    [Theory]
+    [InlineData("", GameModeFilterSetting.All, "C0 LIKE \"%%\"")]
+    [InlineData("Bob's \"den\"", GameModeFilterSetting.All, "C0 LIKE \"%Bob's \"\"den\"\"%\"")]
+    [InlineData("A", GameModeFilterSetting.Campaign, "C0 LIKE \"%A%\" AND C5 = 00")]
+    [InlineData("A", GameModeFilterSetting.Versus, "C0 LIKE \"%A%\" AND C5 <> 00")]
+    public void TheRoomFilterWritesItsSqlWhereClause(string name, GameModeFilterSetting mode, string expected)
+    {
+        Assert.Equal(expected, new RoomFilter { Name = name, GameMode = mode }.ToString());
+    }
+
+    private void OpenRoomListWindow()
+    {
+        GameObject listingPrefab = Prefab("RoomListing");
+        listingPrefab.AddComponent<SelectConfirmButton>();
+        RoomListing listing = listingPrefab.AddComponent<RoomListing>();
+        Set(listing, "_roomName", Child<TMPro.TextMeshProUGUI>(listingPrefab, "Name"));
+        Set(listing, "_amtPlayers", Child<TMPro.TextMeshProUGUI>(listingPrefab, "Players"));
+
+        GameObject prefab = Prefab("RoomListWindow");
+        RoomListWindow window = prefab.AddComponent<RoomListWindow>();
+        Set(window, "_roomListing", listingPrefab);
+        GameObject content = new GameObject("Content");
+        content.transform.SetParent(prefab.transform);
+        Set(window, "_content", content.transform);
+        Child<TMPro.TMP_InputField>(prefab, "NameFilter").gameObject.AddComponent<FilterRoomNameTextInput>();
+        Toggle showPrivate = Child<Toggle>(prefab, "ShowPrivate");
+        showPrivate.isOn = true;
+        showPrivate.gameObject.AddComponent<ShowPrivateGametoggle>();
+        Child<Button>(prefab, "Refresh").gameObject.AddComponent<RefreshRoomListButton>();
+        UIWindow.OpenWindow(window);
+        EngineLoop.RunFrames(10);
+    }
+
+    private static string[] ListedRooms()
+    {
+        System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
+        foreach (Transform listing in Live("RoomListWindow(Clone)/Content").transform)
+        {
+            if (listing.gameObject.activeSelf)
+            {
+                names.Add(listing.Find("Name").GetComponent<TMPro.TextMeshProUGUI>().text);
+            }
+        }
+        names.Sort();
+        return names.ToArray();
+    }
+
+    // ---- Job 5: invites and rich presence ----
+
+    [Fact]
+    public void RichPresenceFollowsTheRoomFromLobbyToLevelToMainMenu()
+    {
+        Run(GGWPUNRoomManager.TryCreateRoom(false, true, new ZENMERENRoomProperties(false, true, "Room"), null), 20);
+        string key = PhotonNetwork.CurrentRoom.Name;
+        Assert.Equal("Room:" + key, Presence("connect"));
+        Assert.Equal(new LocalizedString("General/LOBBY") + " (1/4)", Presence("status"));
+
+        GGWPUNRoomManager.SetCustomProperty("C6", "Playing");
+        EngineLoop.RunFrames(2);
+        Assert.Equal(new LocalizedString("Online/STATUS_PLAYING").ToString(), Presence("status"));
+
+        GGWPUNRoomManager.LeaveRoom();
+        EngineLoop.RunFrames(3);
+        Assert.Null(Presence("connect"));
+        Assert.Equal(new LocalizedString("General/MAIN_MENU").ToString(), Presence("status"));
+    }
+
+    [Fact]
+    public void AnOfflineGameShowsAsPlayingOffline()
+    {
+        Run(GGWPUNConnectionManager.TryConnectToMasterServer(true, null), 5);
+        Run(GGWPUNRoomManager.TryCreateRoom(true, false, new ZENMERENRoomProperties(false, true, "Couch"), null), 20);
+
+        Assert.Equal(new LocalizedString("Online/STATUS_PLAYING_OFFLINE").ToString(), Presence("status"));
+    }
+
+    // The presence the game keeps for the platform.
+    private static string Presence(string key)
+    {
+        System.Collections.Generic.Dictionary<string, string> presence = (System.Collections.Generic.Dictionary<string, string>)typeof(GenericRichPresenceImplementation)
+            .GetField("_currentRichPresence", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GenericRichPresenceImplementation.Instance);
+        string value;
+        return presence.TryGetValue(key, out value) ? value : null;
+    }
+
+    // ---- Job 6: networked spawning and sync ----
+
+    [Fact]
+    public void LocalCoopPlayersJoinByPressingAButtonUpToFour()
+    {
+        Run(GGWPUNConnectionManager.TryConnectToMasterServer(true, null), 5);
+        Run(GGWPUNRoomManager.TryCreateRoom(true, false, new ZENMERENRoomProperties(false, true, "Couch"), null), 20);
+        LocalHotjoinManager hotjoin = new GameObject("LocalHotjoin").AddComponent<LocalHotjoinManager>();
+        Set(hotjoin, "_allowedHotJoinInput", new System.Collections.Generic.List<int> { RewiredConsts.Action.UISubmit });
+        EngineLoop.RunFrame();
+        Assert.Equal(1, GameManager.LocalPlayerCount);
+
+        foreach (Rewired.Player rewiredPlayer in Rewired.ReInput.players.Players)
+        {
+            // The one device there is, handed to this player as a new controller would be.
+            rewiredPlayer.controllers.AddController(Rewired.ReInput.controllers.Keyboard, true);
+            rewiredPlayer.SetButton(RewiredConsts.Action.UISubmit, true);
+            EngineLoop.RunFrame();
+            rewiredPlayer.SetButton(RewiredConsts.Action.UISubmit, false);
+            EngineLoop.RunFrame();
+        }
+
+        Assert.Equal(4, GameManager.PlayerCount);
+        Assert.Equal(4, GameManager.LocalPlayerCount);
+        Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<ZENMERENPlayer>().Length);
+    }
+
+    [Fact]
+    public void TheSpawnedPlayerIsNamedFromItsInstantiationDataAndSyncsItsReadyStateByRpc()
+    {
+        Run(GGWPUNRoomManager.TryCreateRoom(false, true, new ZENMERENRoomProperties(false, true, "Room"), null), 20);
+        ZENMERENPlayer player = GameManager.FirstLocalPlayer;
+        bool? readyEvent = null;
+        player.OnReady += ready => readyEvent = ready;
+
+        player.SetReady(true);
+
+        Assert.Equal(AccountManager.AccountName, player.PlayerName);
+        Assert.True(player.photonView.IsMine);
+        Assert.True(player.IsLocal);
+        Assert.True(player.Ready);
+        Assert.True(readyEvent);
+        Assert.Same(player, GameManager.GetPlayerFromViewId(player.photonView.ViewID));
+    }
+
+    [Fact]
+    public void TheGamesCustomTypesArriveAsTheySentThem()
+    {
+        Run(GGWPUNRoomManager.TryCreateRoom(false, true, new ZENMERENRoomProperties(false, true, "Room"), null), 20);
+        ZENMERENPlayer player = GameManager.FirstLocalPlayer;
+        ZENMERENPlayer notNetworked = GlobalReferences.PlayerToSpawn;
+        DamageDescription damage = new DamageDescription { Damage = 12.5f, ArmorDamage = 3, IgnoreArmor = true };
+        EventListener listener = new EventListener();
+        PhotonNetwork.AddCallbackTarget(listener);
+
+        PhotonNetwork.RaiseEvent(100, new object[] { player, notNetworked, 18446744073709551000UL, damage }, new RaiseEventOptions { Receivers = ReceiverGroup.All }, new SendOptions { Reliability = true });
+        EngineLoop.RunFrames(2);
+
+        object[] received = (object[])listener.Received.CustomData;
+        Assert.Same(player, received[0]);
+        Assert.Null(received[1]);
+        Assert.Equal(18446744073709551000UL, received[2]);
+        DamageDescription receivedDamage = (DamageDescription)received[3];
+        Assert.NotSame(damage, receivedDamage);
+        Assert.Equal(12.5f, receivedDamage.Damage);
+        Assert.Equal(3, receivedDamage.ArmorDamage);
+        Assert.True(receivedDamage.IgnoreArmor);
+    }
+
+    private class EventListener : IOnEventCallback
+    {
+        public EventData Received;
+
+        public void OnEvent(EventData photonEvent)
+        {
+            if (photonEvent.Code == 100)
+            {
+                Received = photonEvent;
+            }
+        }
+    }
+
     // ---- Shared ----
+
+    // A room made by this client, then left: it stays on the stand-in's server for the client to join as a guest.
+    private static string HostAndLeaveRoom(string name = "Room", bool versus = false)
+    {
+        Run(GGWPUNRoomManager.TryCreateRoom(false, true, new ZENMERENRoomProperties(versus, !versus, name), null), 20);
+        string key = PhotonNetwork.CurrentRoom.Name;
+        GGWPUNRoomManager.LeaveRoom();
+        EngineLoop.RunFrames(3);
+        return key;
+    }
+
+    private void OpenEnterRoomKeyWindow(string key)
+    {
+        GameObject prefab = Prefab("EnterRoomKeyWindow");
+        EnterRoomKeyWindow window = prefab.AddComponent<EnterRoomKeyWindow>();
+        Set(window, "_roomkeyInputField", Child<TMPro.TMP_InputField>(prefab, "Key"));
+        Set(window, "_joinButton", Child<Button>(prefab, "Join"));
+        UIWindow.OpenWindow(window);
+        EngineLoop.RunFrames(3);
+        Live("EnterRoomKeyWindow(Clone)/Key").GetComponent<TMPro.TMP_InputField>().text = key;
+        Live("EnterRoomKeyWindow(Clone)/Join").GetComponent<Button>().onClick.Invoke();
+    }
+
+    private static GameObject Live(string path)
+    {
+        string[] names = path.Split('/');
+        foreach (GameObject root in UnityEngine.Object.FindObjectsOfType<GameObject>())
+        {
+            if (root.name == names[0] && root.transform.parent == null)
+            {
+                Transform found = root.transform;
+                for (int i = 1; i < names.Length && found != null; i++)
+                {
+                    found = found.Find(names[i]);
+                }
+                return found == null ? null : found.gameObject;
+            }
+        }
+        return null;
+    }
+
+    private static T Child<T>(GameObject parent, string name) where T : Component
+    {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(parent.transform);
+        return child.AddComponent<T>();
+    }
 
     private static LevelDescription Level(string id)
     {

@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -35,6 +36,7 @@ public class SaveProfileOptionsTests : GameTest
         SetField(levels, "_versusLevels", new List<LevelDescription> { _versus1, _versus2 });
 
         ZENMERENGlobalSettings settings = ScriptableObject.CreateInstance<ZENMERENGlobalSettings>();
+        SetField(settings, "_allWeapons", new List<Weapon> { _startingShoota, _boughtSlugga });
         SetField(settings, "_unlockedStartingWeapons", new List<Weapon> { _startingShoota });
         SetField(settings, "_unlockedStartingHats", new List<HatDescription> { _startingHat });
 
@@ -55,9 +57,19 @@ public class SaveProfileOptionsTests : GameTest
         Reference(references, "_globalSettingsAssetReference", "GlobalSettings", settings);
         Reference(references, "_WeaponReferenceManagerAssetReference", "WeaponReferences", weapons);
         Reference(references, "_hatReferenceManagerAssetReference", "HatReferences", hats);
-        Reference(references, "_achievementManagerAssetReference", "AchievementManager", ScriptableObject.CreateInstance<AchievementManager>());
-        Reference(references, "_statManagerAssetReference", "StatManager", ScriptableObject.CreateInstance<StatManager>());
-        Reference(references, "_versusSettingsLibraryAssetReference", "VersusSettingsLibrary", ScriptableObject.CreateInstance<VersusSettingsLibrary>());
+        AchievementManager achievements = ScriptableObject.CreateInstance<AchievementManager>();
+        SetField(achievements, "_achievements", new List<AchievementItem>());
+        StatManager stats = ScriptableObject.CreateInstance<StatManager>();
+        SetField(stats, "_stats", new List<StatItem>());
+        Reference(references, "_achievementManagerAssetReference", "AchievementManager", achievements);
+        Reference(references, "_statManagerAssetReference", "StatManager", stats);
+        VersusSettingsLibrary versusSettings = ScriptableObject.CreateInstance<VersusSettingsLibrary>();
+        versusSettings.AllVersusSettings = new VersusSettingsObjectDictionary();
+        foreach (VersusMode mode in Enum.GetValues(typeof(VersusMode)))
+        {
+            versusSettings.AllVersusSettings[mode] = ScriptableObject.CreateInstance<VersusSettings>();
+        }
+        Reference(references, "_versusSettingsLibraryAssetReference", "VersusSettingsLibrary", versusSettings);
         Reference(references, "_globalReferencesAssetReference", "GlobalReferences", ScriptableObject.CreateInstance<GlobalReferences>());
         ResourcesStandIn.Register("ManagerReferences", references);
 
@@ -101,14 +113,229 @@ public class SaveProfileOptionsTests : GameTest
         Assert.Equal(wiped ? 0 : 7, SaveData.GetInt("Progress", 0));
     }
 
+    // ---------- 2. Profile progress ----------
+
+    [Fact]
+    public void Profile_ProgressComesBackAfterAWriteAndANewStart()
+    {
+        ProfileManager.LoadProfileProgress();
+        ProfileManager.AddCurrency(50);
+        Assert.True(ProfileManager.RemoveCurrency(20));
+        ProfileManager.UnlockWeapon(_boughtSlugga);
+        ProfileManager.UnlockHat(_boughtHat);
+        GameSettings.SelectedDifficulty = Difficulty.Hard;
+        ProfileManager.CompleteCampaignLevel(_level1);
+        GGWPUNLevelLoadManager.ActiveScene = _level1.Scene;
+        CollectablePickup pickup = new GameObject("Teeth").AddComponent<CollectablePickup>();
+        SetField(pickup, "_uniqueID", 5);
+        ProfileManager.RegisterCollectedPickup(pickup);
+        WeaponLoadout loadout = new WeaponLoadout(new[] { WeaponCategory.Shoota, WeaponCategory.Slugga });
+        loadout[WeaponCategory.Slugga] = _boughtSlugga;
+        ProfileManager.SaveWeaponLoadout(loadout, 2);
+        ProfileManager.SaveCharacterClass(CharacterClassId.WeirdBoy, 1);
+        ProfileManager.SaveCharacterClan(CharacterClanId.Clan_Goffs, 3);
+        ProfileManager.SaveCharacterHatIndex(1, 3);
+        SaveData.WriteSaveData();
+
+        NewStart();
+        ProfileManager.LoadProfileProgress();
+
+        Assert.Equal(30, ProfileManager.Currency);
+        Assert.True(ProfileManager.HasUnlockedWeapon(_startingShoota));
+        Assert.True(ProfileManager.HasUnlockedWeapon(_boughtSlugga));
+        Assert.True(ProfileManager.IsHatUnlocked(_boughtHat));
+        Assert.True(ProfileManager.IsLevelComplete(_level1));
+        Assert.Equal(Difficulty.Hard, ProfileManager.LevelCompletedDifficulty(_level1));
+        Assert.False(ProfileManager.IsLevelComplete(_level2));
+        Assert.True(ProfileManager.HasCollectedPickup(pickup));
+        Assert.Equal(_boughtSlugga, ProfileManager.SavedWeaponLoadout[2][WeaponCategory.Slugga]);
+        Assert.Equal(CharacterClassId.WeirdBoy, ProfileManager.SavedCharacterClassArray[1]);
+        Assert.Equal(CharacterClanId.Clan_Goffs, ProfileManager.SavedCharacterClanArray[3]);
+        Assert.Equal(1, ProfileManager.SavedHatIndices[3]);
+    }
+
+    [Fact]
+    public void Profile_RemoveCurrencyRefusesMoreThanTheBalanceAndKeepsIt()
+    {
+        ProfileManager.LoadProfileProgress();
+        ProfileManager.AddCurrency(10);
+
+        Assert.False(ProfileManager.RemoveCurrency(11));
+        Assert.Equal(10, ProfileManager.Currency);
+        Assert.True(ProfileManager.RemoveCurrency(10));
+        Assert.Equal(0, ProfileManager.Currency);
+    }
+
+    [Fact]
+    public void Profile_UnreadableOrUnknownSavedEntriesAreSkippedAndTheFirstLevelStaysUnlocked()
+    {
+        SaveData.SetString(SaveDataDefines.UnlockedWeapons, "x|999|202");
+        SaveData.SetString(SaveDataDefines.UnlockedHats, "|7|1");
+
+        ProfileManager.LoadProfileProgress();
+
+        Assert.Contains(_boughtSlugga, ProfileManager.UnlockedWeapons);
+        Assert.True(ProfileManager.IsHatUnlocked(_boughtHat));
+        Assert.True(ProfileManager.IsLevelUnlocked(_level1));
+        Assert.False(ProfileManager.IsLevelUnlocked(_level2));
+    }
+
+    [Fact]
+    public void Profile_PlayersWithoutTheirOwnLoadoutTakePlayerOnesAndShortSavedArraysArePadded()
+    {
+        WeaponLoadout first = new WeaponLoadout(new[] { WeaponCategory.Shoota, WeaponCategory.Slugga });
+        first[WeaponCategory.Slugga] = _boughtSlugga;
+        ProfileManager.LoadProfileProgress();
+        ProfileManager.SaveWeaponLoadout(first, 0);
+        SaveData.SetString(SaveDataDefines.SavedCharacterClass, JsonArrayHelper.ToJson(new[] { CharacterClassId.BeastSnagga }));
+        SaveData.SetString(SaveDataDefines.SavedCharacterHatIndex, JsonArrayHelper.ToJson(new[] { 1, 0 }));
+        SaveData.WriteSaveData();
+
+        NewStart();
+        ProfileManager.LoadProfileProgress();
+
+        Assert.Equal(_boughtSlugga, ProfileManager.SavedWeaponLoadout[3][WeaponCategory.Slugga]);
+        Assert.Equal(_startingShoota, ProfileManager.SavedWeaponLoadout[3][WeaponCategory.Shoota]);
+        Assert.Equal(new[] { CharacterClassId.BeastSnagga, default(CharacterClassId), default(CharacterClassId), default(CharacterClassId) }, ProfileManager.SavedCharacterClassArray);
+        Assert.Equal(new[] { 1, 0, -1, -1 }, ProfileManager.SavedHatIndices);
+    }
+
+    // ---------- 3. Reset ----------
+
+    [Fact]
+    public void Reset_ProgressButtonClearsTheProfileAndUnlocksTheFirstLevelAgain()
+    {
+        PhotonOffline();
+        MakeProgress();
+        Button button = UiObject<ResetProgressButton>("ResetProgress").GetComponent<Button>();
+        EngineLoop.RunFrame();
+
+        button.onClick.Invoke();
+        SaveData.WriteSaveData();
+        NewStart();
+        ProfileManager.LoadProfileProgress();
+
+        AssertProgressCleared();
+    }
+
+    [Fact]
+    public void Reset_ProgressOnOpenWindowClearsTheProfileWhenItStarts()
+    {
+        PhotonOffline();
+        MakeProgress();
+
+        new GameObject("ResetWindow").AddComponent<ResetProgressOnOpenWindow>();
+        EngineLoop.RunFrame();
+        SaveData.WriteSaveData();
+        NewStart();
+        ProfileManager.LoadProfileProgress();
+
+        AssertProgressCleared();
+    }
+
+    [Fact]
+    public void Reset_CheckpointButtonForgetsTheCheckpointAndTheSavedAmmo()
+    {
+        PhotonOffline();
+        Checkpoint.LastActivatedCheckpointID = 4;
+        SaveData.SetInt(SaveDataDefines.SavedStikkBombAmmoRemaining + "2", 3);
+        Button button = UiObject<ResetCheckpoint>("ResetCheckpoint").GetComponent<Button>();
+        EngineLoop.RunFrame();
+
+        button.onClick.Invoke();
+
+        Assert.Equal(-1, Checkpoint.LastActivatedCheckpointID);
+        Assert.False(SaveData.HasKey(SaveDataDefines.SavedStikkBombAmmoRemaining + "2"));
+    }
+
+    [Fact]
+    public void Reset_CheckpointButtonWithAConfirmStepResetsOnlyOnceTheButtonIsSelected()
+    {
+        PhotonOffline();
+        Checkpoint.LastActivatedCheckpointID = 4;
+        GameObject go = new GameObject("ResetCheckpoint");
+        SelectConfirmButton confirm = go.AddComponent<SelectConfirmButton>();
+        go.AddComponent<ResetCheckpoint>();
+        EngineLoop.RunFrame();
+
+        confirm.onClick.Invoke();
+        Assert.Equal(4, Checkpoint.LastActivatedCheckpointID);
+
+        confirm.OnSelect(null);
+        EngineLoop.RunFrames(5);
+        confirm.onClick.Invoke();
+        Assert.Equal(-1, Checkpoint.LastActivatedCheckpointID);
+    }
+
+    [Fact]
+    public void Reset_UnlockedWeaponsToCampaignDropsTheVersusWeapons()
+    {
+        ProfileManager.LoadProfileProgress();
+        ProfileManager.MakeUsableVersusWeaponsAvailable();
+        Assert.Contains(_boughtSlugga, ProfileManager.UnlockedWeapons);
+
+        new GameObject("Store").AddComponent<ResetUnlockedWeaponsToCampaign>();
+
+        Assert.Equal(new[] { _startingShoota }, ProfileManager.UnlockedWeapons);
+    }
+
+    // ---------- 4. Game selection ----------
+
+    [Fact]
+    public void GameSettings_SelectionsAreSavedAndRestoredOnTheNextStart()
+    {
+        GameSettings.SelectedCampaignLevel = _level2;
+        GameSettings.SelectedVersusLevel = _versus2;
+        GameSettings.SelectedDifficulty = Difficulty.Hard;
+        GameSettings.SelectedVersusMode = VersusMode.Juggernaut;
+        SaveData.WriteSaveData();
+
+        NewStart();
+        ForgetGameSettings();
+        GameSettings.LoadGameSettings();
+
+        Assert.Equal("level-2", GameSettings.SelectedCampaignLevel.UniqueID);
+        Assert.Equal("versus-2", GameSettings.SelectedVersusLevel.UniqueID);
+        Assert.Equal(Difficulty.Hard, GameSettings.SelectedDifficulty);
+        Assert.Equal(VersusMode.Juggernaut, GameSettings.SelectedVersusMode);
+    }
+
+    [Fact]
+    public void GameSettings_VersusLevelStaysApartFromALaterCampaignPick()
+    {
+        GameSettings.SelectedVersusLevel = _versus2;
+        GameSettings.SelectedCampaignLevel = _level2;
+
+        Assert.Equal(_versus2, GameSettings.SelectedVersusLevel);
+        Assert.Equal(_level2, GameSettings.SelectedCampaignLevel);
+        Assert.Equal(_level2, GameSettings.SelectedLevel);
+    }
+
+    [Fact]
+    public void GameSettings_UnknownOrMissingSavedLevelsFallBackToTheFirstLevels()
+    {
+        SaveData.SetString(SaveDataDefines.SelectedCampaignMapID, "removed-level");
+        SaveData.DeleteKey(SaveDataDefines.SelectedVersusMapID);
+        ForgetGameSettings();
+
+        GameSettings.LoadGameSettings();
+
+        Assert.Equal("level-1", GameSettings.SelectedCampaignLevel.UniqueID);
+        Assert.Equal("versus-1", GameSettings.SelectedVersusLevel.UniqueID);
+        Assert.Equal(Difficulty.Normal, GameSettings.SelectedDifficulty);
+    }
+
     // ---------- helpers shared by the tests ----------
 
     /// <summary>
-    /// A new start of the game: the in-memory save data and PlayerPrefs are gone, and SaveData.Init
-    /// reads the file again.
+    /// A new start of the game: the in-memory save data, PlayerPrefs and unlocks are gone, and
+    /// SaveData.Init reads the file again.
     /// </summary>
     private static void NewStart()
     {
+        ProfileManager.UnlockedWeapons.Clear();
+        ProfileManager.UnlockedHatCollection.Clear();
+        Array.Clear(ProfileManager.SavedWeaponLoadout, 0, 4);
         foreach (string name in new[] { "_savedIntData", "_savedFloatData", "_savedStringData" })
         {
             ((System.Collections.IDictionary)typeof(SaveData).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
@@ -116,6 +343,60 @@ public class SaveProfileOptionsTests : GameTest
         PlayerPrefs.DeleteAll();
         SaveData.IsDirty = false;
         SaveData.Init();
+    }
+
+    /// <summary>
+    /// Progress of every kind that a reset clears, kept in the save file.
+    /// </summary>
+    private void MakeProgress()
+    {
+        ProfileManager.LoadProfileProgress();
+        ProfileManager.AddCurrency(40);
+        ProfileManager.UnlockWeapon(_boughtSlugga);
+        ProfileManager.UnlockHat(_boughtHat);
+        ProfileManager.CompleteCampaignLevel(_level1);
+        ProfileManager.UnlockLevel(_level2);
+        Checkpoint.LastActivatedCheckpointID = 3;
+        GameSettings.SelectedCampaignLevel = _level2;
+        SaveData.WriteSaveData();
+    }
+
+    private void AssertProgressCleared()
+    {
+        Assert.Equal(0, ProfileManager.Currency);
+        Assert.Equal(new[] { _startingShoota }, ProfileManager.UnlockedWeapons);
+        Assert.Equal(new[] { _startingHat }, ProfileManager.UnlockedHatCollection);
+        Assert.True(ProfileManager.IsLevelUnlocked(_level1));
+        Assert.False(ProfileManager.IsLevelComplete(_level1));
+        Assert.False(ProfileManager.IsLevelUnlocked(_level2));
+        Assert.Equal(-1, Checkpoint.LastActivatedCheckpointID);
+        Assert.Equal("level-1", GameSettings.SelectedCampaignLevel.UniqueID);
+    }
+
+    private static void PhotonOffline()
+    {
+        Photon.Pun.PhotonNetwork.OfflineMode = true;
+    }
+
+    private static GameObject UiObject<T>(string name) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        go.AddComponent<Button>();
+        go.AddComponent<T>();
+        return go;
+    }
+
+    /// <summary>
+    /// The selections as a new start finds them, before LoadGameSettings.
+    /// </summary>
+    private static void ForgetGameSettings()
+    {
+        foreach (string name in new[] { "_selectedCampaignLevel", "_selectedVersusLevel", "_selectedLevel" })
+        {
+            typeof(GameSettings).GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static).SetValue(null, null);
+        }
+        typeof(GameSettings).GetField("_selectedDifficulty", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Difficulty.Normal);
+        typeof(GameSettings).GetField("_selectedVersusMode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, VersusMode.DeathMatch);
     }
 
     private static LevelDescription Level(string id)

@@ -44,7 +44,20 @@ namespace UnityEngine
         public static void RunFrame()
         {
             Time.Advance();
-            FrameStarted?.Invoke();
+            if (FrameStarted != null)
+            {
+                foreach (Action handler in FrameStarted.GetInvocationList())
+                {
+                    try
+                    {
+                        handler();
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.LogException(e);
+                    }
+                }
+            }
 
             phase = Phase.Start;
             RunStarts();
@@ -99,7 +112,7 @@ namespace UnityEngine
         {
             foreach (GameObject go in new List<GameObject>(gameObjects))
             {
-                if (go.transform.parentTransform == null && !go.dontDestroyOnLoad && !go.destroyed)
+                if (go.transform.parentTransform == null && !go.dontDestroyOnLoad && !go.prefabAsset && !go.destroyed)
                 {
                     DestroyNow(go);
                 }
@@ -165,7 +178,7 @@ namespace UnityEngine
             }
             foreach (GameObject go in gameObjects)
             {
-                if (go.destroyed || (!includeInactive && !go.activeInHierarchy))
+                if (go.destroyed || !go.IsLive || (!includeInactive && !go.activeInHierarchy))
                 {
                     continue;
                 }
@@ -196,7 +209,7 @@ namespace UnityEngine
             {
                 foreach (Type t in req.types)
                 {
-                    if (t != null && !t.IsAssignableFrom(type) && go.GetComponent(t) == null)
+                    if (t != null && go.GetComponent(t) == null)
                     {
                         go.AddComponent(t);
                     }
@@ -255,7 +268,7 @@ namespace UnityEngine
             {
                 return;
             }
-            bool active = mb.gameObject.activeInHierarchy;
+            bool active = mb.gameObject.activeInHierarchy && mb.gameObject.IsLive;
             if (active && !mb.awoken)
             {
                 mb.awoken = true;
@@ -264,7 +277,7 @@ namespace UnityEngine
                 {
                     return;
                 }
-                active = mb.gameObject.activeInHierarchy;
+                active = mb.gameObject.activeInHierarchy && mb.gameObject.IsLive;
             }
             bool shouldRun = active && mb.enabled;
             if (shouldRun && !mb.enabledState)
@@ -517,9 +530,9 @@ namespace UnityEngine
             {
                 return null;
             }
-            if (owner.gameObject == null || !owner.gameObject.activeInHierarchy)
+            if (owner.gameObject == null || !owner.gameObject.activeInHierarchy || !owner.gameObject.IsLive)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+                Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
             Coroutine c = new Coroutine();

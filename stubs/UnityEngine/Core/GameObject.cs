@@ -11,6 +11,7 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfFlag = true;
         internal bool dontDestroyOnLoad;
+        internal bool prefabAsset;
         private Transform ownTransform;
         private string tagName = "Untagged";
 
@@ -72,6 +73,12 @@ namespace UnityEngine
             }
         }
 
+        // A prefab asset (PrefabStandIn) and everything under it is not live: no lifecycle, not found, not unloaded.
+        internal bool IsLive
+        {
+            get { return !transform.root.gameObject.prefabAsset; }
+        }
+
         public string tag
         {
             get { return tagName; }
@@ -131,6 +138,7 @@ namespace UnityEngine
             }
             EngineLoop.AddRequiredComponents(this, componentType);
             Component c = (Component)Activator.CreateInstance(componentType, true);
+            SerializedDefaults.Fill(c);
             c.Attach(this);
             components.Add(c);
             EngineLoop.ComponentAdded(c);
@@ -202,11 +210,6 @@ namespace UnityEngine
             return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
         }
 
-        public Component GetComponentInChildren(Type type)
-        {
-            return GetComponentInChildren(type, false);
-        }
-
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             List<Component> list = new List<Component>();
@@ -224,11 +227,6 @@ namespace UnityEngine
             List<T> list = new List<T>();
             GetComponentsInChildren(includeInactive, list);
             return list.ToArray();
-        }
-
-        public void GetComponentsInChildren<T>(List<T> results)
-        {
-            GetComponentsInChildren(false, results);
         }
 
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
@@ -274,11 +272,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            return GetComponentsInParent<T>(false);
         }
 
         public T[] GetComponentsInParent<T>(bool includeInactive)
@@ -332,7 +325,7 @@ namespace UnityEngine
         {
             foreach (GameObject go in EngineLoop.LiveGameObjects())
             {
-                if (go.activeInHierarchy && MatchesPath(go, name))
+                if (go.activeInHierarchy && go.IsLive && MatchesPath(go, name))
                 {
                     return go;
                 }
@@ -355,6 +348,5 @@ namespace UnityEngine
             }
             return !rooted || t == null;
         }
-
     }
 }

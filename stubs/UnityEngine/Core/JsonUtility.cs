@@ -216,7 +216,7 @@ namespace UnityEngine
             {
                 writer.WriteStartObject();
                 writer.WritePropertyName("instanceID");
-                writer.WriteValue(value == null ? 0 : ((Object)value).GetInstanceID());
+                writer.WriteValue(value == null ? 0 : ((Object)value).instanceId);
                 writer.WriteEndObject();
             }
 

@@ -12,12 +12,6 @@ namespace UnityEngine
         [SerializeField]
         private int m_Mask;
 
-        public int value
-        {
-            get { return m_Mask; }
-            set { m_Mask = value; }
-        }
-
         private static string[] BuildTable()
         {
             string[] names = new string[32];

@@ -34,6 +34,5 @@ namespace UnityEngine
         {
             EngineLoop.StopCoroutines(this, null, null, null);
         }
-
     }
 }
