@@ -209,7 +209,7 @@ namespace UnityEngine
             {
                 foreach (Type t in req.types)
                 {
-                    if (t != null && go.GetComponent(t) == null)
+                    if (t != null && !t.IsAssignableFrom(type) && go.GetComponent(t) == null)
                     {
                         go.AddComponent(t);
                     }

@@ -103,10 +103,8 @@ namespace UnityEngine.AddressableAssets
             }
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                // An inactive template, kept through scene loads like an asset outside the scene.
-                GameObject template = new GameObject(type.Name);
-                template.SetActive(false);
-                template.dontDestroyOnLoad = true;
+                // A prefab, kept outside the scene like an asset; its instances are live.
+                GameObject template = PrefabStandIn.Create(type.Name);
                 if (type == typeof(GameObject))
                 {
                     return template;
