@@ -305,6 +305,67 @@ public class NetworkingTests : GameTest
         Assert.Equal("kicked", OpenMessage());
     }
 
+    [Fact]
+    public void TheKickWindowRemovesPlayersAndClosesWhenTheHostIsAlone()
+    {
+        StartCouchGame(3);
+        GameObject prefab = Prefab("KickWindow");
+        KickWindow window = prefab.AddComponent<KickWindow>();
+        window.CloseOnBack = true;
+        for (int index = 1; index <= 3; index++)
+        {
+            GameObject listing = Child<Button>(prefab, "Listing" + index).gameObject;
+            Set(listing.AddComponent<KickListing>(), "_playerIndex", index);
+        }
+        UIWindow.OpenWindow(window);
+        EngineLoop.RunFrames(3);
+        Assert.False(Live("KickWindow(Clone)/Listing3").activeSelf);
+
+        ZENMERENPlayer second = GameManager.Players[2];
+        Live("KickWindow(Clone)/Listing2").GetComponent<Button>().onClick.Invoke();
+        EngineLoop.RunFrames(2);
+        Assert.True(second == null);
+        Assert.Equal(2, GameManager.PlayerCount);
+        Assert.NotNull(Live("KickWindow(Clone)"));
+
+        Live("KickWindow(Clone)/Listing1").GetComponent<Button>().onClick.Invoke();
+        EngineLoop.RunFrames(2);
+        Assert.Equal(1, GameManager.PlayerCount);
+        Assert.Null(Live("KickWindow(Clone)"));
+    }
+
+    [Fact]
+    public void TheKickButtonIsOfferedForOtherPlayersButNotForTheHost()
+    {
+        StartCouchGame(2);
+        KickButton button = new GameObject("KickButton").AddComponent<Button>().gameObject.AddComponent<KickButton>();
+
+        button.AssignOwner(GameManager.Players[0]);
+        Assert.False(button.gameObject.activeSelf);
+        button.AssignOwner(GameManager.Players[1]);
+        Assert.True(button.gameObject.activeSelf);
+
+        ZENMERENPlayer guest = GameManager.Players[1];
+        button.GetComponent<Button>().onClick.Invoke();
+        EngineLoop.RunFrames(2);
+        Assert.True(guest == null);
+        Assert.Equal(1, GameManager.PlayerCount);
+    }
+
+    // An offline game with local players added as the couch co-op menu adds them.
+    private static void StartCouchGame(int players)
+    {
+        Run(GGWPUNConnectionManager.TryConnectToMasterServer(true, null), 5);
+        Run(GGWPUNRoomManager.TryCreateRoom(true, false, new ZENMERENRoomProperties(false, true, "Couch"), null), 20);
+        LocalHotjoinManager hotjoin = new GameObject("LocalHotjoin").AddComponent<LocalHotjoinManager>();
+        for (int i = 1; i < players; i++)
+        {
+            hotjoin.AddPlayerWithoutController();
+        }
+        EngineLoop.RunFrames(2);
+        Assert.Equal(players, GameManager.PlayerCount);
+    }
+
     // A room whose game has left the lobby, kept on the stand-in's server after its host left.
     private static string HostRunningGameAndLeave()
     {

@@ -1,18 +1,13 @@
-// Stand-in for the Unity engine's TextAsset (holds its text).
+// Stand-in for the Unity engine's TextAsset (holds its text; a blank one holds none).
 namespace UnityEngine
 {
     public class TextAsset : Object
     {
-        private readonly string _text;
-
-        internal TextAsset(string text)
-        {
-            _text = text ?? "";
-        }
+        internal string m_Text = "";
 
         public string text
         {
-            get { return _text; }
+            get { return m_Text; }
         }
     }
 }
