@@ -44,9 +44,11 @@ public class FavouriteVersusMapPlayCountTracker
 
         foreach (KeyValuePair<LevelDescription, int> playerVersusMapPair in loadedData)
         {
-            if (_versusMapsPlayCounts.ContainsKey(playerVersusMapPair.Key))
+            // The saved keys are copies of the level descriptions, so they are matched by UniqueID.
+            LevelDescription versusLevel = LevelCollection.GetLevelFromUniqueID(playerVersusMapPair.Key.UniqueID);
+            if (versusLevel != null && _versusMapsPlayCounts.ContainsKey(versusLevel))
             {
-                _versusMapsPlayCounts[playerVersusMapPair.Key] = playerVersusMapPair.Value;
+                _versusMapsPlayCounts[versusLevel] = playerVersusMapPair.Value;
             }
         }
     }
@@ -60,6 +62,7 @@ public class FavouriteVersusMapPlayCountTracker
         if (playedMap != null && _versusMapsPlayCounts.ContainsKey(playedMap))
         {
             _versusMapsPlayCounts[playedMap]++;
+            OnPlayCountUpdatedEvent?.Invoke();
         }
     }
 

@@ -34,8 +34,8 @@ public class GGWPUNPrefabReferenceManager : ScriptableObject
     }
 
     /// <summary>
-    /// Reads the GUID from the object's PhotonView; null when the object is missing or has no
-    /// PhotonView.
+    /// Reads the GUID from the object's PhotonView; an empty string when the object is missing or
+    /// has no PhotonView, which callers treat as not registered.
     /// </summary>
     public static string GetGUIDForObject(GameObject objectReference)
     {
@@ -43,7 +43,7 @@ public class GGWPUNPrefabReferenceManager : ScriptableObject
         {
             return objectReference.GetComponent<PhotonView>().AssetReferenceGuid;
         }
-        return null;
+        return "";
     }
 
     /// <summary>

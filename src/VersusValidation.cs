@@ -49,7 +49,7 @@ public class VersusValidation : MonoBehaviour
         if (GameManager.Players.Where(player => player).GroupBy(player => player.Loadout.Clan).Count() <= 1)
             errors.Add("Not enough teams");
 
-        if (errors.Count > 0 && _errorDisplay)
+        if (_errorDisplay)
         {
             _errorDisplay.text = "";
             // Each error becomes its own "- " line.

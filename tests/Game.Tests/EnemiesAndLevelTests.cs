@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using HutongGames.PlayMaker;
 using Photon.Pun;
@@ -24,6 +25,10 @@ public class EnemiesAndLevelTests : GameTest
         gameManager.AddComponent<GameManager>();
         GlobalReferences globalReferences = ScriptableObject.CreateInstance<GlobalReferences>();
         Set(globalReferences, "_gameManagerPrefab", gameManager.GetComponent<GameManager>());
+        GameObject localPlayer = PrefabStandIn.Create("LocalPlayer");
+        localPlayer.AddComponent<PhotonView>().AssetReferenceGuid = "LocalPlayer";
+        Set(globalReferences, "_playerToSpawn", localPlayer.AddComponent<ZENMERENPlayer>());
+        UnityEngine.AddressableAssets.AddressablesStandIn.Register("LocalPlayer", localPlayer);
         UnityEngine.AddressableAssets.AddressablesStandIn.Register("GlobalReferences", globalReferences);
         ManagerReferences managerReferences = ScriptableObject.CreateInstance<ManagerReferences>();
         foreach (FieldInfo field in typeof(ManagerReferences).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -31,6 +36,16 @@ public class EnemiesAndLevelTests : GameTest
             field.SetValue(managerReferences, Activator.CreateInstance(field.FieldType, field.FieldType.GetGenericArguments()[0].Name));
         }
         ResourcesStandIn.Register("ManagerReferences", managerReferences);
+        // The campaign level being played, with its music.
+        LevelDescription level = new LevelDescription { Scene = new SceneReference("level-guid"), DevOnly = false, MusicEvent = "event:/Music/Level" };
+        level.MusicEventReference = FMODUnity.RuntimeManager.PathToEventReference(level.MusicEvent);
+        LevelCollection levels = ScriptableObject.CreateInstance<LevelCollection>();
+        Set(levels, "_campaignLevels", new List<LevelDescription> { level });
+        UnityEngine.AddressableAssets.AddressablesStandIn.Register("LevelCollection", levels);
+        GGWPUNLevelLoadManager.ActiveScene = level.Scene;
+        // The game's room manager listens to Photon from the game's start on (its static constructor registers it).
+        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(GGWPUNRoomManager).TypeHandle);
+        PhotonNetwork.PrefabPool = new AssetReferencePool();
         PhotonNetwork.OfflineMode = true;
         PhotonNetwork.CreateRoom("enemies");
     }
@@ -155,16 +170,22 @@ public class EnemiesAndLevelTests : GameTest
         return prefab;
     }
 
-    [Fact]
-    public void WaveSpawnsEnemiesAtSpawnPointsAndTheEncounterEndsWhenTheyAreCleared()
+    // A level with the wave manager, the main camera and an enemy spawn point off screen.
+    private static SpawnPointComponent WaveLevel()
     {
-        PhotonNetwork.PrefabPool = new AssetReferencePool();
         new GameObject("WaveManager").AddComponent<NetworkedWaveManager>();
-        Canvas();
         GameObject camera = new GameObject("Camera", typeof(Camera));
         camera.tag = "MainCamera";
         SpawnPointComponent spawnPoint = new GameObject("SpawnPoint").AddComponent<SpawnPointComponent>();
         spawnPoint.transform.position = new Vector2(30f, 0f);
+        return spawnPoint;
+    }
+
+    [Fact]
+    public void WaveSpawnsEnemiesAtSpawnPointsAndTheEncounterEndsWhenTheyAreCleared()
+    {
+        SpawnPointComponent spawnPoint = WaveLevel();
+        Canvas();
 
         GameObject spawner = new GameObject("Spawner");
         PlayMakerFSM fsm = spawner.AddComponent<PlayMakerFSM>();
@@ -203,5 +224,409 @@ public class EnemiesAndLevelTests : GameTest
 
         Assert.Equal("End", fsm.ActiveStateName);
         Assert.Null(UnityEngine.Object.FindObjectOfType<EncounterProgressBar>());
+    }
+
+    // A level's navigation grid: walk edges both ways between nodes on the floor (y 0.2, the grid offset above it).
+    private static Node[] Grid(NodeType type, params float[] xs)
+    {
+        GridSettings settings = new GridSettings(2f, 0.45f, 4.5f, 7f, 0.2f, new Vector2(0.7f, 0.5f), 5f);
+        Node[] nodes = new Node[xs.Length];
+        for (int i = 0; i < xs.Length; i++)
+        {
+            nodes[i] = ScriptableObject.CreateInstance<Node>().Init(type, new Vector2(xs[i], settings.Offset), "N" + i);
+            if (i > 0)
+            {
+                ScriptableObject.CreateInstance<Edge>().Init(nodes[i - 1], nodes[i], EdgeType.Walk_Medium);
+                ScriptableObject.CreateInstance<Edge>().Init(nodes[i], nodes[i - 1], EdgeType.Walk_Medium);
+            }
+        }
+        GameObject go = new GameObject("Grid");
+        go.SetActive(false);
+        GridManager grid = go.AddComponent<GridManager>();
+        Set(grid, "_generationSettings", settings);
+        grid.SetNodes(new List<Node>(nodes));
+        go.SetActive(true);
+        return nodes;
+    }
+
+    private static EdgeTypeWeightDictionary Weights()
+    {
+        EdgeTypeWeightDictionary weights = new EdgeTypeWeightDictionary();
+        weights.Fill();
+        return weights;
+    }
+
+    private static string Route(List<Edge> path)
+    {
+        return string.Join(" ", path.ConvertAll(edge => edge.StartNode.name + ">" + edge.EndNode.name));
+    }
+
+    // Calls a physics contact callback on the GameObject's behaviours, as the engine would on a contact.
+    private static void Contact(GameObject go, string callback, object other)
+    {
+        foreach (MonoBehaviour behaviour in go.GetComponents<MonoBehaviour>())
+        {
+            MethodInfo method = behaviour.GetType().GetMethod(callback, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            method?.Invoke(behaviour, new[] { other });
+        }
+    }
+
+    // An effect prefab: a particle system that plays once it is spawned.
+    private static FXDescription Effect(string name)
+    {
+        GameObject prefab = PrefabStandIn.Create(name);
+        prefab.AddComponent<ParticleSystem>();
+        FXDescription fx = new FXDescription();
+        fx.VFX.WeightedObjects.Add(new WeightedGameObjectCollection.WeightedObject { Object = prefab });
+        return fx;
+    }
+
+    // The surface library the game loads through ManagerReferences.
+    private static void SurfaceLibrary(params FXSurfaceType[] types)
+    {
+        FXSurfaceLibrary library = ScriptableObject.CreateInstance<FXSurfaceLibrary>();
+        foreach (FXSurfaceType type in types)
+        {
+            FXSurface_SO surface = ScriptableObject.CreateInstance<FXSurface_SO>();
+            surface.PhysicalImpactFX = Effect(type + "Bullet");
+            surface.EnergyImpactFX = Effect(type + "Energy");
+            surface.ForceImpactFX = Effect(type + "Force");
+            surface.FootstepFX.Add(Effect(type + "Step"));
+            library.Surfaces[type] = surface;
+        }
+        UnityEngine.AddressableAssets.AddressablesStandIn.Register("FXSurfaceLibrary", library);
+    }
+
+    // The effect instances the VFX pool holds for a prefab of that name.
+    private static List<GameObject> Pooled(string prefabName)
+    {
+        foreach (KeyValuePair<GameObject, List<GameObject>> pool in VFXPool.Instance.VFXPools)
+        {
+            if (pool.Key.name == prefabName)
+            {
+                return pool.Value;
+            }
+        }
+        return new List<GameObject>();
+    }
+
+    private static GameObject Bullet(Vector2 position, FXImpactProjectileType type = FXImpactProjectileType.NormalBullet)
+    {
+        GameObject bullet = new GameObject("Bullet", typeof(BoxCollider2D), typeof(Rigidbody2D));
+        Set(bullet.AddComponent<ProjectileComponent>(), "_projectileType", type);
+        bullet.AddComponent<HitBoxComponent>().ImpactDamage = new DamageDescription();
+        bullet.transform.position = position;
+        EngineLoop.RunFrame();
+        return bullet;
+    }
+
+    [Fact]
+    public void BulletHittingAMetalWallPlaysTheMetalImpactFromTheVfxPool()
+    {
+        SurfaceLibrary(FXSurfaceType.Default, FXSurfaceType.Metal);
+        GameObject wall = new GameObject("Wall", typeof(BoxCollider2D));
+        wall.AddComponent<FXSurface>().SurfaceType = FXSurfaceType.Metal;
+        GameObject bullet = Bullet(new Vector2(3f, 1f));
+
+        Contact(bullet, "OnTriggerEnter2D", wall.GetComponent<Collider2D>());
+        List<GameObject> pool = Pooled("MetalBullet");
+        Assert.Equal(5, pool.Count);
+        Assert.Contains(pool, go => go.transform.position == new Vector3(3f, 1f, 0f));
+        Assert.Empty(Pooled("DefaultBullet"));
+        EngineLoop.RunFrames(2);
+
+        bullet.transform.position = new Vector2(5f, 1f);
+        Contact(bullet, "OnTriggerEnter2D", wall.GetComponent<Collider2D>());
+        Assert.Equal(pool, Pooled("MetalBullet"));
+        Assert.Equal(5, pool.Count);
+        Assert.Contains(pool, go => go.transform.position == new Vector3(5f, 1f, 0f));
+    }
+
+    // A voice line answering an event, with one key group whose filter looks at the target's tags.
+    private static VoiceLine Line(VoiceEvents onEvents, float waitTime, TagFilterSetting setting, string tag)
+    {
+        VoiceLine line = new VoiceLine { OnEvents = onEvents, Chance = 1f, WaitTimeAfterEffect = waitTime };
+        line.ClipReference = FMODUnity.RuntimeManager.PathToEventReference("event:/Voice/" + waitTime);
+        VoiceLineKeyGroup group = new VoiceLineKeyGroup { KeyGroupID = 1, StartNumber = 1, EndNumber = 3 };
+        TagBasedFilter.TagFilter filter = new TagBasedFilter.TagFilter { Target = TagTarget.Target, Setting = setting };
+        filter.Tag.AddTag(tag);
+        group.Filter.Filters.Add(filter);
+        line.KeyGroupList.Add(group);
+        return line;
+    }
+
+    [Theory]
+    [InlineData("Boss", 30)]
+    [InlineData("Grunt", 5)]
+    public void VoiceComponentPlaysTheKillLineWhoseTagFilterFitsTheKilledEntity(string killedTag, int waitTime)
+    {
+        AudioManager.VoiceLockedStack.Clear();
+        AudioManager.SetVoiceTime(DateTime.MinValue);
+        CoreEntity killed = Entity("Killed", EntityTeam.ET_TEAM_2_Enemies, Vector2.zero, go => go.GetComponent<CoreEntity>().EntityTag.AddTag(killedTag));
+        CoreEntity player = Entity("Player", EntityTeam.ET_TEAM_1_Players, Vector2.zero, go =>
+        {
+            VoiceComponent voice = go.AddComponent<VoiceComponent>();
+            voice.VoiceLines.Add(Line(VoiceEvents.Death, 60f, TagFilterSetting.CantHaveAny, "Boss"));
+            voice.VoiceLines.Add(Line(VoiceEvents.Kill, 30f, TagFilterSetting.MustHaveOne, "Boss"));
+            voice.VoiceLines.Add(Line(VoiceEvents.Kill, 5f, TagFilterSetting.CantHaveAny, "Boss"));
+        });
+        EngineLoop.RunFrame();
+
+        player.BroadcastOnKill(killed, 0);
+
+        double wait = (AudioManager.EligibleForVoiceTime - DateTime.Now).TotalSeconds;
+        Assert.InRange(wait, waitTime - 1, waitTime);
+    }
+
+    [Theory]
+    [InlineData(true, "Blood", "Sparks")]
+    [InlineData(false, "Sparks", "Blood")]
+    public void CustomSurfaceImpactFollowsTheGoreOption(bool gore, string shown, string notShown)
+    {
+        bool before = Options.GetToggleValue(ToggleOptions.Gore);
+        Options.SetToggleValue(ToggleOptions.Gore, gore);
+        SurfaceLibrary(FXSurfaceType.Default);
+        GameObject body = new GameObject("Body", typeof(BoxCollider2D));
+        FXSurface surface = body.AddComponent<FXSurface>();
+        surface.SurfaceType = FXSurfaceType.Custom;
+        surface.CustomVisual = Effect("Blood");
+        surface.CustomNonGoreVisual = Effect("Sparks");
+        GameObject bullet = Bullet(new Vector2(2f, 0f));
+
+        Contact(bullet, "OnTriggerEnter2D", body.GetComponent<Collider2D>());
+        Options.SetToggleValue(ToggleOptions.Gore, before);
+
+        Assert.Contains(Pooled(shown), go => go.transform.position == new Vector3(2f, 0f, 0f));
+        Assert.Empty(Pooled(notShown));
+        Assert.Empty(Pooled("DefaultBullet"));
+    }
+
+    [Theory]
+    [InlineData(Difficulty.Normal, 2, 0)]
+    [InlineData(Difficulty.Hard, 2, 1)]
+    public void SpecificWaveSpawnsOnlyTheEnemiesOfTheCurrentDifficulty(Difficulty difficulty, int grunts, int elites)
+    {
+        SpawnPointComponent spawnPoint = WaveLevel();
+        GameSettings.SelectedDifficulty = difficulty;
+        // The global settings asset: no bonus spawns at any difficulty.
+        DifficultyMultiplierDictionary bonus = new DifficultyMultiplierDictionary();
+        foreach (Difficulty_Internal level in Enum.GetValues(typeof(Difficulty_Internal)))
+        {
+            bonus[level] = 0f;
+        }
+        ZENMERENGlobalSettings.DifficultyMultiplier_Spawns = bonus;
+        GameObject spawner = new GameObject("Spawner");
+        PlayMakerFSM fsm = spawner.AddComponent<PlayMakerFSM>();
+        fsm.Fsm.Variables.ObjectVariables = new[] { new FsmObject { Name = "Wave" } };
+        fsm.Fsm.States = new[]
+        {
+            State(fsm.Fsm, "Spawn", null, null, new SpecificWaveSpawnAction
+            {
+                Spawnpoints = new[] { spawnPoint },
+                WeightedEnemyValues = new[] { new WeightedEnemy { Enemy = EnemyPrefab("grunt", 1f), Weight = 2 }, new WeightedEnemy { Enemy = EnemyPrefab("elite", 3f), Weight = 1 } },
+                WeightedEnemyKeys = new[] { 0, 0 },
+                InitialEnemyEvents = new FsmEvent[2],
+                IncludeInWave = new[] { true, true },
+                SpawnDifficulty = new[] { Difficulty_Internal.Base, Difficulty_Internal.Hard },
+                SpawnTimeInterval = 0f,
+                WaveObject = new FsmObject { Name = "Wave", UseVariable = true },
+            }),
+        };
+
+        EngineLoop.RunFrames(6);
+
+        List<CoreEntity> spawned = new List<CoreEntity>(CoreEntity.All[EntityTeam.ET_TEAM_2_Enemies]);
+        Assert.Equal(grunts, spawned.FindAll(entity => entity.name.Contains("grunt")).Count);
+        Assert.Equal(elites, spawned.FindAll(entity => entity.name.Contains("elite")).Count);
+        Assert.Equal(grunts + elites, ((Wave)fsm.FsmVariables.GetFsmObject("Wave").Value).EntitiesLeft());
+    }
+
+    [Theory]
+    [InlineData(true, "Hidden", 4f)]
+    [InlineData(false, "Exposed", 0f)]
+    public void EnemyThatCanCrouchTakesCoverAtTheNearestFreeHideNode(bool canCrouch, string state, float coverX)
+    {
+        Node[] nodes = Grid(NodeType.Hideable, 0f, 4f, 8f);
+        CoreEntity enemy = Entity("Enemy", EntityTeam.ET_TEAM_2_Enemies, new Vector2(5f, 0f), go => go.AddComponent<MovementController>().CanCrouch = canCrouch, typeof(AimingComponent));
+        PlayMakerFSM fsm = enemy.gameObject.AddComponent<PlayMakerFSM>();
+        fsm.Fsm.Variables.Vector2Variables = new[] { new FsmVector2 { Name = "Cover" } };
+        FindHidePosition find = new FindHidePosition { Range = 10f, TargetHidePosition = new FsmVector2 { Name = "Cover", UseVariable = true }, FoundHideNode = new FsmEvent("HIDE"), DidNotFindHideNode = new FsmEvent("EXPOSED") };
+        FsmState cover = State(fsm.Fsm, "Cover", "HIDE", "Hidden", find);
+        cover.Transitions = new[] { cover.Transitions[0], new FsmTransition { FsmEvent = new FsmEvent("EXPOSED"), ToState = "Exposed" } };
+        fsm.Fsm.States = new[] { cover, State(fsm.Fsm, "Hidden", null, null), State(fsm.Fsm, "Exposed", null, null) };
+
+        EngineLoop.RunFrame();
+
+        Assert.Equal(state, fsm.ActiveStateName);
+        Assert.Equal(coverX, fsm.FsmVariables.GetFsmVector2("Cover").Value.x);
+        Assert.Equal(canCrouch ? enemy : null, GridManager.HideNodeOccupationState[nodes[1]]);
+    }
+
+    [Fact]
+    public void EnemyEntersAVentAndLeavesAtItsExitFacingAway()
+    {
+        GameObject vent = new GameObject("Vent");
+        vent.transform.position = new Vector2(10f, 0f);
+        VentEntrance entrance = vent.AddComponent<VentEntrance>();
+        entrance.Entry = new Vector2(1f, 2f);
+        entrance.Exit = new Vector2(-1f, 5f);
+        CoreEntity enemy = Entity("Enemy", EntityTeam.ET_TEAM_2_Enemies, Vector2.zero, null, typeof(AimingComponent), typeof(PhysicsComponent));
+        PlayMakerFSM fsm = enemy.gameObject.AddComponent<PlayMakerFSM>();
+        fsm.Fsm.States = new[]
+        {
+            State(fsm.Fsm, "Enter", "LEAVE", "Leave", new EnterVent { VentObject = new FsmGameObject { Value = vent } }),
+            State(fsm.Fsm, "Leave", null, null, new LeaveVent { VentObject = new FsmGameObject { Value = vent } }),
+        };
+        AimingComponent aiming = enemy.GetComponent<AimingComponent>();
+
+        EngineLoop.RunFrame();
+        Assert.Equal(13f, enemy.transform.position.x);
+        Assert.Equal(2f, enemy.transform.position.y, 1);
+        Assert.True(aiming.CurrentAimDirection[0].x < 0f);
+
+        fsm.SendEvent("LEAVE");
+        Assert.Equal(11f, enemy.transform.position.x);
+        Assert.Equal(5f, enemy.transform.position.y, 1);
+        Assert.True(aiming.CurrentAimDirection[0].x > 0f);
+    }
+
+    [Theory]
+    [InlineData(FXSurfaceType.Metal, FXImpactProjectileType.NormalBullet, "MetalBullet")]
+    [InlineData(FXSurfaceType.Metal, FXImpactProjectileType.Laser, "MetalEnergy")]
+    [InlineData(FXSurfaceType.Metal, FXImpactProjectileType.Force, "MetalForce")]
+    [InlineData(FXSurfaceType.Flesh, FXImpactProjectileType.NormalBullet, "DefaultBullet")]
+    public void ImpactEffectIsChosenBySurfaceAndProjectileTypeFallingBackToDefault(FXSurfaceType surfaceType, FXImpactProjectileType projectileType, string effect)
+    {
+        SurfaceLibrary(FXSurfaceType.Default, FXSurfaceType.Metal);
+        GameObject wall = new GameObject("Wall", typeof(BoxCollider2D));
+        wall.AddComponent<FXSurface>().SurfaceType = surfaceType;
+        GameObject bullet = Bullet(new Vector2(1f, 1f), projectileType);
+
+        Contact(bullet, "OnTriggerEnter2D", wall.GetComponent<Collider2D>());
+
+        Assert.Single(VFXPool.Instance.VFXPools);
+        Assert.Equal(5, Pooled(effect).Count);
+    }
+
+    [Theory]
+    [InlineData(5f, 7f, "N1>N2")]
+    [InlineData(7f, 5f, "N2>N1")]
+    [InlineData(1f, 11f, "N0>N1 N1>N2 N2>N3")]
+    [InlineData(11f, 1f, "N3>N2 N2>N1 N1>N0")]
+    public void GridPathfinderRoutesFromTheStartEdgeTowardsTheTarget(float fromX, float toX, string route)
+    {
+        Grid(NodeType.None, 0f, 4f, 8f, 12f);
+        List<Edge> path = new List<Edge>();
+
+        Assert.True(GridPathfinder.GetPath(new Vector2(fromX, 0.2f), new Vector2(toX, 0.2f), Weights(), ref path));
+
+        Assert.Equal(route, Route(path));
+    }
+
+    [Fact]
+    public void GridPathfinderFindsNoPathOverEdgesItCannotUse()
+    {
+        Grid(NodeType.None, 0f, 4f, 8f, 12f);
+        EdgeTypeWeightDictionary weights = Weights();
+        weights[EdgeType.Walk_Medium] = 0f;
+        List<Edge> path = new List<Edge>();
+
+        Assert.False(GridPathfinder.GetPath(new Vector2(1f, 0.2f), new Vector2(11f, 0.2f), weights, ref path));
+    }
+
+    [Theory]
+    [InlineData(30, false)]
+    [InlineData(0, true)]
+    public void VoiceComponentKeepsQuietWhileTheVoiceCooldownRunsOrAVoiceIsLocked(int cooldownSeconds, bool locked)
+    {
+        AudioManager.VoiceLockedStack.Clear();
+        if (locked)
+        {
+            AudioManager.PushVoiceLockStack();
+        }
+        DateTime eligible = DateTime.Now.AddSeconds(cooldownSeconds);
+        AudioManager.SetVoiceTime(eligible);
+        CoreEntity killed = Entity("Killed", EntityTeam.ET_TEAM_2_Enemies, Vector2.zero, null);
+        CoreEntity player = Entity("Player", EntityTeam.ET_TEAM_1_Players, Vector2.zero, go => go.AddComponent<VoiceComponent>().VoiceLines.Add(Line(VoiceEvents.Kill, 5f, TagFilterSetting.CantHaveAny, "Boss")));
+        EngineLoop.RunFrame();
+
+        player.BroadcastOnKill(killed, 0);
+        AudioManager.VoiceLockedStack.Clear();
+
+        Assert.Equal(eligible, AudioManager.EligibleForVoiceTime);
+    }
+
+    private static FsmVector2_Ext Range(float inner, float outer)
+    {
+        return new FsmVector2_Ext { Inner = inner, Outer = outer };
+    }
+
+    [Theory]
+    [InlineData(2f, "Melee")]
+    [InlineData(8f, "Ranged")]
+    [InlineData(25f, "Lost")]
+    public void DetectTargetSendsTheEventForTheRangeThePlayerIsIn(float distance, string state)
+    {
+        Entity("Player", EntityTeam.ET_TEAM_1_Players, new Vector2(distance, 0f), go =>
+        {
+            GameObject body = new GameObject("Body");
+            body.transform.SetParent(go.transform, false);
+            body.AddComponent<HealthComponentProxy>();
+        }, typeof(HealthComponent));
+        CoreEntity enemy = Entity("Enemy", EntityTeam.ET_TEAM_2_Enemies, Vector2.zero, null, typeof(AimingComponent));
+        PlayMakerFSM fsm = enemy.gameObject.AddComponent<PlayMakerFSM>();
+        DetectTarget detect = new DetectTarget
+        {
+            AccountForFreeSpace = false,
+            ForceOnScreen = false,
+            MeleeHittableRange_Horizontal = Range(0.1f, 3f),
+            MeleeHittableRange_Up = Range(0.1f, 3f),
+            MeleeHittableRange_Down = Range(0.1f, 3f),
+            RangedHittableRange_Horizontal = Range(4f, 12f),
+            RangedHittableRange_Up = Range(4f, 12f),
+            RangedHittableRange_Down = Range(4f, 12f),
+            PlayerIsHittableMeleeEvent = new FsmEvent("MELEE"),
+            PlayerIsHittableRangedEvent = new FsmEvent("RANGED"),
+            PlayerIsNotVisibleEvent = new FsmEvent("LOST"),
+        };
+        FsmState detecting = State(fsm.Fsm, "Detect", null, null, detect);
+        detecting.Transitions = new[] { "MELEE", "RANGED", "LOST" }.Select(name => new FsmTransition { FsmEvent = new FsmEvent(name), ToState = name[0] + name.Substring(1).ToLowerInvariant() }).ToArray();
+        fsm.Fsm.States = new[] { detecting, State(fsm.Fsm, "Melee", null, null), State(fsm.Fsm, "Ranged", null, null), State(fsm.Fsm, "Lost", null, null) };
+
+        EngineLoop.RunFrame();
+
+        Assert.Equal(state, fsm.ActiveStateName);
+    }
+
+    [Fact]
+    public void EnemiesEnteringCombatMakeTheLevelMusicIntenseUntilTheyLeaveIt()
+    {
+        Canvas();
+        new GameObject("Camera", typeof(Camera)).tag = "MainCamera";
+        new GameObject("LevelManager").AddComponent<CampaignLevelManager>();
+        new GameObject("AudioManager").AddComponent<AudioManager>();
+        CoreEntity enemy = Entity("Enemy", EntityTeam.ET_TEAM_2_Enemies, Vector2.zero, go => go.GetComponent<CoreEntity>().CombatWeight = 5f, typeof(HealthComponent));
+        PlayMakerFSM fsm = enemy.gameObject.AddComponent<PlayMakerFSM>();
+        fsm.Fsm.States = new[]
+        {
+            State(fsm.Fsm, "Fight", "CALM", "Calm", new UpdateCombat()),
+            State(fsm.Fsm, "Calm", null, null, new UpdateCombat { AddToCombat = false }),
+        };
+        EngineLoop.RunFrames(3);
+        GGWPUNLevelLoadManager.OnLevelStart?.Invoke();
+        EngineLoop.RunFrames(3);
+        Assert.Equal(MusicState.Intense, AudioManager.CurrentState);
+        AudioManager.MusicSource.EventInstance.getPlaybackState(out FMOD.Studio.PLAYBACK_STATE playback);
+        Assert.Equal(FMOD.Studio.PLAYBACK_STATE.PLAYING, playback);
+        AudioManager.MusicSource.EventInstance.getParameterByName("ToWaaagh", out float crossfade);
+        Assert.Equal(1f, crossfade);
+
+        fsm.SendEvent("CALM");
+        EngineLoop.RunFrames(50);
+        Assert.Equal(MusicState.Intense, AudioManager.CurrentState);
+        EngineLoop.RunFrames(100);
+        Assert.Equal(MusicState.Neutral, AudioManager.CurrentState);
+        AudioManager.MusicSource.EventInstance.getParameterByName("ToWaaagh", out crossfade);
+        Assert.Equal(0f, crossfade);
     }
 }

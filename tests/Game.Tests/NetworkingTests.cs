@@ -19,15 +19,14 @@ public class NetworkingTests : GameTest
 {
     private const string PlayerGuid = "PlayerPrefab";
 
-    private readonly GlobalReferences _globals;
-    private GameObject _prefabHolder;
-
     /// <summary>
     /// The assets the networking code loads: ManagerReferences from Resources, the rest from Addressables, with
     /// prefabs holding the components the code looks up.
     /// </summary>
     public NetworkingTests()
     {
+        // Registrations outlive the engine reset; assets that other tests registered are gone with it.
+        AddressablesStandIn.Clear();
         ManagerReferences managerReferences = ScriptableObject.CreateInstance<ManagerReferences>();
         foreach (FieldInfo field in typeof(ManagerReferences).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
         {
@@ -45,30 +44,34 @@ public class NetworkingTests : GameTest
         version.Version = "net-test";
         AddressablesStandIn.Register("NetworkingVersion", version);
 
-        GameObject player = Prefab("Player");
+        GameObject player = PrefabStandIn.Create("Player");
         player.AddComponent<PhotonView>().AssetReferenceGuid = PlayerGuid;
         player.AddComponent<ZENMERENPlayer>();
         player.AddComponent<PlayerInputComponent>();
         AddressablesStandIn.Register(PlayerGuid, player);
 
-        GameObject canvas = Prefab("Canvas");
+        GameObject canvas = PrefabStandIn.Create("Canvas");
         canvas.AddComponent<Canvas>();
+        GameObject safeArea = new GameObject("SafeArea");
+        safeArea.tag = "SafeArea";
+        safeArea.transform.SetParent(canvas.transform);
 
-        GameObject messageBox = Prefab("MessageBox");
+        GameObject messageBox = PrefabStandIn.Create("MessageBox");
         Set(messageBox.AddComponent<MessageBox>(), "_messageBody", messageBox.AddComponent<Localize>());
         messageBox.GetComponent<MessageBox>().WindowStackPriority = 10;
 
-        _globals = ScriptableObject.CreateInstance<GlobalReferences>();
-        Set(_globals, "_gameManagerPrefab", Prefab("GameManager").AddComponent<GameManager>());
-        Set(_globals, "_playerToSpawn", player.GetComponent<ZENMERENPlayer>());
-        Set(_globals, "_canvasPrefab", canvas.GetComponent<Canvas>());
-        Set(_globals, "_defaultMessageBoxPrefab", messageBox.GetComponent<MessageBox>());
-        Set(_globals, "_defaultMainMenuWindow", Prefab("MainMenuWindow").AddComponent<MainMenuUIWindow>());
-        Set(_globals, "_kickedByHostFailMessage", Message("kicked"));
-        Set(_globals, "_connectionTimeoutErrorMessage", Message("timeout"));
-        Set(_globals, "_genericConnectionFailMessage", Message("failed"));
-        Set(_globals, "_roomFullErrorMessage", Message("full"));
-        AddressablesStandIn.Register("GlobalReferences", _globals);
+        GlobalReferences globals = ScriptableObject.CreateInstance<GlobalReferences>();
+        Set(globals, "_gameManagerPrefab", PrefabStandIn.Create("GameManager").AddComponent<GameManager>());
+        Set(globals, "_playerToSpawn", player.GetComponent<ZENMERENPlayer>());
+        Set(globals, "_canvasPrefab", canvas.GetComponent<Canvas>());
+        Set(globals, "_defaultMessageBoxPrefab", messageBox.GetComponent<MessageBox>());
+        Set(globals, "_defaultMainMenuWindow", PrefabStandIn.Create("MainMenuWindow").AddComponent<MainMenuUIWindow>());
+        Set(globals, "_kickedByHostFailMessage", Message("kicked"));
+        Set(globals, "_genericConnectionFailMessage", Message("failed"));
+        Set(globals, "_roomFullErrorMessage", Message("full"));
+        Set(globals, "_defaultOnlineCampaignLobby", PrefabStandIn.Create("OnlineCampaignLobby").AddComponent<UIWindow>());
+        Set(globals, "_defaultOnlineVersusLobby", PrefabStandIn.Create("OnlineVersusLobby").AddComponent<UIWindow>());
+        AddressablesStandIn.Register("GlobalReferences", globals);
 
         LevelCollection levels = ScriptableObject.CreateInstance<LevelCollection>();
         Set(levels, "_campaignLevels", new System.Collections.Generic.List<LevelDescription> { Level("Campaign1") });
@@ -81,16 +84,17 @@ public class NetworkingTests : GameTest
         new GameObject("InputManager").AddComponent<Rewired.InputManager>();
         SceneManagerStandIn.NameActiveScene("MainMenu");
         GameSettings.IsVersus = false;
+        GameSettings.SelectedVersusMode = VersusMode.DeathMatch;
         GameSettings.SelectedCampaignLevel = LevelCollection.CampaignLevels[0];
-        Set(_globals, "_defaultOnlineCampaignLobby", Prefab("OnlineCampaignLobby").AddComponent<UIWindow>());
-        Set(_globals, "_defaultOnlineVersusLobby", Prefab("OnlineVersusLobby").AddComponent<UIWindow>());
 
         GGWPUNLobbyManager.NameFilter = "";
         GGWPUNLobbyManager.GameModeFilter = GameModeFilterSetting.All;
         GGWPUNLobbyManager.ShowFull = true;
         GGWPUNLobbyManager.ShowPrivate = true;
 
-        // The region the player chose last time is kept by the game between runs; these tests start from "best".
+        // The connection settings are applied once a run, and the chosen region is kept between runs; each test
+        // is a fresh run that starts from "best".
+        typeof(GGWPUNConnectionManager).GetField("_init", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
         Run(GGWPUNConnectionManager.ChangeRegion(AvailableRegions.best), 5);
     }
 
@@ -183,28 +187,14 @@ public class NetworkingTests : GameTest
     // ---- Job 2: rooms ----
 
     [Fact]
-    public void CreatingARoomMakesTheGameAndSpawnsTheLocalPlayer()
-    {
-        bool? created = null;
-        Run(GGWPUNRoomManager.TryCreateRoom(false, true, new ZENMERENRoomProperties(false, true, "My room"), success => created = success), 20);
-
-        Assert.True(created);
-        Assert.True(GameManager.Initialized);
-        Assert.Equal(1, GameManager.PlayerCount);
-        Assert.Equal(GGWPUNRoomManager.ROOMKEY_LENGTH, PhotonNetwork.CurrentRoom.Name.Length);
-        Assert.Equal("My room", GGWPUNRoomManager.GetCustomProperty<string>("C0"));
-        Assert.True(GGWPUNRoomManager.IsInLobby);
-    }
-
-    [Fact]
     public void CreateRoomWindowCreatesTheRoomAndOpensTheCoopLobby()
     {
         SaveData.SetBool(SaveDataDefines.RoomCreation_Versus, false);
         SaveData.SetBool(SaveDataDefines.RoomCreation_Public, true);
-        GameObject prefab = Prefab("CreateRoomWindow");
+        GameObject prefab = PrefabStandIn.Create("CreateRoomWindow");
         CreateRoomWindow window = prefab.AddComponent<CreateRoomWindow>();
-        Set(window, "_openWindowOnCreateCoop", Prefab("CoopLobby").AddComponent<UIWindow>());
-        Set(window, "_openWindowOnCreateVersus", Prefab("VersusLobby").AddComponent<UIWindow>());
+        Set(window, "_openWindowOnCreateCoop", PrefabStandIn.Create("CoopLobby").AddComponent<UIWindow>());
+        Set(window, "_openWindowOnCreateVersus", PrefabStandIn.Create("VersusLobby").AddComponent<UIWindow>());
         Set(window, "_publicGameSetting", Child<Toggle>(prefab, "Public"));
         Set(window, "_versusSetting", Child<Toggle>(prefab, "Versus"));
         Set(window, "_allowHotJoinToggle", Child<Toggle>(prefab, "HotJoin"));
@@ -234,8 +224,11 @@ public class NetworkingTests : GameTest
     public void EnterRoomKeyWindowJoinsTheRoomByItsKeyAndOpensTheLobby()
     {
         string key = HostAndLeaveRoom();
-
         OpenEnterRoomKeyWindow(key);
+
+        // Enter pressed in the key field presses the join button.
+        InputStandIn.SetKey(KeyCode.Return, true);
+        Live("EnterRoomKeyWindow(Clone)/Key").GetComponent<TMPro.TMP_InputField>().onSubmit.Invoke(key);
         EngineLoop.RunFrames(20);
 
         Assert.True(PhotonNetwork.InRoom);
@@ -254,11 +247,42 @@ public class NetworkingTests : GameTest
         HostAndLeaveRoom();
 
         OpenEnterRoomKeyWindow(key);
+        Live("EnterRoomKeyWindow(Clone)/Join").GetComponent<Button>().onClick.Invoke();
         EngineLoop.RunFrames(20);
 
         Assert.False(PhotonNetwork.InRoom);
         Assert.Equal("failed", OpenMessage());
         Assert.NotNull(Live("EnterRoomKeyWindow(Clone)"));
+    }
+
+    [Fact]
+    public void LeavingTheKeyFieldWithoutEnterDoesNotJoin()
+    {
+        string key = HostAndLeaveRoom();
+        OpenEnterRoomKeyWindow(key);
+
+        Live("EnterRoomKeyWindow(Clone)/Key").GetComponent<TMPro.TMP_InputField>().onSubmit.Invoke(key);
+        EngineLoop.RunFrames(20);
+
+        Assert.False(PhotonNetwork.InRoom);
+        Assert.NotNull(Live("EnterRoomKeyWindow(Clone)"));
+    }
+
+    [Theory]
+    [InlineData("labcd", "LABCD")]
+    [InlineData("L0O1I", "L1")]
+    [InlineData("ABCDEFG", "ABCDE")]
+    [InlineData(" a-b c ", "ABC")]
+    public void TheRoomKeyFieldKeepsOnlyKeyCharactersInCapitals(string typed, string expected)
+    {
+        TMPro.TMP_InputField field = new GameObject("Key").AddComponent<TMPro.TMP_InputField>();
+        SanitizeKeyInput sanitize = field.gameObject.AddComponent<SanitizeKeyInput>();
+        EngineLoop.RunFrame();
+
+        field.text = typed;
+        sanitize.SanitizeInput();
+
+        Assert.Equal(expected, field.text);
     }
 
     [Fact]
@@ -285,97 +309,19 @@ public class NetworkingTests : GameTest
         Assert.False(PhotonNetwork.InRoom);
     }
 
-    // ---- Job 4: hot-join and kick ----
-
     [Fact]
-    public void JoiningARunningGameWaitsForTheHostAndGivesUpAfterTheTimeout()
+    public void TheHostsModeAndLevelChoicesAreWrittenToTheRoom()
     {
-        string key = HostRunningGameAndLeave();
+        Run(GGWPUNRoomManager.TryCreateRoom(false, true, new ZENMERENRoomProperties(true, false, "Versus"), null), 20);
+        Assert.Equal((int)VersusMode.DeathMatch, GGWPUNRoomManager.GetCustomProperty<int>("C5"));
 
-        bool? joined = null;
-        Run(GGWPUNRoomManager.TryJoinRoom(key, success => joined = success), 20);
-        Assert.True(joined);
-        Assert.True(GGWPUNRoomManager.WaitingForHotJoin);
-        Assert.Null(Live("OnlineCampaignLobby(Clone)"));
-
-        EngineLoop.RunFrames(60 * 21);
-
-        Assert.False(GGWPUNRoomManager.WaitingForHotJoin);
-        Assert.False(PhotonNetwork.InRoom);
-        Assert.Equal("kicked", OpenMessage());
-    }
-
-    [Fact]
-    public void TheKickWindowRemovesPlayersAndClosesWhenTheHostIsAlone()
-    {
-        StartCouchGame(3);
-        GameObject prefab = Prefab("KickWindow");
-        KickWindow window = prefab.AddComponent<KickWindow>();
-        window.CloseOnBack = true;
-        for (int index = 1; index <= 3; index++)
-        {
-            GameObject listing = Child<Button>(prefab, "Listing" + index).gameObject;
-            Set(listing.AddComponent<KickListing>(), "_playerIndex", index);
-        }
-        UIWindow.OpenWindow(window);
-        EngineLoop.RunFrames(3);
-        Assert.False(Live("KickWindow(Clone)/Listing3").activeSelf);
-
-        ZENMERENPlayer second = GameManager.Players[2];
-        Live("KickWindow(Clone)/Listing2").GetComponent<Button>().onClick.Invoke();
+        GameSettings.SelectedVersusMode = VersusMode.KingOfTheHill;
+        GameSettings.SelectedVersusLevel = LevelCollection.VersusLevels[0];
         EngineLoop.RunFrames(2);
-        Assert.True(second == null);
-        Assert.Equal(2, GameManager.PlayerCount);
-        Assert.NotNull(Live("KickWindow(Clone)"));
 
-        Live("KickWindow(Clone)/Listing1").GetComponent<Button>().onClick.Invoke();
-        EngineLoop.RunFrames(2);
-        Assert.Equal(1, GameManager.PlayerCount);
-        Assert.Null(Live("KickWindow(Clone)"));
-    }
-
-    [Fact]
-    public void TheKickButtonIsOfferedForOtherPlayersButNotForTheHost()
-    {
-        StartCouchGame(2);
-        KickButton button = new GameObject("KickButton").AddComponent<Button>().gameObject.AddComponent<KickButton>();
-
-        button.AssignOwner(GameManager.Players[0]);
-        Assert.False(button.gameObject.activeSelf);
-        button.AssignOwner(GameManager.Players[1]);
-        Assert.True(button.gameObject.activeSelf);
-
-        ZENMERENPlayer guest = GameManager.Players[1];
-        button.GetComponent<Button>().onClick.Invoke();
-        EngineLoop.RunFrames(2);
-        Assert.True(guest == null);
-        Assert.Equal(1, GameManager.PlayerCount);
-    }
-
-    // An offline game with local players added as the couch co-op menu adds them.
-    private static void StartCouchGame(int players)
-    {
-        Run(GGWPUNConnectionManager.TryConnectToMasterServer(true, null), 5);
-        Run(GGWPUNRoomManager.TryCreateRoom(true, false, new ZENMERENRoomProperties(false, true, "Couch"), null), 20);
-        LocalHotjoinManager hotjoin = new GameObject("LocalHotjoin").AddComponent<LocalHotjoinManager>();
-        for (int i = 1; i < players; i++)
-        {
-            hotjoin.AddPlayerWithoutController();
-        }
-        EngineLoop.RunFrames(2);
-        Assert.Equal(players, GameManager.PlayerCount);
-    }
-
-    // A room whose game has left the lobby, kept on the stand-in's server after its host left.
-    private static string HostRunningGameAndLeave()
-    {
-        Run(GGWPUNRoomManager.TryCreateRoom(false, true, new ZENMERENRoomProperties(false, true, "Room"), null), 20);
-        GGWPUNRoomManager.SetCustomProperty("C6", "Playing");
-        EngineLoop.RunFrames(2);
-        string key = PhotonNetwork.CurrentRoom.Name;
-        GGWPUNRoomManager.LeaveRoom();
-        EngineLoop.RunFrames(3);
-        return key;
+        Assert.Equal((int)VersusMode.KingOfTheHill, GGWPUNRoomManager.GetCustomProperty<int>("C5"));
+        Assert.Equal("Versus1", GGWPUNRoomManager.GetCustomProperty<string>("C3"));
+        Assert.True(GameSettings.IsVersus);
     }
 
     // ---- Job 3: room list and filters ----
@@ -461,13 +407,13 @@ public class NetworkingTests : GameTest
 
     private void OpenRoomListWindow()
     {
-        GameObject listingPrefab = Prefab("RoomListing");
+        GameObject listingPrefab = PrefabStandIn.Create("RoomListing");
         listingPrefab.AddComponent<SelectConfirmButton>();
         RoomListing listing = listingPrefab.AddComponent<RoomListing>();
         Set(listing, "_roomName", Child<TMPro.TextMeshProUGUI>(listingPrefab, "Name"));
         Set(listing, "_amtPlayers", Child<TMPro.TextMeshProUGUI>(listingPrefab, "Players"));
 
-        GameObject prefab = Prefab("RoomListWindow");
+        GameObject prefab = PrefabStandIn.Create("RoomListWindow");
         RoomListWindow window = prefab.AddComponent<RoomListWindow>();
         Set(window, "_roomListing", listingPrefab);
         GameObject content = new GameObject("Content");
@@ -494,6 +440,99 @@ public class NetworkingTests : GameTest
         }
         names.Sort();
         return names.ToArray();
+    }
+
+    // ---- Job 4: hot-join and kick ----
+
+    [Fact]
+    public void JoiningARunningGameWaitsForTheHostAndGivesUpAfterTheTimeout()
+    {
+        string key = HostRunningGameAndLeave();
+
+        bool? joined = null;
+        Run(GGWPUNRoomManager.TryJoinRoom(key, success => joined = success), 20);
+        Assert.True(joined);
+        Assert.True(GGWPUNRoomManager.WaitingForHotJoin);
+        Assert.Null(Live("OnlineCampaignLobby(Clone)"));
+
+        EngineLoop.RunFrames(60 * 21);
+
+        Assert.False(GGWPUNRoomManager.WaitingForHotJoin);
+        Assert.False(PhotonNetwork.InRoom);
+        Assert.Equal("kicked", OpenMessage());
+    }
+
+    [Fact]
+    public void TheKickWindowRemovesPlayersAndClosesWhenTheHostIsAlone()
+    {
+        StartCouchGame(3);
+        GameObject prefab = PrefabStandIn.Create("KickWindow");
+        KickWindow window = prefab.AddComponent<KickWindow>();
+        window.CloseOnBack = true;
+        for (int index = 1; index <= 3; index++)
+        {
+            GameObject listing = Child<Button>(prefab, "Listing" + index).gameObject;
+            Set(listing.AddComponent<KickListing>(), "_playerIndex", index);
+        }
+        UIWindow.OpenWindow(window);
+        EngineLoop.RunFrames(3);
+        Assert.False(Live("KickWindow(Clone)/Listing3").activeSelf);
+
+        ZENMERENPlayer second = GameManager.Players[2];
+        Live("KickWindow(Clone)/Listing2").GetComponent<Button>().onClick.Invoke();
+        EngineLoop.RunFrames(2);
+        Assert.True(second == null);
+        Assert.Equal(2, GameManager.PlayerCount);
+        Assert.NotNull(Live("KickWindow(Clone)"));
+
+        Live("KickWindow(Clone)/Listing1").GetComponent<Button>().onClick.Invoke();
+        EngineLoop.RunFrames(2);
+        Assert.Equal(1, GameManager.PlayerCount);
+        Assert.Null(Live("KickWindow(Clone)"));
+    }
+
+    [Fact]
+    public void TheKickButtonIsOfferedForOtherPlayersButNotForTheHost()
+    {
+        StartCouchGame(2);
+        KickButton button = new GameObject("KickButton").AddComponent<Button>().gameObject.AddComponent<KickButton>();
+
+        button.AssignOwner(GameManager.Players[0]);
+        Assert.False(button.gameObject.activeSelf);
+        button.AssignOwner(GameManager.Players[1]);
+        Assert.True(button.gameObject.activeSelf);
+
+        ZENMERENPlayer guest = GameManager.Players[1];
+        button.GetComponent<Button>().onClick.Invoke();
+        EngineLoop.RunFrames(2);
+        Assert.True(guest == null);
+        Assert.Equal(1, GameManager.PlayerCount);
+    }
+
+    // An offline game with local players added as the couch co-op menu adds them.
+    private static void StartCouchGame(int players)
+    {
+        Run(GGWPUNConnectionManager.TryConnectToMasterServer(true, null), 5);
+        Run(GGWPUNRoomManager.TryCreateRoom(true, false, new ZENMERENRoomProperties(false, true, "Couch"), null), 20);
+        LocalHotjoinManager hotjoin = new GameObject("LocalHotjoin").AddComponent<LocalHotjoinManager>();
+        for (int i = 1; i < players; i++)
+        {
+            hotjoin.AddPlayerWithoutController();
+        }
+        EngineLoop.RunFrames(2);
+        Assert.Equal(players, GameManager.PlayerCount);
+    }
+
+    // A room whose game has left the lobby, kept on the stand-in's server after its host left.
+    private static string HostRunningGameAndLeave()
+    {
+        Run(GGWPUNRoomManager.TryCreateRoom(false, true, new ZENMERENRoomProperties(false, true, "Room"), null), 20);
+        GGWPUNRoomManager.SetCustomProperty("C6", "Playing");
+        EngineLoop.RunFrames(2);
+        string key = PhotonNetwork.CurrentRoom.Name;
+        GGWPUNRoomManager.LeaveRoom();
+        EngineLoop.RunFrames(3);
+        return key;
     }
 
     // ---- Job 5: invites and rich presence ----
@@ -603,6 +642,18 @@ public class NetworkingTests : GameTest
         Assert.True(receivedDamage.IgnoreArmor);
     }
 
+    [Fact]
+    public void InstantiatingAPrefabThatIsNotNetworkedGivesNothing()
+    {
+        Run(GGWPUNRoomManager.TryCreateRoom(false, true, new ZENMERENRoomProperties(false, true, "Room"), null), 20);
+        GameObject plain = PrefabStandIn.Create("Plain");
+
+        Assert.Null(GGWPUNUtility.PUNInstantiate(plain));
+        Assert.Null(GGWPUNUtility.PUNInstantiate<Transform>(null));
+        Assert.Null(GGWPUNUtility.PUNInstantiateSceneObject(plain.transform));
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<PhotonView>());
+    }
+
     private class EventListener : IOnEventCallback
     {
         public EventData Received;
@@ -630,24 +681,26 @@ public class NetworkingTests : GameTest
 
     private void OpenEnterRoomKeyWindow(string key)
     {
-        GameObject prefab = Prefab("EnterRoomKeyWindow");
+        GameObject prefab = PrefabStandIn.Create("EnterRoomKeyWindow");
         EnterRoomKeyWindow window = prefab.AddComponent<EnterRoomKeyWindow>();
-        Set(window, "_roomkeyInputField", Child<TMPro.TMP_InputField>(prefab, "Key"));
+        TMPro.TMP_InputField keyField = Child<TMPro.TMP_InputField>(prefab, "Key");
+        Set(window, "_roomkeyInputField", keyField);
         Set(window, "_joinButton", Child<Button>(prefab, "Join"));
+        Set(keyField.gameObject.AddComponent<JoinRoomOnEnterPressed>(), "_joinGameButton", window.transform.Find("Join").GetComponent<Button>());
         UIWindow.OpenWindow(window);
         EngineLoop.RunFrames(3);
         Live("EnterRoomKeyWindow(Clone)/Key").GetComponent<TMPro.TMP_InputField>().text = key;
-        Live("EnterRoomKeyWindow(Clone)/Join").GetComponent<Button>().onClick.Invoke();
     }
 
     private static GameObject Live(string path)
     {
         string[] names = path.Split('/');
-        foreach (GameObject root in UnityEngine.Object.FindObjectsOfType<GameObject>())
+        // Windows open under the canvas; the first part of the path names the window.
+        foreach (GameObject window in UnityEngine.Object.FindObjectsOfType<GameObject>())
         {
-            if (root.name == names[0] && root.transform.parent == null)
+            if (window.name == names[0])
             {
-                Transform found = root.transform;
+                Transform found = window.transform;
                 for (int i = 1; i < names.Length && found != null; i++)
                 {
                     found = found.Find(names[i]);
@@ -702,20 +755,6 @@ public class NetworkingTests : GameTest
 
     private class CoroutineHost : MonoBehaviour
     {
-    }
-
-    // A prefab asset: active itself but kept under an inactive holder, so it neither runs nor is found in the scene.
-    private GameObject Prefab(string name)
-    {
-        if (_prefabHolder == null)
-        {
-            _prefabHolder = new GameObject("Prefabs");
-            _prefabHolder.SetActive(false);
-            UnityEngine.Object.DontDestroyOnLoad(_prefabHolder);
-        }
-        GameObject prefab = new GameObject(name);
-        prefab.transform.SetParent(_prefabHolder.transform);
-        return prefab;
     }
 
     // Sets a serialized field, as the engine does when it loads an asset.

@@ -5,6 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.UI;
+using TMPro;
 using Xunit;
 
 /// <summary>
@@ -111,6 +112,54 @@ public class SaveProfileOptionsTests : GameTest
 
         Assert.Equal(2, SaveData.GetInt(SaveDataDefines.SaveDataVersion, 0));
         Assert.Equal(wiped ? 0 : 7, SaveData.GetInt("Progress", 0));
+    }
+
+    [Fact]
+    public void SaveData_AnEmptyFileIsNotParsedAndGetsTheCurrentVersion()
+    {
+        File.WriteAllText(SavePath, "");
+
+        NewStart();
+        SaveData.WriteSaveData();
+
+        Assert.Equal(2, SaveData.GetInt(SaveDataDefines.SaveDataVersion, 0));
+        Assert.Contains(SaveDataDefines.SaveDataVersion, File.ReadAllText(SavePath));
+    }
+
+    [Fact]
+    public void SaveData_AReadOfAMissingKeyKeepsItsDefaultAndADeletedKeyIsGoneAfterTheNextStart()
+    {
+        SaveData.SetString("Doomed", "x");
+        SaveData.WriteSaveData();
+
+        Assert.Equal(5, SaveData.GetInt("Fresh", 5));
+        SaveData.DeleteKey("Doomed");
+        Assert.False(SaveData.HasKey("Doomed"));
+        SaveData.WriteSaveData();
+        NewStart();
+
+        Assert.Equal(5, SaveData.GetInt("Fresh", 9));
+        Assert.False(SaveData.HasKey("Doomed"));
+    }
+
+    [Fact]
+    public void SaveData_HasKeyAlsoFindsAKeyThatOnlyPlayerPrefsHolds()
+    {
+        PlayerPrefs.SetInt("OldKey", 4);
+
+        Assert.True(SaveData.HasKey("OldKey"));
+        Assert.Equal(4, SaveData.GetInt("OldKey", 0));
+    }
+
+    [Theory]
+    [InlineData(1, true)]
+    [InlineData(0, false)]
+    [InlineData(2, false)]
+    public void SaveData_OnlyAStoredOneReadsAsTrue(int stored, bool expected)
+    {
+        SaveData.SetInt("Flag", stored);
+
+        Assert.Equal(expected, SaveData.GetBool("Flag", true));
     }
 
     // ---------- 2. Profile progress ----------
@@ -325,6 +374,198 @@ public class SaveProfileOptionsTests : GameTest
         Assert.Equal(Difficulty.Normal, GameSettings.SelectedDifficulty);
     }
 
+    // ---------- 5. Options ----------
+
+    [Fact]
+    public void Options_ChangedControlsAreAppliedSavedOnCloseAndComeBackOnTheNextStart()
+    {
+        new GameObject("InputManager").AddComponent<Rewired.InputManager>();
+        Drain(Options.LoadAndApplyAsync());
+        Toggle gore = Control<SettingsToggle, Toggle>("_option", ToggleOptions.Gore);
+        Slider shake = Control<SettingsSlider, Slider>("_option", SliderOptions.CameraShakeIntensity);
+        Slider music = Control<AudioSlider, Slider>("_type", AudioTypes.Music);
+        TMP_Dropdown windowMode = EnumDropdown<WindowModeDropdown, FullScreenMode>();
+        TMP_Dropdown framerate = EnumDropdown<FramerateDropdown, FramerateSetting>();
+        TMP_Dropdown resolution = new GameObject("Resolution").AddComponent<TMP_Dropdown>();
+        resolution.gameObject.AddComponent<ResolutionDropdown>();
+        OptionsWindow window = new GameObject("OptionsWindow").AddComponent<OptionsWindow>();
+        EngineLoop.RunFrame();
+
+        gore.isOn = false;
+        shake.value = 4;
+        music.value = 0.5f;
+        windowMode.value = Array.IndexOf(Enum.GetValues(typeof(FullScreenMode)), FullScreenMode.Windowed);
+        framerate.value = Array.IndexOf(Enum.GetValues(typeof(FramerateSetting)), FramerateSetting.Base);
+        resolution.value = 0;
+        Assert.Equal(0.5f, BusVolume("bus:/Music"));
+        window.Close();
+
+        NewStart();
+        Options.RestoreAllToDefault();
+        Drain(Options.LoadAndApplyAsync());
+
+        Assert.False(Options.GetToggleValue(ToggleOptions.Gore));
+        Assert.Equal(4, Options.GetSliderValue(SliderOptions.CameraShakeIntensity));
+        Assert.Equal(0.5f, Options.GetAudioVolume(AudioTypes.Music));
+        Assert.Equal(FullScreenMode.Windowed, Options.WindowModeSetting);
+        Assert.Equal(FramerateSetting.Base, Options.FramerateSetting);
+        Assert.Equal((1280, 720), (Screen.width, Screen.height));
+        Assert.Equal(FullScreenMode.Windowed, ScreenMode());
+        Assert.Equal(60, Application.targetFrameRate);
+    }
+
+    [Theory]
+    [InlineData("Keep", FullScreenMode.Windowed)]
+    [InlineData("Revert", FullScreenMode.ExclusiveFullScreen)]
+    public void Options_ApplyOrRevertAppliesAtOnceAndDecliningRevertsToTheConfirmedValue(string answer, FullScreenMode expected)
+    {
+        MessageBoxPrefab();
+        Drain(Options.LoadAndApplyAsync());
+        TMP_Dropdown windowMode = EnumDropdown<WindowModeDropdown, FullScreenMode>();
+        GameObject applyObject = UiObject<ApplyOrRevertGraphicsButton>("Apply");
+        SetField(applyObject.GetComponent<ApplyOrRevertGraphicsButton>(), "_messageBoxDescription", new MessageBoxDescriptionTwoOptions { Confirm = new I2.Loc.LocalizedString("Keep"), Cancel = new I2.Loc.LocalizedString("Revert") });
+        EngineLoop.RunFrame();
+
+        windowMode.value = Array.IndexOf(Enum.GetValues(typeof(FullScreenMode)), FullScreenMode.Windowed);
+        applyObject.GetComponent<Button>().onClick.Invoke();
+        Assert.Equal(FullScreenMode.Windowed, ScreenMode());
+        EngineLoop.RunFrames(3);
+        Answer(answer);
+
+        Assert.Equal(expected, ScreenMode());
+        Assert.Equal(expected, Options.WindowModeSetting);
+        Assert.Equal(expected, windowMode.GetComponent<WindowModeDropdown>().GetCurrentValue());
+    }
+
+    [Fact]
+    public void Options_SetToDefaultButtonPutsTheControlsBackToTheirDefaultsOnConfirm()
+    {
+        MessageBoxPrefab();
+        Drain(Options.LoadAndApplyAsync());
+        Options.SetToggleValue(ToggleOptions.Subtitles, false);
+        Options.SetAudioVolume(AudioTypes.Effects, 0.2f);
+        Options.WindowModeSetting = FullScreenMode.Windowed;
+        Toggle subtitles = Control<SettingsToggle, Toggle>("_option", ToggleOptions.Subtitles);
+        Slider effects = Control<AudioSlider, Slider>("_type", AudioTypes.Effects);
+        TMP_Dropdown windowMode = EnumDropdown<WindowModeDropdown, FullScreenMode>();
+        GameObject defaultsObject = UiObject<SetToDefaultOptionsButton>("Defaults");
+        defaultsObject.GetComponent<SetToDefaultOptionsButton>().MessageBoxDescription = new MessageBoxDescriptionTwoOptions { Confirm = new I2.Loc.LocalizedString("Yes"), Cancel = new I2.Loc.LocalizedString("No") };
+        EngineLoop.RunFrame();
+
+        defaultsObject.GetComponent<Button>().onClick.Invoke();
+        EngineLoop.RunFrames(3);
+        Answer("Yes");
+        Options.ApplyOptions();
+
+        Assert.True(subtitles.isOn);
+        Assert.True(Options.GetToggleValue(ToggleOptions.Subtitles));
+        Assert.Equal(1f, effects.value);
+        Assert.Equal(1f, BusVolume("bus:/SFX"));
+        Assert.Equal(FullScreenMode.ExclusiveFullScreen, Options.WindowModeSetting);
+    }
+
+    [Fact]
+    public void Options_SaveButtonOnSelectAndSaveToggleSwitchedOnSaveTheOptions()
+    {
+        Drain(Options.LoadAndApplyAsync());
+        SaveOptionsToggle saveToggle = Control<SaveOptionsToggle, Toggle>(null, null).GetComponent<SaveOptionsToggle>();
+        EngineLoop.RunFrame();
+        Toggle toggle = saveToggle.GetComponent<Toggle>();
+        toggle.isOn = true;
+
+        Options.SetSliderValue(SliderOptions.MouseSensitivity, 7);
+        toggle.isOn = false;
+        Assert.Equal(1, SaveData.GetInt(SliderOptions.MouseSensitivity.ToString(), -1));
+        toggle.isOn = true;
+        Assert.Equal(7, SaveData.GetInt(SliderOptions.MouseSensitivity.ToString(), -1));
+
+        Options.SetSliderValue(SliderOptions.MouseSensitivity, 8);
+        new GameObject("Save").AddComponent<SaveOptionsButton>().OnSelect(null);
+        Assert.Equal(8, SaveData.GetInt(SliderOptions.MouseSensitivity.ToString(), -1));
+    }
+
+    [Fact]
+    public void Options_ApplyOptionsOnDestroyHandsTheControlsValuesToOptions()
+    {
+        Drain(Options.LoadAndApplyAsync());
+        Toggle fps = Control<SettingsToggle, Toggle>("_option", ToggleOptions.Fps);
+        GameObject menu = new GameObject("Menu");
+        menu.AddComponent<ApplyOptionsOnDestroy>();
+        EngineLoop.RunFrame();
+        fps.isOn = true;
+        Assert.False(Options.GetToggleValue(ToggleOptions.Fps));
+
+        UnityEngine.Object.Destroy(menu);
+        EngineLoop.RunFrame();
+
+        Assert.True(Options.GetToggleValue(ToggleOptions.Fps));
+    }
+
+    [Theory]
+    [InlineData(true, FramerateSetting.Base, 1, 500)]
+    [InlineData(false, FramerateSetting.Base, 0, 60)]
+    [InlineData(false, FramerateSetting.Unlimited, 0, -1)]
+    [InlineData(false, FramerateSetting.Custom, 0, 90)]
+    public void Options_StartUpAppliesVsyncOrTheFrameRateSetting(bool vsync, FramerateSetting framerate, int vSyncCount, int targetFrameRate)
+    {
+        SaveData.SetInt(ToggleOptions.Vsync.ToString(), vsync ? 1 : 0);
+        SaveData.SetInt(SaveDataDefines.Options_Framerate, (int)framerate);
+        SaveData.SetInt(SliderOptions.CustomFramerate.ToString(), 90);
+        Application.targetFrameRate = 500;
+
+        Drain(Options.LoadAndApplyAsync());
+
+        Assert.Equal(vSyncCount, QualitySettings.vSyncCount);
+        Assert.Equal(targetFrameRate, Application.targetFrameRate);
+    }
+
+    [Fact]
+    public void Options_FirstStartTakesAndSavesTheDesktopResolution()
+    {
+        Screen.SetResolution(800, 600, FullScreenMode.Windowed, 60);
+
+        Drain(Options.LoadAndApplyAsync());
+
+        Assert.Equal((1920, 1080), (Screen.width, Screen.height));
+        Assert.Equal(1920, SaveData.GetInt(SaveDataDefines.Options_ResolutionWidth, 0));
+        Assert.Equal(1080, SaveData.GetInt(SaveDataDefines.Options_ResolutionHeight, 0));
+    }
+
+    [Theory]
+    [InlineData(0, false)]
+    [InlineData(1, true)]
+    [InlineData(2, true)]
+    public void Options_AnyStoredNonZeroToggleReadsAsOn(int stored, bool expected)
+    {
+        SaveData.SetInt(ToggleOptions.Gore.ToString(), stored);
+
+        Drain(Options.LoadAndApplyAsync());
+
+        Assert.Equal(expected, Options.GetToggleValue(ToggleOptions.Gore));
+    }
+
+    [Fact]
+    public void Options_WindowModeChosenInADropdownThatSavesItsChoiceComesBackThroughOptions()
+    {
+        new GameObject("InputManager").AddComponent<Rewired.InputManager>();
+        Drain(Options.LoadAndApplyAsync());
+        TMP_Dropdown windowMode = EnumDropdown<WindowModeDropdown, FullScreenMode>(true);
+        OptionsWindow window = new GameObject("OptionsWindow").AddComponent<OptionsWindow>();
+        EngineLoop.RunFrame();
+        windowMode.value = Array.IndexOf(Enum.GetValues(typeof(FullScreenMode)), FullScreenMode.MaximizedWindow);
+        window.Close();
+        EngineLoop.RunFrame();
+
+        NewStart();
+        Options.RestoreAllToDefault();
+        Drain(Options.LoadAndApplyAsync());
+        TMP_Dropdown reopened = EnumDropdown<WindowModeDropdown, FullScreenMode>(true);
+        EngineLoop.RunFrame();
+
+        Assert.Equal(FullScreenMode.MaximizedWindow, Options.WindowModeSetting);
+        Assert.Equal(FullScreenMode.MaximizedWindow, reopened.GetComponent<WindowModeDropdown>().GetCurrentValue());
+    }
+
     // ---------- helpers shared by the tests ----------
 
     /// <summary>
@@ -397,6 +638,114 @@ public class SaveProfileOptionsTests : GameTest
         }
         typeof(GameSettings).GetField("_selectedDifficulty", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Difficulty.Normal);
         typeof(GameSettings).GetField("_selectedVersusMode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, VersusMode.DeathMatch);
+    }
+
+    /// <summary>
+    /// The input manager that the boot creates, the canvas of the scene and the message box prefab
+    /// that GlobalReferences hands out, with one button a choice labelled by its term.
+    /// </summary>
+    private static void MessageBoxPrefab()
+    {
+        new GameObject("InputManager").AddComponent<Rewired.InputManager>();
+        GameObject canvas = new GameObject("Canvas");
+        canvas.AddComponent<Canvas>();
+        GameObject safeArea = new GameObject("SafeArea");
+        safeArea.tag = "SafeArea";
+        safeArea.transform.SetParent(canvas.transform);
+
+        GameObject buttonPrefab = PrefabStandIn.Create("MessageBoxButton");
+        buttonPrefab.AddComponent<Button>();
+        GameObject label = new GameObject("Label");
+        label.transform.SetParent(buttonPrefab.transform);
+        label.AddComponent<I2.Loc.Localize>();
+
+        GameObject boxPrefab = PrefabStandIn.Create("MessageBox");
+        MessageBox box = boxPrefab.AddComponent<MessageBox>();
+        GameObject buttons = new GameObject("Buttons");
+        buttons.transform.SetParent(boxPrefab.transform);
+        SetField(box, "_buttonLayoutGroup", buttons.AddComponent<HorizontalLayoutGroup>());
+        SetField(box, "_buttonPrefab", buttonPrefab.GetComponent<Button>());
+
+        GlobalReferences globalReferences = ScriptableObject.CreateInstance<GlobalReferences>();
+        SetField(globalReferences, "_defaultMessageBoxPrefab", box);
+        AddressablesStandIn.Register("GlobalReferences", globalReferences);
+    }
+
+    /// <summary>
+    /// Presses the open message box's button labelled with the term.
+    /// </summary>
+    private static void Answer(string term)
+    {
+        foreach (I2.Loc.Localize label in UnityEngine.Object.FindObjectsOfType<I2.Loc.Localize>())
+        {
+            if (label.Term == term)
+            {
+                label.GetComponentInParent<Button>().onClick.Invoke();
+                return;
+            }
+        }
+        throw new InvalidOperationException("No open message box has a button " + term);
+    }
+
+    private static void Drain(System.Collections.IEnumerator routine)
+    {
+        while (routine.MoveNext())
+        {
+        }
+    }
+
+    /// <summary>
+    /// An option control as its prefab holds it: the UI control, then the settings component
+    /// naming its option.
+    /// </summary>
+    private static TControl Control<TSetting, TControl>(string optionField, object option) where TSetting : Component where TControl : Component
+    {
+        GameObject go = new GameObject(typeof(TSetting).Name);
+        go.SetActive(false);
+        TControl control = go.AddComponent<TControl>();
+        if (control is Slider slider)
+        {
+            slider.maxValue = option is AudioTypes ? 1 : 10;
+        }
+        TSetting setting = go.AddComponent<TSetting>();
+        if (optionField != null)
+        {
+            SetField(setting, optionField, option);
+        }
+        go.SetActive(true);
+        return control;
+    }
+
+    private static TMP_Dropdown EnumDropdown<TDropdown, TEnum>(bool saveSelectedValue = false) where TDropdown : EnumDropDown<TEnum> where TEnum : Enum
+    {
+        GameObject go = new GameObject(typeof(TDropdown).Name);
+        go.SetActive(false);
+        TMP_Dropdown dropdown = go.AddComponent<TMP_Dropdown>();
+        TDropdown enumDropdown = go.AddComponent<TDropdown>();
+        enumDropdown.SaveSelectedValue = saveSelectedValue;
+        enumDropdown.CustomDropdownLabels = new EnumDropDown<TEnum>.CustomEnumLabel();
+        foreach (TEnum value in Enum.GetValues(typeof(TEnum)))
+        {
+            enumDropdown.CustomDropdownLabels[value] = new I2.Loc.LocalizedString();
+        }
+        if (enumDropdown is FramerateDropdown)
+        {
+            SetField(enumDropdown, "_framerateSlider", new GameObject("FramerateSlider").AddComponent<Slider>());
+        }
+        go.SetActive(true);
+        return dropdown;
+    }
+
+    private static float BusVolume(string path)
+    {
+        FMODUnity.RuntimeManager.StudioSystem.getBus(path, out FMOD.Studio.Bus bus);
+        object state = typeof(FMOD.Studio.Bus).GetProperty("State", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(bus);
+        return (float)state.GetType().GetField("Volume", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(state);
+    }
+
+    private static FullScreenMode ScreenMode()
+    {
+        return (FullScreenMode)typeof(Screen).GetField("fullScreenMode", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
     }
 
     private static LevelDescription Level(string id)

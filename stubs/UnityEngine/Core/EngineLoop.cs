@@ -104,6 +104,7 @@ namespace UnityEngine
             pendingDestroys.Clear();
             phase = Phase.Idle;
             ResourcesStandIn.Clear();
+            PlayerPrefs.Forget();
             Time.ResetClock();
             ResetDone?.Invoke();
         }
@@ -347,7 +348,7 @@ namespace UnityEngine
             else if (obj is Component c)
             {
                 DestroyComponent(c);
-                c.gameObject.components.Remove(c);
+                c.gameObject?.components.Remove(c);
             }
             else if (obj is ScriptableObject so)
             {
@@ -395,7 +396,6 @@ namespace UnityEngine
                     Call(mb, "OnDestroy");
                 }
                 behaviours.Remove(mb);
-                RemoveCoroutines(mb);
             }
             c.destroyed = true;
         }
@@ -420,7 +420,7 @@ namespace UnityEngine
                             IEnumerator routine = (IEnumerator)Invoke(mb, m, null);
                             if (routine != null)
                             {
-                                StartCoroutine(mb, routine, "Start");
+                                StartCoroutine(mb, routine);
                             }
                         }
                         else if (m != null)
@@ -524,7 +524,7 @@ namespace UnityEngine
 
         // ---- coroutines ----
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null)
             {
@@ -537,34 +537,22 @@ namespace UnityEngine
             }
             Coroutine c = new Coroutine();
             c.owner = owner;
-            c.routine = routine;
-            c.methodName = methodName;
             c.stack.Push(routine);
             coroutines.Add(c);
             Step(c);
             return c;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine, Coroutine coroutine, string methodName)
+        internal static void StopCoroutine(MonoBehaviour owner, Coroutine coroutine)
         {
-            foreach (Coroutine c in coroutines)
+            if (coroutine != null && ReferenceEquals(coroutine.owner, owner))
             {
-                if (c.owner != owner && !ReferenceEquals(c.owner, owner))
-                {
-                    continue;
-                }
-                if ((routine == null && coroutine == null && methodName == null)
-                    || (routine != null && ReferenceEquals(c.routine, routine))
-                    || (coroutine != null && ReferenceEquals(c, coroutine))
-                    || (methodName != null && c.methodName == methodName))
-                {
-                    c.done = true;
-                }
+                coroutine.done = true;
+                coroutines.Remove(coroutine);
             }
-            coroutines.RemoveAll(c => c.done);
         }
 
-        private static void RemoveCoroutines(MonoBehaviour owner)
+        internal static void RemoveCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine c in coroutines)
             {

@@ -107,11 +107,6 @@ namespace UnityEngine
             EngineLoop.RefreshHierarchy(ownTransform);
         }
 
-        internal void ReplaceTransform(Transform replacement)
-        {
-            ownTransform = replacement;
-        }
-
         public T AddComponent<T>() where T : Component
         {
             return (T)AddComponent(typeof(T));

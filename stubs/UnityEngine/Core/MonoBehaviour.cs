@@ -12,27 +12,17 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            return EngineLoop.StartCoroutine(this, routine, null);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            EngineLoop.StopCoroutines(this, routine, null, null);
+            return EngineLoop.StartCoroutine(this, routine);
         }
 
         public void StopCoroutine(Coroutine routine)
         {
-            EngineLoop.StopCoroutines(this, null, routine, null);
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            EngineLoop.StopCoroutines(this, null, null, methodName);
+            EngineLoop.StopCoroutine(this, routine);
         }
 
         public void StopAllCoroutines()
         {
-            EngineLoop.StopCoroutines(this, null, null, null);
+            EngineLoop.RemoveCoroutines(this);
         }
     }
 }

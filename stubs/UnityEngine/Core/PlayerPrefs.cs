@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's PlayerPrefs: key/value pairs kept in a JSON file in Application.persistentDataPath.
-// The file is read on first use and again whenever that folder changes.
+// The file is read on first use, again whenever that folder changes, and after EngineLoop.Reset().
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
@@ -34,7 +34,13 @@ namespace UnityEngine
             }
         }
 
-        public static void Save()
+        internal static void Forget()
+        {
+            values = null;
+            loadedFrom = null;
+        }
+
+        private static void Save()
         {
             File.WriteAllText(Path.Combine(Application.persistentDataPath, FileName), JsonConvert.SerializeObject(Values, Formatting.Indented));
         }

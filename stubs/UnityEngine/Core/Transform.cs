@@ -84,15 +84,7 @@ namespace UnityEngine
             Vector3 worldPos = position;
             Quaternion worldRot = rotation;
             Vector3 worldScale = lossyScale;
-            if (parentTransform != null)
-            {
-                parentTransform.children.Remove(this);
-            }
-            parentTransform = p;
-            if (p != null)
-            {
-                p.children.Add(this);
-            }
+            Relink(p);
             if (worldPositionStays)
             {
                 position = worldPos;
@@ -159,28 +151,19 @@ namespace UnityEngine
         public Vector3 localPosition
         {
             get { return localPos; }
-            set
-            {
-                localPos = value;
-                }
+            set { localPos = value; }
         }
 
         public Quaternion localRotation
         {
             get { return localRot; }
-            set
-            {
-                localRot = value;
-                }
+            set { localRot = value; }
         }
 
         public Vector3 localScale
         {
             get { return localScl; }
-            set
-            {
-                localScl = value;
-                }
+            set { localScl = value; }
         }
 
         public Vector3 position
@@ -226,15 +209,7 @@ namespace UnityEngine
 
         public Matrix4x4 localToWorldMatrix
         {
-            get
-            {
-                Matrix4x4 local = Matrix4x4.TRS(localPos, localRot, localScl);
-                if (parentTransform == null)
-                {
-                    return local;
-                }
-                return Matrix4x4.TRS(position, rotation, lossyScale);
-            }
+            get { return Matrix4x4.TRS(position, rotation, lossyScale); }
         }
 
         public Vector3 TransformPoint(Vector3 p)

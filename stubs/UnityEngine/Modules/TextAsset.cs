@@ -5,6 +5,16 @@ namespace UnityEngine
     {
         internal string m_Text = "";
 
+        public TextAsset()
+        {
+        }
+
+        // The stand-in's own (not the engine's): a text asset holding the given text, for a test.
+        public TextAsset(string text)
+        {
+            m_Text = text ?? "";
+        }
+
         public string text
         {
             get { return m_Text; }

@@ -1,0 +1,930 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using Photon.Pun;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Issue 14: level loading, campaign select/start, lobby, campaign run and completion, checkpoints, pause,
+/// versus matches and versus settings, run through the game's own classes on the engine stand-in.
+/// </summary>
+public class LevelsAndMatchesTests : GameTest
+{
+    private const string MainMenu = "MainMenu";
+
+    private readonly GlobalReferences _globals;
+    private readonly LevelCollection _levels;
+    private readonly ZENMERENGlobalSettings _globalSettings;
+    private readonly List<string> _errors = new List<string>();
+    private readonly List<UnityEngine.Events.UnityAction<Scene, LoadSceneMode>> _sceneContents = new List<UnityEngine.Events.UnityAction<Scene, LoadSceneMode>>();
+
+    public LevelsAndMatchesTests()
+    {
+        Application.logMessageReceived += OnLog;
+        SceneManagerStandIn.NameActiveScene("Init");
+        PhotonNetwork.OfflineMode = false;
+
+        // As the start program registers them: ManagerReferences from Resources, the rest through Addressables.
+        _globals = ScriptableObject.CreateInstance<GlobalReferences>();
+        AddressablesStandIn.Register("GlobalReferences", _globals);
+        _levels = ScriptableObject.CreateInstance<LevelCollection>();
+        Set(_levels, "_mainMenuScene", new SceneReference(MainMenu));
+        AddressablesStandIn.Register("LevelCollection", _levels);
+        AddressablesStandIn.RegisterScene(MainMenu, MainMenu);
+        ManagerReferences managerReferences = ScriptableObject.CreateInstance<ManagerReferences>();
+        foreach (FieldInfo field in typeof(ManagerReferences).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+        {
+            field.SetValue(managerReferences, Activator.CreateInstance(field.FieldType, field.FieldType.GetGenericArguments()[0].Name));
+        }
+        ResourcesStandIn.Register("ManagerReferences", managerReferences);
+
+        _globalSettings = ScriptableObject.CreateInstance<ZENMERENGlobalSettings>();
+        Set(_globalSettings, "_defaultCampaignCanvasExtension", Prefab("CampaignCanvasExtension"));
+        AddressablesStandIn.Register("ZENMERENGlobalSettings", _globalSettings);
+
+        StatManager stats = ScriptableObject.CreateInstance<StatManager>();
+        Set(stats, "_stats", new List<StatItem>());
+        AddressablesStandIn.Register("StatManager", stats);
+        PhotonNetwork.PrefabPool = new AssetReferencePool();
+
+        GameObject player = Prefab("Player");
+        player.AddComponent<PhotonView>().AssetReferenceGuid = "Player";
+        player.AddComponent<ZENMERENPlayer>();
+        player.AddComponent<PlayerInputComponent>();
+        player.AddComponent<PlayerLoadoutManager>();
+        AddressablesStandIn.Register("Player", player);
+        GameObject canvas = Prefab("Canvas");
+        canvas.AddComponent<Canvas>();
+        Child(canvas, "SafeArea").tag = "SafeArea";
+        Set(_globals, "_gameManagerPrefab", Prefab("GameManager").AddComponent<GameManager>());
+        Set(_globals, "_playerToSpawn", player.GetComponent<ZENMERENPlayer>());
+        Set(_globals, "_canvasPrefab", canvas.GetComponent<Canvas>());
+        Set(_globals, "_defaultMainMenuWindow", Prefab("MainMenuWindow").AddComponent<MainMenuUIWindow>());
+        GameObject camera = Prefab("GameCamera");
+        camera.AddComponent<Camera>();
+        Set(_globals, "_gameCameraPrefab", camera.AddComponent<GameCamera>());
+        GameObject messageBox = Prefab("MessageBox");
+        MessageBox box = messageBox.AddComponent<MessageBox>();
+        box.WindowStackPriority = 10;
+        Set(box, "_buttonLayoutGroup", Child(messageBox, "Buttons").AddComponent<HorizontalLayoutGroup>());
+        GameObject boxButton = Prefab("MessageBoxButton");
+        boxButton.AddComponent<Button>();
+        Child(boxButton, "Label").AddComponent<I2.Loc.Localize>();
+        Set(box, "_buttonPrefab", boxButton.GetComponent<Button>());
+        Set(_globals, "_defaultMessageBoxPrefab", box);
+        Set(_globals, "_inputManagerPrefab", Prefab("InputManager").AddComponent<Rewired.InputManager>());
+    }
+
+    public override void Dispose()
+    {
+        foreach (UnityEngine.Events.UnityAction<Scene, LoadSceneMode> build in _sceneContents)
+            SceneManager.sceneLoaded -= build;
+        Application.logMessageReceived -= OnLog;
+        base.Dispose();
+    }
+
+    private void OnLog(string message, string stackTrace, LogType type)
+    {
+        if (type == LogType.Error || type == LogType.Exception)
+            _errors.Add(message + " " + stackTrace);
+    }
+
+    // ---------- shared ----------
+
+    /// <summary>
+    /// What the boot (InitGame) sets up before the main menu and these jobs need: save data, the selected
+    /// settings and the loading screen instance.
+    /// </summary>
+    private void Boot()
+    {
+        // The game manager's join events are static and outlive a reset (only DestroyGame unhooks them); a run starts
+        // without listeners.
+        GameManager.OnPlayerJoined = null;
+        GameManager.OnPlayerLeft = null;
+        // Save data and the profile are static: each test starts from an empty save, as a first run does.
+        SaveData.DeleteAll();
+        SaveData.Init();
+        UnityEngine.Object.Instantiate(GlobalReferences.InputManagerPrefab).gameObject.AddComponent<ControllerManager>();
+        typeof(ProfileManager).GetProperty("LevelProgress").SetValue(null, new ProfileManager.LevelProgressCollection());
+        typeof(ProfileManager).GetMethod("LoadLevelProgress", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+        GameSettings.LoadGameSettings();
+        GameObject loadingScreen = PrefabStandIn.Create("LoadingScreen");
+        LoadingScreen screen = loadingScreen.AddComponent<LoadingScreen>();
+        Set(screen, "_text", Child(loadingScreen, "Text").AddComponent<TMPro.TextMeshProUGUI>());
+        Set(screen, "_loadingBar", Child(loadingScreen, "LoadingBar").AddComponent<SlicedFilledImage>());
+        Set(screen, "_closePrompt", Child(loadingScreen, "ClosePrompt"));
+        UnityEngine.Object.Instantiate(loadingScreen);
+        SceneManagerStandIn.NameActiveScene(MainMenu);
+    }
+
+    private static GameObject Prefab(string name)
+    {
+        return PrefabStandIn.Create(name);
+    }
+
+    private static GameObject Child(GameObject parent, string name)
+    {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(parent.transform);
+        return child;
+    }
+
+    private static void Set(object target, string name, object value)
+    {
+        for (Type type = target.GetType(); type != null; type = type.BaseType)
+        {
+            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (field != null)
+            {
+                field.SetValue(target, value);
+                return;
+            }
+        }
+        throw new MissingFieldException(target.GetType().Name, name);
+    }
+
+    private static T Get<T>(object target, string name)
+    {
+        for (Type type = target.GetType(); type != null; type = type.BaseType)
+        {
+            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly | BindingFlags.Static);
+            if (field != null)
+                return (T)field.GetValue(target);
+        }
+        throw new MissingFieldException(target.GetType().Name, name);
+    }
+
+    /// <summary>A level of the collection whose scene loads by its own name.</summary>
+    private LevelDescription AddLevel(string id, bool versus = false)
+    {
+        LevelDescription level = new LevelDescription { UniqueID = id, Scene = new SceneReference(id), DevOnly = false };
+        AddressablesStandIn.RegisterScene(id, id);
+        Get<List<LevelDescription>>(_levels, versus ? "_versusLevels" : "_campaignLevels").Add(level);
+        return level;
+    }
+
+    private void RunUntil(Func<bool> done, int maxFrames = 2000)
+    {
+        for (int i = 0; i < maxFrames && !done(); i++)
+            EngineLoop.RunFrame();
+        Assert.True(done(), "condition not reached within " + maxFrames + " frames; logged: " + string.Join("\n", _errors));
+    }
+
+    /// <summary>Makes a room as the game does (GGWPUNRoomManager.TryCreateRoom), offline or on the Photon stand-in.</summary>
+    private void CreateRoom(bool offline, bool versus = false)
+    {
+        bool? result = null;
+        CoroutineAssistant.AssistCoroutine(GGWPUNRoomManager.TryCreateRoom(offline, !offline, new ZENMERENRoomProperties(versus, false, ""), ok => result = ok));
+        RunUntil(() => result.HasValue);
+        Assert.True(result.Value);
+        RunUntil(() => !GGWPUNLevelLoadManager.LoadingLevel);
+    }
+
+    private void LoadAndWait(LevelDescription level)
+    {
+        bool started = false;
+        GGWPUNLevelLoadManager.OnLevelLoadEvent onStart = () => started = true;
+        GGWPUNLevelLoadManager.OnLevelStart += onStart;
+        try
+        {
+            GGWPUNLevelLoadManager.LoadLevel(level);
+            RunUntil(() => started);
+        }
+        finally
+        {
+            GGWPUNLevelLoadManager.OnLevelStart -= onStart;
+        }
+    }
+
+    // ---------- 1. level loading ----------
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void LoadLevel_InOfflineRoomAndOnOnlineHost_MakesTheLevelTheActiveScene(bool offline)
+    {
+        LevelDescription level = AddLevel("L1");
+        Boot();
+        CreateRoom(offline);
+
+        LoadAndWait(level);
+
+        Assert.Equal("L1", SceneManager.GetActiveScene().name);
+        Assert.Same(level.Scene, GGWPUNLevelLoadManager.ActiveScene);
+        Assert.False(GGWPUNLevelLoadManager.LoadingLevel);
+    }
+
+    // ---------- 2. campaign level select and start ----------
+
+    private LobbyWindow LobbyPrefab()
+    {
+        LobbyWindow lobby = Prefab("OfflineCampaignLobby").AddComponent<LobbyWindow>();
+        lobby.IsOffline = true;
+        return lobby;
+    }
+
+    private SelectConfirmButton LevelButton(LevelDescription level, LobbyWindow lobby, Transform parent = null)
+    {
+        GameObject prefab = Prefab("LevelButton");
+        prefab.AddComponent<SelectConfirmButton>();
+        SelectLevelAndOpenLobbyButton button = prefab.AddComponent<SelectLevelAndOpenLobbyButton>();
+        Set(button, "_lobbyWindowPrefab", lobby);
+        Set(button, "_sceneToLoad", level.Scene);
+        return UnityEngine.Object.Instantiate(prefab, parent).GetComponent<SelectConfirmButton>();
+    }
+
+    [Fact]
+    public void LevelButton_SelectedAndConfirmed_PicksTheLevelAndOpensTheOfflineLobby()
+    {
+        AddLevel("L1");
+        LevelDescription second = AddLevel("L2");
+        Boot();
+        ProfileManager.UnlockLevel(second);
+        SelectConfirmButton button = LevelButton(second, LobbyPrefab());
+
+        button.OnSelect(null);
+        EngineLoop.RunFrames(5);
+        button.onClick.Invoke();
+        RunUntil(() => UIWindow.GetTopLevelWindow() is LobbyWindow);
+
+        Assert.Equal("L2", GameSettings.SelectedCampaignLevel.UniqueID);
+        Assert.True(GGWPUNRoomManager.InRoom);
+        Assert.True(PhotonNetwork.OfflineMode);
+    }
+
+    [Fact]
+    public void LevelButton_OfALockedLevel_CannotBePicked()
+    {
+        LevelDescription first = AddLevel("L1");
+        LevelDescription second = AddLevel("L2");
+        Boot();
+        SelectConfirmButton button = LevelButton(second, LobbyPrefab());
+
+        button.OnSelect(null);
+        EngineLoop.RunFrames(5);
+        button.onClick.Invoke();
+        EngineLoop.RunFrames(5);
+
+        Assert.False(button.interactable);
+        Assert.Equal("L1", GameSettings.SelectedCampaignLevel.UniqueID);
+        Assert.Null(UIWindow.GetTopLevelWindow());
+    }
+
+    [Fact]
+    public void OpenSelectedLevelLobbyButton_ConfirmsTheLastSelectedLevelButton()
+    {
+        AddLevel("L1");
+        LevelDescription second = AddLevel("L2");
+        Boot();
+        ProfileManager.UnlockLevel(second);
+        GameObject prefab = Prefab("LevelSelect");
+        Transform buttons = Child(prefab, "Buttons").transform;
+        GameObject open = Child(prefab, "Open");
+        open.AddComponent<Button>();
+        Set(open.AddComponent<OpenCurrentSelectedLevelLobbyButton>(), "_selectedLevelLobbyButtonsParent", buttons);
+        LobbyWindow lobby = LobbyPrefab();
+        GameObject select = UnityEngine.Object.Instantiate(prefab);
+        SelectConfirmButton levelButton = LevelButton(second, lobby, select.transform.Find("Buttons"));
+        EngineLoop.RunFrame();
+
+        levelButton.OnSelect(null);
+        EngineLoop.RunFrames(5);
+        select.transform.Find("Open").GetComponent<Button>().onClick.Invoke();
+        RunUntil(() => UIWindow.GetTopLevelWindow() is LobbyWindow);
+
+        Assert.Equal("L2", GameSettings.SelectedCampaignLevel.UniqueID);
+    }
+
+    [Fact]
+    public void LoadAndStartLevelButton_OutsideARoom_MakesAnOfflineRoomAndLoadsTheSelectedLevel()
+    {
+        AddLevel("L1");
+        LevelDescription second = AddLevel("L2");
+        Boot();
+        GameSettings.SelectedCampaignLevel = LevelCollection.CampaignLevels[1];
+        GameObject prefab = Prefab("StartButton");
+        prefab.AddComponent<Button>();
+        LoadAndStartLevelButton start = prefab.AddComponent<LoadAndStartLevelButton>();
+        start.SceneToLoad = new SceneReference();
+        Checkpoint.LastActivatedCheckpointID = 3;
+        Button button = UnityEngine.Object.Instantiate(prefab).GetComponent<Button>();
+
+        button.onClick.Invoke();
+        RunUntil(() => SceneManager.GetActiveScene().name == "L2" && !GGWPUNLevelLoadManager.LoadingLevel);
+
+        Assert.True(PhotonNetwork.OfflineMode);
+        Assert.True(GGWPUNRoomManager.InRoom);
+        Assert.Equal(-1, Checkpoint.LastActivatedCheckpointID);
+    }
+
+    [Fact]
+    public void StartGameOnInput_AButtonFromAFreeController_StartsTheFirstCampaignLevelOffline()
+    {
+        LevelDescription first = AddLevel("L1");
+        AddLevel("L2");
+        Boot();
+        new GameObject("StartOnInput").AddComponent<StartGameOnInput>();
+        EngineLoop.RunFrame();
+
+        // Rewired gives the keyboard to the first player at start.
+        Rewired.Player rePlayer = Rewired.ReInput.players.GetPlayer(0);
+        rePlayer.controllers.AddController(Rewired.ReInput.controllers.Keyboard, true);
+        rePlayer.SetButton(RewiredConsts.Action.UISubmit, true);
+        RunUntil(() => SceneManager.GetActiveScene().name == "L1" && !GGWPUNLevelLoadManager.LoadingLevel);
+
+        Assert.True(PhotonNetwork.OfflineMode);
+        Assert.Equal("L1", LevelCollection.GetCurrentCampaignLevelDescription().UniqueID);
+    }
+
+    // ---------- 3. lobby ----------
+
+    /// <summary>
+    /// A lobby window prefab as the menu holds it: the manager, four player slots, the ready button (online) or the
+    /// start button (offline), and the back button.
+    /// </summary>
+    private LobbyWindow LobbyWithButtons(bool versus, bool online)
+    {
+        LobbyWindow lobby = LobbyPrefab();
+        lobby.IsVersus = versus;
+        lobby.IsOffline = !online;
+        LobbyManager manager = lobby.gameObject.AddComponent<LobbyManager>();
+        manager.IsVersus = versus;
+        List<Transform> slots = new List<Transform>();
+        for (int i = 0; i < 4; i++)
+        {
+            GameObject slot = Child(lobby.gameObject, "Slot" + i);
+            Child(slot, "Empty");
+            slots.Add(slot.transform);
+        }
+        Set(manager, "_lobbyPlayerParentTransforms", slots);
+        GameObject template = Prefab("LobbyPlayer");
+        template.AddComponent<LobbyPlayer>();
+        Set(manager, "_lobbyPlayerTemplate", template);
+        if (online)
+            Child(lobby.gameObject, "Ready").AddComponent<Button>().gameObject.AddComponent<LobbyReadyButton>();
+        else
+            Child(lobby.gameObject, "Start").AddComponent<Button>().gameObject.AddComponent<LobbyStartGameButton>();
+        Child(lobby.gameObject, "Back").AddComponent<Button>().gameObject.AddComponent<LobbyBackButton>();
+        return lobby;
+    }
+
+    private LobbyWindow OpenLobby(LobbyWindow prefab)
+    {
+        UIWindow.OpenWindow(prefab);
+        RunUntil(() => UIWindow.GetTopLevelWindow() is LobbyWindow);
+        return (LobbyWindow)UIWindow.GetTopLevelWindow();
+    }
+
+    private static void Press(LobbyWindow lobby, string button)
+    {
+        lobby.transform.Find(button).GetComponent<Button>().onClick.Invoke();
+    }
+
+    [Fact]
+    public void Lobby_OnlineWhenEveryPlayerIsReady_CountsDownAndLoadsTheSelectedLevel()
+    {
+        AddLevel("L1");
+        Boot();
+        CreateRoom(false);
+        ZENMERENPlayer second = GameManager.SpawnLocalPlayer(true);
+        LobbyWindow lobby = OpenLobby(LobbyWithButtons(false, true));
+        LobbyManager manager = lobby.GetComponent<LobbyManager>();
+        EngineLoop.RunFrame();
+
+        // The button readies the keyboard player (the last local one), the other readies on its own input.
+        Press(lobby, "Ready");
+        EngineLoop.RunFrames(2);
+        Assert.True(second.Ready);
+        Assert.False(manager.CountingDown);
+        ZENMERENPlayer first = GameManager.Players[0];
+        first.InputComponent.OnUIReady(first);
+        EngineLoop.RunFrames(2);
+
+        Assert.True(first.Ready);
+        Assert.True(manager.CountingDown);
+        RunUntil(() => SceneManager.GetActiveScene().name == "L1" && !GGWPUNLevelLoadManager.LoadingLevel, 5000);
+    }
+
+    [Theory]
+    [InlineData(CharacterClanId.Clan_Goffs, CharacterClanId.Clan_Goffs, false)]
+    [InlineData(CharacterClanId.Clan_Goffs, CharacterClanId.Clan_EvilSunz, true)]
+    public void VersusLobby_StartsTheMatchOnlyWithTwoClansOrMore(CharacterClanId firstClan, CharacterClanId secondClan, bool starts)
+    {
+        AddLevel("V1", true);
+        AddLevel("L1");
+        Boot();
+        GameSettings.IsVersus = true;
+        CreateRoom(true, true);
+        ZENMERENPlayer second = GameManager.SpawnLocalPlayer(true);
+        LobbyWindow lobby = OpenLobby(LobbyWithButtons(true, false));
+        EngineLoop.RunFrame();
+        GameManager.Players[0].Loadout.SetSelectedClan(firstClan);
+        second.Loadout.SetSelectedClan(secondClan);
+
+        Press(lobby, "Start");
+        EngineLoop.RunFrames(300);
+
+        Assert.Equal(starts ? "V1" : MainMenu, SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void LobbyBackButton_AsTheLastWindow_AsksFirstAndThenLeavesTheRoomForTheBackWindow()
+    {
+        AddLevel("L1");
+        Boot();
+        LobbyWindow prefab = LobbyWithButtons(false, false);
+        UIWindow mainMenu = Prefab("MainMenuWindow").AddComponent<MainMenuUIWindow>();
+        prefab.BackWindow = mainMenu;
+        Set(prefab.transform.Find("Back").GetComponent<LobbyBackButton>(), "_messageBoxDesc",
+            new MessageBoxDescriptionTwoOptions { Title = "leave", Message = "leave", Confirm = "yes", Cancel = "no" });
+        LobbyWindow lobby = OpenLobby(prefab);
+        Assert.True(GGWPUNRoomManager.InRoom);
+
+        Press(lobby, "Back");
+        RunUntil(() => UIWindow.GetTopLevelWindow() is MessageBox);
+        Assert.True(GGWPUNRoomManager.InRoom);
+        UIWindow.GetTopLevelWindow().GetComponentInChildren<Button>().onClick.Invoke();
+        RunUntil(() => UIWindow.GetTopLevelWindow() is MainMenuUIWindow);
+
+        Assert.False(GGWPUNRoomManager.InRoom);
+        Assert.False(lobby);
+    }
+
+    // ---------- 5. campaign completion ----------
+
+    private static void CompleteLevel(UIWindow altWindow = null)
+    {
+        new HutongGames.PlayMaker.Actions.CompleteAndLoadLevelAction
+        {
+            AdditionalLoadingScreenInfo = new HutongGames.PlayMaker.FsmGameObject(),
+            AltWindowOnreturnToMainMenu = altWindow
+        }.OnEnter();
+    }
+
+    [Fact]
+    public void CompleteAndLoadLevelAction_RecordsTheDifficultyUnlocksTheNextLevelAndLoadsIt()
+    {
+        AddLevel("L1");
+        AddLevel("L2");
+        Boot();
+        CreateRoom(true);
+        LoadAndWait(LevelCollection.CampaignLevels[0]);
+        GameSettings.SelectedDifficulty = Difficulty.Hard;
+        Checkpoint.LastActivatedCheckpointID = 2;
+
+        CompleteLevel();
+        RunUntil(() => SceneManager.GetActiveScene().name == "L2" && !GGWPUNLevelLoadManager.LoadingLevel);
+
+        LevelDescription first = LevelCollection.CampaignLevels[0];
+        LevelDescription second = LevelCollection.CampaignLevels[1];
+        Assert.True(ProfileManager.IsLevelComplete(first));
+        Assert.Equal(Difficulty.Hard, ProfileManager.LevelCompletedDifficulty(first));
+        Assert.True(ProfileManager.IsLevelUnlocked(second));
+        Assert.False(ProfileManager.IsLevelComplete(second));
+        Assert.Same(second, GameSettings.SelectedCampaignLevel);
+        Assert.Equal(-1, Checkpoint.LastActivatedCheckpointID);
+    }
+
+    [Fact]
+    public void CompleteAndLoadLevelAction_AfterTheLastLevel_ReturnsToTheMainMenuWithTheThankYouWindow()
+    {
+        AddLevel("L1");
+        Set(_globals, "_thankYouWindow", Prefab("ThankYouWindow").AddComponent<UIWindow>());
+        Boot();
+        CreateRoom(true);
+        LoadAndWait(LevelCollection.CampaignLevels[0]);
+
+        CompleteLevel();
+        RunUntil(() => SceneManager.GetActiveScene().name == MainMenu && UIWindow.GetTopLevelWindow() != null);
+
+        Assert.Equal("ThankYouWindow(Clone)", UIWindow.GetTopLevelWindow().name);
+        Assert.True(ProfileManager.IsLevelComplete(LevelCollection.CampaignLevels[0]));
+    }
+
+    // ---------- 6. checkpoints ----------
+
+    private static Checkpoint PlaceCheckpoint(int id, Vector3 position)
+    {
+        Checkpoint checkpoint = new GameObject("Checkpoint" + id).AddComponent<Checkpoint>();
+        checkpoint.CheckpointUniqueId = id;
+        checkpoint.transform.position = position;
+        return checkpoint;
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void ActivateCheckpoint_RaisesTheLastIdOnlyUpwardAndSavesIt(bool offline)
+    {
+        AddLevel("L1");
+        Boot();
+        CreateRoom(offline);
+        Checkpoint.ResetLastActivatedCheckpoint();
+        EngineLoop.RunFrames(2);
+
+        PlaceCheckpoint(5, Vector3.zero).ActivateCheckpoint(false);
+        EngineLoop.RunFrames(2);
+        PlaceCheckpoint(2, Vector3.zero).ActivateCheckpoint(false);
+        EngineLoop.RunFrames(2);
+
+        Assert.Equal(5, Checkpoint.LastActivatedCheckpointID);
+        Assert.Equal(5, SaveData.GetInt(SaveDataDefines.LastActiveCheckpoint, -1));
+        if (!offline)
+            Assert.Equal(5, GGWPUNRoomManager.GetCustomProperty<int>("C4"));
+    }
+
+    [Fact]
+    public void ActivateCheckpoint_CompletesTheEarlierCheckpointsOfTheChainFirst()
+    {
+        AddLevel("L1");
+        Boot();
+        CreateRoom(true);
+        Checkpoint.ResetLastActivatedCheckpoint();
+        Checkpoint first = PlaceCheckpoint(1, Vector3.zero);
+        Checkpoint second = PlaceCheckpoint(2, Vector3.zero);
+        second.PreviousCheckpoint = first;
+        Checkpoint third = PlaceCheckpoint(3, Vector3.zero);
+        third.PreviousCheckpoint = second;
+        List<int> order = new List<int>();
+        Checkpoint.OnActivatedCheckpointGlobal += order.Add;
+        try
+        {
+            third.ActivateCheckpoint(false);
+        }
+        finally
+        {
+            Checkpoint.OnActivatedCheckpointGlobal -= order.Add;
+        }
+
+        Assert.Equal(new[] { 1, 2, 3 }, order);
+        Assert.Equal(3, Checkpoint.LastActivatedCheckpointID);
+    }
+
+    [Theory]
+    [InlineData(7, 7)]
+    [InlineData(-1, 3)]
+    [InlineData(9, 3)]
+    public void FindLastActivatedCheckpoint_GivesTheSavedOneOrElseTheLowest(int saved, int found)
+    {
+        AddLevel("L1");
+        Boot();
+        CreateRoom(true);
+        PlaceCheckpoint(7, Vector3.zero);
+        PlaceCheckpoint(3, Vector3.zero);
+        PlaceCheckpoint(5, Vector3.zero);
+        Checkpoint.LastActivatedCheckpointID = saved;
+
+        Assert.Equal(found, Checkpoint.FindLastActivatedCheckpoint().CheckpointUniqueId);
+    }
+
+    // ---------- 7. pause ----------
+
+    /// <summary>What a level scene holds, made each time the scene loads, as the engine loads it from the scene file.</summary>
+    private void SceneHolds(string sceneName, Action build)
+    {
+        UnityEngine.Events.UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) =>
+        {
+            if (scene.name == sceneName)
+                build();
+        };
+        _sceneContents.Add(onLoaded);
+        SceneManager.sceneLoaded += onLoaded;
+    }
+
+    /// <summary>A scene-placed networked object: configured while inactive, then woken as the scene load wakes it.</summary>
+    private static T ScenePlaced<T>(string name, int viewId, Action<T> configure = null) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        go.AddComponent<PhotonView>().ViewID = viewId;
+        T component = go.AddComponent<T>();
+        configure?.Invoke(component);
+        go.SetActive(true);
+        return component;
+    }
+
+    private static void PressPause()
+    {
+        Rewired.Player rePlayer = Rewired.ReInput.players.GetPlayer(0);
+        rePlayer.SetButton(RewiredConsts.Action.Pause, true);
+        EngineLoop.RunFrame();
+        rePlayer.SetButton(RewiredConsts.Action.Pause, false);
+        EngineLoop.RunFrames(3);
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void PauseAction_InACampaignLevel_OpensThePauseWindowStopsTimeOfflineOnlyAndResumesOnClose(bool offline)
+    {
+        AddLevel("L1");
+        UIWindow pause = Prefab("PauseWindow").AddComponent<UIWindow>();
+        pause.CloseOnBack = true;
+        Set(_globals, "_defaultPauseWindowPrefab", pause);
+        Boot();
+        SceneHolds("L1", () => ScenePlaced<CampaignLevelManager>("LevelManager", 1));
+        CreateRoom(offline);
+        LoadAndWait(LevelCollection.CampaignLevels[0]);
+
+        PressPause();
+
+        Assert.Equal("PauseWindow(Clone)", UIWindow.GetTopLevelWindow().name);
+        Assert.True(LevelManager.Paused);
+        Assert.Equal(offline ? 0f : 1f, Time.timeScale);
+
+        PressPause();
+
+        Assert.Null(UIWindow.GetTopLevelWindow());
+        Assert.False(LevelManager.Paused);
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    // ---------- 9. versus settings ----------
+
+    /// <summary>
+    /// The versus assets: the weapons of the global settings (two shootas, a slugga, with the hashes their assets
+    /// hold) and one settings asset a mode.
+    /// </summary>
+    private Dictionary<VersusMode, VersusSettings> RegisterVersusAssets()
+    {
+        List<Weapon> weapons = new List<Weapon>();
+        foreach ((string name, WeaponCategory category, int hash) in new[] { ("Shoota", WeaponCategory.Shoota, 11), ("BigShoota", WeaponCategory.Shoota, 12), ("Slugga", WeaponCategory.Slugga, 21) })
+        {
+            Weapon weapon = ScriptableObject.CreateInstance<Weapon>();
+            weapon.name = name;
+            weapon.Category = category;
+            weapon.UniqueHash = hash;
+            weapons.Add(weapon);
+        }
+        Set(_globalSettings, "_allWeapons", weapons);
+
+        Dictionary<VersusMode, VersusSettings> settings = new Dictionary<VersusMode, VersusSettings>();
+        VersusSettingsLibrary library = ScriptableObject.CreateInstance<VersusSettingsLibrary>();
+        library.AllVersusSettings = new VersusSettingsObjectDictionary();
+        foreach (VersusMode mode in new[] { VersusMode.DeathMatch, VersusMode.KingOfTheHill, VersusMode.Juggernaut })
+        {
+            VersusSettings modeSettings = ScriptableObject.CreateInstance<VersusSettings>();
+            modeSettings.name = mode.ToString();
+            library.AllVersusSettings[mode] = modeSettings;
+            settings[mode] = modeSettings;
+        }
+        AddressablesStandIn.Register("VersusSettingsLibrary", library);
+        return settings;
+    }
+
+    [Fact]
+    public void VersusSettingsWindow_DropdownsAndTogglesEditTheCurrentSettings()
+    {
+        AddLevel("V1", true);
+        AddLevel("L1");
+        RegisterVersusAssets();
+        Boot();
+        GameSettings.SelectedVersusMode = VersusMode.DeathMatch;
+        CreateRoom(false, true);
+        GameObject window = new GameObject("VersusSettingsWindow");
+        window.SetActive(false);
+        TMPro.TMP_Dropdown lives = Child(window, "Lives").AddComponent<TMPro.TMP_Dropdown>();
+        lives.gameObject.AddComponent<VersusLivesDropdown>().CustomDropdownLabels = EnumDropDown<Versus_Lives>.CustomEnumLabel.New<EnumDropDown<Versus_Lives>.CustomEnumLabel>();
+        Toggle squigs = Child(window, "HealthSquigs").AddComponent<Toggle>();
+        squigs.gameObject.AddComponent<HealthPackToggle>();
+        window.SetActive(true);
+        EngineLoop.RunFrame();
+        VersusSettings current = VersusSettingsLibrary.GetCurrentSettings();
+        Assert.Equal(Array.IndexOf(Enum.GetValues(typeof(Versus_Lives)), Versus_Lives.Unlimited), lives.value);
+        Assert.True(squigs.isOn);
+
+        lives.value = Array.IndexOf(Enum.GetValues(typeof(Versus_Lives)), Versus_Lives.Three);
+        squigs.isOn = false;
+        EngineLoop.RunFrames(2);
+
+        Assert.Equal(Versus_Lives.Three, current.AmountOfLives);
+        Assert.False(current.SpawnHealthSquigs);
+    }
+
+    [Fact]
+    public void ReceiveSyncData_AppliesTheHostsSettingsAndForcesTheLoadoutsToUsableWeapons()
+    {
+        AddLevel("V1", true);
+        AddLevel("L1");
+        RegisterVersusAssets();
+        Boot();
+        GameSettings.IsVersus = true;
+        GameSettings.SelectedVersusMode = VersusMode.DeathMatch;
+        CreateRoom(true, true);
+        ZENMERENPlayer player = GameManager.Players[0];
+        Weapon shoota = ZENMERENGlobalSettings.AllWeapons[0];
+        Weapon bigShoota = ZENMERENGlobalSettings.AllWeapons[1];
+        player.Loadout.CheckWeaponSelection();
+        Assert.Same(shoota, player.Loadout.WeaponLoadout[WeaponCategory.Shoota]);
+        object[] data = new object[28];
+        data[0] = Versus_Lives.Two;
+        data[1] = Versus_Kills.Ten;
+        data[2] = Versus_Time.Five_Minutes;
+        data[3] = Versus_MaxTime.Thirty_Seconds;
+        data[4] = Versus_MaxScore.Fifty_Points;
+        data[5] = false;
+        data[6] = false;
+        data[7] = true;
+        data[8] = 12;
+        for (int i = 9; i < 28; i++)
+            data[i] = 0;
+
+        VersusSettingsLibrary.GetCurrentSettings().ReceiveSyncData(data);
+        EngineLoop.RunFrames(2);
+
+        VersusSettings current = VersusSettingsLibrary.GetCurrentSettings();
+        Assert.Equal(Versus_Lives.Two, current.AmountOfLives);
+        Assert.Equal(Versus_Kills.Ten, current.AmountOfKills);
+        Assert.Equal(Versus_Time.Five_Minutes, current.AmountOfTime);
+        Assert.True(current.LowGravityMode);
+        Assert.False(current.SpawnHealthSquigs);
+        Assert.Equal(new[] { bigShoota }, VersusSettingsLibrary.GetUsableWeapons());
+        Assert.Same(bigShoota, player.Loadout.WeaponLoadout[WeaponCategory.Shoota]);
+        Assert.Null(player.Loadout.WeaponLoadout[WeaponCategory.Slugga]);
+    }
+
+    [Fact]
+    public void VersusWeaponSelector_ExcludingAWeapon_TakesItFromTheUsableWeaponsAndTheLoadouts()
+    {
+        AddLevel("V1", true);
+        AddLevel("L1");
+        RegisterVersusAssets();
+        Boot();
+        GameSettings.IsVersus = true;
+        GameSettings.SelectedVersusMode = VersusMode.DeathMatch;
+        CreateRoom(true, true);
+        ZENMERENPlayer player = GameManager.Players[0];
+        player.Loadout.CheckWeaponSelection();
+        GameObject togglePrefab = Prefab("WeaponToggle");
+        togglePrefab.AddComponent<Toggle>().image = togglePrefab.AddComponent<Image>();
+        GameObject window = new GameObject("VersusSettingsWindow");
+        window.SetActive(false);
+        GameObject all = Child(window, "AllShootas");
+        all.AddComponent<Toggle>();
+        GameObject grid = Child(window, "Shootas");
+        grid.AddComponent<HorizontalLayoutGroup>();
+        VersusWeaponSelector selector = grid.AddComponent<VersusWeaponSelector>();
+        Set(selector, "_weaponTogglePrefab", togglePrefab.AddComponent<WeaponToggle>());
+        Set(selector, "_toggleCategory", WeaponCategory.Shoota);
+        Set(selector, "_targetToggleCollection", all.AddComponent<ToggleCollection>());
+        window.SetActive(true);
+        EngineLoop.RunFrame();
+        WeaponToggle[] toggles = grid.GetComponentsInChildren<WeaponToggle>();
+        Assert.Equal(new[] { "Toggle Shoota", "Toggle BigShoota" }, Array.ConvertAll(toggles, t => t.name));
+        Assert.All(toggles, t => Assert.False(t.Toggle.isOn));
+
+        toggles[0].Toggle.isOn = true;
+        EngineLoop.RunFrames(2);
+
+        Assert.DoesNotContain(ZENMERENGlobalSettings.AllWeapons[0], VersusSettingsLibrary.GetUsableWeapons());
+        Assert.Same(ZENMERENGlobalSettings.AllWeapons[1], player.Loadout.WeaponLoadout[WeaponCategory.Shoota]);
+    }
+
+    [Theory]
+    [InlineData(CharacterClanId.Clan_Goffs, CharacterClanId.Clan_Goffs, false)]
+    [InlineData(CharacterClanId.Clan_Goffs, CharacterClanId.Clan_BadMoons, true)]
+    public void VersusValidation_AllowsTheStartOnlyWithTwoClansOrMore(CharacterClanId firstClan, CharacterClanId secondClan, bool allowed)
+    {
+        AddLevel("V1", true);
+        AddLevel("L1");
+        RegisterVersusAssets();
+        Boot();
+        GameSettings.IsVersus = true;
+        CreateRoom(true, true);
+        GameObject prefab = Prefab("StartMatch");
+        prefab.AddComponent<Button>();
+        prefab.AddComponent<VersusValidation>()._errorDisplay = Child(prefab, "Errors").AddComponent<TMPro.TextMeshProUGUI>();
+        GameObject start = UnityEngine.Object.Instantiate(prefab);
+        ZENMERENPlayer second = GameManager.SpawnLocalPlayer(true);
+        EngineLoop.RunFrames(2);
+
+        GameManager.Players[0].Loadout.SetSelectedClan(firstClan);
+        second.Loadout.SetSelectedClan(secondClan);
+        EngineLoop.RunFrames(2);
+
+        Assert.Equal(allowed, start.GetComponent<Button>().interactable);
+        Assert.Equal(allowed ? "" : "- Not enough teams\n", start.GetComponentInChildren<TMPro.TMP_Text>().text);
+    }
+
+    // ---------- 4. campaign run ----------
+
+    /// <summary>The player character prefab: a networked entity with health, physics and movement.</summary>
+    private static CoreEntity CharacterPrefab()
+    {
+        GameObject character = Prefab("PlayerCharacter");
+        character.AddComponent<PhotonView>().AssetReferenceGuid = "PlayerCharacter";
+        CoreEntity entity = character.AddComponent<CoreEntity>();
+        entity.EntityTeam = EntityTeam.ET_TEAM_1_Players;
+        character.AddComponent<HealthComponent>();
+        character.AddComponent<Rigidbody2D>();
+        character.AddComponent<PhysicsComponent>();
+        character.AddComponent<MovementController>();
+        character.AddComponent<PlayerWeaponManagerComponent>();
+        character.AddComponent<AnimationComponent>();
+        character.AddComponent<GridTransformComponent>();
+        character.AddComponent<PathfinderComponent>();
+        AddressablesStandIn.Register("PlayerCharacter", character);
+        return entity;
+    }
+
+    /// <summary>A campaign level: its manager and two checkpoints, the second further on.</summary>
+    private void CampaignScene(string sceneName, CoreEntity character)
+    {
+        SceneHolds(sceneName, () =>
+        {
+            ScenePlaced<CampaignLevelManager>("LevelManager", 1, manager => manager.PlayerCharacterToSpawn = character);
+            Checkpoint first = PlaceCheckpoint(1, new Vector3(0, 0, 0));
+            PlaceCheckpoint(2, new Vector3(10, 0, 0)).PreviousCheckpoint = first;
+        });
+    }
+
+    [Fact]
+    public void CampaignLevel_SpawnsEveryLocalPlayerAtTheLastActivatedCheckpoint()
+    {
+        AddLevel("L1");
+        CoreEntity character = CharacterPrefab();
+        Boot();
+        CampaignScene("L1", character);
+        CreateRoom(true);
+        GameManager.SpawnLocalPlayer(true);
+        Checkpoint.LastActivatedCheckpointID = 2;
+
+        LoadAndWait(LevelCollection.CampaignLevels[0]);
+        EngineLoop.RunFrames(2);
+
+        Assert.Equal(2, LevelManager.PlayerCharacters.Count);
+        Assert.All(LevelManager.PlayerCharacters, c => Assert.InRange(c.transform.position.x, 9.9f, 10.1f));
+        Assert.All(GameManager.Players, p => Assert.True(p == null || p.PlayerCharacter));
+    }
+
+    /// <summary>An offline campaign run of two local players in L1, spawned at the checkpoint.</summary>
+    private void StartCampaignRun()
+    {
+        AddLevel("L1");
+        CoreEntity character = CharacterPrefab();
+        Boot();
+        CampaignScene("L1", character);
+        CreateRoom(true);
+        GameManager.SpawnLocalPlayer(true);
+        Checkpoint.LastActivatedCheckpointID = 2;
+        LoadAndWait(LevelCollection.CampaignLevels[0]);
+        EngineLoop.RunFrames(2);
+        Assert.Equal(2, LevelManager.PlayerCharacters.Count);
+    }
+
+    [Fact]
+    public void CampaignLevel_ARespawningPlayerGetsAShareOfTheLivingPlayersHealth()
+    {
+        StartCampaignRun();
+        ZENMERENPlayer living = GameManager.Players[0];
+        ZENMERENPlayer lost = GameManager.Players[1];
+        living.PlayerCharacter.HealthComponent.SetHealth(80f);
+
+        lost.PlayerCharacter.HealthComponent.Kill();
+        EngineLoop.RunFrames(2);
+        Assert.Null(lost.PlayerCharacter);
+        lost.InputComponent.OnPressedInteract?.Invoke(lost);
+        Assert.Null(lost.PlayerCharacter);
+        EngineLoop.RunFrames((int)((5f + 0.2f) / Time.fixedDeltaTime) + 5);
+        lost.InputComponent.OnPressedInteract(lost);
+        EngineLoop.RunFrames(2);
+
+        Assert.True(lost.PlayerCharacter);
+        Assert.Equal(40f, lost.PlayerCharacter.HealthComponent.CurrentHealth);
+        Assert.Equal(40f, living.PlayerCharacter.HealthComponent.CurrentHealth);
+        Assert.Equal(2, LevelManager.PlayerCharacters.Count);
+    }
+
+    [Fact]
+    public void CampaignLevel_AfterAFullWipe_ReloadsTheLevelAndSpawnsAtTheCheckpointAgain()
+    {
+        StartCampaignRun();
+        LevelManager firstRun = LevelManager.Instance;
+        bool reloaded = false;
+        GGWPUNLevelLoadManager.OnLevelLoadEvent onStart = () => reloaded = true;
+        GGWPUNLevelLoadManager.OnLevelStart += onStart;
+        try
+        {
+            GameManager.Players[0].PlayerCharacter.HealthComponent.Kill();
+            GameManager.Players[1].PlayerCharacter.HealthComponent.Kill();
+            EngineLoop.RunFrames(2);
+            Assert.Empty(LevelManager.PlayerCharacters);
+            RunUntil(() => reloaded, 1000);
+        }
+        finally
+        {
+            GGWPUNLevelLoadManager.OnLevelStart -= onStart;
+        }
+        EngineLoop.RunFrames(2);
+
+        Assert.False(firstRun);
+        Assert.Equal("L1", SceneManager.GetActiveScene().name);
+        Assert.Equal(2, LevelManager.PlayerCharacters.Count);
+        Assert.All(LevelManager.PlayerCharacters, c => Assert.InRange(c.transform.position.x, 9.9f, 10.1f));
+    }
+}
