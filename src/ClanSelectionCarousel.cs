@@ -12,8 +12,9 @@ public class ClanSelectionCarousel : UICarousel
     {
         base.LinkPlayer(owner);
 
-        // Options follow the enum declaration order, so the index maps directly to a clan id.
-        _options = Enum.GetValues(typeof(CharacterClanId));
+        // Options follow the enum declaration order, so the index maps directly to a clan id. Count
+        // only marks a draw and is no clan to pick.
+        _options = Array.FindAll((CharacterClanId[])Enum.GetValues(typeof(CharacterClanId)), clan => clan != CharacterClanId.Count);
         _loadoutManager.OnUpdatedCharacterClan += UpdateClan;
         // Syncs the index with the loadout's current clan before any input arrives.
         UpdateClan(_loadoutManager.Clan);

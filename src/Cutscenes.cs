@@ -63,8 +63,8 @@ public class Cutscenes : MonoBehaviour
         // Awake still runs after the warning above, so a missing VideoPlayer throws here.
         _player.prepareCompleted += VideoReady;
         _player.loopPointReached += VideoFinished;
-        // Game time follows pause and time scale, while skipping and subtitles measure with
-        // unscaled or real time.
+        // Game time is the unscaled clock, so the video plays on while the level is paused with
+        // timeScale 0; skipping and subtitles measure with unscaled or real time as well.
         _player.timeSource = VideoTimeSource.GameTimeSource;
 
         _skipImageInstance = Instantiate(_skipImage, CanvasManager.GetCanvasTransform());

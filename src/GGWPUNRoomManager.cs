@@ -575,6 +575,9 @@ public class GGWPUNRoomManager : IInRoomCallbacks, IMatchmakingCallbacks
 
         UnLinkDelegatesForRoomProperties();
 
+        // A request pending in the room just left must not turn away joiners of the next room.
+        UnlinkWaitingPlayer();
+
         GameManager.DestroyGame();
 
         if (WaitingForHotJoin)

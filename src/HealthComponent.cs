@@ -392,6 +392,7 @@ public class HealthComponent : EntitySubComponent
         /// Inform systems that health was changed
         OnTakeDamageEvent?.Invoke(new TakeDamageDescription()
         {
+            Context = this,
             PreviousHealth = previousHealth,
             NewHealth = CurrentHealth,
             Damage = new DamageDescription()

@@ -21,7 +21,7 @@ public class PlayerDataTracker : EntitySubComponent
     private float _swapBuffer = 2f; //Magic number to determine whether a swap means anything or not
     private float _lastSwapTimeStamp = 0f;
     private bool _weaponWheelOpen = false;
-    private bool _weaponSwapDisabled = false;
+    private bool _weaponSwapDisabled = true;
 
     private float _totalDamageDealtWithActiveWeapon = 0f;
     private int _totalKillsWithActiveWeapon = 0;
@@ -138,11 +138,15 @@ public class PlayerDataTracker : EntitySubComponent
         _weaponWheelOpen = open;
         _weaponSwapDisabled = true;
 
-        _oldWeapon = WeaponManagerComponent.GetActiveWeapon(WeaponManagerComponent.DEFAULT_WEAPON_SLOT);
-
-        if (!_weaponWheelOpen)
+        if (_weaponWheelOpen)
         {
-            CommunicateWeaponSwap(_oldWeapon, WeaponManagerComponent.GetActiveWeapon(WeaponManagerComponent.DEFAULT_WEAPON_SLOT));
+            _oldWeapon = WeaponManagerComponent.GetActiveWeapon(WeaponManagerComponent.DEFAULT_WEAPON_SLOT);
+        }
+        else
+        {
+            // The report sends the stored fields, so the weapon chosen in the wheel is stored first.
+            _newWeapon = WeaponManagerComponent.GetActiveWeapon(WeaponManagerComponent.DEFAULT_WEAPON_SLOT);
+            CommunicateWeaponSwap(_oldWeapon, _newWeapon);
         }
     }
 
@@ -184,10 +188,11 @@ public class PlayerDataTracker : EntitySubComponent
 
     protected void AddDamageDealt(CoreEntity context, CoreEntity source, EDamageType damageType, int hitWeaponHash, float amount)
     {
-        // Only damage from registered enemies counts toward their damage-to-player total.
-        if (_enemyDamageDealt.ContainsKey(source))
+        // Only damage from registered enemies counts toward their damage-to-player total; the
+        // dealing enemy is the context, source is the entity it hit.
+        if (_enemyDamageDealt.ContainsKey(context))
         {
-            _enemyDamageDealt[source] += amount;
+            _enemyDamageDealt[context] += amount;
         }
     }
 

@@ -169,7 +169,8 @@ public class SaveData
 
     /// <summary>
     /// Also resets key bindings and marks the data dirty, so the cleared state is written on the
-    /// next WriteSaveData.
+    /// next WriteSaveData. The version stays stamped, so what is saved afterwards is not wiped on
+    /// the next Init.
     /// </summary>
     public static void DeleteAll()
     {
@@ -178,6 +179,7 @@ public class SaveData
         _savedFloatData.Clear();
         _savedIntData.Clear();
         ResetInputsToDefault();
+        SetInt(SaveDataDefines.SaveDataVersion, _saveDataVersion);
         
         PlatformBasedSaving();
     }

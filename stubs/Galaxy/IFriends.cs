@@ -36,8 +36,12 @@ namespace Galaxy.Api
             return GalaxyInstance.User().SignedIn() ? SignedInPersonaName : "";
         }
 
+        // No overlay opens; the connection string it would carry is kept (GalaxyStandIn).
         public void ShowOverlayInviteDialog(string connectionString)
         {
+            InviteConnectionString = connectionString;
         }
+
+        internal string InviteConnectionString { get; private set; }
     }
 }

@@ -39,6 +39,9 @@ namespace I2.Loc
         public void SetTerm(string primary)
         {
             mTerm = primary;
+            // A term that is set is shown again even when it is the last one shown: the caller may have
+            // changed the text since (SubtitleDisplay clears it between cues).
+            _lastTerm = null;
             OnLocalize();
         }
 

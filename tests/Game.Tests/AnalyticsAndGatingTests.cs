@@ -18,7 +18,152 @@ public class AnalyticsAndGatingTests : GameTest
         AnalyticsStandIn.CustomEvents.Clear();
     }
 
+    public override void Dispose()
+    {
+        Photon.Pun.PhotonNetwork.OfflineMode = false;
+        base.Dispose();
+    }
+
     // ---------- 1. Analytics ----------
+
+    [Fact]
+    public void PlayerDataTracker_ReportsTheOwnedPlayersMovementDamageAndLevelSection()
+    {
+        CoreEntity player = Player();
+        CoreEntity enemy = Enemy();
+        EngineLoop.RunFrames(60);
+
+        player.HealthComponent.TakeDamage(new DamageDescription { Damage = 10f }, enemy, null, Vector2.zero);
+        EngineLoop.RunFrame();
+        Checkpoint checkpoint = new GameObject("Checkpoint").AddComponent<Checkpoint>();
+        checkpoint.CheckpointUniqueId = 7;
+        checkpoint.ActivateCheckpoint(true);
+
+        AnalyticsStandIn.RecordedEvent movement = Event(AnalyticsCustomEvents.MovementEventName);
+        Assert.Equal(player.Owner.LocalPlayerIndex, movement.Parameters["PlayerIndex"]);
+        Assert.Equal(3f, ((Vector2)movement.Parameters["PlayerPosition"]).x);
+        AnalyticsStandIn.RecordedEvent damage = Event(AnalyticsCustomEvents.PlayerDamageEventName);
+        Assert.Equal(enemy.FullNetworkedName, damage.Parameters["Attacker"]);
+        Assert.Equal(10f, damage.Parameters["Damage"]);
+        Assert.Equal(player.Owner.Loadout.CharacterClass.ToString(), damage.Parameters["CharacterClass"]);
+        Assert.Equal(7, Event(AnalyticsCustomEvents.LevelSectionCompleteEventName).Parameters["UniqueID"]);
+    }
+
+    [Fact]
+    public void PlayerDataTracker_AnEnemysDeathCarriesTheDamageItDealtToThePlayer()
+    {
+        CoreEntity player = Player();
+        CoreEntity enemy = Enemy();
+        EngineLoop.RunFrame();
+
+        player.HealthComponent.TakeDamage(new DamageDescription { Damage = 6f }, enemy, null, Vector2.zero);
+        player.HealthComponent.TakeDamage(new DamageDescription { Damage = 4f }, enemy, null, Vector2.zero);
+        enemy.HealthComponent.Kill();
+        EngineLoop.RunFrame();
+
+        AnalyticsStandIn.RecordedEvent death = Event(AnalyticsCustomEvents.EnemyDeathEventName);
+        Assert.Equal(enemy.HealthComponent.FullNetworkedName, death.Parameters["Name"]);
+        Assert.Equal(10f, death.Parameters["DamageDealtToPlayer"]);
+    }
+
+    [Fact]
+    public void PlayerDataTracker_SectionTotalsCountDeathsAndDamageAndStartAgainAfterEachCheckpoint()
+    {
+        CoreEntity player = Player();
+        CoreEntity enemy = Enemy();
+        EngineLoop.RunFrame();
+        enemy.HealthComponent.TakeDamage(new DamageDescription { Damage = 5f }, player, null, Vector2.zero);
+        player.HealthComponent.Kill();
+        EngineLoop.RunFrame();
+
+        Checkpoint.OnActivatedCheckpointGlobal(1);
+        Checkpoint.OnActivatedCheckpointGlobal(2);
+
+        List<AnalyticsStandIn.RecordedEvent> sections = AnalyticsStandIn.CustomEvents.FindAll(e => e.Name == AnalyticsCustomEvents.LevelSectionCompleteEventName);
+        Assert.Equal(5f, sections[0].Parameters["DamageDealt"]);
+        Assert.Equal(1, sections[0].Parameters["AmountOfDeaths"]);
+        Assert.Equal(0f, sections[1].Parameters["DamageDealt"]);
+        Assert.Equal(0, sections[1].Parameters["AmountOfDeaths"]);
+        Assert.NotNull(Event(AnalyticsCustomEvents.PlayerDeathEventName));
+    }
+
+    [Fact]
+    public void PlayerDataTracker_AbilityDashAndWaaaghReportThePlayersSnapshot()
+    {
+        CoreEntity player = Player();
+        EngineLoop.RunFrame();
+
+        player.ClassComponent.OnAbilityActivated();
+        player.MovementController.OnShoulderBash();
+        player.WaaaghComponent.OnWaaaghStart(player.WaaaghComponent);
+
+        foreach (string name in new[] { AnalyticsCustomEvents.SpecialAbilityEventName, AnalyticsCustomEvents.DashUsedEventName, AnalyticsCustomEvents.WaaaghEventName })
+        {
+            AnalyticsStandIn.RecordedEvent recorded = Event(name);
+            Assert.Equal(player.Owner.LocalPlayerIndex, recorded.Parameters["PlayerIndex"]);
+            Assert.Equal("None", recorded.Parameters["ActiveWeapon"]);
+            Assert.True(recorded.Parameters.ContainsKey("CurrentScenePath"));
+        }
+        Assert.Equal(false, Event(AnalyticsCustomEvents.WaaaghEventName).Parameters["BigWaaagh"]);
+    }
+
+    [Fact]
+    public void PlayerDataTracker_ReportsASwapOnceItHasSettledWithTheDamageDoneByTheOldWeapon()
+    {
+        CoreEntity player = Player();
+        CoreEntity enemy = Enemy();
+        Weapon shoota = ScriptableObject.CreateInstance<Weapon>();
+        shoota.Name = new I2.Loc.LocalizedString("Shoota");
+        Weapon slugga = ScriptableObject.CreateInstance<Weapon>();
+        slugga.Name = new I2.Loc.LocalizedString("Slugga");
+        EngineLoop.RunFrames(150);
+        Assert.Null(Event(AnalyticsCustomEvents.WeaponSwapEventName));
+
+        enemy.HealthComponent.TakeDamage(new DamageDescription { Damage = 8f }, player, null, Vector2.zero);
+        player.WeaponManagerComponent.OnSwitchWeapons[0](shoota, slugga, 0);
+        EngineLoop.RunFrames(50);
+        Assert.Null(Event(AnalyticsCustomEvents.WeaponSwapEventName));
+        EngineLoop.RunFrames(100);
+
+        AnalyticsStandIn.RecordedEvent swap = Assert.Single(AnalyticsStandIn.CustomEvents.FindAll(e => e.Name == AnalyticsCustomEvents.WeaponSwapEventName));
+        Assert.Equal("Shoota", swap.Parameters["OldWeapon"]);
+        Assert.Equal("Slugga", swap.Parameters["NewWeapon"]);
+        Assert.Equal(8f, swap.Parameters["DamageDealt"]);
+    }
+
+    [Fact]
+    public void PlayerDataTracker_ReportsTheWeaponChosenInTheWheelWhenTheWheelCloses()
+    {
+        CoreEntity player = Player();
+        Weapon shoota = ScriptableObject.CreateInstance<Weapon>();
+        shoota.Name = new I2.Loc.LocalizedString("Shoota");
+        Weapon slugga = ScriptableObject.CreateInstance<Weapon>();
+        slugga.Name = new I2.Loc.LocalizedString("Slugga");
+        EngineLoop.RunFrame();
+        PlayerWeaponManagerComponent weapons = player.PlayerWeaponManagerComponent;
+        weapons.ActiveWeapons[0] = shoota;
+
+        weapons.WeaponWheelToggled(true);
+        weapons.ActiveWeapons[0] = slugga;
+        weapons.OnSwitchWeapons[0](shoota, slugga, 0);
+        weapons.WeaponWheelToggled(false);
+        EngineLoop.RunFrames(150);
+
+        AnalyticsStandIn.RecordedEvent swap = Assert.Single(AnalyticsStandIn.CustomEvents.FindAll(e => e.Name == AnalyticsCustomEvents.WeaponSwapEventName));
+        Assert.Equal("Shoota", swap.Parameters["OldWeapon"]);
+        Assert.Equal("Slugga", swap.Parameters["NewWeapon"]);
+    }
+
+    [Fact]
+    public void PlayerDataTracker_ACharacterWithoutALocalOwnerIsNotTracked()
+    {
+        OfflineRoom();
+        CoreEntity enemy = Enemy();
+        EngineLoop.RunFrames(60);
+
+        Assert.Null(enemy.GetComponent<PlayerDataTracker>());
+        Assert.Empty(AnalyticsStandIn.CustomEvents);
+    }
 
     [Fact]
     public void AnalyticsParser_ParsesAnExportedFileIntoSessionsAndEvents()
@@ -168,7 +313,129 @@ public class AnalyticsAndGatingTests : GameTest
         Assert.Equal("Press A", text.text);
     }
 
+    [Fact]
+    public void ReturnToMainMenu_OpensTheFullGamesMainMenuAndNotTheDemoOnes()
+    {
+        new GameObject("InputManager").AddComponent<Rewired.InputManager>();
+        GameObject canvas = new GameObject("Canvas");
+        canvas.AddComponent<Canvas>();
+        GameObject safeArea = new GameObject("SafeArea");
+        safeArea.tag = "SafeArea";
+        safeArea.transform.SetParent(canvas.transform);
+        GlobalReferences globalReferences = ScriptableObject.CreateInstance<GlobalReferences>();
+        foreach (string field in new[] { "_defaultMainMenuWindow", "_demoMainMenuWindow", "_conventionDemoMainMenuWindow" })
+        {
+            SetField(globalReferences, field, PrefabStandIn.Create(field).AddComponent<UIWindow>());
+        }
+        UnityEngine.AddressableAssets.AddressablesStandIn.Register("GlobalReferences", globalReferences);
+        ManagerReferences managerReferences = ScriptableObject.CreateInstance<ManagerReferences>();
+        SetField(managerReferences, "_globalReferencesAssetReference", new UnityEngine.AddressableAssets.AssetReferenceT<GlobalReferences>("GlobalReferences"));
+        ResourcesStandIn.Register("ManagerReferences", managerReferences);
+        UnityEngine.SceneManagement.SceneManagerStandIn.NameActiveScene("MainMenu");
+
+        GGWPUNLevelLoadManager.ReturnToMainMenu();
+        EngineLoop.RunFrames(5);
+
+        Assert.Equal("_defaultMainMenuWindow(Clone)", UIWindow.GetTopLevelWindow().name);
+    }
+
     // ---------- helpers shared by the tests ----------
+
+    private static AnalyticsStandIn.RecordedEvent Event(string name)
+    {
+        return AnalyticsStandIn.CustomEvents.Find(e => e.Name == name);
+    }
+
+    /// <summary>
+    /// An enemy as a spawner puts it in the room: its own prefab with health on the enemy team, and
+    /// a tracker, which only a character with a local owner keeps.
+    /// </summary>
+    private static CoreEntity Enemy()
+    {
+        // A prefab key of its own: Photon's pool keeps what it loaded under a key from test to test.
+        string key = "AnalyticsEnemy" + Guid.NewGuid().ToString("N");
+        GameObject prefab = PrefabStandIn.Create(key);
+        prefab.AddComponent<Photon.Pun.PhotonView>().AssetReferenceGuid = key;
+        prefab.AddComponent<CoreEntity>().EntityTeam = EntityTeam.ET_TEAM_2_Enemies;
+        prefab.AddComponent<HealthComponent>();
+        prefab.AddComponent<PlayerDataTracker>();
+        ResourcesStandIn.Register(key, prefab);
+        UnityEngine.AddressableAssets.AddressablesStandIn.Register(key, prefab);
+        return Photon.Pun.PhotonNetwork.InstantiateSceneObject(key, Vector3.zero, Quaternion.identity, 0, new object[] { EntityTeam.ET_TEAM_2_Enemies, null, false, -1 }, null).GetComponent<CoreEntity>();
+    }
+
+    /// <summary>
+    /// The game's references as the start registers them, and an offline room as local play opens.
+    /// </summary>
+    private static void OfflineRoom()
+    {
+        GlobalReferences globalReferences = ScriptableObject.CreateInstance<GlobalReferences>();
+        CharacterClassDictionary classes = new CharacterClassDictionary();
+        foreach (CharacterClassId id in Enum.GetValues(typeof(CharacterClassId)))
+        {
+            classes[id] = ScriptableObject.CreateInstance<CharacterClass>();
+        }
+        SetField(globalReferences, "_characterClasses", classes);
+        GameObject gameManager = PrefabStandIn.Create("GameManager");
+        gameManager.AddComponent<GameManager>();
+        SetField(globalReferences, "_gameManagerPrefab", gameManager.GetComponent<GameManager>());
+        UnityEngine.AddressableAssets.AddressablesStandIn.Register("GlobalReferences", globalReferences);
+        ZENMERENGlobalSettings settings = ScriptableObject.CreateInstance<ZENMERENGlobalSettings>();
+        int teams = Enum.GetValues(typeof(EntityTeam)).Length;
+        SetField(settings, "_teamDamageMultiplier", new List<float>(new float[teams * teams]).ConvertAll(_ => 1f));
+        DifficultyMultiplierDictionary incoming = new DifficultyMultiplierDictionary();
+        DifficultyMultiplierDictionary outgoing = new DifficultyMultiplierDictionary();
+        foreach (Difficulty_Internal difficulty in Enum.GetValues(typeof(Difficulty_Internal)))
+        {
+            incoming[difficulty] = 1f;
+            outgoing[difficulty] = 1f;
+        }
+        SetField(settings, "_difficultyMultiplier_Incoming", incoming);
+        SetField(settings, "_difficultyMultiplier_Outgoing", outgoing);
+        UnityEngine.AddressableAssets.AddressablesStandIn.Register("GlobalSettings", settings);
+        ManagerReferences managerReferences = ScriptableObject.CreateInstance<ManagerReferences>();
+        SetField(managerReferences, "_globalSettingsAssetReference", new UnityEngine.AddressableAssets.AssetReferenceT<ZENMERENGlobalSettings>("GlobalSettings"));
+        SetField(managerReferences, "_globalReferencesAssetReference", new UnityEngine.AddressableAssets.AssetReferenceT<GlobalReferences>("GlobalReferences"));
+        ResourcesStandIn.Register("ManagerReferences", managerReferences);
+        Photon.Pun.PhotonNetwork.OfflineMode = true;
+        Photon.Pun.PhotonNetwork.CreateRoom("analytics");
+    }
+
+    /// <summary>
+    /// A local player's character as the game spawns it in an offline room: the owning player
+    /// object and the character prefab with its components and the tracker.
+    /// </summary>
+    private static CoreEntity Player()
+    {
+        OfflineRoom();
+        GameObject ownerObject = Inactive("LocalPlayer");
+        ownerObject.AddComponent<Photon.Pun.PhotonView>();
+        ownerObject.AddComponent<PlayerLoadoutManager>();
+        ZENMERENPlayer owner = ownerObject.AddComponent<ZENMERENPlayer>();
+        owner.LocalPlayerIndex = 1;
+        ownerObject.SetActive(true);
+        EngineLoop.RunFrame();
+
+        // A prefab key of its own: Photon's pool keeps what it loaded under a key from test to test.
+        string key = "AnalyticsCharacter" + Guid.NewGuid().ToString("N");
+        GameObject prefab = PrefabStandIn.Create(key);
+        prefab.AddComponent<Photon.Pun.PhotonView>().AssetReferenceGuid = key;
+        prefab.AddComponent<CoreEntity>().EntityTeam = EntityTeam.ET_TEAM_1_Players;
+        prefab.AddComponent<HealthComponent>()._baseMaxShieldHealth = 0f;
+        prefab.AddComponent<PlayerWeaponManagerComponent>();
+        prefab.AddComponent<ClassComponent>();
+        prefab.AddComponent<WAAAGHComponent>();
+        prefab.AddComponent<PhysicsComponent>();
+        prefab.AddComponent<Animator>();
+        prefab.AddComponent<AnimationComponent>();
+        prefab.AddComponent<MovementController>();
+        prefab.AddComponent<PlayerDataTracker>();
+        ResourcesStandIn.Register(key, prefab);
+        UnityEngine.AddressableAssets.AddressablesStandIn.Register(key, prefab);
+
+        GameObject go = Photon.Pun.PhotonNetwork.Instantiate(key, new Vector3(3f, 4f, 0f), Quaternion.identity, 0, new object[] { EntityTeam.ET_TEAM_1_Players, owner, false, -1 });
+        return go.GetComponent<CoreEntity>();
+    }
 
     /// <summary>
     /// An object as its prefab holds it: inactive while its components and fields are set.

@@ -112,7 +112,7 @@ public class EnemiesAndLevelTests : GameTest
     }
 
     [Fact]
-    public void EnemyFsmFindsAimsAtAndFiresOnThePlayer()
+    public void EnemyFsmFindsAndAimsAtThePlayerThenEndsItsSalvoWithoutAWeapon()
     {
         CoreEntity player = Entity("Player", EntityTeam.ET_TEAM_1_Players, new Vector2(-4f, 2f), null, typeof(AimingComponent));
         CoreEntity enemy = Entity("Enemy", EntityTeam.ET_TEAM_2_Enemies, Vector2.zero, null, typeof(AimingComponent), typeof(WeaponManagerComponent));
@@ -628,5 +628,27 @@ public class EnemiesAndLevelTests : GameTest
         Assert.Equal(MusicState.Neutral, AudioManager.CurrentState);
         AudioManager.MusicSource.EventInstance.getParameterByName("ToWaaagh", out crossfade);
         Assert.Equal(0f, crossfade);
+    }
+
+    [Fact]
+    public void WaveSpawnerWithoutSpawnPointsFinishesWithoutSpawning()
+    {
+        WaveLevel();
+        GameObject spawner = new GameObject("Spawner");
+        PlayMakerFSM fsm = spawner.AddComponent<PlayMakerFSM>();
+        fsm.Fsm.States = new[]
+        {
+            State(fsm.Fsm, "Spawn", "FINISHED", "Done", new HutongGames.PlayMaker.Actions.RandomWaveSpawnAction
+            {
+                EnemiesToSpawn = new[] { new WeightedEnemy { Enemy = EnemyPrefab("grunt", 1f) } },
+                TotalEnemiesToSpawn = 2,
+            }),
+            State(fsm.Fsm, "Done", null, null),
+        };
+
+        EngineLoop.RunFrames(3);
+
+        Assert.Equal("Done", fsm.ActiveStateName);
+        Assert.Empty(CoreEntity.All[EntityTeam.ET_TEAM_2_Enemies]);
     }
 }

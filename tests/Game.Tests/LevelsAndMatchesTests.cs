@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using Photon.Pun;
@@ -29,7 +28,9 @@ public class LevelsAndMatchesTests : GameTest
         SceneManagerStandIn.NameActiveScene("Init");
         PhotonNetwork.OfflineMode = false;
 
-        // As the start program registers them: ManagerReferences from Resources, the rest through Addressables.
+        // As the start program registers them: ManagerReferences from Resources, the rest through Addressables (whose
+        // registry outlives an engine reset, so it starts empty here).
+        AddressablesStandIn.Clear();
         _globals = ScriptableObject.CreateInstance<GlobalReferences>();
         AddressablesStandIn.Register("GlobalReferences", _globals);
         _levels = ScriptableObject.CreateInstance<LevelCollection>();
@@ -77,6 +78,10 @@ public class LevelsAndMatchesTests : GameTest
         Child(boxButton, "Label").AddComponent<I2.Loc.Localize>();
         Set(box, "_buttonPrefab", boxButton.GetComponent<Button>());
         Set(_globals, "_defaultMessageBoxPrefab", box);
+        CharacterClanDescriptionDictionary clans = new CharacterClanDescriptionDictionary();
+        foreach (CharacterClanId clan in new[] { CharacterClanId.Clan_BadMoons, CharacterClanId.Clan_Goffs, CharacterClanId.Clan_DeathSkullz, CharacterClanId.Clan_EvilSunz })
+            clans[clan] = new ClanDescription { ClanName = clan.ToString() };
+        Set(_globals, "_characterClanDescriptions", clans);
         Set(_globals, "_inputManagerPrefab", Prefab("InputManager").AddComponent<Rewired.InputManager>());
     }
 
@@ -85,6 +90,7 @@ public class LevelsAndMatchesTests : GameTest
         foreach (UnityEngine.Events.UnityAction<Scene, LoadSceneMode> build in _sceneContents)
             SceneManager.sceneLoaded -= build;
         Application.logMessageReceived -= OnLog;
+        AddressablesStandIn.Clear();
         base.Dispose();
     }
 
@@ -97,29 +103,32 @@ public class LevelsAndMatchesTests : GameTest
     // ---------- shared ----------
 
     /// <summary>
-    /// What the boot (InitGame) sets up before the main menu and these jobs need: save data, the selected
-    /// settings and the loading screen instance.
+    /// Boots as the start program does: the first scene's InitGame loads the loading screen, save data, input,
+    /// profile and settings, and ends in the main menu.
     /// </summary>
     private void Boot()
     {
-        // The game manager's join events are static and outlive a reset (only DestroyGame unhooks them); a run starts
-        // without listeners.
+        // Static state of a fresh run: the game manager's join events (only DestroyGame unhooks them), the save data
+        // and the level progress outlive an engine reset.
         GameManager.OnPlayerJoined = null;
         GameManager.OnPlayerLeft = null;
-        // Save data and the profile are static: each test starts from an empty save, as a first run does.
         SaveData.DeleteAll();
-        SaveData.Init();
-        UnityEngine.Object.Instantiate(GlobalReferences.InputManagerPrefab).gameObject.AddComponent<ControllerManager>();
         typeof(ProfileManager).GetProperty("LevelProgress").SetValue(null, new ProfileManager.LevelProgressCollection());
-        typeof(ProfileManager).GetMethod("LoadLevelProgress", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
-        GameSettings.LoadGameSettings();
-        GameObject loadingScreen = PrefabStandIn.Create("LoadingScreen");
+
+        GameObject loadingScreen = Prefab("LoadingScreen");
         LoadingScreen screen = loadingScreen.AddComponent<LoadingScreen>();
+        // Its music loads the first sound bank, and with it the game's bundle of banks.
+        loadingScreen.AddComponent<LoadingScreenMusic>().Bank = "LoadingScreen";
+        Child(loadingScreen, "Music");
         Set(screen, "_text", Child(loadingScreen, "Text").AddComponent<TMPro.TextMeshProUGUI>());
         Set(screen, "_loadingBar", Child(loadingScreen, "LoadingBar").AddComponent<SlicedFilledImage>());
         Set(screen, "_closePrompt", Child(loadingScreen, "ClosePrompt"));
-        UnityEngine.Object.Instantiate(loadingScreen);
-        SceneManagerStandIn.NameActiveScene(MainMenu);
+        AddressablesStandIn.Register("LoadingScreen", loadingScreen);
+        InitGame boot = new GameObject("InitGame").AddComponent<InitGame>();
+        Set(boot, "LoadingScreenReference", new AssetReferenceGameObject("LoadingScreen"));
+        Set(boot, "_loadingScreenInfo", new GameObject("LoadingScreenInfo"));
+        RunUntil(() => boot == null && UIWindow.GetTopLevelWindow() is MainMenuUIWindow);
+        Assert.Equal(MainMenu, SceneManager.GetActiveScene().name);
     }
 
     private static GameObject Prefab(string name)
@@ -152,7 +161,7 @@ public class LevelsAndMatchesTests : GameTest
     {
         for (Type type = target.GetType(); type != null; type = type.BaseType)
         {
-            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly | BindingFlags.Static);
+            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
             if (field != null)
                 return (T)field.GetValue(target);
         }
@@ -213,9 +222,45 @@ public class LevelsAndMatchesTests : GameTest
         CreateRoom(offline);
 
         LoadAndWait(level);
+        EngineLoop.RunFrames(2);
 
         Assert.Equal("L1", SceneManager.GetActiveScene().name);
         Assert.Same(level.Scene, GGWPUNLevelLoadManager.ActiveScene);
+        Assert.False(GGWPUNLevelLoadManager.LoadingLevel);
+        Assert.False(LoadingScreen.IsVisible);
+        if (!offline)
+        {
+            // The host marks the match as playing and keeps the room closed, as the room allows no hot join.
+            Assert.Equal("Playing", GGWPUNRoomManager.GetCustomProperty<string>("C6"));
+            Assert.False(PhotonNetwork.CurrentRoom.IsOpen);
+        }
+    }
+
+    [Fact]
+    public void LoadLevelEvent_ReceivedInAnOnlineRoom_LoadsTheLevelItNames()
+    {
+        AddLevel("L1");
+        Boot();
+        CreateRoom(false);
+
+        // As Photon hands a client the host's load event.
+        GGWPUNLevelLoadManager.Init().OnEvent(new ExitGames.Client.Photon.EventData { Code = 1, CustomData = new object[] { "L1" } });
+        RunUntil(() => SceneManager.GetActiveScene().name == "L1" && !GGWPUNLevelLoadManager.LoadingLevel);
+
+        Assert.Equal("L1", GGWPUNLevelLoadManager.ActiveScene.SceneAssetReference.AssetGUID);
+    }
+
+    [Fact]
+    public void LoadLevel_WithoutALevel_LoadsNothing()
+    {
+        AddLevel("L1");
+        Boot();
+        CreateRoom(true);
+
+        GGWPUNLevelLoadManager.LoadLevel((LevelDescription)null);
+        EngineLoop.RunFrames(20);
+
+        Assert.Equal(MainMenu, SceneManager.GetActiveScene().name);
         Assert.False(GGWPUNLevelLoadManager.LoadingLevel);
     }
 
@@ -260,7 +305,7 @@ public class LevelsAndMatchesTests : GameTest
     [Fact]
     public void LevelButton_OfALockedLevel_CannotBePicked()
     {
-        LevelDescription first = AddLevel("L1");
+        AddLevel("L1");
         LevelDescription second = AddLevel("L2");
         Boot();
         SelectConfirmButton button = LevelButton(second, LobbyPrefab());
@@ -272,7 +317,7 @@ public class LevelsAndMatchesTests : GameTest
 
         Assert.False(button.interactable);
         Assert.Equal("L1", GameSettings.SelectedCampaignLevel.UniqueID);
-        Assert.Null(UIWindow.GetTopLevelWindow());
+        Assert.IsType<MainMenuUIWindow>(UIWindow.GetTopLevelWindow());
     }
 
     [Fact]
@@ -490,10 +535,14 @@ public class LevelsAndMatchesTests : GameTest
         Assert.Equal(-1, Checkpoint.LastActivatedCheckpointID);
     }
 
-    [Fact]
-    public void CompleteAndLoadLevelAction_AfterTheLastLevel_ReturnsToTheMainMenuWithTheThankYouWindow()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void CompleteAndLoadLevelAction_AfterTheLastLevel_ReturnsToTheMainMenuWithTheThankYouWindow(bool devOnlyLevelFollows)
     {
         AddLevel("L1");
+        if (devOnlyLevelFollows)
+            AddLevel("L2").DevOnly = true;
         Set(_globals, "_thankYouWindow", Prefab("ThankYouWindow").AddComponent<UIWindow>());
         Boot();
         CreateRoom(true);
@@ -668,7 +717,8 @@ public class LevelsAndMatchesTests : GameTest
         library.AllVersusSettings = new VersusSettingsObjectDictionary();
         foreach (VersusMode mode in new[] { VersusMode.DeathMatch, VersusMode.KingOfTheHill, VersusMode.Juggernaut })
         {
-            VersusSettings modeSettings = ScriptableObject.CreateInstance<VersusSettings>();
+            VersusSettings modeSettings = mode == VersusMode.KingOfTheHill ? ScriptableObject.CreateInstance<KingOfTheHillSettings>()
+                : mode == VersusMode.Juggernaut ? ScriptableObject.CreateInstance<JuggernautSettings>() : ScriptableObject.CreateInstance<VersusSettings>();
             modeSettings.name = mode.ToString();
             library.AllVersusSettings[mode] = modeSettings;
             settings[mode] = modeSettings;
@@ -822,6 +872,7 @@ public class LevelsAndMatchesTests : GameTest
         entity.EntityTeam = EntityTeam.ET_TEAM_1_Players;
         character.AddComponent<HealthComponent>();
         character.AddComponent<Rigidbody2D>();
+        character.AddComponent<BoxCollider2D>();
         character.AddComponent<PhysicsComponent>();
         character.AddComponent<MovementController>();
         character.AddComponent<PlayerWeaponManagerComponent>();
@@ -862,8 +913,8 @@ public class LevelsAndMatchesTests : GameTest
         Assert.All(GameManager.Players, p => Assert.True(p == null || p.PlayerCharacter));
     }
 
-    /// <summary>An offline campaign run of two local players in L1, spawned at the checkpoint.</summary>
-    private void StartCampaignRun()
+    /// <summary>An offline campaign run of two local players in L1, spawned at the last activated checkpoint.</summary>
+    private void StartCampaignRun(int lastCheckpoint)
     {
         AddLevel("L1");
         CoreEntity character = CharacterPrefab();
@@ -871,7 +922,7 @@ public class LevelsAndMatchesTests : GameTest
         CampaignScene("L1", character);
         CreateRoom(true);
         GameManager.SpawnLocalPlayer(true);
-        Checkpoint.LastActivatedCheckpointID = 2;
+        Checkpoint.LastActivatedCheckpointID = lastCheckpoint;
         LoadAndWait(LevelCollection.CampaignLevels[0]);
         EngineLoop.RunFrames(2);
         Assert.Equal(2, LevelManager.PlayerCharacters.Count);
@@ -880,7 +931,7 @@ public class LevelsAndMatchesTests : GameTest
     [Fact]
     public void CampaignLevel_ARespawningPlayerGetsAShareOfTheLivingPlayersHealth()
     {
-        StartCampaignRun();
+        StartCampaignRun(2);
         ZENMERENPlayer living = GameManager.Players[0];
         ZENMERENPlayer lost = GameManager.Players[1];
         living.PlayerCharacter.HealthComponent.SetHealth(80f);
@@ -901,9 +952,11 @@ public class LevelsAndMatchesTests : GameTest
     }
 
     [Fact]
-    public void CampaignLevel_AfterAFullWipe_ReloadsTheLevelAndSpawnsAtTheCheckpointAgain()
+    public void CampaignLevel_AfterAFullWipe_ReloadsTheLevelAndSpawnsAtTheCheckpointReachedLast()
     {
-        StartCampaignRun();
+        StartCampaignRun(-1);
+        Assert.All(LevelManager.PlayerCharacters, c => Assert.InRange(c.transform.position.x, -0.1f, 0.1f));
+        Checkpoint.FindCheckpointWithID(2).ActivateCheckpoint(false);
         LevelManager firstRun = LevelManager.Instance;
         bool reloaded = false;
         GGWPUNLevelLoadManager.OnLevelLoadEvent onStart = () => reloaded = true;
@@ -926,5 +979,302 @@ public class LevelsAndMatchesTests : GameTest
         Assert.Equal("L1", SceneManager.GetActiveScene().name);
         Assert.Equal(2, LevelManager.PlayerCharacters.Count);
         Assert.All(LevelManager.PlayerCharacters, c => Assert.InRange(c.transform.position.x, 9.9f, 10.1f));
+    }
+
+    // ---------- 8. versus match ----------
+
+    /// <summary>
+    /// The manager extension prefab of a mode, with its in-game UI of four team cards, as the settings asset names it.
+    /// </summary>
+    private static T ExtensionPrefab<T>(string guid) where T : VersusManagerExtension
+    {
+        GameObject teamUI = Prefab("TeamUI");
+        teamUI.AddComponent<TeamUIComponent>();
+        GameObject ui = Prefab("VersusUI");
+        for (int i = 0; i < 4; i++)
+            Set(Child(ui, "TeamCard" + i).AddComponent<TeamInformationCard>(), "_teamUIPrefab", teamUI);
+        GameObject extension = Prefab(guid);
+        extension.AddComponent<PhotonView>().AssetReferenceGuid = guid;
+        T component = extension.AddComponent<T>();
+        Set(component, "_canvasExtension", ui);
+        AddressablesStandIn.Register(guid, extension);
+        return component;
+    }
+
+    /// <summary>A versus level: its manager, two spawn points far apart and a hill (used by King of the Hill only).</summary>
+    private void VersusScene(string sceneName, CoreEntity character)
+    {
+        SceneHolds(sceneName, () =>
+        {
+            // The scene's objects all exist when the manager wakes (it looks the hills up then).
+            ScenePlaced<HillHandler>("Hill", 2, hill =>
+            {
+                // A hill counts whoever stands on it.
+                hill.RequireAll = false;
+                Child(hill.gameObject, "Visual").AddComponent<SpriteRenderer>();
+                Child(hill.gameObject, "Light").AddComponent<UnityEngine.Experimental.Rendering.Universal.Light2D>();
+            });
+            List<SpawnPointComponent> spawnPoints = new List<SpawnPointComponent>();
+            for (int i = 0; i < 2; i++)
+            {
+                SpawnPointComponent spawnPoint = new GameObject("Spawn" + i).AddComponent<SpawnPointComponent>();
+                spawnPoint.transform.position = new Vector3(i * 50, 0, 0);
+                spawnPoints.Add(spawnPoint);
+            }
+            ScenePlaced<VersusLevelManager>("LevelManager", 1, manager =>
+            {
+                manager.PlayerCharacterToSpawn = character;
+                Set(manager, "_playerSpawnpoints", spawnPoints);
+            });
+
+        });
+    }
+
+    /// <summary>An offline versus match of two local players, one a clan, in V1.</summary>
+    private VersusSettings StartVersusMatch(VersusMode mode, Action<VersusSettings> configure)
+    {
+        AddLevel("V1", true);
+        AddLevel("L1");
+        CoreEntity character = CharacterPrefab();
+        Dictionary<VersusMode, VersusSettings> settings = RegisterVersusAssets();
+        settings[VersusMode.DeathMatch].ManagerExtension = ExtensionPrefab<VersusManagerExtension>("DeathMatchExtension");
+        settings[VersusMode.KingOfTheHill].ManagerExtension = ExtensionPrefab<KingOfTheHillManagerExtension>("KingOfTheHillExtension");
+        settings[VersusMode.Juggernaut].ManagerExtension = ExtensionPrefab<JuggernautManagerExtension>("JuggernautExtension");
+        configure(settings[mode]);
+        Boot();
+        VersusScene("V1", character);
+        GameSettings.IsVersus = true;
+        GameSettings.SelectedVersusMode = mode;
+        GameSettings.SelectedVersusLevel = LevelCollection.VersusLevels[0];
+        CreateRoom(true, true);
+        ZENMERENPlayer second = GameManager.SpawnLocalPlayer(true);
+        GameManager.Players[0].Loadout.SetSelectedClan(CharacterClanId.Clan_BadMoons);
+        second.Loadout.SetSelectedClan(CharacterClanId.Clan_Goffs);
+        LoadAndWait(LevelCollection.VersusLevels[0]);
+        EngineLoop.RunFrames(2);
+        Assert.Equal(2, LevelManager.PlayerCharacters.Count);
+        return VersusSettingsLibrary.GetCurrentSettings();
+    }
+
+    /// <summary>One player's character kills the other's with a lethal hit, once the victim's spawn protection is over.</summary>
+    private void Kill(ZENMERENPlayer killer, ZENMERENPlayer victim)
+    {
+        RunUntil(() => victim.PlayerCharacter && victim.PlayerCharacter.HealthComponent.CanTakeDamage, 1000);
+        victim.PlayerCharacter.HealthComponent.TakeDamage(new DamageDescription { Damage = 1000f }, killer.PlayerCharacter, null, Vector2.zero);
+        EngineLoop.RunFrames(2);
+    }
+
+    [Fact]
+    public void VersusDeathMatch_TheClanReachingTheKillLimitWinsAndTheMatchIsRecorded()
+    {
+        StartVersusMatch(VersusMode.DeathMatch, s => s.AmountOfKills = Versus_Kills.Two);
+        ZENMERENPlayer badMoons = GameManager.Players[0];
+        ZENMERENPlayer goffs = GameManager.Players[1];
+        MatchWatch match = new MatchWatch();
+        using (match)
+        {
+            Kill(goffs, badMoons);
+            Assert.Empty(match.Winners);
+            Kill(goffs, badMoons);
+        }
+
+        Assert.Equal(new[] { CharacterClanId.Clan_Goffs }, match.Winners);
+        Assert.Equal(new[] { true }, match.Won);
+        Assert.True(LevelManager.Paused);
+    }
+
+    /// <summary>Records the match ends and the recorded versus results (won or not, of V1) while it lives.</summary>
+    private sealed class MatchWatch : IDisposable
+    {
+        public readonly List<CharacterClanId> Winners = new List<CharacterClanId>();
+        public readonly List<bool> Won = new List<bool>();
+
+        public MatchWatch()
+        {
+            VersusManagerExtension.OnGameEnded += Winners.Add;
+            ProfileManager.OnVersusLevelCompleted += OnCompleted;
+        }
+
+        private void OnCompleted(LevelDescription level, bool won)
+        {
+            Assert.Equal("V1", level.UniqueID);
+            Won.Add(won);
+        }
+
+        public void Dispose()
+        {
+            VersusManagerExtension.OnGameEnded -= Winners.Add;
+            ProfileManager.OnVersusLevelCompleted -= OnCompleted;
+        }
+    }
+
+    private static void RunSeconds(float seconds)
+    {
+        EngineLoop.RunFrames((int)(seconds / Time.fixedDeltaTime));
+    }
+
+    [Theory]
+    [InlineData(1, 0, false, CharacterClanId.Clan_BadMoons)]
+    [InlineData(0, 1, false, CharacterClanId.Clan_Goffs)]
+    [InlineData(0, 0, false, (CharacterClanId)(-1))]
+    public void VersusTimedMatch_WhenTheTimeRunsOut_TheClanWithMoreKillsWins(int badMoonsKills, int goffsKills, bool suddenDeath, CharacterClanId winner)
+    {
+        StartVersusMatch(VersusMode.DeathMatch, s =>
+        {
+            s.AmountOfTime = Versus_Time.One_Minute;
+            s.AmountOfKills = Versus_Kills.Unlimited;
+            s.SuddenDeath = suddenDeath;
+        });
+        ZENMERENPlayer badMoons = GameManager.Players[0];
+        ZENMERENPlayer goffs = GameManager.Players[1];
+
+        MatchWatch match = new MatchWatch();
+        using (match)
+        {
+            for (int i = 0; i < badMoonsKills; i++)
+                Kill(badMoons, goffs);
+            for (int i = 0; i < goffsKills; i++)
+                Kill(goffs, badMoons);
+            Assert.Empty(match.Winners);
+            RunSeconds(61f);
+        }
+
+        Assert.Equal(new[] { winner }, match.Winners);
+        Assert.Equal(new[] { winner != (CharacterClanId)(-1) }, match.Won);
+    }
+
+    [Fact]
+    public void VersusTimedMatch_ATieWithSuddenDeath_GoesOnUntilTheNextKill()
+    {
+        StartVersusMatch(VersusMode.DeathMatch, s =>
+        {
+            s.AmountOfTime = Versus_Time.One_Minute;
+            s.AmountOfKills = Versus_Kills.Unlimited;
+            s.SuddenDeath = true;
+        });
+        ZENMERENPlayer badMoons = GameManager.Players[0];
+        ZENMERENPlayer goffs = GameManager.Players[1];
+
+        MatchWatch match = new MatchWatch();
+        using (match)
+        {
+            RunSeconds(65f);
+            Assert.Empty(match.Winners);
+            Assert.False(LevelManager.Paused);
+            Kill(goffs, badMoons);
+            EngineLoop.RunFrames(2);
+        }
+
+        Assert.Equal(new[] { CharacterClanId.Clan_Goffs }, match.Winners);
+    }
+
+    [Fact]
+    public void VersusLivesMatch_AClanWithoutLivesLeftLosesAndStaysOut()
+    {
+        StartVersusMatch(VersusMode.DeathMatch, s =>
+        {
+            s.AmountOfLives = Versus_Lives.Two;
+            s.AmountOfKills = Versus_Kills.Unlimited;
+        });
+        ZENMERENPlayer badMoons = GameManager.Players[0];
+        ZENMERENPlayer goffs = GameManager.Players[1];
+
+        MatchWatch match = new MatchWatch();
+        using (match)
+        {
+            Kill(badMoons, goffs);
+            Assert.Empty(match.Winners);
+            Kill(badMoons, goffs);
+            RunSeconds(5f);
+        }
+
+        Assert.Equal(new[] { CharacterClanId.Clan_BadMoons }, match.Winners);
+        Assert.Null(goffs.PlayerCharacter);
+        Assert.True(badMoons.PlayerCharacter);
+    }
+
+    [Fact]
+    public void VersusKingOfTheHill_TheClanHoldingTheHillForTheTimeLimitWins()
+    {
+        StartVersusMatch(VersusMode.KingOfTheHill, s =>
+        {
+            s.MaxScoreBasedEvent = Versus_MaxScore.Twenty_Points;
+            s.MaxTimeBasedEvent = Versus_MaxTime.Twenty_Seconds;
+            ((KingOfTheHillSettings)s).TimeInBetweenHills = 1f;
+        });
+        ZENMERENPlayer goffs = GameManager.Players[1];
+        HillHandler hill = UnityEngine.Object.FindObjectOfType<HillHandler>();
+        Assert.NotNull(hill);
+
+        MatchWatch match = new MatchWatch();
+        using (match)
+        {
+            RunSeconds(2f);
+            // The physics engine reports the character's collider entering the hill's trigger.
+            typeof(EntityTrigger).GetMethod("OnTriggerEnter2D", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(hill, new object[] { goffs.PlayerCharacter.GetComponent<Collider2D>() });
+            RunSeconds(15f);
+            Assert.Empty(match.Winners);
+            RunSeconds(6f);
+        }
+
+        Assert.Equal(new[] { CharacterClanId.Clan_Goffs }, match.Winners);
+        Assert.Equal(new[] { true }, match.Won);
+    }
+
+    [Fact]
+    public void VersusJuggernaut_TheFirstKillerBecomesJuggernautAndItsClanWinsOnTime()
+    {
+        StartVersusMatch(VersusMode.Juggernaut, s =>
+        {
+            s.MaxScoreBasedEvent = Versus_MaxScore.Twenty_Points;
+            s.MaxTimeBasedEvent = Versus_MaxTime.Twenty_Seconds;
+        });
+        ZENMERENPlayer badMoons = GameManager.Players[0];
+        ZENMERENPlayer goffs = GameManager.Players[1];
+
+        MatchWatch match = new MatchWatch();
+        using (match)
+        {
+            Kill(goffs, badMoons);
+            Assert.Equal(0.6f, goffs.PlayerCharacter.HealthComponent.DamageMultiplier);
+            RunSeconds(15f);
+            Assert.Empty(match.Winners);
+            RunSeconds(7f);
+        }
+
+        Assert.Equal(new[] { CharacterClanId.Clan_Goffs }, match.Winners);
+    }
+
+    [Fact]
+    public void VersusLowGravity_LowersGravityAndRaisesJumpsForTheMatchOnly()
+    {
+        Vector2 gravity = Physics2D.gravity;
+        StartVersusMatch(VersusMode.DeathMatch, s =>
+        {
+            s.LowGravityMode = true;
+            s.LowGravityAmount = 0.5f;
+        });
+
+        Assert.Equal(gravity.y * 0.5f, Physics2D.gravity.y, 3);
+        Assert.All(LevelManager.PlayerCharacters, c => Assert.Equal(4f * 1.5f, c.MovementController.MaxJumpHeight, 3));
+
+        GGWPUNLevelLoadManager.ReturnToMainMenu();
+        RunUntil(() => SceneManager.GetActiveScene().name == MainMenu && !GGWPUNLevelLoadManager.LoadingLevel);
+        Assert.Equal(gravity.y, Physics2D.gravity.y, 3);
+    }
+
+    [Fact]
+    public void PauseAction_InAVersusLevel_OpensTheVersusPauseWindow()
+    {
+        UIWindow pause = Prefab("VersusPauseWindow").AddComponent<UIWindow>();
+        Set(_globals, "_versusPauseWindowPrefab", pause);
+        StartVersusMatch(VersusMode.DeathMatch, s => { });
+
+        PressPause();
+
+        Assert.Equal("VersusPauseWindow(Clone)", UIWindow.GetTopLevelWindow().name);
+        Assert.True(LevelManager.Paused);
+        Assert.Equal(0f, Time.timeScale);
     }
 }

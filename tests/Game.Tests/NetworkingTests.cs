@@ -56,8 +56,13 @@ public class NetworkingTests : GameTest
         safeArea.tag = "SafeArea";
         safeArea.transform.SetParent(canvas.transform);
 
+        GameObject button = PrefabStandIn.Create("Button");
+        button.AddComponent<Button>();
+        Child<Localize>(button, "Label");
         GameObject messageBox = PrefabStandIn.Create("MessageBox");
         Set(messageBox.AddComponent<MessageBox>(), "_messageBody", messageBox.AddComponent<Localize>());
+        Set(messageBox.GetComponent<MessageBox>(), "_buttonLayoutGroup", Child<HorizontalLayoutGroup>(messageBox, "Buttons"));
+        Set(messageBox.GetComponent<MessageBox>(), "_buttonPrefab", button.GetComponent<Button>());
         messageBox.GetComponent<MessageBox>().WindowStackPriority = 10;
 
         GlobalReferences globals = ScriptableObject.CreateInstance<GlobalReferences>();
@@ -69,6 +74,8 @@ public class NetworkingTests : GameTest
         Set(globals, "_kickedByHostFailMessage", Message("kicked"));
         Set(globals, "_genericConnectionFailMessage", Message("failed"));
         Set(globals, "_roomFullErrorMessage", Message("full"));
+        Set(globals, "_hotJoinMessageBoxDescription", new MessageBoxDescriptionTwoOptions { Title = "hotjoin", Message = "hotjoin", Confirm = "accept", Cancel = "deny" });
+        Set(globals, "_defaultPopUpPrefab", PrefabStandIn.Create("HotJoinPopUp"));
         Set(globals, "_defaultOnlineCampaignLobby", PrefabStandIn.Create("OnlineCampaignLobby").AddComponent<UIWindow>());
         Set(globals, "_defaultOnlineVersusLobby", PrefabStandIn.Create("OnlineVersusLobby").AddComponent<UIWindow>());
         AddressablesStandIn.Register("GlobalReferences", globals);
@@ -87,6 +94,8 @@ public class NetworkingTests : GameTest
         GameSettings.SelectedVersusMode = VersusMode.DeathMatch;
         GameSettings.SelectedCampaignLevel = LevelCollection.CampaignLevels[0];
 
+        // No joiner is still waiting from the room an earlier test ended in.
+        GGWPUNRoomManager.KickPlayerWaitingToJoin();
         GGWPUNLobbyManager.NameFilter = "";
         GGWPUNLobbyManager.GameModeFilter = GameModeFilterSetting.All;
         GGWPUNLobbyManager.ShowFull = true;
@@ -354,6 +363,8 @@ public class NetworkingTests : GameTest
         EngineLoop.RunFrames(3);
         Assert.Equal(new[] { "Alpha" }, ListedRooms());
 
+        // No joiner is still waiting from the room an earlier test ended in.
+        GGWPUNRoomManager.KickPlayerWaitingToJoin();
         GGWPUNLobbyManager.NameFilter = "";
         Live("RoomListWindow(Clone)/Refresh").GetComponent<Button>().onClick.Invoke();
         EngineLoop.RunFrames(3);
@@ -463,6 +474,121 @@ public class NetworkingTests : GameTest
     }
 
     [Fact]
+    public void ThePausedHostIsAskedAboutAHotJoinerAndDenyingClosesTheirConnection()
+    {
+        HostRunningGame();
+        OpenPauseWindow();
+
+        Player guest = PhotonNetworkStandIn.AddRemotePlayer("Guest");
+        EngineLoop.RunFrames(3);
+        Assert.Equal("hotjoin", OpenMessage());
+        Assert.Equal(2, PhotonNetwork.CurrentRoom.PlayerCount);
+
+        MessageButton("deny").onClick.Invoke();
+        EngineLoop.RunFrames(3);
+
+        Assert.Null(OpenMessage());
+        Assert.False(PhotonNetwork.CurrentRoom.Players.ContainsKey(guest.ActorNumber));
+        Assert.Equal(1, PhotonNetwork.CurrentRoom.PlayerCount);
+    }
+
+    [Fact]
+    public void AHostInTheLevelGetsAPopUpAndASecondJoinerIsTurnedAwayWhileOneWaits()
+    {
+        HostRunningGame();
+
+        PhotonNetworkStandIn.AddRemotePlayer("First");
+        EngineLoop.RunFrames(3);
+        Assert.NotNull(Live("HotJoinPopUp(Clone)"));
+        Assert.Null(OpenMessage());
+
+        PhotonNetworkStandIn.AddRemotePlayer("Second");
+        EngineLoop.RunFrames(3);
+        Assert.Equal(new[] { "First", "Not Signed In" }, RoomNickNames());
+    }
+
+    [Fact]
+    public void AJoinerLeftWaitingByAHostWhoLeftDoesNotTurnAwayJoinersOfTheNextGame()
+    {
+        HostRunningGame();
+        PhotonNetworkStandIn.AddRemotePlayer("Waiting");
+        EngineLoop.RunFrames(3);
+        GGWPUNRoomManager.LeaveRoom();
+        EngineLoop.RunFrames(3);
+
+        HostRunningGame();
+        PhotonNetworkStandIn.AddRemotePlayer("Next");
+        EngineLoop.RunFrames(3);
+
+        Assert.Equal(2, PhotonNetwork.CurrentRoom.PlayerCount);
+    }
+
+    [Fact]
+    public void PlayersJoiningTheLobbyAreNotAskedAbout()
+    {
+        Run(GGWPUNRoomManager.TryCreateRoom(false, true, new ZENMERENRoomProperties(false, true, "Room"), null), 20);
+        OpenPauseWindow();
+
+        PhotonNetworkStandIn.AddRemotePlayer("Guest");
+        EngineLoop.RunFrames(3);
+
+        Assert.Null(OpenMessage());
+        Assert.Equal(2, PhotonNetwork.CurrentRoom.PlayerCount);
+        Assert.Equal(new LocalizedString("General/LOBBY") + " (2/4)", Presence("status"));
+    }
+
+    [Fact]
+    public void AJoinerWaitingForApprovalGivesUpWhenTheHostChanges()
+    {
+        Player host = RemoteHostedRoom(false, "Playing");
+        Run(GGWPUNRoomManager.TryJoinRoom(_remoteRoomKey, null), 20);
+        Assert.True(GGWPUNRoomManager.WaitingForHotJoin);
+        Assert.False(GGWPUNRoomManager.IsMasterClient);
+
+        PhotonNetworkStandIn.RemoveRemotePlayer(host);
+        EngineLoop.RunFrames(5);
+
+        Assert.False(GGWPUNRoomManager.WaitingForHotJoin);
+        Assert.False(PhotonNetwork.InRoom);
+        Assert.Equal("kicked", OpenMessage());
+    }
+
+    [Fact]
+    public void AGuestTakesTheModeAndLevelOfTheHostsRoom()
+    {
+        GameSettings.SelectedVersusLevel = LevelCollection.VersusLevels[0];
+        GameSettings.SelectedVersusMode = VersusMode.Juggernaut;
+        RemoteHostedRoom(true, "Lobby");
+        GameSettings.IsVersus = false;
+        GameSettings.SelectedVersusMode = VersusMode.DeathMatch;
+        GameSettings.SelectedCampaignLevel = LevelCollection.CampaignLevels[0];
+
+        Run(GGWPUNRoomManager.TryJoinRoom(_remoteRoomKey, null), 20);
+        EngineLoop.RunFrames(3);
+
+        Assert.True(GameSettings.IsVersus);
+        Assert.Equal(VersusMode.Juggernaut, GameSettings.SelectedVersusMode);
+        Assert.Equal("Versus1", GameSettings.SelectedLevel.UniqueID);
+        Assert.NotNull(Live("OnlineVersusLobby(Clone)"));
+    }
+
+    [Fact]
+    public void AFullRoomGetsTheRoomFullMessage()
+    {
+        RemoteHostedRoom(false, "Lobby");
+        PhotonNetworkStandIn.AddRemotePlayer("Second", _remoteRoomKey);
+        PhotonNetworkStandIn.AddRemotePlayer("Third", _remoteRoomKey);
+        PhotonNetworkStandIn.AddRemotePlayer("Fourth", _remoteRoomKey);
+
+        OpenEnterRoomKeyWindow(_remoteRoomKey);
+        Live("EnterRoomKeyWindow(Clone)/Join").GetComponent<Button>().onClick.Invoke();
+        EngineLoop.RunFrames(20);
+
+        Assert.False(PhotonNetwork.InRoom);
+        Assert.Equal("full", OpenMessage());
+    }
+
+    [Fact]
     public void TheKickWindowRemovesPlayersAndClosesWhenTheHostIsAlone()
     {
         StartCouchGame(3);
@@ -523,6 +649,57 @@ public class NetworkingTests : GameTest
         Assert.Equal(players, GameManager.PlayerCount);
     }
 
+    private string _remoteRoomKey;
+
+    // A room hosted by another client, with the given state; this client made it and left, so the other is master.
+    private Player RemoteHostedRoom(bool versus, string state)
+    {
+        Run(GGWPUNRoomManager.TryCreateRoom(false, true, new ZENMERENRoomProperties(versus, !versus, "Remote"), null), 20);
+        Player host = PhotonNetworkStandIn.AddRemotePlayer("Host");
+        GGWPUNRoomManager.SetCustomProperty("C6", state);
+        EngineLoop.RunFrames(2);
+        _remoteRoomKey = PhotonNetwork.CurrentRoom.Name;
+        GGWPUNRoomManager.LeaveRoom();
+        EngineLoop.RunFrames(3);
+        return host;
+    }
+
+    private static void HostRunningGame()
+    {
+        Run(GGWPUNRoomManager.TryCreateRoom(false, true, new ZENMERENRoomProperties(false, true, "Room"), null), 20);
+        GGWPUNRoomManager.SetCustomProperty("C6", "Playing");
+        EngineLoop.RunFrames(2);
+    }
+
+    private static void OpenPauseWindow()
+    {
+        UIWindow.OpenWindow(PrefabStandIn.Create("PauseWindow").AddComponent<UIWindow>());
+        EngineLoop.RunFrames(3);
+    }
+
+    private static string[] RoomNickNames()
+    {
+        System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
+        foreach (Player player in PhotonNetwork.CurrentRoom.Players.Values)
+        {
+            names.Add(player.NickName);
+        }
+        names.Sort();
+        return names.ToArray();
+    }
+
+    private static Button MessageButton(string term)
+    {
+        foreach (Localize label in UnityEngine.Object.FindObjectOfType<MessageBox>().GetComponentsInChildren<Localize>())
+        {
+            if (label.Term == term)
+            {
+                return label.GetComponentInParent<Button>();
+            }
+        }
+        return null;
+    }
+
     // A room whose game has left the lobby, kept on the stand-in's server after its host left.
     private static string HostRunningGameAndLeave()
     {
@@ -553,6 +730,18 @@ public class NetworkingTests : GameTest
         EngineLoop.RunFrames(3);
         Assert.Null(Presence("connect"));
         Assert.Equal(new LocalizedString("General/MAIN_MENU").ToString(), Presence("status"));
+    }
+
+    [Fact]
+    public void TheInviteButtonInvitesFriendsToTheRoomByItsKey()
+    {
+        Run(GGWPUNRoomManager.TryCreateRoom(false, false, new ZENMERENRoomProperties(false, true, "Room"), null), 20);
+        Button invite = new GameObject("Invite").AddComponent<Button>();
+        invite.gameObject.AddComponent<OpenFriendsList>();
+
+        invite.onClick.Invoke();
+
+        Assert.Equal("Room:" + PhotonNetwork.CurrentRoom.Name, Galaxy.Api.GalaxyStandIn.LastInviteConnectionString);
     }
 
     [Fact]

@@ -13,9 +13,14 @@ using Xunit;
 /// </summary>
 public class ProgressionTests : GameTest
 {
-    private readonly LevelDescription _campaignLevel = Level("Campaign1", false);
-    private readonly LevelDescription _versusLevelA = Level("VersusA", true);
-    private readonly LevelDescription _versusLevelB = Level("VersusB", true);
+    // The keys of this file's assets, apart from those of other tests.
+    private const string Key = "Progression/";
+
+    private readonly LevelDescription _campaignLevel = Level("Campaign1");
+    private readonly LevelDescription _campaignLevel2 = Level("Campaign2");
+    private readonly LevelDescription _campaignLevel3 = Level("Campaign3");
+    private readonly LevelDescription _versusLevelA = Level("VersusA");
+    private readonly LevelDescription _versusLevelB = Level("VersusB");
     private readonly List<StatItem> _stats = new List<StatItem>();
     private readonly List<AchievementItem> _achievements = new List<AchievementItem>();
     private readonly List<HatDescription> _hats = new List<HatDescription>();
@@ -40,6 +45,8 @@ public class ProgressionTests : GameTest
         ProfileManager.UnlockedWeapons.Clear();
         ProfileManager.UnlockedHatCollection.Clear();
         typeof(ProfileManager).GetProperty("LevelProgress").SetValue(null, new ProfileManager.LevelProgressCollection());
+        typeof(ProfileManager).GetProperty("SavedHatIndices").SetValue(null, new int[4]);
+        typeof(ProfileManager).GetProperty("SavedWeaponLoadout").SetValue(null, new WeaponLoadout[4]);
         ProfileManager.OnCurrencyAdded = null;
         ProfileManager.OnCurrencyRemoved = null;
         ProfileManager.OnRegisterCollectablePickup = null;
@@ -51,6 +58,8 @@ public class ProgressionTests : GameTest
         StatManager.OnLocalPlayerCharacterAssigned = null;
         AchievementManager.OnAchievementUnlocked = null;
         LevelManager.OnLevelEnded = null;
+        GameManager.OnPlayerJoined = null;
+        GameManager.OnPlayerLeft = null;
         foreach (string name in new[] { "_savedIntData", "_savedFloatData", "_savedStringData" })
         {
             ((System.Collections.IDictionary)typeof(SaveData).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
@@ -63,6 +72,11 @@ public class ProgressionTests : GameTest
     public override void Dispose()
     {
         Application.logMessageReceived -= OnLog;
+        // What later tests expect of a fresh run: no room, no level played.
+        Photon.Pun.PhotonNetwork.OfflineMode = false;
+        GGWPUNLevelLoadManager.ActiveScene = null;
+        GameManager.OnPlayerJoined = null;
+        GameManager.OnPlayerLeft = null;
         base.Dispose();
     }
 
@@ -73,7 +87,7 @@ public class ProgressionTests : GameTest
 
     // ---- assets as the project holds them ----
 
-    private static LevelDescription Level(string id, bool versus)
+    private static LevelDescription Level(string id)
     {
         return new LevelDescription { UniqueID = id, LevelName = id + "_Name", Scene = new SceneReference(id), DevOnly = false };
     }
@@ -119,7 +133,6 @@ public class ProgressionTests : GameTest
         hat.Name = name;
         hat.VisibleInStore = visibleInStore;
         hat.Value = value;
-        hat.SkinName = name + "_Skin";
         hat.HatIndex = _hats.Count;
         _hats.Add(hat);
         return hat;
@@ -133,8 +146,8 @@ public class ProgressionTests : GameTest
         weapon.UniqueHash = hash;
         weapon.Unlockable = unlockable;
         weapon.Value = value;
-        AddressablesStandIn.Register(name, weapon);
-        _weapons[hash] = new GGWPUNWeaponReferenceManager.WeaponDescription { unlockable = unlockable, WeaponCategory = category, AssetReference = new AssetReferenceT<Weapon>(name) };
+        AddressablesStandIn.Register(Key + name, weapon);
+        _weapons[hash] = new GGWPUNWeaponReferenceManager.WeaponDescription { unlockable = unlockable, WeaponCategory = category, AssetReference = new AssetReferenceT<Weapon>(Key + name) };
         return weapon;
     }
 
@@ -142,39 +155,40 @@ public class ProgressionTests : GameTest
     /// Registers the managers' assets under the keys ManagerReferences names and loads the
     /// profile as the start does.
     /// </summary>
-    private void StartGame()
+    private void StartGame(Action<GlobalReferences> globals = null)
     {
         ManagerReferences managerReferences = ScriptableObject.CreateInstance<ManagerReferences>();
         foreach (FieldInfo field in typeof(ManagerReferences).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
         {
             if (field.FieldType.IsGenericType)
-                field.SetValue(managerReferences, Activator.CreateInstance(field.FieldType, field.FieldType.GetGenericArguments()[0].Name));
+                field.SetValue(managerReferences, Activator.CreateInstance(field.FieldType, Key + field.FieldType.GetGenericArguments()[0].Name));
         }
-        // Registered anew: what an earlier test registered under these keys is destroyed.
-        AddressablesStandIn.Register("GlobalReferences", ScriptableObject.CreateInstance<GlobalReferences>());
-        AddressablesStandIn.Register("ZENMERENGlobalSettings", ScriptableObject.CreateInstance<ZENMERENGlobalSettings>());
+        GlobalReferences globalReferences = ScriptableObject.CreateInstance<GlobalReferences>();
+        globals?.Invoke(globalReferences);
+        AddressablesStandIn.Register(Key + "GlobalReferences", globalReferences);
+        AddressablesStandIn.Register(Key + "ZENMERENGlobalSettings", ScriptableObject.CreateInstance<ZENMERENGlobalSettings>());
         ResourcesStandIn.Register("ManagerReferences", managerReferences);
 
         LevelCollection levels = ScriptableObject.CreateInstance<LevelCollection>();
-        Set(levels, "_campaignLevels", new List<LevelDescription> { _campaignLevel });
+        Set(levels, "_campaignLevels", new List<LevelDescription> { _campaignLevel, _campaignLevel2, _campaignLevel3 });
         Set(levels, "_versusLevels", new List<LevelDescription> { _versusLevelA, _versusLevelB });
-        AddressablesStandIn.Register("LevelCollection", levels);
+        AddressablesStandIn.Register(Key + "LevelCollection", levels);
 
         StatManager statManager = ScriptableObject.CreateInstance<StatManager>();
         Set(statManager, "_stats", new List<StatItem>(_stats));
-        AddressablesStandIn.Register("StatManager", statManager);
+        AddressablesStandIn.Register(Key + "StatManager", statManager);
 
         AchievementManager achievementManager = ScriptableObject.CreateInstance<AchievementManager>();
         Set(achievementManager, "_achievements", new List<AchievementItem>(_achievements));
-        AddressablesStandIn.Register("AchievementManager", achievementManager);
+        AddressablesStandIn.Register(Key + "AchievementManager", achievementManager);
 
         PUNHatReferenceManager hatManager = ScriptableObject.CreateInstance<PUNHatReferenceManager>();
         Set(hatManager, "_collection", new List<HatDescription>(_hats));
-        AddressablesStandIn.Register("PUNHatReferenceManager", hatManager);
+        AddressablesStandIn.Register(Key + "PUNHatReferenceManager", hatManager);
 
         GGWPUNWeaponReferenceManager weaponManager = ScriptableObject.CreateInstance<GGWPUNWeaponReferenceManager>();
         Set(weaponManager, "_dicWeaponReferences", _weapons);
-        AddressablesStandIn.Register("GGWPUNWeaponReferenceManager", weaponManager);
+        AddressablesStandIn.Register(Key + "GGWPUNWeaponReferenceManager", weaponManager);
 
         ProfileManager.LoadProfileProgress();
     }
@@ -287,20 +301,20 @@ public class ProgressionTests : GameTest
     }
 
     [Fact]
-    public void WeaponUnlockPickupUnlocksItsWeaponAndIsGoneOnceItIsUnlocked()
+    public void WeaponUnlockPickupUnlocksAndEquipsItsWeaponAndIsGoneOnceItIsUnlocked()
     {
         Weapon caw = Weapon("Caw", WeaponCategory.Shoota, 31, true, 40);
-        StartGame();
-        CoreEntity player = PlayerCharacter();
+        ZENMERENPlayer player = StartLocalGame();
+        StartCampaignLevel();
         WeaponUnlockPickup empty = new GameObject("NoWeapon").AddComponent<WeaponUnlockPickup>();
         WeaponUnlockPickup pickup = Inactive("CawPickup").AddComponent<WeaponUnlockPickup>();
         pickup.UnlockedWeapon = caw;
         pickup.gameObject.SetActive(true);
         EngineLoop.RunFrame();
 
-        Enter(empty, player);
+        Enter(empty, player.PlayerCharacter);
         Assert.Empty(ProfileManager.UnlockedWeapons);
-        Enter(pickup, player);
+        Enter(pickup, player.PlayerCharacter);
         WeaponUnlockPickup again = UnityEngine.Object.Instantiate(pickup);
         EngineLoop.RunFrame();
 
@@ -309,6 +323,8 @@ public class ProgressionTests : GameTest
         Assert.False(again);
         Assert.True(ProfileManager.HasUnlockedWeapon(caw));
         Assert.Equal("31", SaveData.GetString(SaveDataDefines.UnlockedWeapons));
+        Assert.Same(caw, player.Loadout.WeaponLoadout[WeaponCategory.Shoota]);
+        Assert.Equal(caw.UniqueHash, player.PlayerCharacter.WeaponManagerComponent.GetEquippedWeapon(WeaponCategory.Shoota).UniqueHash);
     }
 
     // ---- 2. store listing ----
@@ -351,6 +367,7 @@ public class ProgressionTests : GameTest
         GameObject hatEntry = PrefabStandIn.Create("HatEntry");
         hatEntry.AddComponent<HatDescriptionUIContainer>();
         Part<HatValueLabel>(hatEntry, "Value");
+        Part<ShowOnLockedHat>(hatEntry, "Lock");
         Part<BoughtHatLabel>(hatEntry, "Bought").GetComponent<TextMeshProUGUI>().enabled = false;
         StoreHatFiller hats = Inactive("HatTab").AddComponent<UnityEngine.UI.VerticalLayoutGroup>().gameObject.AddComponent<StoreHatFiller>();
         Set(hats, "_hatDescriptionContainerPrefab", hatEntry.GetComponent<HatDescriptionUIContainer>());
@@ -377,7 +394,173 @@ public class ProgressionTests : GameTest
         Assert.Equal("25", hatEntries[1].GetComponentInChildren<HatValueLabel>().GetComponent<TextMeshProUGUI>().text);
         Assert.True(hatEntries[0].GetComponentInChildren<BoughtHatLabel>().GetComponent<TextMeshProUGUI>().enabled);
         Assert.False(hatEntries[1].GetComponentInChildren<BoughtHatLabel>().GetComponent<TextMeshProUGUI>().enabled);
+        Assert.False(hatEntries[0].transform.Find("Lock").gameObject.activeSelf);
+        Assert.True(hatEntries[1].transform.Find("Lock").gameObject.activeSelf);
         Assert.Equal(hatEntries[1].gameObject, selectedHat);
+    }
+
+    // ---- 3. loadouts ----
+
+    private static T Carousel<T>(LobbyPlayer lobby) where T : UICarousel
+    {
+        GameObject go = new GameObject(typeof(T).Name);
+        go.transform.SetParent(lobby.transform);
+        T carousel = go.AddComponent<T>();
+        Set(carousel, "_nextButton", new GameObject("Next").AddComponent<UnityEngine.UI.Button>());
+        Set(carousel, "_prevButton", new GameObject("Prev").AddComponent<UnityEngine.UI.Button>());
+        return carousel;
+    }
+
+    private static UnityEngine.UI.Button Button(UICarousel carousel, string name)
+    {
+        return (UnityEngine.UI.Button)typeof(UICarousel).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(carousel);
+    }
+
+    /// <summary>
+    /// A local game as the menu starts it: an offline room, in which the game spawns the first
+    /// local player from its prefab.
+    /// </summary>
+    private ZENMERENPlayer StartLocalGame()
+    {
+        GameObject player = PrefabStandIn.Create("Player");
+        player.AddComponent<Photon.Pun.PhotonView>().AssetReferenceGuid = Key + "PlayerPrefab";
+        player.AddComponent<ZENMERENPlayer>();
+        player.AddComponent<PlayerInputComponent>();
+        player.AddComponent<PlayerLoadoutManager>();
+        AddressablesStandIn.Register(Key + "PlayerPrefab", player);
+        Photon.Pun.PhotonNetwork.PrefabPool = new AssetReferencePool();
+        StartGame(globals =>
+        {
+            Set(globals, "_gameManagerPrefab", PrefabStandIn.Create("GameManager").AddComponent<GameManager>());
+            Set(globals, "_playerToSpawn", player.GetComponent<ZENMERENPlayer>());
+            Set(globals, "_canvasPrefab", PrefabStandIn.Create("Canvas").AddComponent<Canvas>());
+            CharacterClassDictionary classes = new CharacterClassDictionary();
+            foreach (CharacterClassId id in Enum.GetValues(typeof(CharacterClassId)))
+            {
+                classes[id] = ScriptableObject.CreateInstance<CharacterClass>();
+            }
+            Set(globals, "_characterClasses", classes);
+            CharacterClanDescriptionDictionary clans = new CharacterClanDescriptionDictionary();
+            foreach (CharacterClanId id in new[] { CharacterClanId.Clan_BadMoons, CharacterClanId.Clan_Goffs, CharacterClanId.Clan_DeathSkullz, CharacterClanId.Clan_EvilSunz })
+            {
+                clans[id] = new ClanDescription { ClanName = id + "_Name" };
+            }
+            Set(globals, "_characterClanDescriptions", clans);
+        });
+        GameSettings.LoadGameSettings();
+        new GameObject("InputManager").AddComponent<Rewired.InputManager>();
+        bool? created = null;
+        CoroutineAssistant.AssistCoroutine(GGWPUNRoomManager.TryCreateRoom(true, false, new ZENMERENRoomProperties(false, false, "Local"), ok => created = ok));
+        for (int i = 0; i < 100 && !created.HasValue; i++)
+            EngineLoop.RunFrame();
+        Assert.True(created);
+        return GameManager.FirstLocalPlayer;
+    }
+
+    /// <summary>
+    /// A campaign level as its scene holds it: a checkpoint and the level manager, which spawns
+    /// each player's character from its prefab. The prefab holds the parts the loadout reaches
+    /// (health, weapons, class), not movement or animation, so the player's input logs a missing
+    /// pathfinder each fixed step.
+    /// </summary>
+    private static void StartCampaignLevel()
+    {
+        GameObject character = PrefabStandIn.Create("Orc");
+        character.AddComponent<Photon.Pun.PhotonView>().AssetReferenceGuid = Key + "Orc";
+        character.AddComponent<CoreEntity>().EntityTeam = EntityTeam.ET_TEAM_1_Players;
+        character.AddComponent<HealthComponent>();
+        character.AddComponent<PlayerWeaponManagerComponent>();
+        character.AddComponent<ClassComponent>();
+        AddressablesStandIn.Register(Key + "Orc", character);
+        new GameObject("Camera").AddComponent<Camera>();
+        new GameObject("Checkpoint").AddComponent<Checkpoint>();
+        CampaignLevelManager level = Inactive("LevelManager").AddComponent<CampaignLevelManager>();
+        level.PlayerCharacterToSpawn = character.GetComponent<CoreEntity>();
+        level.gameObject.SetActive(true);
+        EngineLoop.RunFrames(2);
+    }
+
+    [Fact]
+    public void LobbyCarouselsSetTheLocalPlayersLoadoutAndSaveItForThatPlayer()
+    {
+        Hat("Helmet", true, 5);
+        Hat("Crown", true, 10);
+        ZENMERENPlayer player = StartLocalGame();
+        LobbyPlayer lobby = new GameObject("LobbyPlayer").AddComponent<LobbyPlayer>();
+        ClassSelectionCarrousel classes = Carousel<ClassSelectionCarrousel>(lobby);
+        ClanSelectionCarousel clans = Carousel<ClanSelectionCarousel>(lobby);
+        HatSelectionCarrousel hats = Carousel<HatSelectionCarrousel>(lobby);
+        lobby.SetOwner(player);
+
+        Button(classes, "_nextButton").onClick.Invoke();
+        Button(clans, "_prevButton").onClick.Invoke();
+        Button(hats, "_nextButton").onClick.Invoke();
+        EngineLoop.RunFrame();
+
+        Assert.Equal(CharacterClassId.FlashGit, player.Loadout.CharacterClass);
+        Assert.Equal(CharacterClanId.Clan_EvilSunz, player.Loadout.Clan);
+        Assert.Equal(1, (int)player.Loadout.SelectedHat);
+        Assert.Equal(CharacterClassId.FlashGit, ProfileManager.SavedCharacterClassArray[player.LocalPlayerIndex]);
+        Assert.Equal(CharacterClanId.Clan_EvilSunz, ProfileManager.SavedCharacterClanArray[player.LocalPlayerIndex]);
+        Assert.Equal(1, ProfileManager.SavedHatIndices[player.LocalPlayerIndex]);
+
+        // The level spawns the player's character, which takes on the chosen class and clan.
+        StartCampaignLevel();
+
+        ClassComponent spawned = player.PlayerCharacter.GetComponent<ClassComponent>();
+        Assert.Equal(CharacterClassId.FlashGit, spawned.GetCharacterClassId());
+        Assert.Equal(CharacterClanId.Clan_EvilSunz, spawned.GetCharacterClanId());
+    }
+
+    [Fact]
+    public void HatTogglesLetOnlyUnlockedHatsBeChosen()
+    {
+        HatDescription helmet = Hat("Helmet", true, 5);
+        HatDescription crown = Hat("Crown", true, 10);
+        ZENMERENPlayer player = StartLocalGame();
+        ProfileManager.UnlockHat(crown);
+        LobbyPlayer lobby = Inactive("LobbyPlayer").AddComponent<LobbyPlayer>();
+        UnityEngine.UI.Toggle[] toggles = Array.ConvertAll(new[] { helmet, crown }, hat =>
+        {
+            GameObject entry = new GameObject(hat.name);
+            entry.transform.SetParent(lobby.transform);
+            entry.AddComponent<HatDescriptionUIContainer>().LinkedDescription = hat;
+            entry.AddComponent<SelectHatToggle>();
+            return entry.GetComponent<UnityEngine.UI.Toggle>();
+        });
+        lobby.gameObject.SetActive(true);
+        lobby.SetOwner(player);
+        EngineLoop.RunFrame();
+
+        toggles[1].isOn = true;
+
+        Assert.False(toggles[0].interactable);
+        Assert.True(toggles[1].interactable);
+        Assert.Same(crown, player.Loadout.SelectedHat);
+        Assert.Equal(1, ProfileManager.SavedHatIndices[player.LocalPlayerIndex]);
+    }
+
+    [Fact]
+    public void EachLocalPlayersClassIsSavedInItsOwnSlot()
+    {
+        ZENMERENPlayer first = StartLocalGame();
+        ZENMERENPlayer second = GameManager.SpawnLocalPlayer(true);
+        EngineLoop.RunFrame();
+        LobbyPlayer lobby = Inactive("LobbyPlayer").AddComponent<LobbyPlayer>();
+        GameObject dropdownObject = new GameObject("ClassDropdown");
+        dropdownObject.transform.SetParent(lobby.transform);
+        TMP_Dropdown dropdown = dropdownObject.AddComponent<TMP_Dropdown>();
+        dropdownObject.AddComponent<ClassSelectionDropdown>();
+        lobby.SetOwner(second);
+        lobby.gameObject.SetActive(true);
+
+        dropdown.value = (int)CharacterClassId.WeirdBoy;
+
+        Assert.Equal(1, second.LocalPlayerIndex);
+        Assert.Equal(CharacterClassId.WeirdBoy, second.Loadout.CharacterClass);
+        Assert.Equal(CharacterClassId.WeirdBoy, ProfileManager.SavedCharacterClassArray[1]);
+        Assert.Equal(first.Loadout.CharacterClass, ProfileManager.SavedCharacterClassArray[0]);
+        Assert.NotEqual(CharacterClassId.WeirdBoy, first.Loadout.CharacterClass);
     }
 
     // ---- 4. achievements ----
@@ -502,6 +685,48 @@ public class ProgressionTests : GameTest
         Assert.Equal(1, StatManager.GetInstantiatedStat("VERSUS_WINS").Value);
     }
 
+    [Fact]
+    public void SecretsFoundCountsTheTeethOfALinkedPairOfLevelsOnceAtTheNextStart()
+    {
+        _campaignLevel.LinkToNextLevel = true;
+        Action statAssets = () => Stat<GenericStatItem>("SECRETS_FOUND");
+        statAssets();
+        StartGame();
+        CoreEntity player = PlayerCharacter();
+        int id = 0;
+        foreach (LevelDescription level in new[] { _campaignLevel, _campaignLevel2, _campaignLevel3 })
+        {
+            GGWPUNLevelLoadManager.ActiveScene = level.Scene;
+            TeethPickup teeth = Teeth(++id, 1);
+            EngineLoop.RunFrame();
+            Enter(teeth, player);
+        }
+        SaveData.WriteSaveData();
+
+        NewStart();
+        _stats.Clear();
+        statAssets();
+        StartGame();
+
+        Assert.Equal(2, ProfileManager.CollectedTeethCount(_campaignLevel));
+        Assert.Equal(3, StatManager.GetInstantiatedStat("SECRETS_FOUND").Value);
+    }
+
+    [Theory]
+    [InlineData(GameModeFilterSetting.All, 1)]
+    [InlineData(GameModeFilterSetting.Versus, 0)]
+    public void TheLocalCharactersDeathCountsWhereTheStatsGameModeFilterAllows(GameModeFilterSetting filter, int deaths)
+    {
+        Set(Stat<DeathStatItem>("DEATHS"), "_gameModeFilter", filter);
+        ZENMERENPlayer player = StartLocalGame();
+        StartCampaignLevel();
+
+        player.PlayerCharacter.HealthComponent.Kill();
+        EngineLoop.RunFrame();
+
+        Assert.Equal(deaths, StatManager.GetInstantiatedStat("DEATHS").Value);
+    }
+
     // ---- 6. favourites and the profile screen ----
 
     [Fact]
@@ -552,5 +777,30 @@ public class ProgressionTests : GameTest
         EngineLoop.RunFrame();
 
         Assert.Equal(shown, text.text);
+    }
+
+    [Fact]
+    public void TheClanAndHatPlayedLongestShowAsTheFavouritesOnTheProfile()
+    {
+        Hat("Helmet", true, 5);
+        HatDescription crown = Hat("Crown", true, 10);
+        ZENMERENPlayer player = StartLocalGame();
+        ProfileManager.UnlockHat(crown);
+        player.Loadout.SetSelectedClan(CharacterClanId.Clan_Goffs);
+        player.Loadout.SetSelectedHat(crown);
+        StartCampaignLevel();
+
+        UnityEngine.Object.Destroy(LevelManager.Instance.gameObject);
+        EngineLoop.RunFrame();
+        TextMeshProUGUI clan = Inactive("FavouriteClan").AddComponent<TextMeshProUGUI>();
+        clan.gameObject.AddComponent<FavouriteClanDisplay>();
+        TextMeshProUGUI hat = Inactive("FavouriteHat").AddComponent<TextMeshProUGUI>();
+        hat.gameObject.AddComponent<FavouriteHatDisplay>();
+        clan.gameObject.SetActive(true);
+        hat.gameObject.SetActive(true);
+        EngineLoop.RunFrame();
+
+        Assert.Equal("Clan_Goffs_Name", clan.text);
+        Assert.Equal("Crown", hat.text);
     }
 }

@@ -78,6 +78,12 @@ public class SaveProfileOptionsTests : GameTest
         NewStart();
     }
 
+    public override void Dispose()
+    {
+        Photon.Pun.PhotonNetwork.OfflineMode = false;
+        base.Dispose();
+    }
+
     // ---------- 1. Save data store ----------
 
     [Fact]
@@ -265,6 +271,22 @@ public class SaveProfileOptionsTests : GameTest
         ProfileManager.LoadProfileProgress();
 
         AssertProgressCleared();
+    }
+
+    [Fact]
+    public void Reset_WhatIsSavedAfterAProgressResetSurvivesTheNextStart()
+    {
+        MakeProgress();
+        Button button = UiObject<ResetProgressButton>("ResetProgress").GetComponent<Button>();
+        EngineLoop.RunFrame();
+        button.onClick.Invoke();
+
+        ProfileManager.AddCurrency(5);
+        SaveData.WriteSaveData();
+        NewStart();
+        ProfileManager.LoadProfileProgress();
+
+        Assert.Equal(5, ProfileManager.Currency);
     }
 
     [Fact]
@@ -499,6 +521,32 @@ public class SaveProfileOptionsTests : GameTest
         EngineLoop.RunFrame();
 
         Assert.True(Options.GetToggleValue(ToggleOptions.Fps));
+    }
+
+    [Fact]
+    public void Options_VsyncToggleLocksTheFramerateControlsAndIsAppliedAsVsync()
+    {
+        Drain(Options.LoadAndApplyAsync());
+        TMP_Dropdown framerate = EnumDropdown<FramerateDropdown, FramerateSetting>();
+        Slider customFramerate = (Slider)typeof(FramerateDropdown).GetField("_framerateSlider", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(framerate.GetComponent<FramerateDropdown>());
+        GameObject vsyncObject = new GameObject("Vsync");
+        vsyncObject.SetActive(false);
+        Toggle vsync = vsyncObject.AddComponent<Toggle>();
+        VsyncToggle vsyncToggle = vsyncObject.AddComponent<VsyncToggle>();
+        SetField(vsyncToggle, "_option", ToggleOptions.Vsync);
+        SetField(vsyncToggle, "_framerateDropdown", framerate);
+        vsyncObject.SetActive(true);
+        EngineLoop.RunFrame();
+        Assert.True(framerate.interactable);
+        Assert.True(customFramerate.interactable);
+
+        vsync.isOn = true;
+        EngineLoop.RunFrame();
+        Options.ApplyVideoOptions();
+
+        Assert.False(framerate.interactable);
+        Assert.False(customFramerate.interactable);
+        Assert.Equal(1, QualitySettings.vSyncCount);
     }
 
     [Theory]

@@ -572,7 +572,13 @@ namespace Photon.Pun
                 Debug.LogError("CloseConnection: No such player connected!");
                 return false;
             }
-            return RaiseEvent(PunEvent.CloseConnection, null, new RaiseEventOptions { TargetActors = new int[] { kickPlayer.ActorNumber } }, new SendOptions { Reliability = true });
+            bool sent = RaiseEvent(PunEvent.CloseConnection, null, new RaiseEventOptions { TargetActors = new int[] { kickPlayer.ActorNumber } }, new SendOptions { Reliability = true });
+            // Another client (PhotonNetworkStandIn) closes its connection on the event, so it leaves the room.
+            if (sent && kickPlayer != LocalPlayer)
+            {
+                PhotonNetworkStandIn.RemoveRemotePlayer(kickPlayer);
+            }
+            return sent;
         }
 
         public static void SetLevelInPropsIfSynced(object levelId)
@@ -638,7 +644,7 @@ namespace Photon.Pun
             CurrentRoom = null;
         }
 
-        private static Room FindServerRoom(string roomName)
+        internal static Room FindServerRoom(string roomName)
         {
             foreach (Room room in _serverRooms)
             {

@@ -3,21 +3,21 @@ namespace UnityEngine
 {
     public class TextAsset : Object
     {
-        internal string m_Text = "";
+        private readonly string _text;
 
-        public TextAsset()
+        internal TextAsset()
+            : this("")
         {
         }
 
-        // The stand-in's own (not the engine's): a text asset holding the given text, for a test.
         public TextAsset(string text)
         {
-            m_Text = text ?? "";
+            _text = text ?? "";
         }
 
         public string text
         {
-            get { return m_Text; }
+            get { return _text; }
         }
     }
 }

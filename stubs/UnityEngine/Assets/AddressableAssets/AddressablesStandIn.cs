@@ -12,6 +12,12 @@ namespace UnityEngine.AddressableAssets
         private static readonly Dictionary<object, string> s_Scenes = new Dictionary<object, string>();
         private static readonly Dictionary<(object, Type), Object> s_Placeholders = new Dictionary<(object, Type), Object>();
 
+        // EngineLoop.Reset (for tests) destroys every asset, so what was registered goes with them.
+        static AddressablesStandIn()
+        {
+            EngineLoop.ResetDone += Clear;
+        }
+
         // Loading key (an AssetReference's AssetGUID) gives asset.
         public static void Register(object key, Object asset)
         {

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's VideoPlayer (plain: shows nothing; a prepared clip plays on the
-// frame clock, by Time.deltaTime each frame, and raises loopPointReached once its length has
-// passed, then stops).
+// unscaled frame clock, by Time.unscaledDeltaTime each frame, so it plays on while the game is
+// paused with Time.timeScale 0, and raises loopPointReached once its length has passed, then stops).
 using System;
 
 namespace UnityEngine.Video
@@ -99,7 +99,7 @@ namespace UnityEngine.Video
                 Tick(false);
                 return;
             }
-            m_Time += Time.deltaTime;
+            m_Time += Time.unscaledDeltaTime;
             if (m_Time >= m_Clip.length)
             {
                 m_Playing = false;
