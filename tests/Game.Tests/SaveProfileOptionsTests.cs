@@ -355,6 +355,7 @@ public class SaveProfileOptionsTests : GameTest
     [Fact]
     public void GameSettings_SelectionsAreSavedAndRestoredOnTheNextStart()
     {
+        ForgetGameSettings();
         GameSettings.SelectedCampaignLevel = _level2;
         GameSettings.SelectedVersusLevel = _versus2;
         GameSettings.SelectedDifficulty = Difficulty.Hard;
