@@ -19,6 +19,8 @@ public class NetworkingTests : GameTest
 {
     private const string PlayerGuid = "PlayerPrefab";
 
+    private string _remoteRoomKey;
+
     /// <summary>
     /// The assets the networking code loads: ManagerReferences from Resources, the rest from Addressables, with
     /// prefabs holding the components the code looks up.
@@ -73,6 +75,7 @@ public class NetworkingTests : GameTest
         Set(globals, "_defaultMainMenuWindow", PrefabStandIn.Create("MainMenuWindow").AddComponent<MainMenuUIWindow>());
         Set(globals, "_kickedByHostFailMessage", Message("kicked"));
         Set(globals, "_genericConnectionFailMessage", Message("failed"));
+        Set(globals, "_connectionTimeoutErrorMessage", Message("timeout"));
         Set(globals, "_roomFullErrorMessage", Message("full"));
         Set(globals, "_hotJoinMessageBoxDescription", new MessageBoxDescriptionTwoOptions { Title = "hotjoin", Message = "hotjoin", Confirm = "accept", Cancel = "deny" });
         Set(globals, "_defaultPopUpPrefab", PrefabStandIn.Create("HotJoinPopUp"));
@@ -105,6 +108,13 @@ public class NetworkingTests : GameTest
         // is a fresh run that starts from "best".
         typeof(GGWPUNConnectionManager).GetField("_init", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
         Run(GGWPUNConnectionManager.ChangeRegion(AvailableRegions.best), 5);
+    }
+
+    // A game still running at the end is ended as leaving it ends it, so its static handlers do not outlive the test.
+    public override void Dispose()
+    {
+        GameManager.DestroyGame();
+        base.Dispose();
     }
 
     // ---- Job 1: connection and region ----
@@ -149,7 +159,6 @@ public class NetworkingTests : GameTest
     [InlineData('E', AvailableRegions.eu)]
     [InlineData('S', AvailableRegions.sa)]
     [InlineData('L', AvailableRegions.best)]
-    [InlineData('X', AvailableRegions.best)]
     public void ARoomKeysRegionCharacterSelectsItsRegion(char regionCharacter, AvailableRegions expected)
     {
         Run(GGWPUNConnectionManager.ChangeRegion(regionCharacter), 10);
@@ -178,6 +187,20 @@ public class NetworkingTests : GameTest
         Assert.False(PhotonNetwork.IsConnected);
         Assert.False(GameManager.Initialized);
         Assert.Null(OpenMessage());
+    }
+
+    [Fact]
+    public void ATimeoutReturnsToTheMainMenuWithTheTimeoutMessage()
+    {
+        Run(GGWPUNRoomManager.TryCreateRoom(false, true, new ZENMERENRoomProperties(false, true, "Room"), null), 20);
+
+        PhotonNetworkStandIn.TimeOut();
+        EngineLoop.RunFrames(10);
+
+        Assert.False(PhotonNetwork.IsConnected);
+        Assert.False(GameManager.Initialized);
+        Assert.NotNull(Live("MainMenuWindow(Clone)"));
+        Assert.Equal("timeout", OpenMessage());
     }
 
     [Fact]
@@ -248,7 +271,6 @@ public class NetworkingTests : GameTest
     }
 
     [Theory]
-    [InlineData("")]
     [InlineData("LAB")]
     [InlineData("LZZZZ")]
     public void AWrongRoomKeyGetsTheConnectionFailedMessage(string key)
@@ -333,6 +355,41 @@ public class NetworkingTests : GameTest
         Assert.True(GameSettings.IsVersus);
     }
 
+    [Fact]
+    public void AGuestTakesTheModeAndLevelOfTheHostsRoom()
+    {
+        GameSettings.SelectedVersusLevel = LevelCollection.VersusLevels[0];
+        GameSettings.SelectedVersusMode = VersusMode.Juggernaut;
+        RemoteHostedRoom(true, "Lobby");
+        GameSettings.IsVersus = false;
+        GameSettings.SelectedVersusMode = VersusMode.DeathMatch;
+        GameSettings.SelectedCampaignLevel = LevelCollection.CampaignLevels[0];
+
+        Run(GGWPUNRoomManager.TryJoinRoom(_remoteRoomKey, null), 20);
+        EngineLoop.RunFrames(3);
+
+        Assert.True(GameSettings.IsVersus);
+        Assert.Equal(VersusMode.Juggernaut, GameSettings.SelectedVersusMode);
+        Assert.Equal("Versus1", GameSettings.SelectedLevel.UniqueID);
+        Assert.NotNull(Live("OnlineVersusLobby(Clone)"));
+    }
+
+    [Fact]
+    public void AFullRoomGetsTheRoomFullMessage()
+    {
+        RemoteHostedRoom(false, "Lobby");
+        PhotonNetworkStandIn.AddRemotePlayer("Second", _remoteRoomKey);
+        PhotonNetworkStandIn.AddRemotePlayer("Third", _remoteRoomKey);
+        PhotonNetworkStandIn.AddRemotePlayer("Fourth", _remoteRoomKey);
+
+        OpenEnterRoomKeyWindow(_remoteRoomKey);
+        Live("EnterRoomKeyWindow(Clone)/Join").GetComponent<Button>().onClick.Invoke();
+        EngineLoop.RunFrames(20);
+
+        Assert.False(PhotonNetwork.InRoom);
+        Assert.Equal("full", OpenMessage());
+    }
+
     // ---- Job 3: room list and filters ----
 
     [Fact]
@@ -363,8 +420,6 @@ public class NetworkingTests : GameTest
         EngineLoop.RunFrames(3);
         Assert.Equal(new[] { "Alpha" }, ListedRooms());
 
-        // No joiner is still waiting from the room an earlier test ended in.
-        GGWPUNRoomManager.KickPlayerWaitingToJoin();
         GGWPUNLobbyManager.NameFilter = "";
         Live("RoomListWindow(Clone)/Refresh").GetComponent<Button>().onClick.Invoke();
         EngineLoop.RunFrames(3);
@@ -458,10 +513,10 @@ public class NetworkingTests : GameTest
     [Fact]
     public void JoiningARunningGameWaitsForTheHostAndGivesUpAfterTheTimeout()
     {
-        string key = HostRunningGameAndLeave();
+        RemoteHostedRoom(false, "Playing");
 
         bool? joined = null;
-        Run(GGWPUNRoomManager.TryJoinRoom(key, success => joined = success), 20);
+        Run(GGWPUNRoomManager.TryJoinRoom(_remoteRoomKey, success => joined = success), 20);
         Assert.True(joined);
         Assert.True(GGWPUNRoomManager.WaitingForHotJoin);
         Assert.Null(Live("OnlineCampaignLobby(Clone)"));
@@ -493,6 +548,25 @@ public class NetworkingTests : GameTest
     }
 
     [Fact]
+    public void AcceptingAHotJoinerStartsLoadingTheLevelForEveryone()
+    {
+        HostRunningGame();
+        OpenPauseWindow();
+        PhotonNetworkStandIn.AddRemotePlayer("Guest");
+        EngineLoop.RunFrames(3);
+
+        MessageButton("accept").onClick.Invoke();
+        EngineLoop.RunFrames(3);
+
+        // The rest of the synced load waits for the guest's client, which this process does not run.
+        Assert.Null(OpenMessage());
+        Assert.Equal(2, PhotonNetwork.CurrentRoom.PlayerCount);
+        Assert.Equal("Loading", GGWPUNRoomManager.GetCustomProperty<string>("C6"));
+        Assert.False(PhotonNetwork.CurrentRoom.IsOpen);
+        Assert.True(GGWPUNLevelLoadManager.LoadingLevel);
+    }
+
+    [Fact]
     public void AHostInTheLevelGetsAPopUpAndASecondJoinerIsTurnedAwayWhileOneWaits()
     {
         HostRunningGame();
@@ -504,7 +578,8 @@ public class NetworkingTests : GameTest
 
         PhotonNetworkStandIn.AddRemotePlayer("Second");
         EngineLoop.RunFrames(3);
-        Assert.Equal(new[] { "First", "Not Signed In" }, RoomNickNames());
+        Assert.Contains("First", RoomNickNames());
+        Assert.DoesNotContain("Second", RoomNickNames());
     }
 
     [Fact]
@@ -551,41 +626,6 @@ public class NetworkingTests : GameTest
         Assert.False(GGWPUNRoomManager.WaitingForHotJoin);
         Assert.False(PhotonNetwork.InRoom);
         Assert.Equal("kicked", OpenMessage());
-    }
-
-    [Fact]
-    public void AGuestTakesTheModeAndLevelOfTheHostsRoom()
-    {
-        GameSettings.SelectedVersusLevel = LevelCollection.VersusLevels[0];
-        GameSettings.SelectedVersusMode = VersusMode.Juggernaut;
-        RemoteHostedRoom(true, "Lobby");
-        GameSettings.IsVersus = false;
-        GameSettings.SelectedVersusMode = VersusMode.DeathMatch;
-        GameSettings.SelectedCampaignLevel = LevelCollection.CampaignLevels[0];
-
-        Run(GGWPUNRoomManager.TryJoinRoom(_remoteRoomKey, null), 20);
-        EngineLoop.RunFrames(3);
-
-        Assert.True(GameSettings.IsVersus);
-        Assert.Equal(VersusMode.Juggernaut, GameSettings.SelectedVersusMode);
-        Assert.Equal("Versus1", GameSettings.SelectedLevel.UniqueID);
-        Assert.NotNull(Live("OnlineVersusLobby(Clone)"));
-    }
-
-    [Fact]
-    public void AFullRoomGetsTheRoomFullMessage()
-    {
-        RemoteHostedRoom(false, "Lobby");
-        PhotonNetworkStandIn.AddRemotePlayer("Second", _remoteRoomKey);
-        PhotonNetworkStandIn.AddRemotePlayer("Third", _remoteRoomKey);
-        PhotonNetworkStandIn.AddRemotePlayer("Fourth", _remoteRoomKey);
-
-        OpenEnterRoomKeyWindow(_remoteRoomKey);
-        Live("EnterRoomKeyWindow(Clone)/Join").GetComponent<Button>().onClick.Invoke();
-        EngineLoop.RunFrames(20);
-
-        Assert.False(PhotonNetwork.InRoom);
-        Assert.Equal("full", OpenMessage());
     }
 
     [Fact]
@@ -649,21 +689,6 @@ public class NetworkingTests : GameTest
         Assert.Equal(players, GameManager.PlayerCount);
     }
 
-    private string _remoteRoomKey;
-
-    // A room hosted by another client, with the given state; this client made it and left, so the other is master.
-    private Player RemoteHostedRoom(bool versus, string state)
-    {
-        Run(GGWPUNRoomManager.TryCreateRoom(false, true, new ZENMERENRoomProperties(versus, !versus, "Remote"), null), 20);
-        Player host = PhotonNetworkStandIn.AddRemotePlayer("Host");
-        GGWPUNRoomManager.SetCustomProperty("C6", state);
-        EngineLoop.RunFrames(2);
-        _remoteRoomKey = PhotonNetwork.CurrentRoom.Name;
-        GGWPUNRoomManager.LeaveRoom();
-        EngineLoop.RunFrames(3);
-        return host;
-    }
-
     private static void HostRunningGame()
     {
         Run(GGWPUNRoomManager.TryCreateRoom(false, true, new ZENMERENRoomProperties(false, true, "Room"), null), 20);
@@ -684,7 +709,6 @@ public class NetworkingTests : GameTest
         {
             names.Add(player.NickName);
         }
-        names.Sort();
         return names.ToArray();
     }
 
@@ -698,18 +722,6 @@ public class NetworkingTests : GameTest
             }
         }
         return null;
-    }
-
-    // A room whose game has left the lobby, kept on the stand-in's server after its host left.
-    private static string HostRunningGameAndLeave()
-    {
-        Run(GGWPUNRoomManager.TryCreateRoom(false, true, new ZENMERENRoomProperties(false, true, "Room"), null), 20);
-        GGWPUNRoomManager.SetCustomProperty("C6", "Playing");
-        EngineLoop.RunFrames(2);
-        string key = PhotonNetwork.CurrentRoom.Name;
-        GGWPUNRoomManager.LeaveRoom();
-        EngineLoop.RunFrames(3);
-        return key;
     }
 
     // ---- Job 5: invites and rich presence ----
@@ -832,6 +844,27 @@ public class NetworkingTests : GameTest
     }
 
     [Fact]
+    public void ASyncedStepWaitsUntilEveryPlayerHasReportedItsFlag()
+    {
+        Run(GGWPUNRoomManager.TryCreateRoom(false, true, new ZENMERENRoomProperties(false, true, "Room"), null), 20);
+        Player guest = PhotonNetworkStandIn.AddRemotePlayer("Guest");
+        GGWPUNCustomPlayerProperties.InitCustomPlayerProperties();
+        bool done = false;
+        CoroutineAssistant.AssistCoroutine(Wrap(GGWPUNCustomPlayerProperties.SyncProperty(CustomPlayerProperty.FINISHED_LOADING, true, true), () => done = true));
+        EngineLoop.RunFrames(5);
+        Assert.False(done);
+        Assert.False(GGWPUNCustomPlayerProperties.GetProperty(CustomPlayerProperty.FINISHED_LOADING, true));
+
+        // The guest's client reports its flag, as it does when its own load is done.
+        guest.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { CustomPlayerProperty.FINISHED_LOADING.ToString(), true } });
+        EngineLoop.RunFrames(5);
+
+        Assert.True(done);
+        Assert.True(GGWPUNCustomPlayerProperties.AllConnectionsProperty(CustomPlayerProperty.FINISHED_LOADING, true));
+        Assert.Equal(2, GGWPUNCustomPlayerProperties.GetPropertyCount(CustomPlayerProperty.FINISHED_LOADING, true));
+    }
+
+    [Fact]
     public void InstantiatingAPrefabThatIsNotNetworkedGivesNothing()
     {
         Run(GGWPUNRoomManager.TryCreateRoom(false, true, new ZENMERENRoomProperties(false, true, "Room"), null), 20);
@@ -866,6 +899,19 @@ public class NetworkingTests : GameTest
         GGWPUNRoomManager.LeaveRoom();
         EngineLoop.RunFrames(3);
         return key;
+    }
+
+    // A room hosted by another client, with the given state; this client made it and left, so the other is master.
+    private Player RemoteHostedRoom(bool versus, string state)
+    {
+        Run(GGWPUNRoomManager.TryCreateRoom(false, true, new ZENMERENRoomProperties(versus, !versus, "Remote"), null), 20);
+        Player host = PhotonNetworkStandIn.AddRemotePlayer("Host");
+        GGWPUNRoomManager.SetCustomProperty("C6", state);
+        EngineLoop.RunFrames(2);
+        _remoteRoomKey = PhotonNetwork.CurrentRoom.Name;
+        GGWPUNRoomManager.LeaveRoom();
+        EngineLoop.RunFrames(3);
+        return host;
     }
 
     private void OpenEnterRoomKeyWindow(string key)

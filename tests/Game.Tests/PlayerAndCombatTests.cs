@@ -167,17 +167,24 @@ public class PlayerAndCombatTests : GameTest
         return proxy;
     }
 
-    // An enemy as its prefab holds it: health (no shield by default) with a hit zone.
+    private static int _enemyPrefabs;
+
+    // An enemy as its prefab holds it (body collider, health without shield by default and a hit
+    // zone), spawned through Photon as the waves spawn it.
     private static CoreEntity Enemy(Vector2 position, float health, Action<HealthComponent> settings = null)
     {
-        return Entity("Enemy", EntityTeam.ET_TEAM_2_Enemies, position, go =>
-        {
-            HealthComponent component = go.GetComponent<HealthComponent>();
-            component._baseMaxHealth = health;
-            component._baseMaxShieldHealth = 0f;
-            settings?.Invoke(component);
-            HitZone(go);
-        }, typeof(HealthComponent));
+        string guid = "Enemy" + ++_enemyPrefabs;
+        GameObject prefab = PrefabStandIn.Create(guid);
+        prefab.AddComponent<PhotonView>().AssetReferenceGuid = guid;
+        prefab.AddComponent<CoreEntity>().EntityTeam = EntityTeam.ET_TEAM_2_Enemies;
+        prefab.AddComponent<BoxCollider2D>();
+        HealthComponent component = prefab.AddComponent<HealthComponent>();
+        component._baseMaxHealth = health;
+        component._baseMaxShieldHealth = 0f;
+        settings?.Invoke(component);
+        HitZone(prefab);
+        UnityEngine.AddressableAssets.AddressablesStandIn.Register(guid, prefab);
+        return PhotonNetwork.Instantiate(guid, position, Quaternion.identity).GetComponent<CoreEntity>();
     }
 
     // The local player joins and the level spawns its character, as the campaign level manager does.
@@ -185,7 +192,9 @@ public class PlayerAndCombatTests : GameTest
     {
         CampaignLevelManager level = new GameObject("LevelManager").AddComponent<CampaignLevelManager>();
         level.PlayerCharacterToSpawn = characterPrefab.GetComponent<CoreEntity>();
-        new GameObject("Camera", typeof(Camera)).tag = "MainCamera";
+        GameObject camera = new GameObject("GameCamera", typeof(Camera));
+        camera.tag = "MainCamera";
+        camera.AddComponent<GameCamera>();
         ZENMERENPlayer player = GameManager.SpawnLocalPlayer();
         EngineLoop.RunFrame();
         foreach (Weapon weapon in loadout)
@@ -412,7 +421,97 @@ public class PlayerAndCombatTests : GameTest
         ProjectileComponent bullet = UnityEngine.Object.FindObjectsOfType<ProjectileComponent>().Single();
         Assert.Same(player, bullet.Owner);
         Assert.Equal(player.transform.position + new Vector3(1f, 1f, 0f), bullet.transform.position);
-        Contact(bullet.gameObject, "OnTriggerEnter2D", enemy.GetComponentInChildren<Collider2D>());
+        Contact(bullet.gameObject, "OnTriggerEnter2D", enemy.GetComponentInChildren<HealthComponentProxy>().GetComponent<Collider2D>());
         Assert.Equal(38f, enemy.HealthComponent.CurrentHealth);
+    }
+
+    [Fact]
+    public void GameCameraFollowsThePlayerCharacter()
+    {
+        CoreEntity player = SpawnPlayer(CharacterPrefab(), new Vector2(20f, 5f));
+
+        EngineLoop.RunFrames(200);
+
+        Vector3 camera = GameCamera.MainCamera.transform.position;
+        Assert.Equal(player.transform.position.x, camera.x, 0);
+        Assert.True(GameCamera.IsWithinCameraBounds(player.transform.position));
+        Assert.False(GameCamera.IsWithinCameraBounds(Vector2.zero));
+    }
+
+    [Fact]
+    public void MouseAimTurnsThePlayerCharacterToTheCursorSide()
+    {
+        CoreEntity player = SpawnPlayer(CharacterPrefab(), new Vector2(20f, 5f));
+        EngineLoop.RunFrames(100);
+        Input(player).SetAxis((int)RewiredConsts.Action.AimHorizontal, 10000f);
+        EngineLoop.RunFrames(3);
+        Assert.Equal(1f, player.AimingComponent.FacingDirection);
+
+        Input(player).SetAxis((int)RewiredConsts.Action.AimHorizontal, -20000f);
+        EngineLoop.RunFrames(3);
+
+        Assert.Equal(-1f, player.AimingComponent.FacingDirection);
+    }
+
+    // A level trigger as placed in the scene: a networked trigger zone with its collider.
+    private static T Trigger<T>(Action<T> settings) where T : EntityTrigger
+    {
+        GameObject go = new GameObject(typeof(T).Name, typeof(PhotonView), typeof(BoxCollider2D));
+        go.SetActive(false);
+        T trigger = go.AddComponent<T>();
+        trigger.RequireAll = false;
+        trigger.LocalOnly = true;
+        settings(trigger);
+        go.SetActive(true);
+        return trigger;
+    }
+
+    [Theory]
+    [InlineData(0.5f, false, 0f)]
+    [InlineData(1.2f, false, 1f)]
+    [InlineData(1.2f, true, 0f)]
+    public void HoldingInteractInTheZoneCompletesTheInteractionAfterTheHoldTimeUnlessDamaged(float heldSeconds, bool damaged, float completions)
+    {
+        CoreEntity player = SpawnPlayer(CharacterPrefab(go => go.GetComponent<HealthComponent>()._baseMaxShieldHealth = 0f), Vector2.zero);
+        InteractableComponent lever = Trigger<InteractableComponent>(trigger => trigger.TimeToHoldUntillTriggered = 1f);
+        int completed = 0;
+        lever.InteractionCompleteEvent += _ => completed++;
+        EngineLoop.RunFrame();
+        Contact(lever.gameObject, "OnTriggerEnter2D", player.GetComponent<Collider2D>());
+
+        Input(player).SetButton((int)RewiredConsts.Action.Interact, true);
+        EngineLoop.RunFrames(3);
+        Assert.Equal(0f, player.MovementController.DirectionalInput.x);
+        if (damaged)
+        {
+            new DamageDescription { Damage = 5f }.Hit(player.GetComponentInChildren<HealthComponentProxy>(), (CoreEntity)null);
+        }
+        EngineLoop.RunFrames((int)(heldSeconds / Time.fixedDeltaTime));
+
+        Assert.Equal(completions, completed);
+        Assert.Equal(completions == 1f || damaged ? 0f : heldSeconds, lever.Progress, 1);
+    }
+
+    [Fact]
+    public void NetworkedDoorOpensForTheFirstEntityAndClosesWhenTheLastLeaves()
+    {
+        CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero);
+        CoreEntity enemy = Enemy(new Vector2(1f, 0f), 10f);
+        GameObject wall = new GameObject("DoorWall", typeof(BoxCollider2D), typeof(Animator));
+        NetworkedDoor door = Trigger<NetworkedDoor>(trigger =>
+        {
+            trigger.DoorEnvironmentCollision = wall.GetComponent<Collider2D>();
+            trigger.DoorAnimator = wall.GetComponent<Animator>();
+        });
+        EngineLoop.RunFrame();
+
+        Contact(door.gameObject, "OnTriggerEnter2D", player.GetComponent<Collider2D>());
+        Contact(door.gameObject, "OnTriggerEnter2D", enemy.GetComponent<Collider2D>());
+        Assert.False(wall.GetComponent<Collider2D>().enabled);
+
+        Contact(door.gameObject, "OnTriggerExit2D", player.GetComponent<Collider2D>());
+        Assert.False(wall.GetComponent<Collider2D>().enabled);
+        Contact(door.gameObject, "OnTriggerExit2D", enemy.GetComponent<Collider2D>());
+        Assert.True(wall.GetComponent<Collider2D>().enabled);
     }
 }

@@ -712,6 +712,32 @@ public class ProgressionTests : GameTest
         Assert.Equal(3, StatManager.GetInstantiatedStat("SECRETS_FOUND").Value);
     }
 
+    [Fact]
+    public void TheLocalCharactersTaggedPickupsAndEachCompletedLevelAreCountedOnce()
+    {
+        EntityTag teethTag = new EntityTag();
+        teethTag.AddTag("Teeth");
+        Set(Stat<CollectablePickupsRegisteredStatItem>("PICKUPS"), "_pickupTag", teethTag);
+        Stat<CompletedLevelsStatItem>("LEVELS");
+        ZENMERENPlayer player = StartLocalGame();
+        GGWPUNLevelLoadManager.ActiveScene = _campaignLevel.Scene;
+        StartCampaignLevel();
+        TeethPickup teeth = Teeth(1, 1);
+        teeth.TriggerTag = teethTag;
+        CollectablePickup ammo = new GameObject("Ammo").AddComponent<CollectablePickup>();
+        ammo.TriggerTag = new EntityTag();
+        ammo.TriggerTag.AddTag("Ammo");
+        EngineLoop.RunFrame();
+
+        Enter(teeth, player.PlayerCharacter);
+        Enter(ammo, player.PlayerCharacter);
+        ProfileManager.CompleteCampaignLevel(_campaignLevel);
+        ProfileManager.CompleteCampaignLevel(_campaignLevel);
+
+        Assert.Equal(1, StatManager.GetInstantiatedStat("PICKUPS").Value);
+        Assert.Equal(1, StatManager.GetInstantiatedStat("LEVELS").Value);
+    }
+
     [Theory]
     [InlineData(GameModeFilterSetting.All, 1)]
     [InlineData(GameModeFilterSetting.Versus, 0)]

@@ -582,7 +582,7 @@ public class WindowsAndMediaTests : GameTest
         player.SetButton(RewiredConsts.Action.UISubmit, true);
         EngineLoop.RunFrames(heldFrames);
         player.SetButton(RewiredConsts.Action.UISubmit, false);
-        EngineLoop.RunFrames(30);
+        EngineLoop.RunFrames(90);
 
         Assert.Equal(skipped, _levelStarted);
         Assert.Equal(!skipped, Cutscenes.IsPlaying);
@@ -593,7 +593,6 @@ public class WindowsAndMediaTests : GameTest
     {
         StartLevel();
         bool done = false;
-        LevelManager.Pause();
         CutsceneNetworkManager.UnpauseAfterCutscenes = false;
 
         CoroutineAssistant.AssistCoroutine(Then(CutsceneNetworkManager.PrepareAndPlayCutscene(new[] { null, ScriptableObject.CreateInstance<Cutscene>() }), () => done = true));

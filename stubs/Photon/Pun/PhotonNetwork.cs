@@ -344,6 +344,24 @@ namespace Photon.Pun
             });
         }
 
+        // The connection is lost without being asked for (PhotonNetworkStandIn.TimeOut); the callbacks come later.
+        internal static void LoseConnection(DisconnectCause cause)
+        {
+            _state = ClientState.Disconnecting;
+            Deliver(() =>
+            {
+                bool wasInRoom = CurrentRoom != null;
+                LeaveCurrentRoom();
+                CloudRegion = null;
+                _state = ClientState.Disconnected;
+                if (wasInRoom)
+                {
+                    Raise<IMatchmakingCallbacks>(target => target.OnLeftRoom());
+                }
+                Raise<IConnectionCallbacks>(target => target.OnDisconnected(cause));
+            });
+        }
+
         #endregion
 
         #region Lobby and rooms

@@ -35,6 +35,15 @@ namespace Photon.Pun
             return player;
         }
 
+        // This client's connection times out: it leaves its room and is disconnected with DisconnectCause.ClientTimeout.
+        public static void TimeOut()
+        {
+            if (PhotonNetwork.IsConnected && !PhotonNetwork.OfflineMode)
+            {
+                PhotonNetwork.LoseConnection(DisconnectCause.ClientTimeout);
+            }
+        }
+
         // Another client leaves its room; if it was the master client, the lowest remaining actor takes over.
         public static void RemoveRemotePlayer(Player player)
         {

@@ -20,7 +20,9 @@ namespace Photon.Realtime
     {
         None,
         DisconnectByServerLogic,
-        DisconnectByClientLogic
+        DisconnectByClientLogic,
+        // Only PhotonNetworkStandIn.TimeOut gives this cause.
+        ClientTimeout
     }
 
     public class ErrorCode

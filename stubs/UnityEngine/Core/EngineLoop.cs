@@ -86,16 +86,28 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (GameObject go in new List<GameObject>(gameObjects))
+            // Destroying can make new objects (a singleton asked for in OnDestroy): repeat until none is left.
+            for (int pass = 0; pass < 10 && (gameObjects.Count > 0 || scriptables.Count > 0); pass++)
             {
-                if (go.transform.parentTransform == null)
+                foreach (GameObject go in new List<GameObject>(gameObjects))
                 {
-                    DestroyNow(go);
+                    if (go.transform.parentTransform == null)
+                    {
+                        DestroyNow(go);
+                    }
+                }
+                foreach (ScriptableObject so in new List<ScriptableObject>(scriptables))
+                {
+                    DestroyNow(so);
                 }
             }
-            foreach (ScriptableObject so in new List<ScriptableObject>(scriptables))
+            foreach (GameObject go in gameObjects)
             {
-                DestroyNow(so);
+                go.destroyed = true;
+            }
+            foreach (ScriptableObject so in scriptables)
+            {
+                so.destroyed = true;
             }
             gameObjects.Clear();
             scriptables.Clear();
