@@ -111,12 +111,6 @@ public class NetworkingTests : GameTest
     }
 
     // A game still running at the end is ended as leaving it ends it, so its static handlers do not outlive the test.
-    public override void Dispose()
-    {
-        GameManager.DestroyGame();
-        base.Dispose();
-    }
-
     // ---- Job 1: connection and region ----
 
     [Fact]
