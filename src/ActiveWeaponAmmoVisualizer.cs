@@ -17,8 +17,10 @@ public class ActiveWeaponAmmoVisualizer : AmmoVisualizer
         _weaponManagerComponent.OnSwitchWeapons[0] += OnSwitchWeapons;
         _weaponManagerComponent.OnAmmoChanged[0] += UpdateAmmo;
         // Calling this once straight away draws the starting ammo before any event fires; both
-        // arguments are unused by UpdateAmmo.
-        UpdateAmmo(0, 0);
+        // arguments are unused by UpdateAmmo. A character linked before its first equip has no
+        // weapon to draw yet.
+        if (_linkedWeapon)
+            UpdateAmmo(0, 0);
     }
 
     /// <summary> Switching the ammo visualizer if switching weapons </summary>

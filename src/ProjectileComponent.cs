@@ -141,7 +141,7 @@ public class ProjectileComponent : MonoBehaviour, IImplementResetting
             // Set "CanBeReused" to false until trails are fading - the trail time is waited before it is true again
             if (_trailWaitCoroutine == null)
             {
-                var trail = GetComponentInChildren<TrailRenderer>();
+                var trail = gameObject.GetComponentInChildren<TrailRenderer>(true);
                 // only wait if there is a trail
                 if (trail)
                 {

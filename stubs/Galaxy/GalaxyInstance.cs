@@ -32,12 +32,6 @@ namespace Galaxy.Api
             Initialized = true;
         }
 
-        // Delivers the callbacks queued on an earlier frame.
-        public static void ProcessData()
-        {
-            GalaxyCallbacks.Deliver();
-        }
-
         public static IUser User()
         {
             return _user;
@@ -61,8 +55,8 @@ namespace Galaxy.Api
         }
     }
 
-    // Callbacks waiting for a later frame: each is delivered on the first frame start (or ProcessData)
-    // after the frame in which it was queued.
+    // Callbacks waiting for a later frame: each is delivered on the first frame start after
+    // the frame in which it was queued.
     internal static class GalaxyCallbacks
     {
         private struct Pending

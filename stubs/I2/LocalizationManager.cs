@@ -1,7 +1,7 @@
 // Stand-in for I2 Localization's LocalizationManager (small working replacement: looks terms up in the
 // language sources added to it, in the current language). The game ships no source: with none, there
-// are no languages, the current language is "" and every term is missing (GetTranslation answers null,
-// TryGetTranslation false).
+// are no languages, the current language is "" and every term is missing (TryGetTranslation answers
+// false).
 using System.Collections.Generic;
 
 namespace I2.Loc
@@ -49,32 +49,6 @@ namespace I2.Loc
             }
         }
 
-        public static string CurrentLanguageCode
-        {
-            get
-            {
-                string language = CurrentLanguage;
-                foreach (LanguageSourceData source in Sources)
-                {
-                    string code = source.GetLanguageCode(language);
-                    if (code != null)
-                    {
-                        return code;
-                    }
-                }
-                return "";
-            }
-        }
-
-        public static void AddSource(LanguageSourceData source)
-        {
-            if (!Sources.Contains(source))
-            {
-                Sources.Add(source);
-                LocalizeAll();
-            }
-        }
-
         public static List<string> GetAllLanguages()
         {
             List<string> languages = new List<string>();
@@ -89,12 +63,6 @@ namespace I2.Loc
                 }
             }
             return languages;
-        }
-
-        public static string GetTranslation(string term)
-        {
-            string translation;
-            return TryGetTranslation(term, out translation) ? translation : null;
         }
 
         public static bool TryGetTranslation(string term, out string translation)

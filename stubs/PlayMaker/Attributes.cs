@@ -37,18 +37,7 @@ namespace HutongGames.PlayMaker
 
     public enum VariableType
     {
-        Float,
-        Int,
-        Bool,
-        GameObject,
-        String,
-        Vector2,
-        Vector3,
-        Color,
-        Object,
-        Quaternion,
-        Enum,
-        Array
+        GameObject = 3
     }
 
     [AttributeUsage(AttributeTargets.Class)]

@@ -1,7 +1,6 @@
 // Stand-in for PlayMaker's Fsm (HutongGames.PlayMaker): a state machine of named states, each with its
-// actions and transitions, plus global transitions, a start state and named variables. Events take the
-// active state's transition for the event or else a global one; an event without a transition changes
-// nothing. Events sent while actions are being called take effect once that call returns.
+// actions and transitions, a start state and named variables. Events take the active state's
+// transition for the event; an event without a transition changes nothing. Events sent while actions are being called take effect once that call returns.
 using UnityEngine;
 
 namespace HutongGames.PlayMaker
@@ -14,7 +13,6 @@ namespace HutongGames.PlayMaker
         private static readonly FsmEventData SharedEventData = new FsmEventData();
 
         private FsmState[] _states = new FsmState[0];
-        private FsmTransition[] _globalTransitions = new FsmTransition[0];
         private FsmVariables _variables = new FsmVariables();
         private bool _initialized;
         private bool _running;
@@ -41,12 +39,6 @@ namespace HutongGames.PlayMaker
                 }
                 _initialized = false;
             }
-        }
-
-        public FsmTransition[] GlobalTransitions
-        {
-            get { return _globalTransitions; }
-            set { _globalTransitions = value ?? new FsmTransition[0]; }
         }
 
         public string StartState { get; set; }
@@ -124,7 +116,7 @@ namespace HutongGames.PlayMaker
             {
                 return;
             }
-            FsmTransition transition = ActiveState.FindTransition(fsmEvent) ?? FindGlobalTransition(fsmEvent);
+            FsmTransition transition = ActiveState.FindTransition(fsmEvent);
             if (transition == null)
             {
                 return;
@@ -228,7 +220,6 @@ namespace HutongGames.PlayMaker
             copy.Template = template;
             copy.FsmComponent = owner;
             copy._variables = new FsmVariables(_variables);
-            copy._globalTransitions = (FsmTransition[])_globalTransitions.Clone();
             FsmState[] states = new FsmState[_states.Length];
             for (int i = 0; i < _states.Length; i++)
             {
@@ -263,18 +254,6 @@ namespace HutongGames.PlayMaker
                 if (state != null && state.Name == stateName)
                 {
                     return state;
-                }
-            }
-            return null;
-        }
-
-        private FsmTransition FindGlobalTransition(FsmEvent fsmEvent)
-        {
-            foreach (FsmTransition transition in _globalTransitions)
-            {
-                if (transition != null && fsmEvent.Matches(transition.FsmEvent))
-                {
-                    return transition;
                 }
             }
             return null;

@@ -51,11 +51,6 @@ namespace Rewired
 
     public class ControllerStatusChangedEventArgs : EventArgs
     {
-        internal ControllerStatusChangedEventArgs(Controller controller)
-        {
-            this.controller = controller;
-        }
-
         public Controller controller { get; }
     }
 }

@@ -12,16 +12,8 @@ namespace TMPro
         [Serializable]
         public class OptionData
         {
-            private string _text;
-
             public OptionData(string text)
             {
-                _text = text;
-            }
-
-            public string text
-            {
-                get { return _text; }
             }
         }
 

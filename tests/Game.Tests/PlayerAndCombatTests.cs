@@ -28,6 +28,18 @@ public class PlayerAndCombatTests : GameTest
         GameObject localPlayer = PrefabStandIn.Create("LocalPlayer");
         localPlayer.AddComponent<PhotonView>().AssetReferenceGuid = "LocalPlayer";
         Set(globalReferences, "_playerToSpawn", localPlayer.AddComponent<ZENMERENPlayer>());
+        UIWindow pauseWindow = PrefabStandIn.Create("PauseWindow").AddComponent<UIWindow>();
+        pauseWindow.CloseOnBack = true;
+        Set(globalReferences, "_defaultPauseWindowPrefab", pauseWindow);
+        Set(globalReferences, "_pauseWindowName", "PauseWindow");
+        // The weapon wheel: a radial layout that gets one item (sprite and ammo) per weapon.
+        GameObject item = PrefabStandIn.Create("WeaponWheelItem");
+        WeaponWheelItem itemComponent = item.AddComponent<WeaponWheelItem>();
+        itemComponent.WeaponAmmo = item.AddComponent<TMPro.TextMeshProUGUI>();
+        GameObject wheel = PrefabStandIn.Create("WeaponWheel");
+        new GameObject("Layout", typeof(RadialLayout)).transform.SetParent(wheel.transform, false);
+        wheel.AddComponent<WeaponWheelWindow>().WeaponItemPrefab = itemComponent;
+        Set(globalReferences, "_weaponWheelWindowPrefab", wheel.GetComponent<WeaponWheelWindow>());
         localPlayer.AddComponent<PlayerInputComponent>();
         localPlayer.AddComponent<PlayerLoadoutManager>();
         UnityEngine.AddressableAssets.AddressablesStandIn.Register("LocalPlayer", localPlayer);
@@ -39,13 +51,17 @@ public class PlayerAndCombatTests : GameTest
         }
         ResourcesStandIn.Register("ManagerReferences", managerReferences);
         // The global settings asset: every team hurts every team fully, no difficulty scaling.
-        UnityEngine.AddressableAssets.AddressablesStandIn.Register("ZENMERENGlobalSettings", ScriptableObject.CreateInstance<ZENMERENGlobalSettings>());
+        ZENMERENGlobalSettings settings = ScriptableObject.CreateInstance<ZENMERENGlobalSettings>();
+        Set(settings, "_amountOfStartGrenades", 3);
+        UnityEngine.AddressableAssets.AddressablesStandIn.Register("ZENMERENGlobalSettings", settings);
         int teams = Enum.GetValues(typeof(EntityTeam)).Length;
         ZENMERENGlobalSettings.TeamDamageMultiplier = Enumerable.Repeat(1f, teams * teams).ToList();
         ZENMERENGlobalSettings.DifficultyMultiplier_Outgoing = Difficulties(1f);
         ZENMERENGlobalSettings.DifficultyMultiplier_Incoming = Difficulties(1f);
         GameSettings.SelectedDifficulty = Difficulty.Normal;
-        new GameObject("Rewired").AddComponent<Rewired.InputManager>();
+        // The input manager with the controller manager, as the game's start adds them.
+        new GameObject("Rewired").AddComponent<Rewired.InputManager>().gameObject.AddComponent<ControllerManager>();
+        UIWindow.ActiveUIWindowStack.Clear();
         // The level's canvas with its safe area.
         GameObject canvas = new GameObject("Canvas", typeof(Canvas));
         GameObject safeArea = new GameObject("SafeArea");
@@ -56,12 +72,15 @@ public class PlayerAndCombatTests : GameTest
         PhotonNetwork.OfflineMode = true;
         PhotonNetwork.CreateRoom("combat");
         EngineLoop.RunFrame();
+        // The level load sets the player's room flags.
+        GGWPUNCustomPlayerProperties.InitCustomPlayerProperties();
     }
 
     public override void Dispose()
     {
         Application.logMessageReceived -= OnLog;
         PhotonNetwork.OfflineMode = false;
+        GameSettings.SelectedDifficulty = Difficulty.Normal;
         base.Dispose();
     }
 
@@ -127,10 +146,12 @@ public class PlayerAndCombatTests : GameTest
         skeleton.transform.SetParent(go.transform, false);
         go.AddComponent<PhysicsComponent>();
         go.AddComponent<PlayerWeaponManagerComponent>();
-        go.AddComponent<AnimationComponent>().Skins = new List<SkinSet> { new SkinSet() };
-        go.AddComponent<MovementController>();
-        go.AddComponent<PlayerAimingComponent>();
         go.AddComponent<HealthComponent>();
+        go.AddComponent<MovementController>();
+        go.AddComponent<AnimationComponent>().Skins = new List<SkinSet> { new SkinSet() };
+        // After the animation component, so a weapon's muzzles are set before the aim is re-taken
+        // on a weapon switch.
+        go.AddComponent<PlayerAimingComponent>();
         go.AddComponent<WAAAGHComponent>();
         go.AddComponent<PathfinderComponent>();
         HitZone(go);
@@ -167,27 +188,38 @@ public class PlayerAndCombatTests : GameTest
         return proxy;
     }
 
-    private static int _enemyPrefabs;
+    private static int _prefabs;
 
-    // An enemy as its prefab holds it (body collider, health without shield by default and a hit
-    // zone), spawned through Photon as the waves spawn it.
-    private static CoreEntity Enemy(Vector2 position, float health, Action<HealthComponent> settings = null)
+    // A networked entity as its prefab holds it, spawned through Photon as the level spawns it.
+    private static CoreEntity Networked(string name, EntityTeam team, Vector2 position, Action<GameObject> prefab, params Type[] components)
     {
-        string guid = "Enemy" + ++_enemyPrefabs;
-        GameObject prefab = PrefabStandIn.Create(guid);
-        prefab.AddComponent<PhotonView>().AssetReferenceGuid = guid;
-        prefab.AddComponent<CoreEntity>().EntityTeam = EntityTeam.ET_TEAM_2_Enemies;
-        prefab.AddComponent<BoxCollider2D>();
-        HealthComponent component = prefab.AddComponent<HealthComponent>();
-        component._baseMaxHealth = health;
-        component._baseMaxShieldHealth = 0f;
-        settings?.Invoke(component);
-        HitZone(prefab);
-        UnityEngine.AddressableAssets.AddressablesStandIn.Register(guid, prefab);
+        string guid = name + ++_prefabs;
+        GameObject go = PrefabStandIn.Create(guid);
+        go.AddComponent<PhotonView>().AssetReferenceGuid = guid;
+        go.AddComponent<CoreEntity>().EntityTeam = team;
+        foreach (Type type in components)
+        {
+            go.AddComponent(type);
+        }
+        prefab?.Invoke(go);
+        UnityEngine.AddressableAssets.AddressablesStandIn.Register(guid, go);
         return PhotonNetwork.Instantiate(guid, position, Quaternion.identity).GetComponent<CoreEntity>();
     }
 
-    // The local player joins and the level spawns its character, as the campaign level manager does.
+    // An enemy: body collider, health (without shield by default) and a hit zone.
+    private static CoreEntity Enemy(Vector2 position, float health, Action<HealthComponent> settings = null)
+    {
+        return Networked("Enemy", EntityTeam.ET_TEAM_2_Enemies, position, go =>
+        {
+            HealthComponent component = go.GetComponent<HealthComponent>();
+            component._baseMaxHealth = health;
+            component._baseMaxShieldHealth = 0f;
+            settings?.Invoke(component);
+            HitZone(go);
+        }, typeof(BoxCollider2D), typeof(HealthComponent));
+    }
+
+    // The level spawns the local player's character, as the campaign level manager does.
     private static CoreEntity SpawnPlayer(GameObject characterPrefab, Vector2 position, params Weapon[] loadout)
     {
         CampaignLevelManager level = new GameObject("LevelManager").AddComponent<CampaignLevelManager>();
@@ -195,8 +227,8 @@ public class PlayerAndCombatTests : GameTest
         GameObject camera = new GameObject("GameCamera", typeof(Camera));
         camera.tag = "MainCamera";
         camera.AddComponent<GameCamera>();
-        ZENMERENPlayer player = GameManager.SpawnLocalPlayer();
-        EngineLoop.RunFrame();
+        // Joining the room spawned the local player.
+        ZENMERENPlayer player = GameManager.FirstLocalPlayer;
         foreach (Weapon weapon in loadout)
         {
             player.Loadout.WeaponLoadout[weapon.Category] = weapon;
@@ -513,5 +545,594 @@ public class PlayerAndCombatTests : GameTest
         Assert.False(wall.GetComponent<Collider2D>().enabled);
         Contact(door.gameObject, "OnTriggerExit2D", enemy.GetComponent<Collider2D>());
         Assert.True(wall.GetComponent<Collider2D>().enabled);
+    }
+
+
+    // A slowly filling bar as the HUD prefabs hold it, with its three layered images.
+    private static SlowFillingSlicedImage Bar(Transform parent)
+    {
+        GameObject go = new GameObject("Bar");
+        go.SetActive(false);
+        go.transform.SetParent(parent, false);
+        SlowFillingSlicedImage image = go.AddComponent<SlowFillingSlicedImage>();
+        foreach (string bar in new[] { "_foreGroundBar", "_delayedGainBar", "_delayedDepletionBar" })
+        {
+            GameObject child = new GameObject(bar);
+            child.transform.SetParent(go.transform);
+            Set(image, bar, child.AddComponent<SlicedFilledImage>());
+        }
+        go.SetActive(true);
+        return image;
+    }
+
+    [Fact]
+    public void PlayerInformationCardShowsTheCharactersHealthShieldRageAndAmmo()
+    {
+        // The HUD's information bar: one card per player slot, with the character's indicators.
+        GameObject hud = new GameObject("PlayerInformationBar");
+        hud.SetActive(false);
+        hud.transform.SetParent(UnityEngine.Object.FindObjectOfType<Canvas>().transform, false);
+        SlowFillingSlicedImage health = null, shield = null, rage = null;
+        TMPro.TextMeshProUGUI ammo = null;
+        PlayerInformationBar information = hud.AddComponent<PlayerInformationBar>();
+        foreach (string barName in new[] { "TopBar", "BottomBar" })
+        {
+            GameObject bar = new GameObject(barName, typeof(UnityEngine.UI.HorizontalLayoutGroup));
+            bar.transform.SetParent(hud.transform, false);
+            Set(information, barName == "TopBar" ? "TopBarLayoutGroup" : "BottomBarLayoutGroup", bar.GetComponent<UnityEngine.UI.LayoutGroup>());
+            for (int i = 0; i < 4; i++)
+            {
+                GameObject card = new GameObject("Card" + i);
+                card.transform.SetParent(bar.transform, false);
+                Set(card.AddComponent<PlayerInformationCard>(), "_playerCharacterInformationPrefab", new GameObject("CharacterInformation"));
+                if (barName == "BottomBar" && i == 0)
+                {
+                    Set(card.AddComponent<HealthVisualization>(), "_healthBar", health = Bar(card.transform));
+                    Set(card.AddComponent<EnergyShieldVisualization>(), "_energyShieldBar", shield = Bar(card.transform));
+                    Set(card.AddComponent<RageVisualizer>(), "_rageBar", rage = Bar(card.transform));
+                    ammo = new GameObject("Ammo").AddComponent<TMPro.TextMeshProUGUI>();
+                    ammo.transform.SetParent(card.transform, false);
+                    ActiveWeaponAmmoVisualizer ammoVisualizer = card.AddComponent<ActiveWeaponAmmoVisualizer>();
+                    Set(ammoVisualizer, "_ammoText", ammo);
+                    Set(ammoVisualizer, "_showClipSize", true);
+                }
+            }
+        }
+        hud.SetActive(true);
+        EngineLoop.RunFrame();
+        CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero, Gun(WeaponCategory.Slugga, 100, 5f));
+
+        new DamageDescription { Damage = 150f }.Hit(player.GetComponentInChildren<HealthComponentProxy>(), (CoreEntity)null);
+        player.WeaponManagerComponent.DefaultActiveWeapon.ChangeAmmoInClip(-2);
+        EngineLoop.RunFrames(2);
+
+        Assert.Equal(0.5f, health.FillAmount);
+        Assert.Equal(0f, shield.FillAmount);
+        // Rage gained from the 50 health lost, of 200.
+        Assert.Equal(0.25f, rage.FillAmount);
+        Assert.Equal("4/6", ammo.text);
+    }
+
+
+    [Fact]
+    public void DashInputShoulderBashesTheCharacterOnceAnAirtimeAndSpendsACharge()
+    {
+        CoreEntity player = SpawnPlayer(CharacterPrefab(go => go.GetComponent<MovementController>().CanShoulderBash = true), Vector2.zero);
+        MovementController movement = player.MovementController;
+        int bashes = 0;
+        movement.OnShoulderBash += () => bashes++;
+        Input(player).SetAxis((int)RewiredConsts.Action.HorizontalMovement, -1f);
+        // Past the cooldown between bashes from the level's start.
+        EngineLoop.RunFrames((int)(movement.CooldownBetweenShoulderBashes / Time.fixedDeltaTime) + 1);
+        float startX = player.transform.position.x;
+
+        Input(player).SetButton((int)RewiredConsts.Action.Dash, true);
+        EngineLoop.RunFrames(5);
+        Assert.True(movement.IsShoulderBashing);
+        Assert.Equal(1, movement.CurrentNumberOfShoulderBashCharges);
+        Assert.True(player.transform.position.x < startX - 5f, player.transform.position.ToString());
+
+        EngineLoop.RunFrames((int)(movement.ShoulderBashTime / Time.fixedDeltaTime));
+        Assert.False(movement.IsShoulderBashing);
+        Input(player).SetButton((int)RewiredConsts.Action.Dash, false);
+        EngineLoop.RunFrame();
+        Input(player).SetButton((int)RewiredConsts.Action.Dash, true);
+        EngineLoop.RunFrames(2);
+
+        Assert.False(movement.IsShoulderBashing);
+        Assert.Equal(1, bashes);
+    }
+
+    [Fact]
+    public void HitWithKnockbackPushesThePlayerCharacterAlongTheHitDirection()
+    {
+        CoreEntity player = SpawnPlayer(CharacterPrefab(go => go.GetComponent<HealthComponent>()._baseMaxShieldHealth = 0f), Vector2.zero);
+        CoreEntity enemy = Enemy(new Vector2(-3f, 0f), 30f);
+        Vector2 pushed = Vector2.zero;
+        player.MovementController.OnKnockback += force => pushed = force;
+
+        new DamageDescription { Damage = 5f, KnockbackPower = 20f }.Hit(player.GetComponentInChildren<HealthComponentProxy>(), enemy, Vector2.right);
+        EngineLoop.RunFrames(3);
+
+        Assert.Equal(new Vector2(20f, 0f), pushed);
+        Assert.True(player.transform.position.x > 0.5f, player.transform.position.ToString());
+    }
+
+    [Theory]
+    [InlineData(1f)]
+    [InlineData(0.5f)]
+    public void MovementModifierZoneScalesTheWalkingSpeedOfCharactersInside(float modifier)
+    {
+        CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero);
+        GameObject zoneObject = new GameObject("SlowZone", typeof(BoxCollider2D));
+        MovementModifierZone zone = zoneObject.AddComponent<MovementModifierZone>();
+        zone.RequireAll = false;
+        zone.MovementModifier = new Vector2(modifier, 1f);
+        EngineLoop.RunFrame();
+        Contact(zoneObject, "OnTriggerEnter2D", player.GetComponent<Collider2D>());
+
+        Input(player).SetAxis((int)RewiredConsts.Action.HorizontalMovement, 1f);
+        EngineLoop.RunFrames(100);
+        float inside = player.PhysicsComponent.GetVelocity().x;
+        Contact(zoneObject, "OnTriggerExit2D", player.GetComponent<Collider2D>());
+        EngineLoop.RunFrames(100);
+
+        Assert.Equal(modifier, inside / player.PhysicsComponent.GetVelocity().x, 1);
+    }
+
+    // A pickup as its prefab holds it: a local-only player trigger with its effect descriptions.
+    private static T PickupOf<T>(Action<T> settings) where T : Pickup
+    {
+        return Trigger<T>(pickup =>
+        {
+            pickup.TeamFilter = EntityTeam.ET_TEAM_1_Players;
+            pickup.FXOnPickup = new FXDescription();
+            pickup.FXOnPickupFailed = new FXDescription();
+            settings(pickup);
+        });
+    }
+
+    [Theory]
+    [InlineData("Shield", 85f)]
+    [InlineData("Waaagh", 25f)]
+    [InlineData("Ammo", 5f)]
+    public void PickupGivesWhatItNamesOnceToTheEnteringPlayer(string kind, float expected)
+    {
+        RangedWeapon gun = Gun(WeaponCategory.Slugga, 100, 5f);
+        gun.DefaultAmmoPickupSize = 2;
+        CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero, gun);
+        player.HealthComponent.TakeDamage(new DamageDescription { Damage = 40f }, null, null, Vector2.zero);
+        Weapon weapon = player.WeaponManagerComponent.GetEquippedWeapon(WeaponCategory.Slugga);
+        weapon.ChangeAmmoInClip(-3);
+        Pickup pickup = kind == "Shield" ? PickupOf<ShieldPickup>(shield => Set(shield, "_addedShieldValue", 25f))
+            : kind == "Waaagh" ? PickupOf<WaaaghPickup>(waaagh => Set(waaagh, "_addedWaaaghValue", 25f))
+            : (Pickup)PickupOf<AmmoPickup>(ammo => ammo.AmmoCategory = WeaponCategory.Slugga);
+        EngineLoop.RunFrame();
+        float rageBefore = player.WaaaghComponent.CurrentRage;
+
+        Contact(pickup.gameObject, "OnTriggerEnter2D", player.GetComponent<Collider2D>());
+        Contact(pickup.gameObject, "OnTriggerStay2D", player.GetComponent<Collider2D>());
+        EngineLoop.RunFrame();
+
+        float given = kind == "Shield" ? player.HealthComponent.CurrentShieldHealth
+            : kind == "Waaagh" ? player.WaaaghComponent.CurrentRage - rageBefore
+            : weapon.AmmoInClip;
+        Assert.Equal(expected, given);
+        Assert.True(pickup == null);
+    }
+
+    [Fact]
+    public void AmmoPickupStaysWhenTheWeaponIsFullOrNotCarried()
+    {
+        CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero, Gun(WeaponCategory.Slugga, 100, 5f));
+        AmmoPickup full = PickupOf<AmmoPickup>(ammo => ammo.AmmoCategory = WeaponCategory.Slugga);
+        AmmoPickup notCarried = PickupOf<AmmoPickup>(ammo => ammo.AmmoCategory = WeaponCategory.Burna);
+        EngineLoop.RunFrame();
+
+        Contact(full.gameObject, "OnTriggerEnter2D", player.GetComponent<Collider2D>());
+        Contact(notCarried.gameObject, "OnTriggerEnter2D", player.GetComponent<Collider2D>());
+        EngineLoop.RunFrame();
+
+        Assert.False(full == null);
+        Assert.False(notCarried == null);
+        Assert.Equal(6, player.WeaponManagerComponent.GetEquippedWeapon(WeaponCategory.Slugga).AmmoInClip);
+    }
+
+    [Fact]
+    public void ClassWaaaghMakesTheCharacterInvincibleWithFrozenRageForItsDuration()
+    {
+        CharacterClassUniversalWaaagh characterClass = ScriptableObject.CreateInstance<CharacterClassUniversalWaaagh>();
+        Set(characterClass, "_waaaghDuration", 2f);
+        GlobalReferences.CharacterClasses[GameManager.FirstLocalPlayer.Loadout.CharacterClass] = characterClass;
+        CoreEntity player = SpawnPlayer(CharacterPrefab(go =>
+        {
+            go.AddComponent<DamageTypeEffectHandler>();
+            go.AddComponent<ClassComponent>();
+        }), Vector2.zero, Gun(WeaponCategory.Slugga, 100, 5f));
+        player.WaaaghComponent.ChangeRage(player.WaaaghComponent.MaxRage);
+
+        Input(player).SetButton((int)RewiredConsts.Action.Start_WAAAGH, true);
+        EngineLoop.RunFrames(2);
+        Assert.True(player.HealthComponent.IsInvincible);
+        Assert.True(player.WaaaghComponent.RageGainIsFrozen);
+        player.HealthComponent.TakeDamage(new DamageDescription { Damage = 500f, IgnoreEnergyShield = true }, null, null, Vector2.zero);
+        Assert.Equal(100f, player.HealthComponent.CurrentHealth);
+
+        EngineLoop.RunFrames((int)(2f / Time.fixedDeltaTime) + 1);
+        Assert.False(player.HealthComponent.IsInvincible);
+        Assert.False(player.WaaaghComponent.RageGainIsFrozen);
+    }
+
+    [Fact]
+    public void PauseInputOpensThePauseWindowWhichStopsTheCharacterUntilPausedAgain()
+    {
+        CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero);
+        Input(player).SetAxis((int)RewiredConsts.Action.HorizontalMovement, 1f);
+        EngineLoop.RunFrames(2);
+
+        Input(player).SetButton((int)RewiredConsts.Action.Pause, true);
+        EngineLoop.RunFrames(3);
+        Assert.True(LevelManager.Paused);
+        Assert.StartsWith("PauseWindow", UIWindow.GetTopLevelWindow().name);
+        Assert.Equal(Vector2.zero, player.MovementController.DirectionalInput);
+
+        Input(player).SetButton((int)RewiredConsts.Action.Pause, false);
+        EngineLoop.RunFrame();
+        Input(player).SetButton((int)RewiredConsts.Action.Pause, true);
+        EngineLoop.RunFrames(2);
+        Assert.False(LevelManager.Paused);
+        Assert.Null(UIWindow.GetTopLevelWindow());
+        Assert.Equal(new Vector2(1f, 0f), player.MovementController.DirectionalInput);
+    }
+
+    [Theory]
+    [InlineData(0, false)]
+    [InlineData(10, true)]
+    public void CameraShakeMovesTheCameraByTheShakeOptionsStrength(int strength, bool shaken)
+    {
+        int before = Options.GetSliderValue(SliderOptions.CameraShakeIntensity);
+        Options.SetSliderValue(SliderOptions.CameraShakeIntensity, strength);
+        SpawnPlayer(CharacterPrefab(), new Vector2(4f, 2f)).PhysicsComponent.SetFreeze(true);
+        EngineLoop.RunFrames(300);
+        Vector3 still = GameCamera.MainCamera.transform.position;
+
+        GameCamera.Shake(1f, 2f, 0f, 0f);
+        float largest = 0f;
+        for (int frame = 0; frame < 10; frame++)
+        {
+            EngineLoop.RunFrame();
+            largest = Mathf.Max(largest, Vector3.Distance(still, GameCamera.MainCamera.transform.position));
+        }
+        Options.SetSliderValue(SliderOptions.CameraShakeIntensity, before);
+
+        Assert.Equal(shaken, largest > 0.05f);
+        Assert.True(largest <= 2f * strength * 0.1f * 2f * 1.5f);
+    }
+
+    [Fact]
+    public void NextWeaponInputCyclesThroughTheLoadoutAndWrapsAround()
+    {
+        CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero, Gun(WeaponCategory.Slugga, 100, 5f), Gun(WeaponCategory.Shoota, 101, 5f));
+        List<int> equipped = new List<int> { player.WeaponManagerComponent.DefaultActiveWeapon.UniqueHash };
+
+        for (int i = 0; i < 2; i++)
+        {
+            Input(player).SetButton((int)RewiredConsts.Action.NextWeapon, true);
+            EngineLoop.RunFrames(2);
+            Input(player).SetButton((int)RewiredConsts.Action.NextWeapon, false);
+            EngineLoop.RunFrames(2);
+            equipped.Add(player.WeaponManagerComponent.DefaultActiveWeapon.UniqueHash);
+        }
+
+        Assert.Equal(new[] { 100, 101, 100 }, equipped);
+    }
+
+    [Theory]
+    [InlineData(1f, 18.6f)]
+    [InlineData(3f, 15f)]
+    public void QuickKillsBuildAComboThatAddsRagePerKill(float secondsBetweenKills, float rage)
+    {
+        CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero);
+        CoreEntity enemy = Enemy(new Vector2(5f, 0f), 30f);
+        EngineLoop.RunFrame();
+
+        for (int kill = 0; kill < 3; kill++)
+        {
+            player.BroadcastOnKill(enemy, 0);
+            EngineLoop.RunFrames((int)(secondsBetweenKills / Time.fixedDeltaTime));
+        }
+
+        Assert.Equal(rage, player.WaaaghComponent.CurrentRage, 1);
+    }
+
+    [Theory]
+    [InlineData(50f, 9f, 50f)]
+    [InlineData(50f, 12f, 40f)]
+    [InlineData(200f, 12f, 200f)]
+    public void RageFallsOffAfterTheDelayButAFullMeterWaitsForTheWaaagh(float gained, float seconds, float left)
+    {
+        CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero);
+
+        player.WaaaghComponent.ChangeRage(gained);
+        EngineLoop.RunFrames((int)(seconds / Time.fixedDeltaTime));
+
+        Assert.Equal(left, player.WaaaghComponent.CurrentRage, 0);
+    }
+
+    [Fact]
+    public void EachExtraHealthBarRefillsHealthBeforeTheEntityDies()
+    {
+        CoreEntity boss = Enemy(Vector2.zero, 50f, health => health.HealthBarCount = 2);
+        EngineLoop.RunFrame();
+        List<int> barsLeft = new List<int>();
+        bool died = false;
+        boss.HealthComponent.OnDepletedHealthBar += (context, bars) => barsLeft.Add(bars);
+        boss.HealthComponent.OnDeathEvent += (context, source, type) => died = true;
+
+        boss.HealthComponent.TakeDamage(new DamageDescription { Damage = 60f }, null, null, Vector2.zero);
+        EngineLoop.RunFrames(2);
+        Assert.Equal(new[] { 0 }, barsLeft);
+        Assert.Equal(50f, boss.HealthComponent.CurrentHealth);
+        Assert.False(died);
+
+        boss.HealthComponent.TakeDamage(new DamageDescription { Damage = 60f }, null, null, Vector2.zero);
+        EngineLoop.RunFrames(2);
+        Assert.True(died);
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void CameraConstraintsVolumeKeepsTheViewInsideItsBoundsWhileThePlayerIsInside(bool entered)
+    {
+        CoreEntity player = SpawnPlayer(CharacterPrefab(), new Vector2(0.5f, 0.5f));
+        player.PhysicsComponent.SetFreeze(true);
+        GameObject volumeObject = new GameObject("CameraVolume", typeof(BoxCollider2D));
+        CameraConstraintsVolume volume = volumeObject.AddComponent<CameraConstraintsVolume>();
+        volume.RequireAll = false;
+        volume.Constraint = new CameraConstraint { ConstraintDirection = Direction.ED_Left, Bounds = new Bounds(new Vector3(8f, 0f), new Vector3(20f, 20f)) };
+        EngineLoop.RunFrame();
+        if (entered)
+        {
+            Contact(volumeObject, "OnTriggerEnter2D", player.GetComponent<Collider2D>());
+        }
+
+        EngineLoop.RunFrames(300);
+
+        float leftEdge = GameCamera.CameraBounds.min.x;
+        Assert.Equal(entered, leftEdge >= -2.01f);
+        Assert.True(GameCamera.IsWithinCameraBounds(player.transform.position));
+    }
+
+    [Fact]
+    public void KilledEnemyDropsItsDeathPiecesAroundItself()
+    {
+        GameObject gib = PrefabStandIn.Create("Gib");
+        gib.AddComponent<Rigidbody2D>();
+        CoreEntity enemy = Enemy(new Vector2(10f, 3f), 20f, health => health.gameObject.AddComponent<SpawnObjectOnDeath>().ObjectsToSpawnOnDeath.Add(
+            new DeathObjectDescription { ObjectToSpawn = gib, MinimumAmount = 3, MaximumAmount = 3 }));
+        EngineLoop.RunFrame();
+        Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<Rigidbody2D>(), body => body.name.StartsWith("Gib"));
+
+        enemy.HealthComponent.TakeDamage(new DamageDescription { Damage = 50f }, null, null, Vector2.zero);
+        EngineLoop.RunFrames(2);
+
+        Rigidbody2D[] pieces = UnityEngine.Object.FindObjectsOfType<Rigidbody2D>().Where(body => body.name.StartsWith("Gib")).ToArray();
+        Assert.Equal(3, pieces.Length);
+        Assert.All(pieces, piece => Assert.InRange(Vector2.Distance(piece.transform.position, new Vector2(10f, 3f)), 0f, 1f));
+    }
+
+    [Fact]
+    public void OverheatingGunHurtsItsHolderPerShotOverTheLimitAndCoolsWhenNotFiring()
+    {
+        RangedWeapon gun = Gun(WeaponCategory.Shoota, 101, 5f, 20);
+        Overheat overheat = ScriptableObject.CreateInstance<Overheat>();
+        overheat.OverheatLimit = 2;
+        overheat.MaxTicksOverLimit = 3;
+        overheat.CooldownSpeed = 2f;
+        overheat.DamagePerShotOverLimit = new DamageDescription { Damage = 10f, IgnoreEnergyShield = true };
+        gun.AppliedWeaponMods.Add(overheat);
+        CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero, Gun(WeaponCategory.Slugga, 100, 5f), gun);
+        Nozzle(player, new Vector2(1f, 1f));
+        Input(player).SetButton((int)RewiredConsts.Action.EquipShoota, true);
+        EngineLoop.RunFrames(2);
+        Weapon equipped = player.WeaponManagerComponent.DefaultActiveWeapon;
+        Overheat heat = equipped.GetActiveMod<Overheat>();
+
+        Input(player).SetButton((int)RewiredConsts.Action.Shoot, true);
+        EngineLoop.RunFrames(2);
+        player.AnimationComponent.AnimationEventHandler.FireAnimationStarted(0);
+        // Shots every half second: the third and fourth go one and two over the limit.
+        EngineLoop.RunFrames((int)(1.6f / Time.fixedDeltaTime));
+        player.AnimationComponent.AnimationEventHandler.FireAnimationFinished(0);
+        Assert.Equal(16, equipped.AmmoInClip);
+        Assert.Equal(4f, heat.Heat);
+        Assert.Equal(70f, player.HealthComponent.CurrentHealth);
+
+        EngineLoop.RunFrames((int)(1f / Time.fixedDeltaTime));
+        Assert.Equal(2f, heat.Heat, 1);
+    }
+
+    [Theory]
+    [InlineData(40f, 0.1f, true)]
+    [InlineData(40f, 1f, false)]
+    [InlineData(2f, 0.1f, false)]
+    public void OffScreenIndicatorPointsAtAnEntityOutsideTheViewAfterItsDelay(float distance, float delay, bool shown)
+    {
+        GameObject indicatorPrefab = PrefabStandIn.Create("OffScreenIndicator");
+        GameObject arrow = new GameObject("Arrow", typeof(UnityEngine.UI.Image));
+        arrow.transform.SetParent(indicatorPrefab.transform, false);
+        Set(indicatorPrefab.AddComponent<OffScreenIndicator>(), "_indicator", arrow.GetComponent<UnityEngine.UI.Image>());
+        CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero);
+        player.PhysicsComponent.SetFreeze(true);
+        CoreEntity enemy = Enemy(new Vector2(distance, 0f), 10f, health =>
+        {
+            OffScreenIndicatorEntity marker = health.gameObject.AddComponent<OffScreenIndicatorEntity>();
+            Set(marker, "_offScreenIndicator", indicatorPrefab);
+            Set(marker, "_timeBeforeVisible", delay);
+        });
+
+        EngineLoop.RunFrames(30);
+
+        UnityEngine.UI.Image image = enemy.GetComponentInChildren<OffScreenIndicator>().GetComponentInChildren<UnityEngine.UI.Image>();
+        Assert.Equal(shown, image.enabled);
+        if (shown)
+        {
+            Assert.Equal(-1f, enemy.GetComponentInChildren<OffScreenIndicator>().transform.up.x, 1);
+            Assert.True(GameCamera.IsWithinCameraBounds(enemy.GetComponentInChildren<OffScreenIndicator>().transform.position, -0.1f));
+        }
+    }
+
+    [Fact]
+    public void WeaponWheelInputOpensAWheelOfTheLoadoutThatAShotClosesWithoutFiring()
+    {
+        CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero, Gun(WeaponCategory.Slugga, 100, 5f), Gun(WeaponCategory.Shoota, 101, 5f, 12));
+
+        Input(player).SetButton((int)RewiredConsts.Action.OpenWeaponWheel, true);
+        EngineLoop.RunFrames(2);
+        WeaponWheelWindow open = UnityEngine.Object.FindObjectOfType<WeaponWheelWindow>();
+        Assert.Equal(new[] { "12 / 12", "6 / 6" }, open.GetComponentsInChildren<WeaponWheelItem>().Select(entry => entry.WeaponAmmo.text));
+        Assert.True(player.Owner.InputComponent.FreezeScreenPosition);
+
+        Input(player).SetButton((int)RewiredConsts.Action.Shoot, true);
+        EngineLoop.RunFrames(2);
+
+        Assert.Null(UnityEngine.Object.FindObjectOfType<WeaponWheelWindow>());
+        Assert.False(player.Owner.InputComponent.FreezeScreenPosition);
+        Assert.False(player.WeaponManagerComponent.DefaultActiveWeapon.WantsToFire);
+    }
+
+    [Fact]
+    public void PlayerTakesControlOfATurretFromItsFsmAndInteractReleasesIt()
+    {
+        CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero);
+        CoreEntity turret = Networked("Turret", EntityTeam.ET_TEAM_0_Environment, new Vector2(5f, 0f), go =>
+            Set(go.AddComponent<TurretWeaponComponent>(), "_controlPosition", new Vector2(-1f, 0.5f)), typeof(AimingComponent), typeof(WeaponManagerComponent));
+        PlayMakerFSM fsm = turret.gameObject.AddComponent<PlayMakerFSM>();
+        HutongGames.PlayMaker.FsmState control = new HutongGames.PlayMaker.FsmState(fsm.Fsm) { Name = "Control" };
+        control.Actions = new HutongGames.PlayMaker.FsmStateAction[]
+        {
+            new HutongGames.PlayMaker.ControlTurretAction
+            {
+                CoreEntity = new HutongGames.PlayMaker.FsmOwnerDefault { OwnerOption = HutongGames.PlayMaker.OwnerDefaultOption.SpecifyGameObject, GameObject = new HutongGames.PlayMaker.FsmGameObject { Value = player.gameObject } },
+                Turret = new HutongGames.PlayMaker.FsmGameObject { Value = turret.gameObject },
+                OnTurretReleased = new HutongGames.PlayMaker.FsmEvent("RELEASED"),
+            },
+        };
+        control.Transitions = new[] { new HutongGames.PlayMaker.FsmTransition { FsmEvent = new HutongGames.PlayMaker.FsmEvent("RELEASED"), ToState = "Free" } };
+        fsm.Fsm.States = new[] { control, new HutongGames.PlayMaker.FsmState(fsm.Fsm) { Name = "Free" } };
+        fsm.Fsm.StartState = "Control";
+
+        EngineLoop.RunFrames(3);
+        TurretWeaponComponent seat = turret.GetComponent<TurretWeaponComponent>();
+        Assert.Same(player.CharacterWeaponManagerComponent, seat.CurrentController);
+        Assert.Same(seat, player.CharacterWeaponManagerComponent.CurrentTurret);
+        Assert.True(player.PhysicsComponent.Frozen);
+        Assert.Equal(new Vector2(4f, 0.5f), (Vector2)player.transform.position);
+
+        Input(player).SetButton((int)RewiredConsts.Action.Interact, true);
+        EngineLoop.RunFrames(2);
+
+        Assert.Null(seat.CurrentController);
+        Assert.False(player.PhysicsComponent.Frozen);
+        Assert.Equal("Free", fsm.ActiveStateName);
+    }
+
+    [Fact]
+    public void NotificationGoesToTheStackOfItsIdAndTheFirstStackOfAnIdKeepsIt()
+    {
+        NotificationStack[] stacks = new NotificationStack[2];
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject stack = new GameObject("Stack" + i, typeof(UnityEngine.UI.VerticalLayoutGroup));
+            stack.SetActive(false);
+            stacks[i] = stack.AddComponent<NotificationStack>();
+            stacks[i].StackId = "Corner";
+            Set(stacks[i], "_verticalLayoutGroup", stack.GetComponent<UnityEngine.UI.VerticalLayoutGroup>());
+            stack.SetActive(true);
+        }
+        CornerNotification notification = PrefabStandIn.Create("Notification").AddComponent<CornerNotification>();
+        EngineLoop.RunFrame();
+
+        CornerNotification shown = NotificationStackManager.AddNotification("Corner", notification);
+
+        Assert.Same(stacks[0].transform, shown.transform.parent);
+        Assert.True(stacks[1] == null);
+        Assert.Null(NotificationStackManager.AddNotification("Elsewhere", notification));
+    }
+
+    [Fact]
+    public void SpectatingCameraFollowsTheSpectatedCharacterInsteadOfThePlayersUntilStopped()
+    {
+        CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero);
+        player.PhysicsComponent.SetFreeze(true);
+        CoreEntity teammate = Networked("Teammate", EntityTeam.ET_TEAM_1_Players, new Vector2(40f, 0f), null);
+
+        GameCamera.Instance.StartSpectating(teammate);
+        EngineLoop.RunFrames(200);
+        Assert.True(GameCamera.IsWithinCameraBounds(teammate.transform.position));
+        Assert.False(GameCamera.IsWithinCameraBounds(player.transform.position));
+
+        GameCamera.Instance.StopSpectating();
+        EngineLoop.RunFrames(200);
+        Assert.True(GameCamera.IsWithinCameraBounds(player.transform.position));
+    }
+
+    [Fact]
+    public void ThrowInputThrowsAGrenadeThroughTheNetworkAndReturnsToTheGun()
+    {
+        GameObject grenade = PrefabStandIn.Create("Grenade");
+        grenade.AddComponent<PhotonView>().AssetReferenceGuid = "Grenade";
+        grenade.AddComponent<CoreEntity>();
+        grenade.AddComponent<Rigidbody2D>();
+        grenade.AddComponent<CircleCollider2D>();
+        grenade.AddComponent<PhysicsComponent>();
+        grenade.AddComponent<PhysicsProjectileComponent>();
+        UnityEngine.AddressableAssets.AddressablesStandIn.Register("Grenade", grenade);
+        PhysicsProjectileWeapon thrower = ScriptableObject.CreateInstance<PhysicsProjectileWeapon>();
+        thrower.Category = WeaponCategory.PhysicsProjectile;
+        thrower.UniqueHash = 200;
+        thrower.UseAnimationFireEvents = false;
+        thrower.Projectile = grenade;
+        CharacterClass characterClass = ScriptableObject.CreateInstance<CharacterClass>();
+        characterClass.PhysicsProjectileWeapon = thrower;
+        GlobalReferences.CharacterClasses[GameManager.FirstLocalPlayer.Loadout.CharacterClass] = characterClass;
+        CoreEntity player = SpawnPlayer(CharacterPrefab(go => go.AddComponent<ClassComponent>()), Vector2.zero, Gun(WeaponCategory.Slugga, 100, 5f));
+        player.PhysicsComponent.SetFreeze(true);
+        Nozzle(player, new Vector2(0.5f, 1f));
+        Weapon grenades = player.WeaponManagerComponent.EquippedPhysicsProjectiles;
+        Assert.Equal(3, grenades.AmmoInClip);
+
+        Input(player).SetButton((int)RewiredConsts.Action.ThrowGrenade, true);
+        EngineLoop.RunFrames(2);
+        Assert.Same(grenades, player.WeaponManagerComponent.DefaultActiveWeapon);
+        Input(player).SetButton((int)RewiredConsts.Action.ThrowGrenade, false);
+        EngineLoop.RunFrames(2);
+        // The Animator plays the throw and leaves the fire state.
+        player.AnimationComponent.AnimationEventHandler.FireAnimationStarted(0);
+        EngineLoop.RunFrames(2);
+        player.AnimationComponent.AnimationEventHandler.FireAnimationFinished(0);
+        EngineLoop.RunFrames(2);
+
+        Assert.Equal(2, grenades.AmmoInClip);
+        PhysicsProjectileComponent thrown = UnityEngine.Object.FindObjectOfType<PhysicsProjectileComponent>();
+        Assert.Same(player, thrown.Owner);
+        Assert.True(thrown.PhotonView.ViewID > 0);
+        Assert.Equal(100, player.WeaponManagerComponent.DefaultActiveWeapon.UniqueHash);
+    }
+
+    [Theory]
+    [InlineData(4.5f, 50f)]
+    [InlineData(5.5f, 70f)]
+    [InlineData(8.5f, 100f)]
+    public void ShieldRegeneratesInChunksOnlyAfterTheDelaySinceTheLastHit(float seconds, float shield)
+    {
+        CoreEntity enemy = Enemy(Vector2.zero, 100f, health => health._baseMaxShieldHealth = 100f);
+        EngineLoop.RunFrame();
+
+        enemy.HealthComponent.TakeDamage(new DamageDescription { Damage = 50f }, null, null, Vector2.zero);
+        EngineLoop.RunFrames((int)(seconds / Time.fixedDeltaTime));
+
+        Assert.Equal(shield, enemy.HealthComponent.CurrentShieldHealth);
     }
 }

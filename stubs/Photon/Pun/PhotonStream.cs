@@ -1,4 +1,5 @@
 // Stand-in for Photon PUN's PhotonStream: a writing stream collects the values sent, a reading stream gives them back in order.
+// The stand-in serializes no views, so it makes no stream.
 using System.Collections.Generic;
 
 namespace Photon.Pun
@@ -7,15 +8,6 @@ namespace Photon.Pun
     {
         private readonly List<object> _values = new List<object>();
         private int _readIndex;
-
-        public PhotonStream(bool write, object[] incomingData)
-        {
-            IsWriting = write;
-            if (incomingData != null)
-            {
-                _values.AddRange(incomingData);
-            }
-        }
 
         public bool IsWriting { get; private set; }
 
@@ -34,11 +26,6 @@ namespace Photon.Pun
                 return null;
             }
             return _values[_readIndex++];
-        }
-
-        public object[] ToArray()
-        {
-            return _values.ToArray();
         }
     }
 }

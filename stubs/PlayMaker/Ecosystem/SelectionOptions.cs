@@ -4,13 +4,10 @@ namespace HutongGames.PlayMaker.Ecosystem.Utils
 {
     public enum CameraSelectionOptions
     {
-        MainCamera,
-        SpecifyCamera
+        MainCamera
     }
 
     public enum OwnerSelectionOptions
     {
-        Owner,
-        SpecifyGameObject
     }
 }

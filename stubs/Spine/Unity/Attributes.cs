@@ -6,8 +6,6 @@ namespace Spine.Unity
     public abstract class SpineAttributeBase : PropertyAttribute
     {
         public string dataField = "";
-        public string startsWith = "";
-        public bool includeNone = true;
         public bool fallbackToTextField = false;
     }
 
@@ -15,21 +13,15 @@ namespace Spine.Unity
     {
         public SpineBone(string startsWith = "", string dataField = "")
         {
-            this.startsWith = startsWith;
             this.dataField = dataField;
         }
     }
 
     public class SpineSlot : SpineAttributeBase
     {
-        public bool containsBoundingBoxes = false;
-
         public SpineSlot(string startsWith = "", string dataField = "", bool containsBoundingBoxes = false, bool includeNone = true)
         {
-            this.startsWith = startsWith;
             this.dataField = dataField;
-            this.containsBoundingBoxes = containsBoundingBoxes;
-            this.includeNone = includeNone;
         }
     }
 
@@ -39,9 +31,7 @@ namespace Spine.Unity
 
         public SpineSkin(string startsWith = "", string dataField = "", bool includeNone = true, bool fallbackToTextField = false, bool defaultAsEmptyString = false)
         {
-            this.startsWith = startsWith;
             this.dataField = dataField;
-            this.includeNone = includeNone;
             this.fallbackToTextField = fallbackToTextField;
             this.defaultAsEmptyString = defaultAsEmptyString;
         }

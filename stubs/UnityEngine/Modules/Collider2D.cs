@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine's 2D colliders (plain: shapes are kept, no physics world, casts find nothing).
+// Stand-in for the Unity engine's 2D colliders (plain: shapes are kept, no simulation; a cast sweeps the collider's
+// bounds against the other colliders placed in the scene).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -47,7 +48,10 @@ namespace UnityEngine
 
         public int Cast(Vector2 direction, ContactFilter2D contactFilter, RaycastHit2D[] results, float distance)
         {
-            return 0;
+            RaycastHit2D[] hits = Physics2D.Sweep(bounds, direction, distance, contactFilter.layerMask, contactFilter.useTriggers, this);
+            int count = Mathf.Min(hits.Length, results.Length);
+            System.Array.Copy(hits, results, count);
+            return count;
         }
     }
 

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine's Physics2D (plain: no physics world, queries find nothing).
+// Stand-in for the Unity engine's Physics2D (plain: no simulation; rays and collider casts meet the colliders placed
+// in the scene, each taken as its bounds; other queries find nothing).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -25,19 +26,79 @@ namespace UnityEngine
             return -1;
         }
 
+        // Rays hit triggers too and a ray starting inside a collider hits it at distance 0 (the engine's defaults).
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
-            return new RaycastHit2D();
+            RaycastHit2D[] hits = RaycastAll(origin, direction, distance, layerMask);
+            return hits.Length > 0 ? hits[0] : new RaycastHit2D();
         }
 
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
-            return new RaycastHit2D[0];
+            return Sweep(new Bounds(origin, Vector3.zero), direction, distance, layerMask, true, null);
+        }
+
+        // Moves the box along the direction and returns the colliders it meets, nearest first; colliders of the
+        // casting collider's body are skipped.
+        internal static RaycastHit2D[] Sweep(Bounds box, Vector2 direction, float distance, int layerMask, bool useTriggers, Collider2D self)
+        {
+            List<RaycastHit2D> hits = new List<RaycastHit2D>();
+            direction = direction.normalized;
+            foreach (Collider2D collider in Object.FindObjectsOfType<Collider2D>())
+            {
+                if (!collider.enabled || (collider.isTrigger && !useTriggers) || (layerMask & (1 << collider.gameObject.layer)) == 0
+                    || (self != null && (collider == self || (self.attachedRigidbody != null && collider.attachedRigidbody == self.attachedRigidbody))))
+                {
+                    continue;
+                }
+                Bounds other = collider.bounds;
+                float[] dir = { direction.x, direction.y };
+                float[] start = { box.center.x, box.center.y };
+                float[] min = { other.min.x - box.extents.x, other.min.y - box.extents.y };
+                float[] max = { other.max.x + box.extents.x, other.max.y + box.extents.y };
+                float enter = 0f;
+                float exit = distance;
+                Vector2 normal = -direction;
+                bool missed = false;
+                for (int axis = 0; axis < 2 && !missed; axis++)
+                {
+                    if (Mathf.Abs(dir[axis]) < 1e-6f)
+                    {
+                        missed = start[axis] <= min[axis] || start[axis] >= max[axis];
+                        continue;
+                    }
+                    float near = ((dir[axis] > 0f ? min[axis] : max[axis]) - start[axis]) / dir[axis];
+                    float far = ((dir[axis] > 0f ? max[axis] : min[axis]) - start[axis]) / dir[axis];
+                    if (near > enter)
+                    {
+                        enter = near;
+                        normal = axis == 0 ? new Vector2(-Mathf.Sign(dir[0]), 0f) : new Vector2(0f, -Mathf.Sign(dir[1]));
+                    }
+                    exit = Mathf.Min(exit, far);
+                    missed = enter > exit;
+                }
+                if (missed)
+                {
+                    continue;
+                }
+                RaycastHit2D hit = new RaycastHit2D();
+                hit.m_Collider = collider;
+                hit.m_Distance = enter;
+                hit.m_Normal = normal;
+                Vector2 centre = (Vector2)box.center + direction * enter;
+                hit.m_Point = new Vector2(Mathf.Clamp(centre.x - normal.x * box.extents.x, other.min.x, other.max.x), Mathf.Clamp(centre.y - normal.y * box.extents.y, other.min.y, other.max.y));
+                hits.Add(hit);
+            }
+            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+            return hits.ToArray();
         }
 
         public static int RaycastNonAlloc(Vector2 origin, Vector2 direction, RaycastHit2D[] results, float distance, int layerMask)
         {
-            return 0;
+            RaycastHit2D[] hits = RaycastAll(origin, direction, distance, layerMask);
+            int count = Mathf.Min(hits.Length, results.Length);
+            System.Array.Copy(hits, results, count);
+            return count;
         }
 
         public static RaycastHit2D CapsuleCast(Vector2 origin, Vector2 size, CapsuleDirection2D capsuleDirection, float angle, Vector2 direction, float distance, int layerMask)

@@ -1,6 +1,5 @@
 // Stand-in for the Addressables library's AsyncOperationHandle<TObject>: completes on the next
 // frame (or at once through WaitForCompletion) and can be yielded in a coroutine.
-using System;
 using System.Collections;
 
 namespace UnityEngine.ResourceManagement.AsyncOperations
@@ -20,15 +19,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         public TObject Result => m_Operation != null ? m_Operation.Result : default;
 
-        public Exception OperationException => m_Operation?.OperationException;
-
         public float PercentComplete => IsDone ? 1f : 0f;
-
-        public event Action<AsyncOperationHandle<TObject>> Completed
-        {
-            add { m_Operation?.AddCompleted(value); }
-            remove { m_Operation?.RemoveCompleted(value); }
-        }
 
         public bool IsValid()
         {

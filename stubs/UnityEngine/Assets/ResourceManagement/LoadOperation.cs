@@ -9,7 +9,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         internal bool IsDone;
         internal bool Released;
         internal AsyncOperationStatus Status;
-        internal Exception OperationException;
 
         internal abstract object ResultObject { get; }
     }
@@ -17,7 +16,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     internal sealed class LoadOperation<TObject> : LoadOperation
     {
         private Func<TObject> m_Work;
-        private Action<AsyncOperationHandle<TObject>> m_Completed;
 
         internal TObject Result;
 
@@ -40,31 +38,12 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
                 Result = m_Work();
                 Status = AsyncOperationStatus.Succeeded;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 Result = default;
-                OperationException = e;
                 Status = AsyncOperationStatus.Failed;
             }
             IsDone = true;
-            Action<AsyncOperationHandle<TObject>> completed = m_Completed;
-            m_Completed = null;
-            completed?.Invoke(new AsyncOperationHandle<TObject>(this));
-        }
-
-        internal void AddCompleted(Action<AsyncOperationHandle<TObject>> handler)
-        {
-            if (IsDone)
-            {
-                handler?.Invoke(new AsyncOperationHandle<TObject>(this));
-                return;
-            }
-            m_Completed += handler;
-        }
-
-        internal void RemoveCompleted(Action<AsyncOperationHandle<TObject>> handler)
-        {
-            m_Completed -= handler;
         }
     }
 }

@@ -18,16 +18,6 @@ namespace UnityEngine.SceneManagement
             return s_ActiveScene;
         }
 
-        public static void LoadScene(string sceneName)
-        {
-            LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            return LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        }
-
         internal static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             AsyncOperation operation = new AsyncOperation();

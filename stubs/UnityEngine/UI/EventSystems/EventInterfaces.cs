@@ -36,7 +36,6 @@ namespace UnityEngine.EventSystems
         Left,
         Up,
         Right,
-        Down,
-        None
+        Down
     }
 }

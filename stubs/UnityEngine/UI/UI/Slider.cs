@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's UnityEngine.UI.Slider: a value kept within min/max (rounded
-// when wholeNumbers) that fires onValueChanged when it changes.
+// Stand-in for the Unity engine's UnityEngine.UI.Slider: a value kept within min/max that fires
+// onValueChanged when it changes.
 using System;
 using UnityEngine.Events;
 
@@ -14,7 +14,6 @@ namespace UnityEngine.UI
 
         private float _minValue;
         private float _maxValue = 1f;
-        private bool _wholeNumbers;
         private float _value;
         [NonSerialized]
         private readonly SliderEvent _onValueChanged = new SliderEvent();
@@ -50,32 +49,15 @@ namespace UnityEngine.UI
             }
         }
 
-        public bool wholeNumbers
-        {
-            get { return _wholeNumbers; }
-            set
-            {
-                if (_wholeNumbers != value)
-                {
-                    _wholeNumbers = value;
-                    Set(_value, true);
-                }
-            }
-        }
-
         public float value
         {
-            get { return _wholeNumbers ? (float)Math.Round(_value) : _value; }
+            get { return _value; }
             set { Set(value, true); }
         }
 
         private void Set(float input, bool sendCallback)
         {
             float newValue = Math.Clamp(input, Math.Min(_minValue, _maxValue), Math.Max(_minValue, _maxValue));
-            if (_wholeNumbers)
-            {
-                newValue = (float)Math.Round(newValue);
-            }
             if (_value == newValue)
             {
                 return;

@@ -28,12 +28,6 @@ namespace UnityEngine.UI
             set { Set(value, true); }
         }
 
-        public ToggleGroup group
-        {
-            get { return _group; }
-            set { SetToggleGroup(value, true); }
-        }
-
         public void SetIsOnWithoutNotify(bool value)
         {
             Set(value, false);

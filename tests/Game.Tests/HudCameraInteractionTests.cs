@@ -1,0 +1,534 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
+using Photon.Pun;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Xunit.Abstractions;
+
+/// <summary>
+/// Issue 17, jobs 8-10: turrets and vents, the game camera's volumes, spectating and shake, and the
+/// HUD's player cards, each run from its component's own entry in an offline room.
+/// </summary>
+public class HudCameraInteractionTests : GameTest
+{
+    private readonly ITestOutputHelper _out;
+
+    public HudCameraInteractionTests(ITestOutputHelper output)
+    {
+        _out = output;
+        Application.logMessageReceived += OnLog;
+        // The game's references, as the start program registers them: the room needs the game manager
+        // and the local player prefabs.
+        GameObject gameManager = PrefabStandIn.Create("GameManager");
+        gameManager.AddComponent<GameManager>();
+        GlobalReferences globalReferences = ScriptableObject.CreateInstance<GlobalReferences>();
+        Set(globalReferences, "_gameManagerPrefab", gameManager.GetComponent<GameManager>());
+        GameObject localPlayer = PrefabStandIn.Create("LocalPlayer");
+        localPlayer.AddComponent<PhotonView>().AssetReferenceGuid = "LocalPlayer";
+        Set(globalReferences, "_playerToSpawn", localPlayer.AddComponent<ZENMERENPlayer>());
+        localPlayer.AddComponent<PlayerInputComponent>();
+        localPlayer.AddComponent<PlayerLoadoutManager>();
+        UnityEngine.AddressableAssets.AddressablesStandIn.Register("LocalPlayer", localPlayer);
+        UnityEngine.AddressableAssets.AddressablesStandIn.Register("GlobalReferences", globalReferences);
+        ManagerReferences managerReferences = ScriptableObject.CreateInstance<ManagerReferences>();
+        foreach (FieldInfo field in typeof(ManagerReferences).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+        {
+            field.SetValue(managerReferences, Activator.CreateInstance(field.FieldType, field.FieldType.GetGenericArguments()[0].Name));
+        }
+        ResourcesStandIn.Register("ManagerReferences", managerReferences);
+        UnityEngine.AddressableAssets.AddressablesStandIn.Register("ZENMERENGlobalSettings", ScriptableObject.CreateInstance<ZENMERENGlobalSettings>());
+        int teams = Enum.GetValues(typeof(EntityTeam)).Length;
+        ZENMERENGlobalSettings.TeamDamageMultiplier = Enumerable.Repeat(1f, teams * teams).ToList();
+        DifficultyMultiplierDictionary multipliers = new DifficultyMultiplierDictionary();
+        foreach (Difficulty_Internal level in Enum.GetValues(typeof(Difficulty_Internal)))
+        {
+            multipliers[level] = 1f;
+        }
+        ZENMERENGlobalSettings.DifficultyMultiplier_Outgoing = multipliers;
+        ZENMERENGlobalSettings.DifficultyMultiplier_Incoming = multipliers;
+        GameSettings.SelectedDifficulty = Difficulty.Normal;
+        new GameObject("Rewired").AddComponent<Rewired.InputManager>();
+        GameObject canvas = new GameObject("Canvas", typeof(Canvas));
+        GameObject safeArea = new GameObject("SafeArea");
+        safeArea.tag = "SafeArea";
+        safeArea.transform.SetParent(canvas.transform);
+        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(GGWPUNRoomManager).TypeHandle);
+        PhotonNetwork.PrefabPool = new AssetReferencePool();
+        PhotonNetwork.OfflineMode = true;
+        PhotonNetwork.CreateRoom("hud");
+        EngineLoop.RunFrame();
+    }
+
+    public override void Dispose()
+    {
+        Application.logMessageReceived -= OnLog;
+        Options.SetSliderValue(SliderOptions.CameraShakeIntensity, Options.GetDefault(SliderOptions.CameraShakeIntensity));
+        PhotonNetwork.OfflineMode = false;
+        base.Dispose();
+    }
+
+    private void OnLog(string message, string stackTrace, LogType type)
+    {
+        _out.WriteLine(type + ": " + message + (type == LogType.Exception ? "\n" + stackTrace : ""));
+    }
+
+    // Sets a serialized field as the prefab or asset would hold it.
+    private static void Set(object target, string field, object value)
+    {
+        for (Type type = target.GetType(); type != null; type = type.BaseType)
+        {
+            FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (info != null)
+            {
+                info.SetValue(target, value);
+                return;
+            }
+        }
+        throw new ArgumentException(field);
+    }
+
+    // The player character prefab: body, physics, movement, aiming, health with a hit zone, weapons and
+    // rage, with its Spine skeleton and Animator on a child.
+    private static GameObject CharacterPrefab()
+    {
+        GameObject go = PrefabStandIn.Create("PlayerCharacter");
+        go.AddComponent<PhotonView>().AssetReferenceGuid = "PlayerCharacter";
+        go.AddComponent<CoreEntity>().EntityTeam = EntityTeam.ET_TEAM_1_Players;
+        go.AddComponent<Rigidbody2D>();
+        go.AddComponent<CapsuleCollider2D>();
+        GameObject skeleton = new GameObject("Skeleton", typeof(Animator), typeof(AnimationEventHandlerComponent));
+        RuntimeAnimatorController controller = new RuntimeAnimatorController();
+        Set(controller, "clips", new List<AnimationClip> { new AnimationClip { name = "PlaceHolder_Idle" } });
+        skeleton.GetComponent<Animator>().runtimeAnimatorController = controller;
+        skeleton.AddComponent<Spine.Unity.SkeletonMecanim>().skeletonDataAsset = ScriptableObject.CreateInstance<Spine.Unity.SkeletonDataAsset>();
+        skeleton.transform.SetParent(go.transform, false);
+        go.AddComponent<PhysicsComponent>();
+        go.AddComponent<PlayerWeaponManagerComponent>();
+        go.AddComponent<AnimationComponent>().Skins = new List<SkinSet> { new SkinSet() };
+        go.AddComponent<MovementController>();
+        go.AddComponent<PlayerAimingComponent>();
+        go.AddComponent<HealthComponent>();
+        go.AddComponent<WAAAGHComponent>();
+        go.AddComponent<PathfinderComponent>();
+        GameObject body = new GameObject("Body", typeof(BoxCollider2D));
+        body.transform.SetParent(go.transform, false);
+        Set(body.AddComponent<HealthComponentProxy>(), "_linkedHealthComponent", go.GetComponent<HealthComponent>());
+        UnityEngine.AddressableAssets.AddressablesStandIn.Register("PlayerCharacter", go);
+        return go;
+    }
+
+    // The local player joins and the level spawns its character, as the campaign level manager does,
+    // with the level's game camera.
+    private static CoreEntity SpawnPlayer(Vector2 position, params Weapon[] loadout)
+    {
+        CampaignLevelManager level = new GameObject("LevelManager").AddComponent<CampaignLevelManager>();
+        level.PlayerCharacterToSpawn = CharacterPrefab().GetComponent<CoreEntity>();
+        GameObject camera = new GameObject("GameCamera", typeof(Camera));
+        camera.tag = "MainCamera";
+        camera.AddComponent<GameCamera>();
+        ZENMERENPlayer player = GameManager.SpawnLocalPlayer();
+        EngineLoop.RunFrame();
+        foreach (Weapon weapon in loadout)
+        {
+            player.Loadout.WeaponLoadout[weapon.Category] = weapon;
+        }
+        CoreEntity character = level.SpawnPlayerCharacter(position, player, EntityTeam.ET_TEAM_1_Players, true);
+        EngineLoop.RunFrame();
+        return character;
+    }
+
+    private static Rewired.Player Input(CoreEntity character)
+    {
+        return character.Owner.InputComponent.RewiredPlayerController;
+    }
+
+    // Presses a button for a frame and lets it go, as a player taps it.
+    private static void Tap(CoreEntity character, int action)
+    {
+        Input(character).SetButton(action, true);
+        EngineLoop.RunFrames(2);
+        Input(character).SetButton(action, false);
+        EngineLoop.RunFrames(2);
+    }
+
+    // Calls a physics contact callback on the GameObject's behaviours, as the engine would on a contact.
+    private static void Contact(GameObject go, string callback, object other)
+    {
+        foreach (MonoBehaviour behaviour in go.GetComponents<MonoBehaviour>())
+        {
+            MethodInfo method = behaviour.GetType().GetMethod(callback, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            method?.Invoke(behaviour, new[] { other });
+        }
+    }
+
+    private static FsmState State(Fsm fsm, string name, string onEvent, string toState, params FsmStateAction[] actions)
+    {
+        FsmState state = new FsmState(fsm);
+        state.Name = name;
+        state.Actions = actions;
+        if (onEvent != null)
+        {
+            state.Transitions = new[] { new FsmTransition { FsmEvent = new FsmEvent(onEvent), ToState = toState } };
+        }
+        return state;
+    }
+
+    // A turret as placed in a level: a networked entity that aims and fires, with the interaction zone
+    // whose FSM hands the turret to the player who uses it and takes it back when released.
+    private static TurretWeaponComponent Turret(Vector2 position, Vector2 seat)
+    {
+        GameObject go = new GameObject("Turret", typeof(PhotonView), typeof(BoxCollider2D));
+        go.SetActive(false);
+        go.transform.position = position;
+        go.GetComponent<PhotonView>().ViewID = 11;
+        go.AddComponent<CoreEntity>().EntityTeam = EntityTeam.ET_TEAM_1_Players;
+        go.AddComponent<AimingComponent>();
+        go.AddComponent<WeaponManagerComponent>();
+        TurretWeaponComponent turret = go.AddComponent<TurretWeaponComponent>();
+        Set(turret, "_controlPosition", seat);
+        InteractableComponent seatZone = go.AddComponent<InteractableComponent>();
+        seatZone.RequireAll = false;
+        seatZone.LocalOnly = true;
+        PlayMakerFSM fsm = go.AddComponent<PlayMakerFSM>();
+        fsm.Fsm.Variables.GameObjectVariables = new[] { new FsmGameObject { Name = "User" } };
+        fsm.Fsm.States = new[]
+        {
+            State(fsm.Fsm, "Wait", "USED", "Control", new InteractTriggerAction { Interactor = new FsmGameObject { Name = "User", UseVariable = true }, InteractionCompleteEvent = new FsmEvent("USED") }),
+            State(fsm.Fsm, "Control", "RELEASED", "Wait", new ControlTurretAction { CoreEntity = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.SpecifyGameObject, GameObject = new FsmGameObject { Name = "User", UseVariable = true } }, Turret = new FsmGameObject { Value = go }, OnTurretReleased = new FsmEvent("RELEASED") }),
+        };
+        fsm.Fsm.StartState = "Wait";
+        go.SetActive(true);
+        return turret;
+    }
+
+    [Fact]
+    public void InteractingAtTheTurretSeatsAndFreezesThePlayerThereAndInteractingAgainReleasesIt()
+    {
+        CoreEntity player = SpawnPlayer(Vector2.zero);
+        TurretWeaponComponent turret = Turret(new Vector2(4f, 0f), new Vector2(-1f, 0f));
+        EngineLoop.RunFrame();
+        Contact(turret.gameObject, "OnTriggerEnter2D", player.GetComponent<Collider2D>());
+
+        Tap(player, (int)RewiredConsts.Action.Interact);
+
+        Assert.Same(turret, player.CharacterWeaponManagerComponent.CurrentTurret);
+        Assert.Same(player.CharacterWeaponManagerComponent, turret.CurrentController);
+        Assert.Equal(new Vector3(3f, 0f, 0f), player.transform.position);
+        EngineLoop.RunFrames(10);
+        Assert.Equal(new Vector3(3f, 0f, 0f), player.transform.position);
+
+        Tap(player, (int)RewiredConsts.Action.Interact);
+
+        Assert.Null(turret.CurrentController);
+        Assert.False(player.CharacterWeaponManagerComponent.CurrentTurret);
+        Assert.Equal("Wait", turret.GetComponent<PlayMakerFSM>().ActiveStateName);
+    }
+
+    // A camera volume as placed in the level: a trigger zone for local players.
+    private static T Volume<T>(Vector2 position, Action<T> settings) where T : CameraVolume
+    {
+        GameObject go = new GameObject(typeof(T).Name, typeof(BoxCollider2D));
+        go.SetActive(false);
+        go.transform.position = position;
+        T volume = go.AddComponent<T>();
+        volume.RequireAll = false;
+        volume.LocalOnly = true;
+        settings(volume);
+        go.SetActive(true);
+        return volume;
+    }
+
+    [Fact]
+    public void ConstraintVolumeHoldsTheCameraInsideItsBoundsWhileThePlayerIsInIt()
+    {
+        CoreEntity player = SpawnPlayer(new Vector2(20f, 5f));
+        CameraConstraintsVolume volume = Volume<CameraConstraintsVolume>(new Vector2(0f, 5f), zone =>
+        {
+            zone.Constraint.ConstraintDirection = Direction.ED_Right;
+            zone.Constraint.Bounds = new Bounds(Vector3.zero, new Vector3(30f, 30f, 0f));
+        });
+        EngineLoop.RunFrame();
+
+        Contact(volume.gameObject, "OnTriggerEnter2D", player.GetComponent<Collider2D>());
+        EngineLoop.RunFrames(200);
+        Assert.Equal(15f, GameCamera.SmoothedCameraBounds.max.x, 1);
+        Assert.False(GameCamera.IsWithinCameraBounds(player.transform.position));
+
+        Contact(volume.gameObject, "OnTriggerExit2D", player.GetComponent<Collider2D>());
+        EngineLoop.RunFrames(200);
+        Assert.Equal(player.transform.position.x, GameCamera.MainCamera.transform.position.x, 0);
+    }
+
+    // A card slot of the HUD's player information bar, holding the health, shield and rage bars that
+    // show the linked player's character.
+    private static PlayerInformationCard Card(Transform layout)
+    {
+        GameObject go = new GameObject("PlayerCard");
+        go.SetActive(false);
+        go.transform.SetParent(layout);
+        PlayerInformationCard card = go.AddComponent<PlayerInformationCard>();
+        Set(card, "_playerCharacterInformationPrefab", PrefabStandIn.Create("InfoCardMessage"));
+        HealthVisualization health = Hud<HealthVisualization>(go);
+        Set(health, "_healthBar", SlowBar(health.gameObject));
+        RageVisualizer rage = Hud<RageVisualizer>(go);
+        Set(rage, "_rageBar", SlowBar(rage.gameObject));
+        EnergyShieldBar shield = Hud<EnergyShieldBar>(go);
+        Set(shield, "_shieldImage", Hud<Image>(shield.gameObject));
+        Hud<WeaponUIIndicatorHandler>(go);
+        go.SetActive(true);
+        return card;
+    }
+
+    private static T Hud<T>(GameObject parent) where T : Component
+    {
+        GameObject go = new GameObject(typeof(T).Name);
+        go.transform.SetParent(parent.transform);
+        return go.AddComponent<T>();
+    }
+
+    // The three overlaid bars of a slowly filling bar.
+    private static SlowFillingSlicedImage SlowBar(GameObject parent)
+    {
+        SlowFillingSlicedImage image = Hud<SlowFillingSlicedImage>(parent);
+        foreach (string bar in new[] { "_foreGroundBar", "_delayedGainBar", "_delayedDepletionBar" })
+        {
+            GameObject child = new GameObject(bar);
+            child.transform.SetParent(image.transform);
+            Set(image, bar, child.AddComponent<SlicedFilledImage>());
+        }
+        return image;
+    }
+
+    // The level HUD's information bar, with four card slots at the top and at the bottom; returns the
+    // bottom cards.
+    private static PlayerInformationCard[] InformationBar()
+    {
+        GameObject bar = new GameObject("PlayerInformationBar");
+        bar.SetActive(false);
+        PlayerInformationBar component = bar.AddComponent<PlayerInformationBar>();
+        PlayerInformationCard[] cards = null;
+        foreach (string field in new[] { "TopBarLayoutGroup", "BottomBarLayoutGroup" })
+        {
+            HorizontalLayoutGroup layout = new GameObject(field, typeof(HorizontalLayoutGroup)).GetComponent<HorizontalLayoutGroup>();
+            layout.transform.SetParent(bar.transform);
+            cards = Enumerable.Range(0, 4).Select(_ => Card(layout.transform)).ToArray();
+            Set(component, field, layout);
+        }
+        bar.SetActive(true);
+        return cards;
+    }
+
+    // A gun asset as the loadout holds it.
+    private static RangedWeapon Gun(int hash, int clipSize)
+    {
+        RangedWeapon gun = ScriptableObject.CreateInstance<RangedWeapon>();
+        gun.name = "Gun" + hash;
+        gun.Category = WeaponCategory.Shoota;
+        gun.UniqueHash = hash;
+        gun.ClipSize = clipSize;
+        // The weapon's HUD indicator prefab: its ammo counter with the clip size.
+        gun.UI_Indicator = PrefabStandIn.Create("AmmoIndicator" + hash);
+        ActiveWeaponAmmoVisualizer ammo = gun.UI_Indicator.AddComponent<ActiveWeaponAmmoVisualizer>();
+        Set(ammo, "_showClipSize", true);
+        Set(ammo, "_ammoText", Hud<TMPro.TextMeshProUGUI>(gun.UI_Indicator));
+        return gun;
+    }
+
+    [Fact]
+    public void PlayerCardShowsTheHealthShieldRageAndAmmoOfThePlayersCharacter()
+    {
+        PlayerInformationCard[] cards = InformationBar();
+        CoreEntity player = SpawnPlayer(Vector2.zero, Gun(200, 8));
+        PlayerInformationCard card = cards[player.Owner.PlayerIndex];
+
+        new DamageDescription { Damage = 40f }.Hit(player.GetComponentInChildren<HealthComponentProxy>(), (CoreEntity)null);
+        player.HealthComponent.ChangeHealth(-30f);
+        player.WaaaghComponent.ChangeRage(player.WaaaghComponent.MaxRage / 4f);
+        player.WeaponManagerComponent.DefaultActiveWeapon.ChangeAmmoInClip(-3);
+        EngineLoop.RunFrame();
+
+        Assert.Same(player, card.GetComponentInChildren<HealthVisualization>().Owner);
+        Assert.Equal(0.7f, card.GetComponentInChildren<HealthVisualization>().GetComponentInChildren<SlowFillingSlicedImage>().FillAmount, 3);
+        Assert.Equal(0.6f, card.GetComponentInChildren<EnergyShieldBar>().GetComponentInChildren<Image>().fillAmount, 3);
+        Assert.Equal(0.25f, card.GetComponentInChildren<RageVisualizer>().GetComponentInChildren<SlowFillingSlicedImage>().FillAmount, 3);
+        Assert.Equal("5/8", card.GetComponentInChildren<ActiveWeaponAmmoVisualizer>().GetComponentInChildren<TMPro.TMP_Text>().text);
+    }
+
+    [Fact]
+    public void TheControllersDeathReleasesTheTurretAndTheFsmWaitsForTheNextUser()
+    {
+        CoreEntity player = SpawnPlayer(Vector2.zero);
+        TurretWeaponComponent turret = Turret(new Vector2(4f, 0f), new Vector2(-1f, 0f));
+        EngineLoop.RunFrame();
+        Contact(turret.gameObject, "OnTriggerEnter2D", player.GetComponent<Collider2D>());
+        Tap(player, (int)RewiredConsts.Action.Interact);
+        Assert.Same(turret, player.CharacterWeaponManagerComponent.CurrentTurret);
+
+        new DamageDescription { Damage = 1000f }.Hit(player.GetComponentInChildren<HealthComponentProxy>(), (CoreEntity)null);
+        EngineLoop.RunFrames(2);
+
+        Assert.Null(turret.CurrentController);
+        Assert.Null(turret.CurrentClaim);
+        Assert.Equal("Wait", turret.GetComponent<PlayMakerFSM>().ActiveStateName);
+    }
+
+    [Theory]
+    [InlineData(StartingFacingDirection.Left, 12f)]
+    [InlineData(StartingFacingDirection.Right, 8f)]
+    public void LeavingAVentPutsTheEntityTwoUnitsFromTheExitAgainstTheVentsFacing(StartingFacingDirection facing, float x)
+    {
+        CoreEntity player = SpawnPlayer(Vector2.zero);
+        VentEntrance vent = new GameObject("Vent").AddComponent<VentEntrance>();
+        vent.transform.position = new Vector2(10f, 3f);
+        vent.Exit = new Vector2(0f, -1f);
+        vent.Facing = facing;
+        PlayMakerFSM fsm = player.gameObject.AddComponent<PlayMakerFSM>();
+        fsm.Fsm.States = new[] { State(fsm.Fsm, "Leave", null, null, new LeaveVent { VentObject = new FsmGameObject { Value = vent.gameObject } }) };
+        fsm.Fsm.StartState = "Leave";
+
+        EngineLoop.RunFrame();
+
+        Assert.Equal(x, player.transform.position.x, 3);
+        Assert.Equal(2f, player.transform.position.y, 1);
+    }
+
+    [Fact]
+    public void EnteringAVentObjectWithoutAVentEntranceLeavesTheEntityWhereItIs()
+    {
+        CoreEntity player = SpawnPlayer(new Vector2(1f, 0f));
+        PlayMakerFSM fsm = player.gameObject.AddComponent<PlayMakerFSM>();
+        fsm.Fsm.States = new[] { State(fsm.Fsm, "Enter", null, null, new EnterVent { VentObject = new FsmGameObject { Value = new GameObject("NoVent") } }) };
+        fsm.Fsm.StartState = "Enter";
+
+        EngineLoop.RunFrame();
+
+        Assert.Equal(1f, player.transform.position.x, 3);
+        Assert.True(fsm.Fsm.ActiveState.Actions[0].Finished);
+    }
+
+    [Theory]
+    [InlineData(0)]
+    [InlineData(10)]
+    public void ScreenShakeMovesTheCameraByTheOptionsStrength(int strength)
+    {
+        Options.SetSliderValue(SliderOptions.CameraShakeIntensity, strength);
+        SpawnPlayer(new Vector2(20f, 5f));
+        EngineLoop.RunFrames(200);
+
+        GameCamera.Shake(1f, 2f, 0f, 0f);
+        float largest = 0f;
+        for (int frame = 0; frame < 10; frame++)
+        {
+            EngineLoop.RunFrame();
+            // The shake goes on the transform only, away from the smoothed camera position.
+            largest = Math.Max(largest, (GameCamera.MainCamera.transform.position - GameCamera.SmoothedCameraBounds.center).magnitude);
+        }
+
+        // The offset on each axis is at most intensity * intensity * strength / 10.
+        Assert.InRange(largest, strength == 0 ? 0f : 0.01f, 2f * 2f * strength * 0.1f * 1.5f);
+        Assert.Equal(2f, GameCamera.CurrentScreenShakeIntensity);
+    }
+
+    [Fact]
+    public void SpectatingCameraFollowsTheSpectatedCharacterUntilSpectatingStops()
+    {
+        CoreEntity player = SpawnPlayer(new Vector2(20f, 5f));
+        GameObject other = new GameObject("Teammate");
+        other.transform.position = new Vector2(-30f, 5f);
+        CoreEntity teammate = other.AddComponent<CoreEntity>();
+        EngineLoop.RunFrames(200);
+
+        GameCamera.Instance.StartSpectating(teammate);
+        EngineLoop.RunFrames(200);
+        Assert.Equal(-30f, GameCamera.MainCamera.transform.position.x, 0);
+
+        GameCamera.Instance.StopSpectating();
+        EngineLoop.RunFrames(200);
+        Assert.Equal(player.transform.position.x, GameCamera.MainCamera.transform.position.x, 0);
+    }
+
+    [Fact]
+    public void OffScreenIndicatorAppearsAfterItsDelayOnlyWhileTheTargetIsOffScreen()
+    {
+        CoreEntity player = SpawnPlayer(new Vector2(20f, 5f));
+        EngineLoop.RunFrames(200);
+        GameObject target = new GameObject("Objective");
+        target.transform.position = new Vector2(-40f, 5f);
+        GameObject go = new GameObject("OffScreenIndicator");
+        go.SetActive(false);
+        go.transform.SetParent(target.transform, false);
+        OffScreenIndicator indicator = go.AddComponent<OffScreenIndicator>();
+        Image arrow = go.AddComponent<Image>();
+        Set(indicator, "_indicator", arrow);
+        Set(indicator, "_timeBeforeVisible", 0.5f);
+        go.SetActive(true);
+
+        EngineLoop.RunFrames((int)(0.4f / Time.deltaTime));
+        Assert.False(arrow.enabled);
+        EngineLoop.RunFrames((int)(0.2f / Time.deltaTime));
+        Assert.True(arrow.enabled);
+        // The arrow's down axis points at the target, left of the camera.
+        Assert.True(go.transform.up.x > 0.5f, go.transform.up.ToString());
+
+        target.transform.position = player.transform.position;
+        EngineLoop.RunFrame();
+        Assert.False(arrow.enabled);
+    }
+
+    [Fact]
+    public void NotificationsGoToTheStackOfTheirIdAndASecondStackOfThatIdIsRemoved()
+    {
+        NotificationStack first = NotificationStackOn("Corner");
+        NotificationStack second = NotificationStackOn("Corner");
+        EngineLoop.RunFrame();
+        GameObject prefab = PrefabStandIn.Create("Notification");
+        CornerNotification notification = prefab.AddComponent<CornerNotification>();
+
+        CornerNotification shown = NotificationStackManager.AddNotification("Corner", notification);
+
+        Assert.Same(first.GetComponent<VerticalLayoutGroup>().transform, shown.transform.parent);
+        Assert.True(second == null);
+        Assert.Null(NotificationStackManager.AddNotification("Elsewhere", notification));
+    }
+
+    private static NotificationStack NotificationStackOn(string id)
+    {
+        GameObject go = new GameObject("NotificationStack", typeof(VerticalLayoutGroup));
+        NotificationStack stack = go.AddComponent<NotificationStack>();
+        stack.StackId = id;
+        Set(stack, "_verticalLayoutGroup", go.GetComponent<VerticalLayoutGroup>());
+        return stack;
+    }
+
+    [Fact]
+    public void WeaponWheelInputOpensTheWheelWithTheAmmoOfEachEquippedWeaponAndClosesIt()
+    {
+        GameObject wheel = PrefabStandIn.Create("WeaponWheel");
+        Hud<RadialLayout>(wheel);
+        WeaponWheelItem item = PrefabStandIn.Create("WeaponWheelItem").AddComponent<WeaponWheelItem>();
+        item.WeaponAmmo = Hud<TMPro.TextMeshProUGUI>(item.gameObject);
+        wheel.AddComponent<WeaponWheelWindow>().WeaponItemPrefab = item;
+        // The game keeps the first copy of its global references that it loaded.
+        Set(GlobalReferences.Initialize(), "_weaponWheelWindowPrefab", wheel.GetComponent<WeaponWheelWindow>());
+        RangedWeapon shoota = Gun(300, 12);
+        RangedWeapon slugga = Gun(301, 6);
+        slugga.Category = WeaponCategory.Slugga;
+        CoreEntity player = SpawnPlayer(Vector2.zero, shoota, slugga);
+        player.WeaponManagerComponent.EquippedWeapons.Single(weapon => weapon && weapon.UniqueHash == 300).ChangeAmmoInClip(-1);
+
+        Tap(player, (int)RewiredConsts.Action.OpenWeaponWheel);
+
+        WeaponWheelWindow open = UnityEngine.Object.FindObjectOfType<WeaponWheelWindow>();
+        Assert.Same(player, open.Owner);
+        string[] shown = open.GetComponentsInChildren<WeaponWheelItem>().Select(entry => entry.WeaponAmmo.text).OrderBy(text => text).ToArray();
+        Assert.Equal(new[] { "11 / 12", "6 / 6" }, shown);
+
+        Tap(player, (int)RewiredConsts.Action.OpenWeaponWheel);
+        Assert.True(open == null);
+    }
+}
