@@ -531,4 +531,85 @@ public class HudCameraInteractionTests : GameTest
         Tap(player, (int)RewiredConsts.Action.OpenWeaponWheel);
         Assert.True(open == null);
     }
+
+    [Fact]
+    public void InformationCardShowsTheLatestMessageAndTheEarlierOneWhenTheLatestSourceClearsIt()
+    {
+        PlayerInformationCard[] cards = InformationBar();
+        CoreEntity player = SpawnPlayer(Vector2.zero);
+        GameObject messageCard = PrefabStandIn.Create("MessageCard");
+        messageCard.AddComponent<Animator>();
+        Set(messageCard.AddComponent<PlayerInfoCardMessage>(), "_messageLocTarget", messageCard.AddComponent<I2.Loc.Localize>());
+        GameObject tutorial = new GameObject("TutorialZone");
+        GameObject respawn = new GameObject("Respawn");
+
+        PlayerInformationBar.ShowPlayerInformationCard(player.Owner, messageCard, tutorial, "Tutorial/Jump");
+        PlayerInformationBar.ShowPlayerInformationCard(player.Owner, messageCard, respawn, "Respawn/Wait");
+        PlayerInfoCardMessage shown = cards[player.Owner.PlayerIndex].GetComponentInChildren<PlayerInfoCardMessage>();
+        Assert.Equal("Respawn/Wait", shown.GetComponent<I2.Loc.Localize>().Term);
+
+        PlayerInformationBar.ClearPlayerInformationCard(player.Owner, respawn);
+        Assert.Equal("Tutorial/Jump", shown.GetComponent<I2.Loc.Localize>().Term);
+        Assert.Equal(1f, shown.GetComponent<Animator>().GetFloat("AnimationSpeed"));
+
+        PlayerInformationBar.ClearPlayerInformationCard(player.Owner, tutorial);
+        // The card slides back out.
+        Assert.Equal(-1f, shown.GetComponent<Animator>().GetFloat("AnimationSpeed"));
+    }
+
+    [Fact]
+    public void LeavingTheZoneWhileHoldingInteractStopsTheInteractionAndFreesTheInteractor()
+    {
+        CoreEntity player = SpawnPlayer(Vector2.zero);
+        GameObject go = new GameObject("Lever", typeof(PhotonView), typeof(BoxCollider2D));
+        go.SetActive(false);
+        go.GetComponent<PhotonView>().ViewID = 12;
+        InteractableComponent lever = go.AddComponent<InteractableComponent>();
+        lever.RequireAll = false;
+        lever.LocalOnly = true;
+        lever.TimeToHoldUntillTriggered = 1f;
+        go.SetActive(true);
+        List<string> events = new List<string>();
+        lever.InteractionStartedEvent += _ => events.Add("started");
+        lever.InteractionStoppedEvent += _ => events.Add("stopped");
+        lever.InteractionCompleteEvent += _ => events.Add("completed");
+        EngineLoop.RunFrame();
+        Contact(go, "OnTriggerEnter2D", player.GetComponent<Collider2D>());
+        Input(player).SetButton((int)RewiredConsts.Action.Interact, true);
+        EngineLoop.RunFrames(10);
+        Assert.True(player.CharacterWeaponManagerComponent.LockWeaponSwap);
+
+        Contact(go, "OnTriggerExit2D", player.GetComponent<Collider2D>());
+        EngineLoop.RunFrames((int)(1.5f / Time.deltaTime));
+
+        Assert.Equal(new[] { "started", "stopped" }, events);
+        Assert.Equal(0f, lever.Progress);
+        Assert.False(player.CharacterWeaponManagerComponent.LockWeaponSwap);
+    }
+
+    [Fact]
+    public void HeatIndicatorOfTheOverheatingWeaponShowsItsHeatAgainstTheLimit()
+    {
+        PlayerInformationCard[] cards = InformationBar();
+        RangedWeapon gun = Gun(400, 10);
+        gun.InfiniteClipSize = true;
+        Overheat overheat = ScriptableObject.CreateInstance<Overheat>();
+        overheat.OverheatLimit = 10;
+        overheat.CooldownSpeed = 0f;
+        gun.AppliedWeaponMods.Add(overheat);
+        UnityEngine.Object.DestroyImmediate(gun.UI_Indicator.GetComponent<ActiveWeaponAmmoVisualizer>());
+        HeatIndicator indicator = gun.UI_Indicator.AddComponent<HeatIndicator>();
+        indicator.HeatText = gun.UI_Indicator.GetComponentInChildren<TMPro.TextMeshProUGUI>();
+        indicator.OverheatArrowIndicator = new GameObject("Arrow").transform;
+        indicator.OverheatArrowIndicator.SetParent(gun.UI_Indicator.transform);
+        indicator.MaxRotation = 90f;
+        CoreEntity player = SpawnPlayer(Vector2.zero, gun);
+
+        player.WeaponManagerComponent.DefaultActiveWeapon.GetActiveMod<Overheat>().Heat = 5f;
+        EngineLoop.RunFrame();
+
+        HeatIndicator shown = cards[player.Owner.PlayerIndex].GetComponentInChildren<HeatIndicator>();
+        Assert.Equal("5", shown.HeatText.text);
+        Assert.Equal(45f, shown.OverheatArrowIndicator.localRotation.eulerAngles.z, 1);
+    }
 }

@@ -414,12 +414,17 @@ public class PlayerAndCombatTests : GameTest
     // A gun asset firing pooled bullets that deal the given damage on impact.
     private static RangedWeapon Gun(WeaponCategory category, int hash, float damage, int clipSize = 6)
     {
+        return Gun<RangedWeapon>(category, hash, damage, clipSize);
+    }
+
+    private static T Gun<T>(WeaponCategory category, int hash, float damage, int clipSize = 6) where T : RangedWeapon
+    {
         GameObject bullet = PrefabStandIn.Create("Bullet" + hash);
         bullet.AddComponent<BoxCollider2D>();
         bullet.AddComponent<Rigidbody2D>();
         bullet.AddComponent<ProjectileComponent>();
         bullet.AddComponent<HitBoxComponent>().ImpactDamage = new DamageDescription { Damage = damage };
-        RangedWeapon gun = ScriptableObject.CreateInstance<RangedWeapon>();
+        T gun = ScriptableObject.CreateInstance<T>();
         gun.name = "Gun" + hash;
         gun.Category = category;
         gun.UniqueHash = hash;
@@ -1134,5 +1139,83 @@ public class PlayerAndCombatTests : GameTest
         EngineLoop.RunFrames((int)(seconds / Time.fixedDeltaTime));
 
         Assert.Equal(shield, enemy.HealthComponent.CurrentShieldHealth);
+    }
+
+    [Fact]
+    public void ShotgunShotSpendsOneRoundForAFanOfPelletsAroundTheAim()
+    {
+        ShotgunWeapon shotgun = Gun<ShotgunWeapon>(WeaponCategory.Boomstikk, 102, 4f);
+        shotgun.PregenerationPoolSize = 5;
+        CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero, Gun(WeaponCategory.Slugga, 100, 5f), shotgun);
+        Nozzle(player, new Vector2(1f, 1f));
+        Input(player).SetButton((int)RewiredConsts.Action.EquipBoomstikk, true);
+        EngineLoop.RunFrames(2);
+        Input(player).SetButton((int)RewiredConsts.Action.Shoot, true);
+        EngineLoop.RunFrames(2);
+
+        player.AnimationComponent.AnimationEventHandler.FireAnimationStarted(0);
+
+        Assert.Equal(5, player.WeaponManagerComponent.DefaultActiveWeapon.AmmoInClip);
+        ProjectileComponent[] pellets = UnityEngine.Object.FindObjectsOfType<ProjectileComponent>();
+        Assert.Equal(5, pellets.Length);
+        Vector2 aim = player.AnimationComponent.GetAimDirection(0, 0);
+        Assert.All(pellets, pellet => Assert.InRange(Vector2.Angle(aim, pellet.Direction), 0f, 5f));
+    }
+
+    [Fact]
+    public void DestroyedEnemyLeavesItsDetachedBodyPartsBehind()
+    {
+        CoreEntity enemy = Enemy(new Vector2(3f, 0f), 20f, health =>
+        {
+            health.DestroyOnDeath = true;
+            GameObject arm = new GameObject("Arm", typeof(Rigidbody2D));
+            arm.transform.SetParent(health.transform, false);
+            arm.transform.localPosition = new Vector3(1f, 0f, 0f);
+            DisconnectChildrenOnDeath disconnect = health.gameObject.AddComponent<DisconnectChildrenOnDeath>();
+            disconnect.ChildrenToDisconnect.Add(arm);
+            disconnect.ForceAwayFromCenterToApply = 5f;
+        });
+        EngineLoop.RunFrame();
+        Rigidbody2D arm = enemy.GetComponentInChildren<Rigidbody2D>();
+
+        enemy.HealthComponent.TakeDamage(new DamageDescription { Damage = 50f }, null, null, Vector2.zero);
+        EngineLoop.RunFrames(2);
+
+        Assert.True(enemy == null);
+        Assert.False(arm == null);
+        Assert.Null(arm.transform.parent);
+        Assert.Equal(new Vector3(4f, 0f, 0f), arm.transform.position);
+    }
+
+    [Fact]
+    public void ParticleWeaponPlaysItsStreamAtTheNozzleWhileTheFireStateLasts()
+    {
+        GameObject stream = PrefabStandIn.Create("FlameStream");
+        stream.AddComponent<ParticleSystem>();
+        stream.AddComponent<ParticleEffectDamage>();
+        stream.AddComponent<ParticleProjectileComponent>();
+        ParticleWeapon burna = ScriptableObject.CreateInstance<ParticleWeapon>();
+        burna.Category = WeaponCategory.Burna;
+        burna.UniqueHash = 103;
+        burna.ClipSize = 50;
+        burna.UseAnimationFireEvents = false;
+        burna.FireEventInterval = 0.1f;
+        burna.Projectile = stream;
+        CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero, Gun(WeaponCategory.Slugga, 100, 5f), burna);
+        Nozzle(player, new Vector2(1f, 1f));
+        Input(player).SetButton((int)RewiredConsts.Action.EquipBurna, true);
+        EngineLoop.RunFrames(2);
+        Input(player).SetButton((int)RewiredConsts.Action.Shoot, true);
+        EngineLoop.RunFrames(2);
+
+        player.AnimationComponent.AnimationEventHandler.FireAnimationStarted(0);
+        EngineLoop.RunFrames((int)(0.5f / Time.fixedDeltaTime));
+        ParticleProjectileComponent flames = player.GetComponentInChildren<ParticleProjectileComponent>();
+        Assert.True(flames.IsPlaying());
+        Assert.Same(player, flames.Owner);
+        Assert.InRange(player.WeaponManagerComponent.DefaultActiveWeapon.AmmoInClip, 44, 46);
+
+        player.AnimationComponent.AnimationEventHandler.FireAnimationFinished(0);
+        Assert.False(flames.IsPlaying());
     }
 }
