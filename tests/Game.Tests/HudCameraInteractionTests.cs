@@ -264,6 +264,22 @@ public class HudCameraInteractionTests : GameTest
         Assert.Equal(player.transform.position.x, GameCamera.MainCamera.transform.position.x, 0);
     }
 
+    [Fact]
+    public void FixedBoundVolumeCentresTheCameraOnItsBoundsInsteadOfThePlayer()
+    {
+        CoreEntity player = SpawnPlayer(new Vector2(20f, 5f));
+        CameraFixedBoundVolume volume = Volume<CameraFixedBoundVolume>(new Vector2(-10f, 5f), zone => zone.Bounds = new Bounds(new Vector3(0f, 2f, 0f), new Vector3(30f, 16f, 0f)));
+        EngineLoop.RunFrame();
+
+        Contact(volume.gameObject, "OnTriggerEnter2D", player.GetComponent<Collider2D>());
+        EngineLoop.RunFrames(300);
+
+        Assert.Equal(-10f, GameCamera.MainCamera.transform.position.x, 1);
+        Assert.Equal(7f, GameCamera.MainCamera.transform.position.y, 1);
+        // The 30 units wide bounds fill the screen's width.
+        Assert.Equal(15f / GameCamera.MainCamera.aspect, GameCamera.MainCamera.orthographicSize, 1);
+    }
+
     // A card slot of the HUD's player information bar, holding the health, shield and rage bars that
     // show the linked player's character.
     private static PlayerInformationCard Card(Transform layout)
