@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Analytics;
@@ -317,11 +316,7 @@ public class AnalyticsAndGatingTests : GameTest
     public void ReturnToMainMenu_OpensTheFullGamesMainMenuAndNotTheDemoOnes()
     {
         new GameObject("InputManager").AddComponent<Rewired.InputManager>();
-        GameObject canvas = new GameObject("Canvas");
-        canvas.AddComponent<Canvas>();
-        GameObject safeArea = new GameObject("SafeArea");
-        safeArea.tag = "SafeArea";
-        safeArea.transform.SetParent(canvas.transform);
+        CanvasWithSafeArea();
         GlobalReferences globalReferences = ScriptableObject.CreateInstance<GlobalReferences>();
         foreach (string field in new[] { "_defaultMainMenuWindow", "_demoMainMenuWindow", "_conventionDemoMainMenuWindow" })
         {
@@ -435,32 +430,5 @@ public class AnalyticsAndGatingTests : GameTest
 
         GameObject go = Photon.Pun.PhotonNetwork.Instantiate(key, new Vector3(3f, 4f, 0f), Quaternion.identity, 0, new object[] { EntityTeam.ET_TEAM_1_Players, owner, false, -1 });
         return go.GetComponent<CoreEntity>();
-    }
-
-    /// <summary>
-    /// An object as its prefab holds it: inactive while its components and fields are set.
-    /// </summary>
-    private static GameObject Inactive(string name)
-    {
-        GameObject go = new GameObject(name);
-        go.SetActive(false);
-        return go;
-    }
-
-    /// <summary>
-    /// Sets a serialized field as the engine does when it loads a prefab.
-    /// </summary>
-    private static void SetField(object target, string name, object value)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (field != null)
-            {
-                field.SetValue(target, value);
-                return;
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, name);
     }
 }

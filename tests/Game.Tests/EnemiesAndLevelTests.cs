@@ -21,26 +21,21 @@ public class EnemiesAndLevelTests : GameTest
         _out = output;
         Application.logMessageReceived += OnLog;
         // The game's references, as the start program registers them: the room needs the game manager prefab.
+        Program.RegisterAssets();
         GameObject gameManager = PrefabStandIn.Create("GameManager");
         gameManager.AddComponent<GameManager>();
         GlobalReferences globalReferences = ScriptableObject.CreateInstance<GlobalReferences>();
-        Set(globalReferences, "_gameManagerPrefab", gameManager.GetComponent<GameManager>());
+        SetField(globalReferences, "_gameManagerPrefab", gameManager.GetComponent<GameManager>());
         GameObject localPlayer = PrefabStandIn.Create("LocalPlayer");
         localPlayer.AddComponent<PhotonView>().AssetReferenceGuid = "LocalPlayer";
-        Set(globalReferences, "_playerToSpawn", localPlayer.AddComponent<ZENMERENPlayer>());
+        SetField(globalReferences, "_playerToSpawn", localPlayer.AddComponent<ZENMERENPlayer>());
         UnityEngine.AddressableAssets.AddressablesStandIn.Register("LocalPlayer", localPlayer);
         UnityEngine.AddressableAssets.AddressablesStandIn.Register("GlobalReferences", globalReferences);
-        ManagerReferences managerReferences = ScriptableObject.CreateInstance<ManagerReferences>();
-        foreach (FieldInfo field in typeof(ManagerReferences).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-        {
-            field.SetValue(managerReferences, Activator.CreateInstance(field.FieldType, field.FieldType.GetGenericArguments()[0].Name));
-        }
-        ResourcesStandIn.Register("ManagerReferences", managerReferences);
         // The campaign level being played, with its music.
         LevelDescription level = new LevelDescription { Scene = new SceneReference("level-guid"), DevOnly = false, MusicEvent = "event:/Music/Level" };
         level.MusicEventReference = FMODUnity.RuntimeManager.PathToEventReference(level.MusicEvent);
         LevelCollection levels = ScriptableObject.CreateInstance<LevelCollection>();
-        Set(levels, "_campaignLevels", new List<LevelDescription> { level });
+        SetField(levels, "_campaignLevels", new List<LevelDescription> { level });
         UnityEngine.AddressableAssets.AddressablesStandIn.Register("LevelCollection", levels);
         GGWPUNLevelLoadManager.ActiveScene = level.Scene;
         // The game's room manager listens to Photon from the game's start on (its static constructor registers it).
@@ -60,21 +55,6 @@ public class EnemiesAndLevelTests : GameTest
     private void OnLog(string message, string stackTrace, LogType type)
     {
         _out.WriteLine(type + ": " + message + (type == LogType.Exception ? "\n" + stackTrace : ""));
-    }
-
-    // Sets a serialized field as the prefab or asset would hold it.
-    private static void Set(object target, string field, object value)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (info != null)
-            {
-                info.SetValue(target, value);
-                return;
-            }
-        }
-        throw new ArgumentException(field);
     }
 
     // An entity as its prefab holds it: components and fields are set before it wakes.
@@ -134,24 +114,13 @@ public class EnemiesAndLevelTests : GameTest
         Assert.Equal("Idle", fsm.ActiveStateName);
     }
 
-    // The level's canvas with its safe area, where the encounter UI goes.
-    private static void Canvas()
-    {
-        GameObject canvas = new GameObject("Canvas", typeof(Canvas));
-        GameObject safeArea = new GameObject("SafeArea");
-        safeArea.tag = "SafeArea";
-        safeArea.transform.SetParent(canvas.transform);
-    }
-
     private static GameObject EncounterUI()
     {
         GameObject ui = PrefabStandIn.Create("EncounterUI");
         SlowFillingSlicedImage image = ui.AddComponent<SlowFillingSlicedImage>();
         foreach (string bar in new[] { "_foreGroundBar", "_delayedGainBar", "_delayedDepletionBar" })
         {
-            GameObject child = new GameObject(bar);
-            child.transform.SetParent(ui.transform);
-            Set(image, bar, child.AddComponent<SlicedFilledImage>());
+            SetField(image, bar, Child(ui, bar).AddComponent<SlicedFilledImage>());
         }
         ui.AddComponent<EncounterProgressBar>();
         return ui;
@@ -185,7 +154,7 @@ public class EnemiesAndLevelTests : GameTest
     public void WaveSpawnsEnemiesAtSpawnPointsAndTheEncounterEndsWhenTheyAreCleared()
     {
         SpawnPointComponent spawnPoint = WaveLevel();
-        Canvas();
+        CanvasWithSafeArea();
 
         GameObject spawner = new GameObject("Spawner");
         PlayMakerFSM fsm = spawner.AddComponent<PlayMakerFSM>();
@@ -243,7 +212,7 @@ public class EnemiesAndLevelTests : GameTest
         GameObject go = new GameObject("Grid");
         go.SetActive(false);
         GridManager grid = go.AddComponent<GridManager>();
-        Set(grid, "_generationSettings", settings);
+        SetField(grid, "_generationSettings", settings);
         grid.SetNodes(new List<Node>(nodes));
         go.SetActive(true);
         return nodes;
@@ -313,7 +282,7 @@ public class EnemiesAndLevelTests : GameTest
     private static GameObject Bullet(Vector2 position, FXImpactProjectileType type = FXImpactProjectileType.NormalBullet)
     {
         GameObject bullet = new GameObject("Bullet", typeof(BoxCollider2D), typeof(Rigidbody2D));
-        Set(bullet.AddComponent<ProjectileComponent>(), "_projectileType", type);
+        SetField(bullet.AddComponent<ProjectileComponent>(), "_projectileType", type);
         bullet.AddComponent<HitBoxComponent>().ImpactDamage = new DamageDescription();
         bullet.transform.position = position;
         EngineLoop.RunFrame();
@@ -601,7 +570,7 @@ public class EnemiesAndLevelTests : GameTest
     [Fact]
     public void EnemiesEnteringCombatMakeTheLevelMusicIntenseUntilTheyLeaveIt()
     {
-        Canvas();
+        CanvasWithSafeArea();
         new GameObject("Camera", typeof(Camera)).tag = "MainCamera";
         new GameObject("LevelManager").AddComponent<CampaignLevelManager>();
         new GameObject("AudioManager").AddComponent<AudioManager>();

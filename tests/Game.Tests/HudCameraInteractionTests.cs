@@ -122,8 +122,8 @@ public class HudCameraInteractionTests : GameTest
         return go;
     }
 
-    // The local player joins and the level spawns its character, as the campaign level manager does,
-    // with the level's game camera.
+    // The level spawns the character of the local player who joined with the room, as the campaign
+    // level manager does, with the level's game camera.
     private static CoreEntity SpawnPlayer(Vector2 position, params Weapon[] loadout)
     {
         CampaignLevelManager level = new GameObject("LevelManager").AddComponent<CampaignLevelManager>();
@@ -131,8 +131,7 @@ public class HudCameraInteractionTests : GameTest
         GameObject camera = new GameObject("GameCamera", typeof(Camera));
         camera.tag = "MainCamera";
         camera.AddComponent<GameCamera>();
-        ZENMERENPlayer player = GameManager.SpawnLocalPlayer();
-        EngineLoop.RunFrame();
+        ZENMERENPlayer player = GameManager.LocalPlayers[0];
         foreach (Weapon weapon in loadout)
         {
             player.Loadout.WeaponLoadout[weapon.Category] = weapon;
@@ -206,21 +205,25 @@ public class HudCameraInteractionTests : GameTest
         return turret;
     }
 
-    [Fact]
-    public void InteractingAtTheTurretSeatsAndFreezesThePlayerThereAndInteractingAgainReleasesIt()
+    // The seat is one unit behind the turret, mirrored to the side it faces.
+    [Theory]
+    [InlineData(1f, 3f)]
+    [InlineData(-1f, 5f)]
+    public void InteractingAtTheTurretSeatsAndFreezesThePlayerThereAndInteractingAgainReleasesIt(float facing, float seatX)
     {
         CoreEntity player = SpawnPlayer(Vector2.zero);
         TurretWeaponComponent turret = Turret(new Vector2(4f, 0f), new Vector2(-1f, 0f));
         EngineLoop.RunFrame();
+        turret.GetComponent<AimingComponent>().AimAtTarget(new Vector2(4f + facing * 10f, 0f), 0);
         Contact(turret.gameObject, "OnTriggerEnter2D", player.GetComponent<Collider2D>());
 
         Tap(player, (int)RewiredConsts.Action.Interact);
 
         Assert.Same(turret, player.CharacterWeaponManagerComponent.CurrentTurret);
         Assert.Same(player.CharacterWeaponManagerComponent, turret.CurrentController);
-        Assert.Equal(new Vector3(3f, 0f, 0f), player.transform.position);
+        Assert.Equal(new Vector3(seatX, 0f, 0f), player.transform.position);
         EngineLoop.RunFrames(10);
-        Assert.Equal(new Vector3(3f, 0f, 0f), player.transform.position);
+        Assert.Equal(new Vector3(seatX, 0f, 0f), player.transform.position);
 
         Tap(player, (int)RewiredConsts.Action.Interact);
 

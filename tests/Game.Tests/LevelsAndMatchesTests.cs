@@ -19,85 +19,46 @@ public class LevelsAndMatchesTests : GameTest
     private readonly GlobalReferences _globals;
     private readonly LevelCollection _levels;
     private readonly ZENMERENGlobalSettings _globalSettings;
-    private readonly List<string> _errors = new List<string>();
     private readonly List<UnityEngine.Events.UnityAction<Scene, LoadSceneMode>> _sceneContents = new List<UnityEngine.Events.UnityAction<Scene, LoadSceneMode>>();
 
     public LevelsAndMatchesTests()
     {
-        Application.logMessageReceived += OnLog;
         SceneManagerStandIn.NameActiveScene("Init");
         PhotonNetwork.OfflineMode = false;
 
         // As the start program registers them: ManagerReferences from Resources, the rest through Addressables (whose
-        // registry outlives an engine reset, so it starts empty here).
+        // registry outlives an engine reset, so it starts empty here); this file's own GlobalReferences and LevelCollection
+        // take their keys.
         AddressablesStandIn.Clear();
+        Program.RegisterAssets();
         _globals = ScriptableObject.CreateInstance<GlobalReferences>();
         AddressablesStandIn.Register("GlobalReferences", _globals);
         _levels = ScriptableObject.CreateInstance<LevelCollection>();
-        Set(_levels, "_mainMenuScene", new SceneReference(MainMenu));
+        SetField(_levels, "_mainMenuScene", new SceneReference(MainMenu));
         AddressablesStandIn.Register("LevelCollection", _levels);
-        AddressablesStandIn.RegisterScene(MainMenu, MainMenu);
-        ManagerReferences managerReferences = ScriptableObject.CreateInstance<ManagerReferences>();
-        foreach (FieldInfo field in typeof(ManagerReferences).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-        {
-            field.SetValue(managerReferences, Activator.CreateInstance(field.FieldType, field.FieldType.GetGenericArguments()[0].Name));
-        }
-        ResourcesStandIn.Register("ManagerReferences", managerReferences);
 
         _globalSettings = ScriptableObject.CreateInstance<ZENMERENGlobalSettings>();
-        Set(_globalSettings, "_defaultCampaignCanvasExtension", Prefab("CampaignCanvasExtension"));
+        SetField(_globalSettings, "_defaultCampaignCanvasExtension", Prefab("CampaignCanvasExtension"));
         AddressablesStandIn.Register("ZENMERENGlobalSettings", _globalSettings);
 
-        StatManager stats = ScriptableObject.CreateInstance<StatManager>();
-        Set(stats, "_stats", new List<StatItem>());
-        AddressablesStandIn.Register("StatManager", stats);
-        PhotonNetwork.PrefabPool = new AssetReferencePool();
-
-        GameObject player = Prefab("Player");
-        player.AddComponent<PhotonView>().AssetReferenceGuid = "Player";
-        player.AddComponent<ZENMERENPlayer>();
-        player.AddComponent<PlayerInputComponent>();
-        player.AddComponent<PlayerLoadoutManager>();
-        AddressablesStandIn.Register("Player", player);
-        GameObject canvas = Prefab("Canvas");
-        canvas.AddComponent<Canvas>();
-        Child(canvas, "SafeArea").tag = "SafeArea";
-        Set(_globals, "_gameManagerPrefab", Prefab("GameManager").AddComponent<GameManager>());
-        Set(_globals, "_playerToSpawn", player.GetComponent<ZENMERENPlayer>());
-        Set(_globals, "_canvasPrefab", canvas.GetComponent<Canvas>());
-        Set(_globals, "_defaultMainMenuWindow", Prefab("MainMenuWindow").AddComponent<MainMenuUIWindow>());
+        RoomAssets(_globals, "Player").AddComponent<PlayerLoadoutManager>();
         GameObject camera = Prefab("GameCamera");
         camera.AddComponent<Camera>();
-        Set(_globals, "_gameCameraPrefab", camera.AddComponent<GameCamera>());
-        GameObject messageBox = Prefab("MessageBox");
-        MessageBox box = messageBox.AddComponent<MessageBox>();
-        box.WindowStackPriority = 10;
-        Set(box, "_buttonLayoutGroup", Child(messageBox, "Buttons").AddComponent<HorizontalLayoutGroup>());
-        GameObject boxButton = Prefab("MessageBoxButton");
-        boxButton.AddComponent<Button>();
-        Child(boxButton, "Label").AddComponent<I2.Loc.Localize>();
-        Set(box, "_buttonPrefab", boxButton.GetComponent<Button>());
-        Set(_globals, "_defaultMessageBoxPrefab", box);
+        SetField(_globals, "_gameCameraPrefab", camera.AddComponent<GameCamera>());
+        SetField(_globals, "_defaultMessageBoxPrefab", MessageBoxWithButtons(10));
         CharacterClanDescriptionDictionary clans = new CharacterClanDescriptionDictionary();
         foreach (CharacterClanId clan in new[] { CharacterClanId.Clan_BadMoons, CharacterClanId.Clan_Goffs, CharacterClanId.Clan_DeathSkullz, CharacterClanId.Clan_EvilSunz })
             clans[clan] = new ClanDescription { ClanName = clan.ToString() };
-        Set(_globals, "_characterClanDescriptions", clans);
-        Set(_globals, "_inputManagerPrefab", Prefab("InputManager").AddComponent<Rewired.InputManager>());
+        SetField(_globals, "_characterClanDescriptions", clans);
+        SetField(_globals, "_inputManagerPrefab", Prefab("InputManager").AddComponent<Rewired.InputManager>());
     }
 
     public override void Dispose()
     {
         foreach (UnityEngine.Events.UnityAction<Scene, LoadSceneMode> build in _sceneContents)
             SceneManager.sceneLoaded -= build;
-        Application.logMessageReceived -= OnLog;
         AddressablesStandIn.Clear();
         base.Dispose();
-    }
-
-    private void OnLog(string message, string stackTrace, LogType type)
-    {
-        if (type == LogType.Error || type == LogType.Exception)
-            _errors.Add(message + " " + stackTrace);
     }
 
     // ---------- shared ----------
@@ -115,57 +76,12 @@ public class LevelsAndMatchesTests : GameTest
         SaveData.DeleteAll();
         typeof(ProfileManager).GetProperty("LevelProgress").SetValue(null, new ProfileManager.LevelProgressCollection());
 
-        GameObject loadingScreen = Prefab("LoadingScreen");
-        LoadingScreen screen = loadingScreen.AddComponent<LoadingScreen>();
-        // Its music loads the first sound bank, and with it the game's bundle of banks.
-        loadingScreen.AddComponent<LoadingScreenMusic>().Bank = "LoadingScreen";
-        Child(loadingScreen, "Music");
-        Set(screen, "_text", Child(loadingScreen, "Text").AddComponent<TMPro.TextMeshProUGUI>());
-        Set(screen, "_loadingBar", Child(loadingScreen, "LoadingBar").AddComponent<SlicedFilledImage>());
-        Set(screen, "_closePrompt", Child(loadingScreen, "ClosePrompt"));
-        AddressablesStandIn.Register("LoadingScreen", loadingScreen);
+        // The loading screen is the start program's.
         InitGame boot = new GameObject("InitGame").AddComponent<InitGame>();
-        Set(boot, "LoadingScreenReference", new AssetReferenceGameObject("LoadingScreen"));
-        Set(boot, "_loadingScreenInfo", new GameObject("LoadingScreenInfo"));
+        SetField(boot, "LoadingScreenReference", new AssetReferenceGameObject("LoadingScreen"));
+        SetField(boot, "_loadingScreenInfo", new GameObject("LoadingScreenInfo"));
         RunUntil(() => boot == null && UIWindow.GetTopLevelWindow() is MainMenuUIWindow);
         Assert.Equal(MainMenu, SceneManager.GetActiveScene().name);
-    }
-
-    private static GameObject Prefab(string name)
-    {
-        return PrefabStandIn.Create(name);
-    }
-
-    private static GameObject Child(GameObject parent, string name)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform);
-        return child;
-    }
-
-    private static void Set(object target, string name, object value)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (field != null)
-            {
-                field.SetValue(target, value);
-                return;
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, name);
-    }
-
-    private static T Get<T>(object target, string name)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (field != null)
-                return (T)field.GetValue(target);
-        }
-        throw new MissingFieldException(target.GetType().Name, name);
     }
 
     /// <summary>A level of the collection whose scene loads by its own name.</summary>
@@ -173,41 +89,14 @@ public class LevelsAndMatchesTests : GameTest
     {
         LevelDescription level = new LevelDescription { UniqueID = id, Scene = new SceneReference(id), DevOnly = false };
         AddressablesStandIn.RegisterScene(id, id);
-        Get<List<LevelDescription>>(_levels, versus ? "_versusLevels" : "_campaignLevels").Add(level);
+        GetField<List<LevelDescription>>(_levels, versus ? "_versusLevels" : "_campaignLevels").Add(level);
         return level;
     }
 
-    private void RunUntil(Func<bool> done, int maxFrames = 2000)
+    /// <summary>A room of these tests: campaign or versus, without hot join.</summary>
+    private static void CreateRoom(bool offline, bool versus = false)
     {
-        for (int i = 0; i < maxFrames && !done(); i++)
-            EngineLoop.RunFrame();
-        Assert.True(done(), "condition not reached within " + maxFrames + " frames; logged: " + string.Join("\n", _errors));
-    }
-
-    /// <summary>Makes a room as the game does (GGWPUNRoomManager.TryCreateRoom), offline or on the Photon stand-in.</summary>
-    private void CreateRoom(bool offline, bool versus = false)
-    {
-        bool? result = null;
-        CoroutineAssistant.AssistCoroutine(GGWPUNRoomManager.TryCreateRoom(offline, !offline, new ZENMERENRoomProperties(versus, false, ""), ok => result = ok));
-        RunUntil(() => result.HasValue);
-        Assert.True(result.Value);
-        RunUntil(() => !GGWPUNLevelLoadManager.LoadingLevel);
-    }
-
-    private void LoadAndWait(LevelDescription level)
-    {
-        bool started = false;
-        GGWPUNLevelLoadManager.OnLevelLoadEvent onStart = () => started = true;
-        GGWPUNLevelLoadManager.OnLevelStart += onStart;
-        try
-        {
-            GGWPUNLevelLoadManager.LoadLevel(level);
-            RunUntil(() => started);
-        }
-        finally
-        {
-            GGWPUNLevelLoadManager.OnLevelStart -= onStart;
-        }
+        CreateRoom(offline, new ZENMERENRoomProperties(versus, false, ""));
     }
 
     // ---------- 1. level loading ----------
@@ -278,8 +167,8 @@ public class LevelsAndMatchesTests : GameTest
         GameObject prefab = Prefab("LevelButton");
         prefab.AddComponent<SelectConfirmButton>();
         SelectLevelAndOpenLobbyButton button = prefab.AddComponent<SelectLevelAndOpenLobbyButton>();
-        Set(button, "_lobbyWindowPrefab", lobby);
-        Set(button, "_sceneToLoad", level.Scene);
+        SetField(button, "_lobbyWindowPrefab", lobby);
+        SetField(button, "_sceneToLoad", level.Scene);
         return UnityEngine.Object.Instantiate(prefab, parent).GetComponent<SelectConfirmButton>();
     }
 
@@ -331,7 +220,7 @@ public class LevelsAndMatchesTests : GameTest
         Transform buttons = Child(prefab, "Buttons").transform;
         GameObject open = Child(prefab, "Open");
         open.AddComponent<Button>();
-        Set(open.AddComponent<OpenCurrentSelectedLevelLobbyButton>(), "_selectedLevelLobbyButtonsParent", buttons);
+        SetField(open.AddComponent<OpenCurrentSelectedLevelLobbyButton>(), "_selectedLevelLobbyButtonsParent", buttons);
         LobbyWindow lobby = LobbyPrefab();
         GameObject select = UnityEngine.Object.Instantiate(prefab);
         SelectConfirmButton levelButton = LevelButton(second, lobby, select.transform.Find("Buttons"));
@@ -406,10 +295,10 @@ public class LevelsAndMatchesTests : GameTest
             Child(slot, "Empty");
             slots.Add(slot.transform);
         }
-        Set(manager, "_lobbyPlayerParentTransforms", slots);
+        SetField(manager, "_lobbyPlayerParentTransforms", slots);
         GameObject template = Prefab("LobbyPlayer");
         template.AddComponent<LobbyPlayer>();
-        Set(manager, "_lobbyPlayerTemplate", template);
+        SetField(manager, "_lobbyPlayerTemplate", template);
         if (online)
             Child(lobby.gameObject, "Ready").AddComponent<Button>().gameObject.AddComponent<LobbyReadyButton>();
         else
@@ -485,7 +374,7 @@ public class LevelsAndMatchesTests : GameTest
         LobbyWindow prefab = LobbyWithButtons(false, false);
         UIWindow mainMenu = Prefab("MainMenuWindow").AddComponent<MainMenuUIWindow>();
         prefab.BackWindow = mainMenu;
-        Set(prefab.transform.Find("Back").GetComponent<LobbyBackButton>(), "_messageBoxDesc",
+        SetField(prefab.transform.Find("Back").GetComponent<LobbyBackButton>(), "_messageBoxDesc",
             new MessageBoxDescriptionTwoOptions { Title = "leave", Message = "leave", Confirm = "yes", Cancel = "no" });
         LobbyWindow lobby = OpenLobby(prefab);
         Assert.True(GGWPUNRoomManager.InRoom);
@@ -543,7 +432,7 @@ public class LevelsAndMatchesTests : GameTest
         AddLevel("L1");
         if (devOnlyLevelFollows)
             AddLevel("L2").DevOnly = true;
-        Set(_globals, "_thankYouWindow", Prefab("ThankYouWindow").AddComponent<UIWindow>());
+        SetField(_globals, "_thankYouWindow", Prefab("ThankYouWindow").AddComponent<UIWindow>());
         Boot();
         CreateRoom(true);
         LoadAndWait(LevelCollection.CampaignLevels[0]);
@@ -674,7 +563,7 @@ public class LevelsAndMatchesTests : GameTest
         AddLevel("L1");
         UIWindow pause = Prefab("PauseWindow").AddComponent<UIWindow>();
         pause.CloseOnBack = true;
-        Set(_globals, "_defaultPauseWindowPrefab", pause);
+        SetField(_globals, "_defaultPauseWindowPrefab", pause);
         Boot();
         SceneHolds("L1", () => ScenePlaced<CampaignLevelManager>("LevelManager", 1));
         CreateRoom(offline);
@@ -710,7 +599,7 @@ public class LevelsAndMatchesTests : GameTest
             weapon.UniqueHash = hash;
             weapons.Add(weapon);
         }
-        Set(_globalSettings, "_allWeapons", weapons);
+        SetField(_globalSettings, "_allWeapons", weapons);
 
         Dictionary<VersusMode, VersusSettings> settings = new Dictionary<VersusMode, VersusSettings>();
         VersusSettingsLibrary library = ScriptableObject.CreateInstance<VersusSettingsLibrary>();
@@ -819,9 +708,9 @@ public class LevelsAndMatchesTests : GameTest
         GameObject grid = Child(window, "Shootas");
         grid.AddComponent<HorizontalLayoutGroup>();
         VersusWeaponSelector selector = grid.AddComponent<VersusWeaponSelector>();
-        Set(selector, "_weaponTogglePrefab", togglePrefab.AddComponent<WeaponToggle>());
-        Set(selector, "_toggleCategory", WeaponCategory.Shoota);
-        Set(selector, "_targetToggleCollection", all.AddComponent<ToggleCollection>());
+        SetField(selector, "_weaponTogglePrefab", togglePrefab.AddComponent<WeaponToggle>());
+        SetField(selector, "_toggleCategory", WeaponCategory.Shoota);
+        SetField(selector, "_targetToggleCollection", all.AddComponent<ToggleCollection>());
         window.SetActive(true);
         EngineLoop.RunFrame();
         WeaponToggle[] toggles = grid.GetComponentsInChildren<WeaponToggle>();
@@ -992,11 +881,11 @@ public class LevelsAndMatchesTests : GameTest
         teamUI.AddComponent<TeamUIComponent>();
         GameObject ui = Prefab("VersusUI");
         for (int i = 0; i < 4; i++)
-            Set(Child(ui, "TeamCard" + i).AddComponent<TeamInformationCard>(), "_teamUIPrefab", teamUI);
+            SetField(Child(ui, "TeamCard" + i).AddComponent<TeamInformationCard>(), "_teamUIPrefab", teamUI);
         GameObject extension = Prefab(guid);
         extension.AddComponent<PhotonView>().AssetReferenceGuid = guid;
         T component = extension.AddComponent<T>();
-        Set(component, "_canvasExtension", ui);
+        SetField(component, "_canvasExtension", ui);
         AddressablesStandIn.Register(guid, extension);
         return component;
     }
@@ -1024,7 +913,7 @@ public class LevelsAndMatchesTests : GameTest
             ScenePlaced<VersusLevelManager>("LevelManager", 1, manager =>
             {
                 manager.PlayerCharacterToSpawn = character;
-                Set(manager, "_playerSpawnpoints", spawnPoints);
+                SetField(manager, "_playerSpawnpoints", spawnPoints);
             });
 
         });
@@ -1268,7 +1157,7 @@ public class LevelsAndMatchesTests : GameTest
     public void PauseAction_InAVersusLevel_OpensTheVersusPauseWindow()
     {
         UIWindow pause = Prefab("VersusPauseWindow").AddComponent<UIWindow>();
-        Set(_globals, "_versusPauseWindowPrefab", pause);
+        SetField(_globals, "_versusPauseWindowPrefab", pause);
         StartVersusMatch(VersusMode.DeathMatch, s => { });
 
         PressPause();

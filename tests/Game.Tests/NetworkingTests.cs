@@ -29,66 +29,34 @@ public class NetworkingTests : GameTest
     {
         // Registrations outlive the engine reset; assets that other tests registered are gone with it.
         AddressablesStandIn.Clear();
-        ManagerReferences managerReferences = ScriptableObject.CreateInstance<ManagerReferences>();
-        foreach (FieldInfo field in typeof(ManagerReferences).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-        {
-            field.SetValue(managerReferences, Activator.CreateInstance(field.FieldType, field.FieldType.GetGenericArguments()[0].Name));
-        }
-        ResourcesStandIn.Register("ManagerReferences", managerReferences);
-
-        StatManager stats = ScriptableObject.CreateInstance<StatManager>();
-        Set(stats, "_stats", new System.Collections.Generic.List<StatItem>());
-        AddressablesStandIn.Register("StatManager", stats);
-        // The pool keeps the prefabs it loaded; each test has its own.
-        PhotonNetwork.PrefabPool = new AssetReferencePool();
+        // The start program's assets; this file's own GlobalReferences and LevelCollection take their keys.
+        Program.RegisterAssets();
 
         NetworkingVersion version = ScriptableObject.CreateInstance<NetworkingVersion>();
         version.Version = "net-test";
         AddressablesStandIn.Register("NetworkingVersion", version);
 
-        GameObject player = PrefabStandIn.Create("Player");
-        player.AddComponent<PhotonView>().AssetReferenceGuid = PlayerGuid;
-        player.AddComponent<ZENMERENPlayer>();
-        player.AddComponent<PlayerInputComponent>();
-        AddressablesStandIn.Register(PlayerGuid, player);
-
-        GameObject canvas = PrefabStandIn.Create("Canvas");
-        canvas.AddComponent<Canvas>();
-        GameObject safeArea = new GameObject("SafeArea");
-        safeArea.tag = "SafeArea";
-        safeArea.transform.SetParent(canvas.transform);
-
-        GameObject button = PrefabStandIn.Create("Button");
-        button.AddComponent<Button>();
-        Child<Localize>(button, "Label");
-        GameObject messageBox = PrefabStandIn.Create("MessageBox");
-        Set(messageBox.AddComponent<MessageBox>(), "_messageBody", messageBox.AddComponent<Localize>());
-        Set(messageBox.GetComponent<MessageBox>(), "_buttonLayoutGroup", Child<HorizontalLayoutGroup>(messageBox, "Buttons"));
-        Set(messageBox.GetComponent<MessageBox>(), "_buttonPrefab", button.GetComponent<Button>());
-        messageBox.GetComponent<MessageBox>().WindowStackPriority = 10;
+        MessageBox messageBox = MessageBoxWithButtons(10);
+        SetField(messageBox, "_messageBody", messageBox.gameObject.AddComponent<Localize>());
 
         GlobalReferences globals = ScriptableObject.CreateInstance<GlobalReferences>();
-        Set(globals, "_gameManagerPrefab", PrefabStandIn.Create("GameManager").AddComponent<GameManager>());
-        Set(globals, "_playerToSpawn", player.GetComponent<ZENMERENPlayer>());
-        Set(globals, "_canvasPrefab", canvas.GetComponent<Canvas>());
-        Set(globals, "_defaultMessageBoxPrefab", messageBox.GetComponent<MessageBox>());
-        Set(globals, "_defaultMainMenuWindow", PrefabStandIn.Create("MainMenuWindow").AddComponent<MainMenuUIWindow>());
-        Set(globals, "_kickedByHostFailMessage", Message("kicked"));
-        Set(globals, "_genericConnectionFailMessage", Message("failed"));
-        Set(globals, "_connectionTimeoutErrorMessage", Message("timeout"));
-        Set(globals, "_roomFullErrorMessage", Message("full"));
-        Set(globals, "_hotJoinMessageBoxDescription", new MessageBoxDescriptionTwoOptions { Title = "hotjoin", Message = "hotjoin", Confirm = "accept", Cancel = "deny" });
-        Set(globals, "_defaultPopUpPrefab", PrefabStandIn.Create("HotJoinPopUp"));
-        Set(globals, "_defaultOnlineCampaignLobby", PrefabStandIn.Create("OnlineCampaignLobby").AddComponent<UIWindow>());
-        Set(globals, "_defaultOnlineVersusLobby", PrefabStandIn.Create("OnlineVersusLobby").AddComponent<UIWindow>());
+        RoomAssets(globals, PlayerGuid);
+        SetField(globals, "_defaultMessageBoxPrefab", messageBox);
+        SetField(globals, "_kickedByHostFailMessage", Message("kicked"));
+        SetField(globals, "_genericConnectionFailMessage", Message("failed"));
+        SetField(globals, "_connectionTimeoutErrorMessage", Message("timeout"));
+        SetField(globals, "_roomFullErrorMessage", Message("full"));
+        SetField(globals, "_hotJoinMessageBoxDescription", new MessageBoxDescriptionTwoOptions { Title = "hotjoin", Message = "hotjoin", Confirm = "accept", Cancel = "deny" });
+        SetField(globals, "_defaultPopUpPrefab", PrefabStandIn.Create("HotJoinPopUp"));
+        SetField(globals, "_defaultOnlineCampaignLobby", PrefabStandIn.Create("OnlineCampaignLobby").AddComponent<UIWindow>());
+        SetField(globals, "_defaultOnlineVersusLobby", PrefabStandIn.Create("OnlineVersusLobby").AddComponent<UIWindow>());
         AddressablesStandIn.Register("GlobalReferences", globals);
 
         LevelCollection levels = ScriptableObject.CreateInstance<LevelCollection>();
-        Set(levels, "_campaignLevels", new System.Collections.Generic.List<LevelDescription> { Level("Campaign1") });
-        Set(levels, "_versusLevels", new System.Collections.Generic.List<LevelDescription> { Level("Versus1") });
-        Set(levels, "_mainMenuScene", new SceneReference("MainMenu"));
+        SetField(levels, "_campaignLevels", new System.Collections.Generic.List<LevelDescription> { Level("Campaign1") });
+        SetField(levels, "_versusLevels", new System.Collections.Generic.List<LevelDescription> { Level("Versus1") });
+        SetField(levels, "_mainMenuScene", new SceneReference("MainMenu"));
         AddressablesStandIn.Register("LevelCollection", levels);
-        AddressablesStandIn.RegisterScene("MainMenu", "MainMenu");
 
         // What the boot leaves running: the input manager, in the main menu.
         new GameObject("InputManager").AddComponent<Rewired.InputManager>();
@@ -132,7 +100,7 @@ public class NetworkingTests : GameTest
         // The dropdown as the menu scene holds it: set up while its menu is inactive, then shown.
         GameObject menu = new GameObject("Menu");
         menu.SetActive(false);
-        TMPro.TMP_Dropdown live = Child<TMPro.TMP_Dropdown>(menu, "RegionDropdown");
+        TMPro.TMP_Dropdown live = Child(menu, "RegionDropdown").AddComponent<TMPro.TMP_Dropdown>();
         live.gameObject.AddComponent<RegionSelectionDropdown>().CustomDropdownLabels = RegionSelectionDropdown.CustomEnumLabel.New<RegionSelectionDropdown.CustomEnumLabel>();
         menu.SetActive(true);
         Assert.Equal((int)AvailableRegions.best, live.value);
@@ -219,13 +187,13 @@ public class NetworkingTests : GameTest
         SaveData.SetBool(SaveDataDefines.RoomCreation_Public, true);
         GameObject prefab = PrefabStandIn.Create("CreateRoomWindow");
         CreateRoomWindow window = prefab.AddComponent<CreateRoomWindow>();
-        Set(window, "_openWindowOnCreateCoop", PrefabStandIn.Create("CoopLobby").AddComponent<UIWindow>());
-        Set(window, "_openWindowOnCreateVersus", PrefabStandIn.Create("VersusLobby").AddComponent<UIWindow>());
-        Set(window, "_publicGameSetting", Child<Toggle>(prefab, "Public"));
-        Set(window, "_versusSetting", Child<Toggle>(prefab, "Versus"));
-        Set(window, "_allowHotJoinToggle", Child<Toggle>(prefab, "HotJoin"));
-        Set(window, "_roomNameInputField", Child<TMPro.TMP_InputField>(prefab, "Name"));
-        Set(window, "_createButton", Child<Button>(prefab, "Create"));
+        SetField(window, "_openWindowOnCreateCoop", PrefabStandIn.Create("CoopLobby").AddComponent<UIWindow>());
+        SetField(window, "_openWindowOnCreateVersus", PrefabStandIn.Create("VersusLobby").AddComponent<UIWindow>());
+        SetField(window, "_publicGameSetting", Child(prefab, "Public").AddComponent<Toggle>());
+        SetField(window, "_versusSetting", Child(prefab, "Versus").AddComponent<Toggle>());
+        SetField(window, "_allowHotJoinToggle", Child(prefab, "HotJoin").AddComponent<Toggle>());
+        SetField(window, "_roomNameInputField", Child(prefab, "Name").AddComponent<TMPro.TMP_InputField>());
+        SetField(window, "_createButton", Child(prefab, "Create").AddComponent<Button>());
 
         UIWindow.OpenWindow(window);
         EngineLoop.RunFrames(3);
@@ -470,20 +438,20 @@ public class NetworkingTests : GameTest
         GameObject listingPrefab = PrefabStandIn.Create("RoomListing");
         listingPrefab.AddComponent<SelectConfirmButton>();
         RoomListing listing = listingPrefab.AddComponent<RoomListing>();
-        Set(listing, "_roomName", Child<TMPro.TextMeshProUGUI>(listingPrefab, "Name"));
-        Set(listing, "_amtPlayers", Child<TMPro.TextMeshProUGUI>(listingPrefab, "Players"));
+        SetField(listing, "_roomName", Child(listingPrefab, "Name").AddComponent<TMPro.TextMeshProUGUI>());
+        SetField(listing, "_amtPlayers", Child(listingPrefab, "Players").AddComponent<TMPro.TextMeshProUGUI>());
 
         GameObject prefab = PrefabStandIn.Create("RoomListWindow");
         RoomListWindow window = prefab.AddComponent<RoomListWindow>();
-        Set(window, "_roomListing", listingPrefab);
+        SetField(window, "_roomListing", listingPrefab);
         GameObject content = new GameObject("Content");
         content.transform.SetParent(prefab.transform);
-        Set(window, "_content", content.transform);
-        Child<TMPro.TMP_InputField>(prefab, "NameFilter").gameObject.AddComponent<FilterRoomNameTextInput>();
-        Toggle showPrivate = Child<Toggle>(prefab, "ShowPrivate");
+        SetField(window, "_content", content.transform);
+        Child(prefab, "NameFilter").AddComponent<TMPro.TMP_InputField>().gameObject.AddComponent<FilterRoomNameTextInput>();
+        Toggle showPrivate = Child(prefab, "ShowPrivate").AddComponent<Toggle>();
         showPrivate.isOn = true;
         showPrivate.gameObject.AddComponent<ShowPrivateGametoggle>();
-        Child<Button>(prefab, "Refresh").gameObject.AddComponent<RefreshRoomListButton>();
+        Child(prefab, "Refresh").AddComponent<Button>().gameObject.AddComponent<RefreshRoomListButton>();
         UIWindow.OpenWindow(window);
         EngineLoop.RunFrames(10);
     }
@@ -631,8 +599,9 @@ public class NetworkingTests : GameTest
         window.CloseOnBack = true;
         for (int index = 1; index <= 3; index++)
         {
-            GameObject listing = Child<Button>(prefab, "Listing" + index).gameObject;
-            Set(listing.AddComponent<KickListing>(), "_playerIndex", index);
+            GameObject listing = Child(prefab, "Listing" + index);
+            listing.AddComponent<Button>();
+            SetField(listing.AddComponent<KickListing>(), "_playerIndex", index);
         }
         UIWindow.OpenWindow(window);
         EngineLoop.RunFrames(3);
@@ -762,8 +731,7 @@ public class NetworkingTests : GameTest
     // The presence the game keeps for the platform.
     private static string Presence(string key)
     {
-        System.Collections.Generic.Dictionary<string, string> presence = (System.Collections.Generic.Dictionary<string, string>)typeof(GenericRichPresenceImplementation)
-            .GetField("_currentRichPresence", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GenericRichPresenceImplementation.Instance);
+        System.Collections.Generic.Dictionary<string, string> presence = GetField<System.Collections.Generic.Dictionary<string, string>>(GenericRichPresenceImplementation.Instance, "_currentRichPresence");
         string value;
         return presence.TryGetValue(key, out value) ? value : null;
     }
@@ -776,7 +744,7 @@ public class NetworkingTests : GameTest
         Run(GGWPUNConnectionManager.TryConnectToMasterServer(true, null), 5);
         Run(GGWPUNRoomManager.TryCreateRoom(true, false, new ZENMERENRoomProperties(false, true, "Couch"), null), 20);
         LocalHotjoinManager hotjoin = new GameObject("LocalHotjoin").AddComponent<LocalHotjoinManager>();
-        Set(hotjoin, "_allowedHotJoinInput", new System.Collections.Generic.List<int> { RewiredConsts.Action.UISubmit });
+        SetField(hotjoin, "_allowedHotJoinInput", new System.Collections.Generic.List<int> { RewiredConsts.Action.UISubmit });
         EngineLoop.RunFrame();
         Assert.Equal(1, GameManager.LocalPlayerCount);
 
@@ -844,7 +812,7 @@ public class NetworkingTests : GameTest
         Player guest = PhotonNetworkStandIn.AddRemotePlayer("Guest");
         GGWPUNCustomPlayerProperties.InitCustomPlayerProperties();
         bool done = false;
-        CoroutineAssistant.AssistCoroutine(Wrap(GGWPUNCustomPlayerProperties.SyncProperty(CustomPlayerProperty.FINISHED_LOADING, true, true), () => done = true));
+        CoroutineAssistant.AssistCoroutine(Then(GGWPUNCustomPlayerProperties.SyncProperty(CustomPlayerProperty.FINISHED_LOADING, true, true), () => done = true));
         EngineLoop.RunFrames(5);
         Assert.False(done);
         Assert.False(GGWPUNCustomPlayerProperties.GetProperty(CustomPlayerProperty.FINISHED_LOADING, true));
@@ -912,39 +880,13 @@ public class NetworkingTests : GameTest
     {
         GameObject prefab = PrefabStandIn.Create("EnterRoomKeyWindow");
         EnterRoomKeyWindow window = prefab.AddComponent<EnterRoomKeyWindow>();
-        TMPro.TMP_InputField keyField = Child<TMPro.TMP_InputField>(prefab, "Key");
-        Set(window, "_roomkeyInputField", keyField);
-        Set(window, "_joinButton", Child<Button>(prefab, "Join"));
-        Set(keyField.gameObject.AddComponent<JoinRoomOnEnterPressed>(), "_joinGameButton", window.transform.Find("Join").GetComponent<Button>());
+        TMPro.TMP_InputField keyField = Child(prefab, "Key").AddComponent<TMPro.TMP_InputField>();
+        SetField(window, "_roomkeyInputField", keyField);
+        SetField(window, "_joinButton", Child(prefab, "Join").AddComponent<Button>());
+        SetField(keyField.gameObject.AddComponent<JoinRoomOnEnterPressed>(), "_joinGameButton", window.transform.Find("Join").GetComponent<Button>());
         UIWindow.OpenWindow(window);
         EngineLoop.RunFrames(3);
         Live("EnterRoomKeyWindow(Clone)/Key").GetComponent<TMPro.TMP_InputField>().text = key;
-    }
-
-    private static GameObject Live(string path)
-    {
-        string[] names = path.Split('/');
-        // Windows open under the canvas; the first part of the path names the window.
-        foreach (GameObject window in UnityEngine.Object.FindObjectsOfType<GameObject>())
-        {
-            if (window.name == names[0])
-            {
-                Transform found = window.transform;
-                for (int i = 1; i < names.Length && found != null; i++)
-                {
-                    found = found.Find(names[i]);
-                }
-                return found == null ? null : found.gameObject;
-            }
-        }
-        return null;
-    }
-
-    private static T Child<T>(GameObject parent, string name) where T : Component
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform);
-        return child.AddComponent<T>();
     }
 
     private static LevelDescription Level(string id)
@@ -968,36 +910,11 @@ public class NetworkingTests : GameTest
     private static void Run(IEnumerator routine, int frames)
     {
         bool done = false;
-        new GameObject("Runner").AddComponent<CoroutineHost>().StartCoroutine(Wrap(routine, () => done = true));
-        for (int i = 0; i < frames && !done; i++)
-        {
-            EngineLoop.RunFrame();
-        }
-        Assert.True(done, "the coroutine did not end within " + frames + " frames");
-    }
-
-    private static IEnumerator Wrap(IEnumerator routine, Action done)
-    {
-        yield return routine;
-        done();
+        new GameObject("Runner").AddComponent<CoroutineHost>().StartCoroutine(Then(routine, () => done = true));
+        RunUntil(() => done, frames);
     }
 
     private class CoroutineHost : MonoBehaviour
     {
-    }
-
-    // Sets a serialized field, as the engine does when it loads an asset.
-    private static void Set(object target, string name, object value)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (field != null)
-            {
-                field.SetValue(target, value);
-                return;
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, name);
     }
 }

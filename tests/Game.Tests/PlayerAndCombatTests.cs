@@ -670,6 +670,7 @@ public class PlayerAndCombatTests : GameTest
     {
         CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero);
         GameObject zoneObject = new GameObject("SlowZone", typeof(BoxCollider2D));
+        zoneObject.GetComponent<BoxCollider2D>().isTrigger = true;
         MovementModifierZone zone = zoneObject.AddComponent<MovementModifierZone>();
         zone.RequireAll = false;
         zone.MovementModifier = new Vector2(modifier, 1f);

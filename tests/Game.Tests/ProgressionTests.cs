@@ -60,13 +60,7 @@ public class ProgressionTests : GameTest
         LevelManager.OnLevelEnded = null;
         GameManager.OnPlayerJoined = null;
         GameManager.OnPlayerLeft = null;
-        foreach (string name in new[] { "_savedIntData", "_savedFloatData", "_savedStringData" })
-        {
-            ((System.Collections.IDictionary)typeof(SaveData).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-        }
-        PlayerPrefs.DeleteAll();
-        SaveData.IsDirty = false;
-        SaveData.Init();
+        ReadSaveDataAgain();
     }
 
     public override void Dispose()
@@ -92,20 +86,6 @@ public class ProgressionTests : GameTest
         return new LevelDescription { UniqueID = id, LevelName = id + "_Name", Scene = new SceneReference(id), DevOnly = false };
     }
 
-    private static T Set<T>(T target, string field, object value)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (info != null)
-            {
-                info.SetValue(target, value);
-                return target;
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
-    }
-
     private T Stat<T>(string id) where T : StatItem
     {
         T stat = ScriptableObject.CreateInstance<T>();
@@ -119,9 +99,9 @@ public class ProgressionTests : GameTest
     {
         AchievementItem achievement = ScriptableObject.CreateInstance<AchievementItem>();
         achievement.Id = id;
-        Set(achievement, "_linkedStat", stat);
-        Set(achievement, "_valueToReach", valueToReach);
-        Set(achievement, "_linkedHat", hat);
+        SetField(achievement, "_linkedStat", stat);
+        SetField(achievement, "_valueToReach", valueToReach);
+        SetField(achievement, "_linkedHat", hat);
         _achievements.Add(achievement);
         return achievement;
     }
@@ -170,24 +150,24 @@ public class ProgressionTests : GameTest
         ResourcesStandIn.Register("ManagerReferences", managerReferences);
 
         LevelCollection levels = ScriptableObject.CreateInstance<LevelCollection>();
-        Set(levels, "_campaignLevels", new List<LevelDescription> { _campaignLevel, _campaignLevel2, _campaignLevel3 });
-        Set(levels, "_versusLevels", new List<LevelDescription> { _versusLevelA, _versusLevelB });
+        SetField(levels, "_campaignLevels", new List<LevelDescription> { _campaignLevel, _campaignLevel2, _campaignLevel3 });
+        SetField(levels, "_versusLevels", new List<LevelDescription> { _versusLevelA, _versusLevelB });
         AddressablesStandIn.Register(Key + "LevelCollection", levels);
 
         StatManager statManager = ScriptableObject.CreateInstance<StatManager>();
-        Set(statManager, "_stats", new List<StatItem>(_stats));
+        SetField(statManager, "_stats", new List<StatItem>(_stats));
         AddressablesStandIn.Register(Key + "StatManager", statManager);
 
         AchievementManager achievementManager = ScriptableObject.CreateInstance<AchievementManager>();
-        Set(achievementManager, "_achievements", new List<AchievementItem>(_achievements));
+        SetField(achievementManager, "_achievements", new List<AchievementItem>(_achievements));
         AddressablesStandIn.Register(Key + "AchievementManager", achievementManager);
 
         PUNHatReferenceManager hatManager = ScriptableObject.CreateInstance<PUNHatReferenceManager>();
-        Set(hatManager, "_collection", new List<HatDescription>(_hats));
+        SetField(hatManager, "_collection", new List<HatDescription>(_hats));
         AddressablesStandIn.Register(Key + "PUNHatReferenceManager", hatManager);
 
         GGWPUNWeaponReferenceManager weaponManager = ScriptableObject.CreateInstance<GGWPUNWeaponReferenceManager>();
-        Set(weaponManager, "_dicWeaponReferences", _weapons);
+        SetField(weaponManager, "_dicWeaponReferences", _weapons);
         AddressablesStandIn.Register(Key + "GGWPUNWeaponReferenceManager", weaponManager);
 
         ProfileManager.LoadProfileProgress();
@@ -203,21 +183,11 @@ public class ProgressionTests : GameTest
         return entity;
     }
 
-    /// <summary>
-    /// A scene object before it wakes, so its serialized fields can be set first.
-    /// </summary>
-    private static GameObject Inactive(string name)
-    {
-        GameObject go = new GameObject(name);
-        go.SetActive(false);
-        return go;
-    }
-
     private static TeethPickup Teeth(int uniqueID, int amount)
     {
         TeethPickup pickup = Inactive("Teeth").AddComponent<TeethPickup>();
-        Set(pickup, "_uniqueID", uniqueID);
-        Set(pickup, "_addedAmtOfTeeth", amount);
+        SetField(pickup, "_uniqueID", uniqueID);
+        SetField(pickup, "_addedAmtOfTeeth", amount);
         pickup.TeamFilter = EntityTeam.ET_TEAM_1_Players;
         pickup.gameObject.SetActive(true);
         return pickup;
@@ -284,7 +254,7 @@ public class ProgressionTests : GameTest
         CoreEntity player = PlayerCharacter();
         GGWPUNLevelLoadManager.ActiveScene = _campaignLevel.Scene;
         CollectablePickup collectable = Inactive("Collectable").AddComponent<CollectablePickup>();
-        Set(collectable, "_uniqueID", 3);
+        SetField(collectable, "_uniqueID", 3);
         collectable.gameObject.SetActive(true);
         TeethPickup teeth = Teeth(4, 1);
         EngineLoop.RunFrame();
@@ -355,14 +325,14 @@ public class ProgressionTests : GameTest
         GameObject weaponEntry = PrefabStandIn.Create("WeaponEntry");
         weaponEntry.AddComponent<WeaponUIContainer>();
         WeaponCostLabel cost = Part<WeaponCostLabel>(weaponEntry, "Cost");
-        Set(cost, "_unlockedTerm", (I2.Loc.LocalizedString)"Store/Owned");
-        Set(cost, "_lockedTerm", (I2.Loc.LocalizedString)"Store/Locked");
+        SetField(cost, "_unlockedTerm", (I2.Loc.LocalizedString)"Store/Owned");
+        SetField(cost, "_lockedTerm", (I2.Loc.LocalizedString)"Store/Locked");
         Part<WeaponBoughtLabel>(weaponEntry, "Bought");
         WeaponStoreTabContent shootas = Inactive("ShootaTab").AddComponent<UnityEngine.UI.VerticalLayoutGroup>().gameObject.AddComponent<WeaponStoreTabContent>();
-        Set(shootas, "_weaponCategory", WeaponCategory.Shoota);
-        Set(shootas, "_purchaseWeaponEntryPrefab", weaponEntry.GetComponent<WeaponUIContainer>());
+        SetField(shootas, "_weaponCategory", WeaponCategory.Shoota);
+        SetField(shootas, "_purchaseWeaponEntryPrefab", weaponEntry.GetComponent<WeaponUIContainer>());
         WeaponStoreTabContent burnas = UnityEngine.Object.Instantiate(shootas);
-        Set(burnas, "_weaponCategory", WeaponCategory.Burna);
+        SetField(burnas, "_weaponCategory", WeaponCategory.Burna);
 
         GameObject hatEntry = PrefabStandIn.Create("HatEntry");
         hatEntry.AddComponent<HatDescriptionUIContainer>();
@@ -370,7 +340,7 @@ public class ProgressionTests : GameTest
         Part<ShowOnLockedHat>(hatEntry, "Lock");
         Part<BoughtHatLabel>(hatEntry, "Bought").GetComponent<TextMeshProUGUI>().enabled = false;
         StoreHatFiller hats = Inactive("HatTab").AddComponent<UnityEngine.UI.VerticalLayoutGroup>().gameObject.AddComponent<StoreHatFiller>();
-        Set(hats, "_hatDescriptionContainerPrefab", hatEntry.GetComponent<HatDescriptionUIContainer>());
+        SetField(hats, "_hatDescriptionContainerPrefab", hatEntry.GetComponent<HatDescriptionUIContainer>());
 
         hats.gameObject.SetActive(true);
         EngineLoop.RunFrame();
@@ -403,17 +373,15 @@ public class ProgressionTests : GameTest
 
     private static T Carousel<T>(LobbyPlayer lobby) where T : UICarousel
     {
-        GameObject go = new GameObject(typeof(T).Name);
-        go.transform.SetParent(lobby.transform);
-        T carousel = go.AddComponent<T>();
-        Set(carousel, "_nextButton", new GameObject("Next").AddComponent<UnityEngine.UI.Button>());
-        Set(carousel, "_prevButton", new GameObject("Prev").AddComponent<UnityEngine.UI.Button>());
+        T carousel = Child(lobby.gameObject, typeof(T).Name).AddComponent<T>();
+        SetField(carousel, "_nextButton", new GameObject("Next").AddComponent<UnityEngine.UI.Button>());
+        SetField(carousel, "_prevButton", new GameObject("Prev").AddComponent<UnityEngine.UI.Button>());
         return carousel;
     }
 
     private static UnityEngine.UI.Button Button(UICarousel carousel, string name)
     {
-        return (UnityEngine.UI.Button)typeof(UICarousel).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(carousel);
+        return GetField<UnityEngine.UI.Button>(carousel, name);
     }
 
     /// <summary>
@@ -431,28 +399,27 @@ public class ProgressionTests : GameTest
         Photon.Pun.PhotonNetwork.PrefabPool = new AssetReferencePool();
         StartGame(globals =>
         {
-            Set(globals, "_gameManagerPrefab", PrefabStandIn.Create("GameManager").AddComponent<GameManager>());
-            Set(globals, "_playerToSpawn", player.GetComponent<ZENMERENPlayer>());
-            Set(globals, "_canvasPrefab", PrefabStandIn.Create("Canvas").AddComponent<Canvas>());
+            SetField(globals, "_gameManagerPrefab", PrefabStandIn.Create("GameManager").AddComponent<GameManager>());
+            SetField(globals, "_playerToSpawn", player.GetComponent<ZENMERENPlayer>());
+            SetField(globals, "_canvasPrefab", PrefabStandIn.Create("Canvas").AddComponent<Canvas>());
             CharacterClassDictionary classes = new CharacterClassDictionary();
             foreach (CharacterClassId id in Enum.GetValues(typeof(CharacterClassId)))
             {
                 classes[id] = ScriptableObject.CreateInstance<CharacterClass>();
             }
-            Set(globals, "_characterClasses", classes);
+            SetField(globals, "_characterClasses", classes);
             CharacterClanDescriptionDictionary clans = new CharacterClanDescriptionDictionary();
             foreach (CharacterClanId id in new[] { CharacterClanId.Clan_BadMoons, CharacterClanId.Clan_Goffs, CharacterClanId.Clan_DeathSkullz, CharacterClanId.Clan_EvilSunz })
             {
                 clans[id] = new ClanDescription { ClanName = id + "_Name" };
             }
-            Set(globals, "_characterClanDescriptions", clans);
+            SetField(globals, "_characterClanDescriptions", clans);
         });
         GameSettings.LoadGameSettings();
         new GameObject("InputManager").AddComponent<Rewired.InputManager>();
         bool? created = null;
         CoroutineAssistant.AssistCoroutine(GGWPUNRoomManager.TryCreateRoom(true, false, new ZENMERENRoomProperties(false, false, "Local"), ok => created = ok));
-        for (int i = 0; i < 100 && !created.HasValue; i++)
-            EngineLoop.RunFrame();
+        RunUntil(() => created.HasValue, 100);
         Assert.True(created);
         return GameManager.FirstLocalPlayer;
     }
@@ -575,7 +542,7 @@ public class ProgressionTests : GameTest
 
     private static bool GalaxyAchievement(string id)
     {
-        Dictionary<string, bool> set = (Dictionary<string, bool>)typeof(IStats).GetField("_achievements", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GalaxyInstance.Stats());
+        Dictionary<string, bool> set = GetField<Dictionary<string, bool>>(GalaxyInstance.Stats(), "_achievements");
         return set.TryGetValue(id, out bool achieved) && achieved;
     }
 
@@ -608,8 +575,8 @@ public class ProgressionTests : GameTest
         tab.AddComponent<UnityEngine.UI.VerticalLayoutGroup>();
         GameObject entryPrefab = PrefabStandIn.Create("UnlockedEntry");
         ProfileUnlockedAchievementEntry entry = entryPrefab.AddComponent<ProfileUnlockedAchievementEntry>();
-        Set(entry, "_title", entryPrefab.AddComponent<TextMeshProUGUI>());
-        Set(tab.AddComponent<ProfileUnlockedAchievementsTabFiller>(), "_unlockedAchievementPrefab", entryPrefab);
+        SetField(entry, "_title", entryPrefab.AddComponent<TextMeshProUGUI>());
+        SetField(tab.AddComponent<ProfileUnlockedAchievementsTabFiller>(), "_unlockedAchievementPrefab", entryPrefab);
         tab.SetActive(true);
         EngineLoop.RunFrame();
         Assert.Single(tab.GetComponentsInChildren<ProfileUnlockedAchievementEntry>());
@@ -666,7 +633,7 @@ public class ProgressionTests : GameTest
     public void VersusWinIsCountedSavedAFrameLaterAndComesBackAfterANewStart()
     {
         // The stat asset as the project holds it; a new start loads it afresh.
-        Action statAssets = () => Set(Stat<VersusMatchesPlayedStatItem>("VERSUS_WINS"), "_needsToWinMatch", true);
+        Action statAssets = () => SetField(Stat<VersusMatchesPlayedStatItem>("VERSUS_WINS"), "_needsToWinMatch", true);
         statAssets();
         StartGame();
 
@@ -717,7 +684,7 @@ public class ProgressionTests : GameTest
     {
         EntityTag teethTag = new EntityTag();
         teethTag.AddTag("Teeth");
-        Set(Stat<CollectablePickupsRegisteredStatItem>("PICKUPS"), "_pickupTag", teethTag);
+        SetField(Stat<CollectablePickupsRegisteredStatItem>("PICKUPS"), "_pickupTag", teethTag);
         Stat<CompletedLevelsStatItem>("LEVELS");
         ZENMERENPlayer player = StartLocalGame();
         GGWPUNLevelLoadManager.ActiveScene = _campaignLevel.Scene;
@@ -743,7 +710,7 @@ public class ProgressionTests : GameTest
     [InlineData(GameModeFilterSetting.Versus, 0)]
     public void TheLocalCharactersDeathCountsWhereTheStatsGameModeFilterAllows(GameModeFilterSetting filter, int deaths)
     {
-        Set(Stat<DeathStatItem>("DEATHS"), "_gameModeFilter", filter);
+        SetField(Stat<DeathStatItem>("DEATHS"), "_gameModeFilter", filter);
         ZENMERENPlayer player = StartLocalGame();
         StartCampaignLevel();
 

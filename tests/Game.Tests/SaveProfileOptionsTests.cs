@@ -529,7 +529,7 @@ public class SaveProfileOptionsTests : GameTest
     {
         Drain(Options.LoadAndApplyAsync());
         TMP_Dropdown framerate = EnumDropdown<FramerateDropdown, FramerateSetting>();
-        Slider customFramerate = (Slider)typeof(FramerateDropdown).GetField("_framerateSlider", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(framerate.GetComponent<FramerateDropdown>());
+        Slider customFramerate = GetField<Slider>(framerate.GetComponent<FramerateDropdown>(), "_framerateSlider");
         GameObject vsyncObject = new GameObject("Vsync");
         vsyncObject.SetActive(false);
         Toggle vsync = vsyncObject.AddComponent<Toggle>();
@@ -626,13 +626,7 @@ public class SaveProfileOptionsTests : GameTest
         ProfileManager.UnlockedWeapons.Clear();
         ProfileManager.UnlockedHatCollection.Clear();
         Array.Clear(ProfileManager.SavedWeaponLoadout, 0, 4);
-        foreach (string name in new[] { "_savedIntData", "_savedFloatData", "_savedStringData" })
-        {
-            ((System.Collections.IDictionary)typeof(SaveData).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-        }
-        PlayerPrefs.DeleteAll();
-        SaveData.IsDirty = false;
-        SaveData.Init();
+        ReadSaveDataAgain();
     }
 
     /// <summary>
@@ -696,27 +690,9 @@ public class SaveProfileOptionsTests : GameTest
     private static void MessageBoxPrefab()
     {
         new GameObject("InputManager").AddComponent<Rewired.InputManager>();
-        GameObject canvas = new GameObject("Canvas");
-        canvas.AddComponent<Canvas>();
-        GameObject safeArea = new GameObject("SafeArea");
-        safeArea.tag = "SafeArea";
-        safeArea.transform.SetParent(canvas.transform);
-
-        GameObject buttonPrefab = PrefabStandIn.Create("MessageBoxButton");
-        buttonPrefab.AddComponent<Button>();
-        GameObject label = new GameObject("Label");
-        label.transform.SetParent(buttonPrefab.transform);
-        label.AddComponent<I2.Loc.Localize>();
-
-        GameObject boxPrefab = PrefabStandIn.Create("MessageBox");
-        MessageBox box = boxPrefab.AddComponent<MessageBox>();
-        GameObject buttons = new GameObject("Buttons");
-        buttons.transform.SetParent(boxPrefab.transform);
-        SetField(box, "_buttonLayoutGroup", buttons.AddComponent<HorizontalLayoutGroup>());
-        SetField(box, "_buttonPrefab", buttonPrefab.GetComponent<Button>());
-
+        CanvasWithSafeArea();
         GlobalReferences globalReferences = ScriptableObject.CreateInstance<GlobalReferences>();
-        SetField(globalReferences, "_defaultMessageBoxPrefab", box);
+        SetField(globalReferences, "_defaultMessageBoxPrefab", MessageBoxWithButtons(0));
         AddressablesStandIn.Register("GlobalReferences", globalReferences);
     }
 
@@ -824,22 +800,5 @@ public class SaveProfileOptionsTests : GameTest
         FieldInfo info = typeof(ManagerReferences).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic);
         SetField(references, field, Activator.CreateInstance(info.FieldType, key));
         AddressablesStandIn.Register(key, asset);
-    }
-
-    /// <summary>
-    /// Sets a serialized field as the engine does when it loads an asset or a prefab.
-    /// </summary>
-    private static void SetField(object target, string name, object value)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (field != null)
-            {
-                field.SetValue(target, value);
-                return;
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, name);
     }
 }

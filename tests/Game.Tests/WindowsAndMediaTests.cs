@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using FMODUnity;
 using I2.Loc;
 using Photon.Pun;
@@ -38,41 +37,20 @@ public class WindowsAndMediaTests : GameTest
         UIWindow.SuspendBackInput = false;
         CutsceneNetworkManager.UnpauseAfterCutscenes = true;
 
-        // As the start program registers them: ManagerReferences from Resources, the rest through Addressables.
-        ManagerReferences managerReferences = ScriptableObject.CreateInstance<ManagerReferences>();
-        foreach (FieldInfo field in typeof(ManagerReferences).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-        {
-            field.SetValue(managerReferences, Activator.CreateInstance(field.FieldType, field.FieldType.GetGenericArguments()[0].Name));
-        }
-        ResourcesStandIn.Register("ManagerReferences", managerReferences);
+        // As the start program registers them: ManagerReferences from Resources, the rest through Addressables; this
+        // file's own GlobalReferences and LevelCollection take their keys.
+        Program.RegisterAssets();
         _levels = ScriptableObject.CreateInstance<LevelCollection>();
-        Set(_levels, "_mainMenuScene", new SceneReference(MainMenu));
+        SetField(_levels, "_mainMenuScene", new SceneReference(MainMenu));
         AddressablesStandIn.Register("LevelCollection", _levels);
-        AddressablesStandIn.RegisterScene(MainMenu, MainMenu);
-        StatManager stats = ScriptableObject.CreateInstance<StatManager>();
-        Set(stats, "_stats", new List<StatItem>());
-        AddressablesStandIn.Register("StatManager", stats);
-        PhotonNetwork.PrefabPool = new AssetReferencePool();
-
-        GameObject player = Prefab("Player");
-        player.AddComponent<PhotonView>().AssetReferenceGuid = "Player";
-        player.AddComponent<ZENMERENPlayer>();
-        player.AddComponent<PlayerInputComponent>();
-        AddressablesStandIn.Register("Player", player);
-        GameObject canvas = Prefab("Canvas");
-        canvas.AddComponent<Canvas>();
-        Child(canvas, "SafeArea").tag = "SafeArea";
 
         _globals = ScriptableObject.CreateInstance<GlobalReferences>();
-        Set(_globals, "_gameManagerPrefab", Prefab("GameManager").AddComponent<GameManager>());
-        Set(_globals, "_playerToSpawn", player.GetComponent<ZENMERENPlayer>());
-        Set(_globals, "_canvasPrefab", canvas.GetComponent<Canvas>());
-        Set(_globals, "_inputManagerPrefab", Prefab("InputManager").AddComponent<Rewired.InputManager>());
-        Set(_globals, "_defaultMessageBoxPrefab", MessageBoxPrefab());
-        Set(_globals, "_defaultMainMenuWindow", Prefab("MainMenuWindow").AddComponent<MainMenuUIWindow>());
-        Set(_globals, "_defaultOfflineCampaignLobby", Prefab("OfflineCampaignLobby").AddComponent<UIWindow>());
-        Set(_globals, "_defaultOnlineCampaignLobby", Prefab("OnlineCampaignLobby").AddComponent<UIWindow>());
-        Set(_globals, "_genericConnectionFailMessage", OneOption("failed"));
+        RoomAssets(_globals, "Player");
+        SetField(_globals, "_inputManagerPrefab", Prefab("InputManager").AddComponent<Rewired.InputManager>());
+        SetField(_globals, "_defaultMessageBoxPrefab", MessageBoxPrefab());
+        SetField(_globals, "_defaultOfflineCampaignLobby", Prefab("OfflineCampaignLobby").AddComponent<UIWindow>());
+        SetField(_globals, "_defaultOnlineCampaignLobby", Prefab("OnlineCampaignLobby").AddComponent<UIWindow>());
+        SetField(_globals, "_genericConnectionFailMessage", OneOption("failed"));
         AddressablesStandIn.Register("GlobalReferences", _globals);
         _input = UnityEngine.Object.Instantiate(GlobalReferences.InputManagerPrefab).gameObject;
     }
@@ -216,8 +194,8 @@ public class WindowsAndMediaTests : GameTest
         OpenWindowButton button = holder.AddComponent<OpenWindowButton>();
         button.WindowToOpen = WindowPrefab<NeverOpensWindow>("Never", 0);
         button.CloseConnection = true;
-        Set(button, "_showMessageOnFailure", true);
-        Set(button, "_failureMessage", OneOption("cannot open"));
+        SetField(button, "_showMessageOnFailure", true);
+        SetField(button, "_failureMessage", OneOption("cannot open"));
 
         holder.GetComponent<Button>().onClick.Invoke();
         EngineLoop.RunFrames(5);
@@ -337,8 +315,8 @@ public class WindowsAndMediaTests : GameTest
     {
         Options.SetToggleValue(ToggleOptions.Vsync, false);
         GameObject prefab = Prefab("Settings");
-        Set(Child(prefab, "Vsync").AddComponent<SettingsToggle>(), "_option", ToggleOptions.Vsync);
-        Set(ButtonIn<ApplyOrRevertGraphicsButton>(prefab, "Apply"), "_messageBoxDescription", TwoOptions("keep?"));
+        SetField(Child(prefab, "Vsync").AddComponent<SettingsToggle>(), "_option", ToggleOptions.Vsync);
+        SetField(ButtonIn<ApplyOrRevertGraphicsButton>(prefab, "Apply"), "_messageBoxDescription", TwoOptions("keep?"));
         GameObject settings = UnityEngine.Object.Instantiate(prefab);
         EngineLoop.RunFrame();
 
@@ -616,11 +594,11 @@ public class WindowsAndMediaTests : GameTest
         _input.AddComponent<ControllerManager>();
         ProfileManager.LoadProfileProgress();
         GameSettings.LoadGameSettings();
-        GameObject loadingScreen = PrefabStandIn.Create("LoadingScreen");
+        GameObject loadingScreen = Prefab("LoadingScreen");
         LoadingScreen screen = loadingScreen.AddComponent<LoadingScreen>();
-        Set(screen, "_text", Child(loadingScreen, "Text").AddComponent<TMPro.TextMeshProUGUI>());
-        Set(screen, "_loadingBar", Child(loadingScreen, "LoadingBar").AddComponent<SlicedFilledImage>());
-        Set(screen, "_closePrompt", Child(loadingScreen, "ClosePrompt"));
+        SetField(screen, "_text", Child(loadingScreen, "Text").AddComponent<TMPro.TextMeshProUGUI>());
+        SetField(screen, "_loadingBar", Child(loadingScreen, "LoadingBar").AddComponent<SlicedFilledImage>());
+        SetField(screen, "_closePrompt", Child(loadingScreen, "ClosePrompt"));
         UnityEngine.Object.Instantiate(loadingScreen);
     }
 
@@ -639,34 +617,14 @@ public class WindowsAndMediaTests : GameTest
     {
         bool? connected = null;
         CoroutineAssistant.AssistCoroutine(GGWPUNConnectionManager.TryConnectToMasterServer(false, ok => connected = ok));
-        for (int i = 0; i < 20 && !connected.HasValue; i++)
-            EngineLoop.RunFrame();
+        RunUntil(() => connected.HasValue, 20);
         Assert.True(connected);
     }
 
-    private void CreateRoom(bool offline)
+    /// <summary>A campaign room of these tests, with hot join.</summary>
+    private static void CreateRoom(bool offline)
     {
-        bool? result = null;
-        CoroutineAssistant.AssistCoroutine(GGWPUNRoomManager.TryCreateRoom(offline, !offline, new ZENMERENRoomProperties(false, true, ""), ok => result = ok));
-        RunUntil(() => result.HasValue);
-        Assert.True(result.Value);
-        RunUntil(() => !GGWPUNLevelLoadManager.LoadingLevel);
-    }
-
-    private void LoadAndWait(LevelDescription level)
-    {
-        bool started = false;
-        GGWPUNLevelLoadManager.OnLevelLoadEvent onStart = () => started = true;
-        GGWPUNLevelLoadManager.OnLevelStart += onStart;
-        try
-        {
-            GGWPUNLevelLoadManager.LoadLevel(level);
-            RunUntil(() => started);
-        }
-        finally
-        {
-            GGWPUNLevelLoadManager.OnLevelStart -= onStart;
-        }
+        CreateRoom(offline, new ZENMERENRoomProperties(false, true, ""));
     }
 
     /// <summary>A campaign level of the collection whose scene loads by its own name, with its music.</summary>
@@ -676,15 +634,8 @@ public class WindowsAndMediaTests : GameTest
         if (music != "")
             level.MusicEventReference = RuntimeManager.PathToEventReference("event:/" + music);
         AddressablesStandIn.RegisterScene(id, id);
-        Get<List<LevelDescription>>(_levels, "_campaignLevels").Add(level);
+        GetField<List<LevelDescription>>(_levels, "_campaignLevels").Add(level);
         return level;
-    }
-
-    private void RunUntil(Func<bool> done, int maxFrames = 2000)
-    {
-        for (int i = 0; i < maxFrames && !done(); i++)
-            EngineLoop.RunFrame();
-        Assert.True(done(), "condition not reached within " + maxFrames + " frames; logged: " + string.Join("\n", _errors));
     }
 
     /// <summary>
@@ -706,10 +657,10 @@ public class WindowsAndMediaTests : GameTest
         GameObject player = Child(prefab, "Cutscenes");
         player.AddComponent<VideoPlayer>();
         Cutscenes cutscenePlayer = player.AddComponent<Cutscenes>();
-        Set(cutscenePlayer, "_skipImage", Prefab("SkipImage"));
+        SetField(cutscenePlayer, "_skipImage", Prefab("SkipImage"));
         GameObject black = Child(player, "BlackBG");
         black.SetActive(false);
-        Set(cutscenePlayer, "_cinematicBlackBG", black);
+        SetField(cutscenePlayer, "_cinematicBlackBG", black);
         GameObject subtitles = Child(player, "Subtitles");
         subtitles.AddComponent<TMPro.TextMeshProUGUI>();
         subtitles.AddComponent<Localize>();
@@ -745,12 +696,6 @@ public class WindowsAndMediaTests : GameTest
         return new LevelDescription { UniqueID = "Level", Scene = new SceneReference("Level"), PreLevelCutscenes = cutscenes.ToList() };
     }
 
-    private static System.Collections.IEnumerator Then(System.Collections.IEnumerator routine, Action done)
-    {
-        yield return routine;
-        done();
-    }
-
     private static T WindowPrefab<T>(string name, int priority) where T : UIWindow
     {
         GameObject prefab = Prefab(name);
@@ -779,15 +724,15 @@ public class WindowsAndMediaTests : GameTest
         MessageBox box = prefab.AddComponent<MessageBox>();
         box.WindowStackPriority = 10;
         GameObject title = Child(prefab, "Title");
-        Set(box, "_title", title.AddComponent<TMPro.TextMeshProUGUI>());
-        Set(box, "_titleLabel", title.AddComponent<Localize>());
+        SetField(box, "_title", title.AddComponent<TMPro.TextMeshProUGUI>());
+        SetField(box, "_titleLabel", title.AddComponent<Localize>());
         GameObject message = Child(prefab, "Message");
-        Set(box, "_message", message.AddComponent<TMPro.TextMeshProUGUI>());
-        Set(box, "_messageBody", message.AddComponent<Localize>());
-        Set(box, "_buttonLayoutGroup", Child(prefab, "Options").AddComponent<HorizontalLayoutGroup>());
+        SetField(box, "_message", message.AddComponent<TMPro.TextMeshProUGUI>());
+        SetField(box, "_messageBody", message.AddComponent<Localize>());
+        SetField(box, "_buttonLayoutGroup", Child(prefab, "Options").AddComponent<HorizontalLayoutGroup>());
         GameObject option = Prefab("Option");
         Child(option, "Label").AddComponent<TMPro.TextMeshProUGUI>().gameObject.AddComponent<Localize>();
-        Set(box, "_buttonPrefab", option.AddComponent<Button>());
+        SetField(box, "_buttonPrefab", option.AddComponent<Button>());
         return box;
     }
 
@@ -819,61 +764,6 @@ public class WindowsAndMediaTests : GameTest
     private static MessageBoxDescriptionTwoOptions TwoOptions(string message)
     {
         return new MessageBoxDescriptionTwoOptions { Title = new LocalizedString(message + " title"), Message = new LocalizedString(message), Confirm = new LocalizedString("yes"), Cancel = new LocalizedString("no") };
-    }
-
-    /// <summary>A live object by its name and the path of its children.</summary>
-    private static GameObject Live(string path)
-    {
-        string[] names = path.Split('/');
-        foreach (GameObject root in UnityEngine.Object.FindObjectsOfType<GameObject>())
-        {
-            if (root.name == names[0])
-            {
-                Transform found = root.transform;
-                for (int i = 1; i < names.Length && found != null; i++)
-                    found = found.Find(names[i]);
-                return found == null ? null : found.gameObject;
-            }
-        }
-        return null;
-    }
-
-    private static GameObject Prefab(string name)
-    {
-        return PrefabStandIn.Create(name);
-    }
-
-    private static GameObject Child(GameObject parent, string name)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform);
-        return child;
-    }
-
-    /// <summary>Sets a serialized field, as the engine does when it loads an asset or a prefab.</summary>
-    private static void Set(object target, string name, object value)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (field != null)
-            {
-                field.SetValue(target, value);
-                return;
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, name);
-    }
-
-    private static T Get<T>(object target, string name)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (field != null)
-                return (T)field.GetValue(target);
-        }
-        throw new MissingFieldException(target.GetType().Name, name);
     }
 
     /// <summary>A window that may never open, as a window whose check fails.</summary>

@@ -24,7 +24,7 @@ namespace UnityEngine
         private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
-        private static readonly Dictionary<(Type, string, int), MethodInfo> methodCache = new Dictionary<(Type, string, int), MethodInfo>();
+        private static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
         private static Phase phase = Phase.Idle;
 
         public static event Action FrameStarted;
@@ -455,7 +455,7 @@ namespace UnityEngine
             }
         }
 
-        // ---- messages ----
+        // ---- lifecycle calls ----
 
         internal static void Call(Object target, string method)
         {
@@ -466,40 +466,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void SendToBehaviours(GameObject go, string method, object arg)
-        {
-            if (go == null)
-            {
-                return;
-            }
-            foreach (Component c in new List<Component>(go.components))
-            {
-                if (!(c is MonoBehaviour) || c.destroyed)
-                {
-                    continue;
-                }
-                MethodInfo m = Find(c.GetType(), method, 1);
-                if (m != null && (arg == null ? !m.GetParameters()[0].ParameterType.IsValueType : m.GetParameters()[0].ParameterType.IsInstanceOfType(arg)))
-                {
-                    Invoke(c, m, new[] { arg });
-                    continue;
-                }
-                m = Find(c.GetType(), method, 0);
-                if (m != null)
-                {
-                    Invoke(c, m, null);
-                }
-            }
-        }
-
         private static MethodInfo Find(Type type, string method)
         {
-            return Find(type, method, 0);
-        }
-
-        private static MethodInfo Find(Type type, string method, int parameterCount)
-        {
-            (Type, string, int) key = (type, method, parameterCount);
+            (Type, string) key = (type, method);
             MethodInfo found;
             if (methodCache.TryGetValue(key, out found))
             {
@@ -510,7 +479,7 @@ namespace UnityEngine
             {
                 foreach (MethodInfo m in t.GetMethods(flags))
                 {
-                    if (m.Name == method && m.GetParameters().Length == parameterCount && !m.IsGenericMethodDefinition)
+                    if (m.Name == method && m.GetParameters().Length == 0 && !m.IsGenericMethodDefinition)
                     {
                         found = m;
                         break;

@@ -1,17 +1,12 @@
-// Stand-in for the Unity engine's Random: a seedable generator (InitState) with the engine's ranges
-// (int Range excludes its maximum, float Range includes it).
+// Stand-in for the Unity engine's Random: a generator with the engine's ranges (int Range excludes its maximum,
+// float Range includes it).
 using System;
 
 namespace UnityEngine
 {
     public static class Random
     {
-        private static System.Random generator = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            generator = new System.Random(seed);
-        }
+        private static readonly System.Random generator = new System.Random();
 
         public static float value
         {

@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public enum AnimatorUpdateMode
     {
-        Normal = 0,
         AnimatePhysics = 1
     }
 

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's 2D colliders (plain: shapes are kept, no simulation; a cast sweeps the collider's
-// bounds against the other colliders placed in the scene).
+// Stand-in for the Unity engine's 2D colliders (plain: shapes are kept; no simulation, a cast tests the
+// colliders that exist right now).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -18,40 +18,58 @@ namespace UnityEngine
         {
             get
             {
-                Vector3 scale = transform.lossyScale;
-                Vector2 size = LocalSize();
-                Vector3 center = transform.TransformPoint(offset);
-                return new Bounds(center, new Vector3(Mathf.Abs(size.x * scale.x), Mathf.Abs(size.y * scale.y), 0f));
+                List<Vector2[]> pieces = WorldPieces();
+                if (pieces.Count == 0)
+                {
+                    return new Bounds(transform.TransformPoint(offset), Vector3.zero);
+                }
+                Vector2 min = pieces[0][0];
+                Vector2 max = pieces[0][0];
+                foreach (Vector2[] piece in pieces)
+                {
+                    foreach (Vector2 p in piece)
+                    {
+                        min = new Vector2(Mathf.Min(min.x, p.x), Mathf.Min(min.y, p.y));
+                        max = new Vector2(Mathf.Max(max.x, p.x), Mathf.Max(max.y, p.y));
+                    }
+                }
+                Vector2 center = (min + max) * 0.5f;
+                return new Bounds(new Vector3(center.x, center.y, transform.position.z), max - min);
             }
         }
 
-        internal virtual Vector2 LocalSize()
+        // The shape in world space, as convex pieces.
+        internal virtual List<Vector2[]> WorldPieces()
         {
-            return Vector2.zero;
+            return new List<Vector2[]>();
         }
 
-        // Whether the point lies in the collider's shape, taken as its bounds (rotation is not applied).
+        internal float WorldAngle()
+        {
+            Vector3 right = transform.right;
+            return Mathf.Atan2(right.y, right.x) * Mathf.Rad2Deg;
+        }
+
+        internal Vector2 WorldScale()
+        {
+            Vector3 s = transform.lossyScale;
+            return new Vector2(Mathf.Abs(s.x), Mathf.Abs(s.y));
+        }
+
         public bool OverlapPoint(Vector2 point)
         {
             if (!isActiveAndEnabled)
             {
                 return false;
             }
-            return ContainsPoint(point);
+            return PhysicsShapes.Overlaps(new List<Vector2[]> { new Vector2[] { point } }, this);
         }
 
-        internal virtual bool ContainsPoint(Vector2 point)
-        {
-            Bounds b = bounds;
-            return point.x >= b.min.x && point.x <= b.max.x && point.y >= b.min.y && point.y <= b.max.y;
-        }
-
+        // Casts this collider's shape; colliders on its own rigidbody are not found.
         public int Cast(Vector2 direction, ContactFilter2D contactFilter, RaycastHit2D[] results, float distance)
         {
-            RaycastHit2D[] hits = Physics2D.Sweep(bounds, direction, distance, contactFilter.layerMask, contactFilter.useTriggers, this);
-            int count = Mathf.Min(hits.Length, results.Length);
-            System.Array.Copy(hits, results, count);
-            return count;
+            List<Collider2D> candidates = PhysicsShapes.Candidates(contactFilter.layerMask, contactFilter.useLayerMask, contactFilter.useTriggers, attachedRigidbody, this);
+            return PhysicsShapes.Fill(PhysicsShapes.Cast(WorldPieces(), direction, distance, candidates), results);
         }
     }
 
@@ -59,9 +77,19 @@ namespace UnityEngine
     {
         public Vector2 size = Vector2.one;
 
-        internal override Vector2 LocalSize()
+        internal override List<Vector2[]> WorldPieces()
         {
-            return size;
+            Vector2 h = size * 0.5f;
+            return new List<Vector2[]>
+            {
+                new Vector2[]
+                {
+                    transform.TransformPoint(offset + new Vector2(-h.x, -h.y)),
+                    transform.TransformPoint(offset + new Vector2(h.x, -h.y)),
+                    transform.TransformPoint(offset + new Vector2(h.x, h.y)),
+                    transform.TransformPoint(offset + new Vector2(-h.x, h.y))
+                }
+            };
         }
     }
 
@@ -69,16 +97,10 @@ namespace UnityEngine
     {
         public float radius = 0.5f;
 
-        internal override Vector2 LocalSize()
+        internal override List<Vector2[]> WorldPieces()
         {
-            return new Vector2(radius * 2f, radius * 2f);
-        }
-
-        internal override bool ContainsPoint(Vector2 point)
-        {
-            Bounds b = bounds;
-            float worldRadius = Mathf.Max(b.extents.x, b.extents.y);
-            return ((Vector2)b.center - point).sqrMagnitude <= worldRadius * worldRadius;
+            Vector2 scale = WorldScale();
+            return new List<Vector2[]> { PhysicsShapes.Circle(transform.TransformPoint(offset), radius * Mathf.Max(scale.x, scale.y)) };
         }
     }
 
@@ -87,15 +109,31 @@ namespace UnityEngine
         public Vector2 size = Vector2.one;
         public CapsuleDirection2D direction;
 
-        internal override Vector2 LocalSize()
+        internal override List<Vector2[]> WorldPieces()
         {
-            return size;
+            Vector2 scale = WorldScale();
+            return new List<Vector2[]> { PhysicsShapes.Capsule(transform.TransformPoint(offset), new Vector2(size.x * scale.x, size.y * scale.y), direction, WorldAngle()) };
         }
     }
 
     public class PolygonCollider2D : Collider2D
     {
         public Vector2[] points = new Vector2[0];
+
+        internal override List<Vector2[]> WorldPieces()
+        {
+            List<Vector2> world = new List<Vector2>();
+            foreach (Vector2 p in points)
+            {
+                world.Add(transform.TransformPoint(offset + p));
+            }
+            List<Vector2[]> pieces = new List<Vector2[]>();
+            if (world.Count >= 3)
+            {
+                pieces.Add(PhysicsShapes.Hull(world));
+            }
+            return pieces;
+        }
     }
 
     public class EdgeCollider2D : Collider2D

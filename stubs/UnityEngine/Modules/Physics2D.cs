@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's Physics2D (plain: no simulation; rays and collider casts meet the colliders placed
-// in the scene, each taken as its bounds; other queries find nothing).
+// Stand-in for the Unity engine's Physics2D (plain: no simulation; a query finds the colliders that exist
+// right now, and finds nothing where no collider is).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -26,114 +26,104 @@ namespace UnityEngine
             return -1;
         }
 
-        // Rays hit triggers too and a ray starting inside a collider hits it at distance 0 (the engine's defaults).
+        private static List<Collider2D> Candidates(int layerMask)
+        {
+            // Queries with a layer mask find triggers too, as the engine's default settings have it.
+            return PhysicsShapes.Candidates(layerMask, true, true, null, null);
+        }
+
+        private static List<Vector2[]> Point(Vector2 point)
+        {
+            return new List<Vector2[]> { new Vector2[] { point } };
+        }
+
+        private static List<Vector2[]> CircleShape(Vector2 center, float radius)
+        {
+            return new List<Vector2[]> { PhysicsShapes.Circle(center, radius) };
+        }
+
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
-            RaycastHit2D[] hits = RaycastAll(origin, direction, distance, layerMask);
-            return hits.Length > 0 ? hits[0] : new RaycastHit2D();
+            List<ShapeHit> hits = PhysicsShapes.Cast(Point(origin), direction, distance, Candidates(layerMask));
+            return hits.Count > 0 ? PhysicsShapes.ToRaycastHit(hits[0]) : new RaycastHit2D();
         }
 
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
-            return Sweep(new Bounds(origin, Vector3.zero), direction, distance, layerMask, true, null);
-        }
-
-        // Moves the box along the direction and returns the colliders it meets, nearest first; colliders of the
-        // casting collider's body are skipped.
-        internal static RaycastHit2D[] Sweep(Bounds box, Vector2 direction, float distance, int layerMask, bool useTriggers, Collider2D self)
-        {
-            List<RaycastHit2D> hits = new List<RaycastHit2D>();
-            direction = direction.normalized;
-            foreach (Collider2D collider in Object.FindObjectsOfType<Collider2D>())
-            {
-                if (!collider.enabled || (collider.isTrigger && !useTriggers) || (layerMask & (1 << collider.gameObject.layer)) == 0
-                    || (self != null && (collider == self || (self.attachedRigidbody != null && collider.attachedRigidbody == self.attachedRigidbody))))
-                {
-                    continue;
-                }
-                Bounds other = collider.bounds;
-                float[] dir = { direction.x, direction.y };
-                float[] start = { box.center.x, box.center.y };
-                float[] min = { other.min.x - box.extents.x, other.min.y - box.extents.y };
-                float[] max = { other.max.x + box.extents.x, other.max.y + box.extents.y };
-                float enter = 0f;
-                float exit = distance;
-                Vector2 normal = -direction;
-                bool missed = false;
-                for (int axis = 0; axis < 2 && !missed; axis++)
-                {
-                    if (Mathf.Abs(dir[axis]) < 1e-6f)
-                    {
-                        missed = start[axis] <= min[axis] || start[axis] >= max[axis];
-                        continue;
-                    }
-                    float near = ((dir[axis] > 0f ? min[axis] : max[axis]) - start[axis]) / dir[axis];
-                    float far = ((dir[axis] > 0f ? max[axis] : min[axis]) - start[axis]) / dir[axis];
-                    if (near > enter)
-                    {
-                        enter = near;
-                        normal = axis == 0 ? new Vector2(-Mathf.Sign(dir[0]), 0f) : new Vector2(0f, -Mathf.Sign(dir[1]));
-                    }
-                    exit = Mathf.Min(exit, far);
-                    missed = enter > exit;
-                }
-                if (missed)
-                {
-                    continue;
-                }
-                RaycastHit2D hit = new RaycastHit2D();
-                hit.m_Collider = collider;
-                hit.m_Distance = enter;
-                hit.m_Normal = normal;
-                Vector2 centre = (Vector2)box.center + direction * enter;
-                hit.m_Point = new Vector2(Mathf.Clamp(centre.x - normal.x * box.extents.x, other.min.x, other.max.x), Mathf.Clamp(centre.y - normal.y * box.extents.y, other.min.y, other.max.y));
-                hits.Add(hit);
-            }
-            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
-            return hits.ToArray();
+            List<ShapeHit> hits = PhysicsShapes.Cast(Point(origin), direction, distance, Candidates(layerMask));
+            RaycastHit2D[] results = new RaycastHit2D[hits.Count];
+            PhysicsShapes.Fill(hits, results);
+            return results;
         }
 
         public static int RaycastNonAlloc(Vector2 origin, Vector2 direction, RaycastHit2D[] results, float distance, int layerMask)
         {
-            RaycastHit2D[] hits = RaycastAll(origin, direction, distance, layerMask);
-            int count = Mathf.Min(hits.Length, results.Length);
-            System.Array.Copy(hits, results, count);
-            return count;
+            return PhysicsShapes.Fill(PhysicsShapes.Cast(Point(origin), direction, distance, Candidates(layerMask)), results);
         }
 
         public static RaycastHit2D CapsuleCast(Vector2 origin, Vector2 size, CapsuleDirection2D capsuleDirection, float angle, Vector2 direction, float distance, int layerMask)
         {
-            return new RaycastHit2D();
+            List<Vector2[]> shape = new List<Vector2[]> { PhysicsShapes.Capsule(origin, size, capsuleDirection, angle) };
+            List<ShapeHit> hits = PhysicsShapes.Cast(shape, direction, distance, Candidates(layerMask));
+            return hits.Count > 0 ? PhysicsShapes.ToRaycastHit(hits[0]) : new RaycastHit2D();
         }
 
+        // With no distance the capsule is cast as far as it goes.
         public static int CapsuleCast(Vector2 origin, Vector2 size, CapsuleDirection2D capsuleDirection, float angle, Vector2 direction, ContactFilter2D contactFilter, RaycastHit2D[] results)
         {
-            return 0;
+            List<Vector2[]> shape = new List<Vector2[]> { PhysicsShapes.Capsule(origin, size, capsuleDirection, angle) };
+            List<Collider2D> candidates = PhysicsShapes.Candidates(contactFilter.layerMask, contactFilter.useLayerMask, contactFilter.useTriggers, null, null);
+            return PhysicsShapes.Fill(PhysicsShapes.Cast(shape, direction, float.PositiveInfinity, candidates), results);
         }
 
         public static int CircleCastNonAlloc(Vector2 origin, float radius, Vector2 direction, RaycastHit2D[] results, float distance, int layerMask)
         {
-            return 0;
+            return PhysicsShapes.Fill(PhysicsShapes.Cast(CircleShape(origin, radius), direction, distance, Candidates(layerMask)), results);
         }
 
         public static int BoxCastNonAlloc(Vector2 origin, Vector2 size, float angle, Vector2 direction, RaycastHit2D[] results, float distance, int layerMask)
         {
-            return 0;
+            List<Vector2[]> shape = new List<Vector2[]> { PhysicsShapes.Box(origin, size, angle) };
+            return PhysicsShapes.Fill(PhysicsShapes.Cast(shape, direction, distance, Candidates(layerMask)), results);
         }
 
         public static int OverlapCircle(Vector2 point, float radius, ContactFilter2D contactFilter, List<Collider2D> results)
         {
             results.Clear();
-            return 0;
+            List<Vector2[]> shape = CircleShape(point, radius);
+            foreach (Collider2D c in PhysicsShapes.Candidates(contactFilter.layerMask, contactFilter.useLayerMask, contactFilter.useTriggers, null, null))
+            {
+                if (PhysicsShapes.Overlaps(shape, c))
+                {
+                    results.Add(c);
+                }
+            }
+            return results.Count;
         }
 
         public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask)
         {
-            return 0;
+            int count = 0;
+            List<Vector2[]> shape = CircleShape(point, radius);
+            foreach (Collider2D c in Candidates(layerMask))
+            {
+                if (count < results.Length && PhysicsShapes.Overlaps(shape, c))
+                {
+                    results[count++] = c;
+                }
+            }
+            return count;
         }
 
         public static Collider2D OverlapPoint(Vector2 point, int layerMask)
         {
+            foreach (Collider2D c in Candidates(layerMask))
+            {
+                if (PhysicsShapes.Overlaps(Point(point), c))
+                {
+                    return c;
+                }
+            }
             return null;
         }
     }
@@ -151,8 +141,8 @@ namespace UnityEngine
         internal float m_Distance;
         internal Collider2D m_Collider;
 
-        public Vector2 point { get { return m_Point; } set { m_Point = value; } }
-        public Vector2 normal { get { return m_Normal; } set { m_Normal = value; } }
+        public Vector2 point { get { return m_Point; } }
+        public Vector2 normal { get { return m_Normal; } }
         public float distance { get { return m_Distance; } set { m_Distance = value; } }
         public Collider2D collider { get { return m_Collider; } }
         public Rigidbody2D rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
@@ -166,12 +156,15 @@ namespace UnityEngine
 
     public struct ContactFilter2D
     {
+        internal bool useLayerMask;
+
         public bool useTriggers;
         public LayerMask layerMask;
 
         public void SetLayerMask(LayerMask layerMask)
         {
             this.layerMask = layerMask;
+            useLayerMask = true;
         }
     }
 

@@ -36,7 +36,6 @@ namespace UnityEngine
 
     public enum SpriteMaskInteraction
     {
-        None = 0,
         VisibleInsideMask = 1
     }
 

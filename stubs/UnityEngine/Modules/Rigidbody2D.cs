@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine's Rigidbody2D (plain: keeps its settings and velocity, no simulation).
+// Stand-in for the Unity engine's Rigidbody2D (plain: keeps its settings and velocity; no simulation moves
+// it, and its casts test the colliders that exist right now).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -12,7 +13,6 @@ namespace UnityEngine
 
     public enum RigidbodyInterpolation2D
     {
-        None = 0,
         Interpolate = 1
     }
 
@@ -23,7 +23,6 @@ namespace UnityEngine
 
     public enum CollisionDetectionMode2D
     {
-        Discrete = 0,
         Continuous = 1
     }
 
@@ -85,36 +84,77 @@ namespace UnityEngine
         {
         }
 
+        private List<Vector2[]> Shape()
+        {
+            List<Vector2[]> shape = new List<Vector2[]>();
+            foreach (Collider2D c in GetComponentsInChildren<Collider2D>())
+            {
+                if (c.isActiveAndEnabled && c.attachedRigidbody == this)
+                {
+                    shape.AddRange(c.WorldPieces());
+                }
+            }
+            return shape;
+        }
+
+        // Without a filter, every layer the body's layer collides with, triggers included.
+        private List<Collider2D> Candidates()
+        {
+            return PhysicsShapes.Candidates(Physics2D.GetLayerCollisionMask(gameObject.layer), true, true, this, null);
+        }
+
+        private List<Collider2D> Candidates(ContactFilter2D contactFilter)
+        {
+            return PhysicsShapes.Candidates(contactFilter.layerMask, contactFilter.useLayerMask, contactFilter.useTriggers, this, null);
+        }
+
         public int Cast(Vector2 direction, RaycastHit2D[] results)
         {
-            return 0;
+            return Cast(direction, results, float.PositiveInfinity);
         }
 
         public int Cast(Vector2 direction, RaycastHit2D[] results, float distance)
         {
-            return 0;
+            return PhysicsShapes.Fill(PhysicsShapes.Cast(Shape(), direction, distance, Candidates()), results);
         }
 
         public int Cast(Vector2 direction, ContactFilter2D contactFilter, RaycastHit2D[] results, float distance)
         {
-            return 0;
+            return PhysicsShapes.Fill(PhysicsShapes.Cast(Shape(), direction, distance, Candidates(contactFilter)), results);
         }
 
-        // No physics world, so no other collider is ever measured against.
         public ColliderDistance2D Distance(Collider2D collider)
         {
-            return new ColliderDistance2D();
+            return PhysicsShapes.Distance(Shape(), collider.WorldPieces());
         }
 
+        // No simulation keeps contacts, so the colliders touching the body now are its contacts.
         public int GetContacts(Collider2D[] colliders)
         {
-            return 0;
+            int count = 0;
+            List<Vector2[]> shape = Shape();
+            foreach (Collider2D c in Candidates())
+            {
+                if (count < colliders.Length && PhysicsShapes.Overlaps(shape, c))
+                {
+                    colliders[count++] = c;
+                }
+            }
+            return count;
         }
 
         public int OverlapCollider(ContactFilter2D contactFilter, List<Collider2D> results)
         {
             results.Clear();
-            return 0;
+            List<Vector2[]> shape = Shape();
+            foreach (Collider2D c in Candidates(contactFilter))
+            {
+                if (PhysicsShapes.Overlaps(shape, c))
+                {
+                    results.Add(c);
+                }
+            }
+            return results.Count;
         }
     }
 }
