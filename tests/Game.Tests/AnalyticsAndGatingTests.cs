@@ -320,7 +320,7 @@ public class AnalyticsAndGatingTests : GameTest
         GlobalReferences globalReferences = ScriptableObject.CreateInstance<GlobalReferences>();
         foreach (string field in new[] { "_defaultMainMenuWindow", "_demoMainMenuWindow", "_conventionDemoMainMenuWindow" })
         {
-            SetField(globalReferences, field, PrefabStandIn.Create(field).AddComponent<UIWindow>());
+            SetField(globalReferences, field, Prefab(field).AddComponent<UIWindow>());
         }
         UnityEngine.AddressableAssets.AddressablesStandIn.Register("GlobalReferences", globalReferences);
         ManagerReferences managerReferences = ScriptableObject.CreateInstance<ManagerReferences>();
@@ -349,7 +349,7 @@ public class AnalyticsAndGatingTests : GameTest
     {
         // A prefab key of its own: Photon's pool keeps what it loaded under a key from test to test.
         string key = "AnalyticsEnemy" + Guid.NewGuid().ToString("N");
-        GameObject prefab = PrefabStandIn.Create(key);
+        GameObject prefab = Prefab(key);
         prefab.AddComponent<Photon.Pun.PhotonView>().AssetReferenceGuid = key;
         prefab.AddComponent<CoreEntity>().EntityTeam = EntityTeam.ET_TEAM_2_Enemies;
         prefab.AddComponent<HealthComponent>();
@@ -365,13 +365,8 @@ public class AnalyticsAndGatingTests : GameTest
     private static void OfflineRoom()
     {
         GlobalReferences globalReferences = ScriptableObject.CreateInstance<GlobalReferences>();
-        CharacterClassDictionary classes = new CharacterClassDictionary();
-        foreach (CharacterClassId id in Enum.GetValues(typeof(CharacterClassId)))
-        {
-            classes[id] = ScriptableObject.CreateInstance<CharacterClass>();
-        }
-        SetField(globalReferences, "_characterClasses", classes);
-        GameObject gameManager = PrefabStandIn.Create("GameManager");
+        BlankCharacterClasses(globalReferences);
+        GameObject gameManager = Prefab("GameManager");
         gameManager.AddComponent<GameManager>();
         SetField(globalReferences, "_gameManagerPrefab", gameManager.GetComponent<GameManager>());
         UnityEngine.AddressableAssets.AddressablesStandIn.Register("GlobalReferences", globalReferences);
@@ -413,7 +408,7 @@ public class AnalyticsAndGatingTests : GameTest
 
         // A prefab key of its own: Photon's pool keeps what it loaded under a key from test to test.
         string key = "AnalyticsCharacter" + Guid.NewGuid().ToString("N");
-        GameObject prefab = PrefabStandIn.Create(key);
+        GameObject prefab = Prefab(key);
         prefab.AddComponent<Photon.Pun.PhotonView>().AssetReferenceGuid = key;
         prefab.AddComponent<CoreEntity>().EntityTeam = EntityTeam.ET_TEAM_1_Players;
         prefab.AddComponent<HealthComponent>()._baseMaxShieldHealth = 0f;

@@ -14,19 +14,18 @@ using Xunit.Abstractions;
 /// </summary>
 public class EnemiesAndLevelTests : GameTest
 {
-    private readonly ITestOutputHelper _out;
+    private readonly Application.LogCallback _log;
 
     public EnemiesAndLevelTests(ITestOutputHelper output)
     {
-        _out = output;
-        Application.logMessageReceived += OnLog;
+        _log = LogTo(output);
         // The game's references, as the start program registers them: the room needs the game manager prefab.
         Program.RegisterAssets();
-        GameObject gameManager = PrefabStandIn.Create("GameManager");
+        GameObject gameManager = Prefab("GameManager");
         gameManager.AddComponent<GameManager>();
         GlobalReferences globalReferences = ScriptableObject.CreateInstance<GlobalReferences>();
         SetField(globalReferences, "_gameManagerPrefab", gameManager.GetComponent<GameManager>());
-        GameObject localPlayer = PrefabStandIn.Create("LocalPlayer");
+        GameObject localPlayer = Prefab("LocalPlayer");
         localPlayer.AddComponent<PhotonView>().AssetReferenceGuid = "LocalPlayer";
         SetField(globalReferences, "_playerToSpawn", localPlayer.AddComponent<ZENMERENPlayer>());
         UnityEngine.AddressableAssets.AddressablesStandIn.Register("LocalPlayer", localPlayer);
@@ -47,21 +46,15 @@ public class EnemiesAndLevelTests : GameTest
 
     public override void Dispose()
     {
-        Application.logMessageReceived -= OnLog;
+        Application.logMessageReceived -= _log;
         PhotonNetwork.OfflineMode = false;
         base.Dispose();
-    }
-
-    private void OnLog(string message, string stackTrace, LogType type)
-    {
-        _out.WriteLine(type + ": " + message + (type == LogType.Exception ? "\n" + stackTrace : ""));
     }
 
     // An entity as its prefab holds it: components and fields are set before it wakes.
     private static CoreEntity Entity(string name, EntityTeam team, Vector2 position, Action<GameObject> prefab, params Type[] components)
     {
-        GameObject go = new GameObject(name);
-        go.SetActive(false);
+        GameObject go = Inactive(name);
         go.transform.position = position;
         CoreEntity entity = go.AddComponent<CoreEntity>();
         entity.EntityTeam = team;
@@ -116,7 +109,7 @@ public class EnemiesAndLevelTests : GameTest
 
     private static GameObject EncounterUI()
     {
-        GameObject ui = PrefabStandIn.Create("EncounterUI");
+        GameObject ui = Prefab("EncounterUI");
         SlowFillingSlicedImage image = ui.AddComponent<SlowFillingSlicedImage>();
         foreach (string bar in new[] { "_foreGroundBar", "_delayedGainBar", "_delayedDepletionBar" })
         {
@@ -129,7 +122,7 @@ public class EnemiesAndLevelTests : GameTest
     // A networked enemy prefab, loaded by Photon through the game's AssetReferencePool.
     private static GameObject EnemyPrefab(string guid, float combatWeight)
     {
-        GameObject prefab = PrefabStandIn.Create(guid);
+        GameObject prefab = Prefab(guid);
         prefab.AddComponent<PhotonView>().AssetReferenceGuid = guid;
         CoreEntity entity = prefab.AddComponent<CoreEntity>();
         entity.EntityTeam = EntityTeam.ET_TEAM_2_Enemies;
@@ -209,8 +202,7 @@ public class EnemiesAndLevelTests : GameTest
                 ScriptableObject.CreateInstance<Edge>().Init(nodes[i], nodes[i - 1], EdgeType.Walk_Medium);
             }
         }
-        GameObject go = new GameObject("Grid");
-        go.SetActive(false);
+        GameObject go = Inactive("Grid");
         GridManager grid = go.AddComponent<GridManager>();
         SetField(grid, "_generationSettings", settings);
         grid.SetNodes(new List<Node>(nodes));
@@ -243,7 +235,7 @@ public class EnemiesAndLevelTests : GameTest
     // An effect prefab: a particle system that plays once it is spawned.
     private static FXDescription Effect(string name)
     {
-        GameObject prefab = PrefabStandIn.Create(name);
+        GameObject prefab = Prefab(name);
         prefab.AddComponent<ParticleSystem>();
         FXDescription fx = new FXDescription();
         fx.VFX.WeightedObjects.Add(new WeightedGameObjectCollection.WeightedObject { Object = prefab });

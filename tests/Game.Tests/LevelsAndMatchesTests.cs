@@ -537,8 +537,7 @@ public class LevelsAndMatchesTests : GameTest
     /// <summary>A scene-placed networked object: configured while inactive, then woken as the scene load wakes it.</summary>
     private static T ScenePlaced<T>(string name, int viewId, Action<T> configure = null) where T : Component
     {
-        GameObject go = new GameObject(name);
-        go.SetActive(false);
+        GameObject go = Inactive(name);
         go.AddComponent<PhotonView>().ViewID = viewId;
         T component = go.AddComponent<T>();
         configure?.Invoke(component);
@@ -625,8 +624,7 @@ public class LevelsAndMatchesTests : GameTest
         Boot();
         GameSettings.SelectedVersusMode = VersusMode.DeathMatch;
         CreateRoom(false, true);
-        GameObject window = new GameObject("VersusSettingsWindow");
-        window.SetActive(false);
+        GameObject window = Inactive("VersusSettingsWindow");
         TMPro.TMP_Dropdown lives = Child(window, "Lives").AddComponent<TMPro.TMP_Dropdown>();
         lives.gameObject.AddComponent<VersusLivesDropdown>().CustomDropdownLabels = EnumDropDown<Versus_Lives>.CustomEnumLabel.New<EnumDropDown<Versus_Lives>.CustomEnumLabel>();
         Toggle squigs = Child(window, "HealthSquigs").AddComponent<Toggle>();
@@ -701,8 +699,7 @@ public class LevelsAndMatchesTests : GameTest
         player.Loadout.CheckWeaponSelection();
         GameObject togglePrefab = Prefab("WeaponToggle");
         togglePrefab.AddComponent<Toggle>().image = togglePrefab.AddComponent<Image>();
-        GameObject window = new GameObject("VersusSettingsWindow");
-        window.SetActive(false);
+        GameObject window = Inactive("VersusSettingsWindow");
         GameObject all = Child(window, "AllShootas");
         all.AddComponent<Toggle>();
         GameObject grid = Child(window, "Shootas");

@@ -47,9 +47,9 @@ public class NetworkingTests : GameTest
         SetField(globals, "_connectionTimeoutErrorMessage", Message("timeout"));
         SetField(globals, "_roomFullErrorMessage", Message("full"));
         SetField(globals, "_hotJoinMessageBoxDescription", new MessageBoxDescriptionTwoOptions { Title = "hotjoin", Message = "hotjoin", Confirm = "accept", Cancel = "deny" });
-        SetField(globals, "_defaultPopUpPrefab", PrefabStandIn.Create("HotJoinPopUp"));
-        SetField(globals, "_defaultOnlineCampaignLobby", PrefabStandIn.Create("OnlineCampaignLobby").AddComponent<UIWindow>());
-        SetField(globals, "_defaultOnlineVersusLobby", PrefabStandIn.Create("OnlineVersusLobby").AddComponent<UIWindow>());
+        SetField(globals, "_defaultPopUpPrefab", Prefab("HotJoinPopUp"));
+        SetField(globals, "_defaultOnlineCampaignLobby", Prefab("OnlineCampaignLobby").AddComponent<UIWindow>());
+        SetField(globals, "_defaultOnlineVersusLobby", Prefab("OnlineVersusLobby").AddComponent<UIWindow>());
         AddressablesStandIn.Register("GlobalReferences", globals);
 
         LevelCollection levels = ScriptableObject.CreateInstance<LevelCollection>();
@@ -98,8 +98,7 @@ public class NetworkingTests : GameTest
     {
         Run(GGWPUNConnectionManager.TryConnectToMasterServer(false, null), 10);
         // The dropdown as the menu scene holds it: set up while its menu is inactive, then shown.
-        GameObject menu = new GameObject("Menu");
-        menu.SetActive(false);
+        GameObject menu = Inactive("Menu");
         TMPro.TMP_Dropdown live = Child(menu, "RegionDropdown").AddComponent<TMPro.TMP_Dropdown>();
         live.gameObject.AddComponent<RegionSelectionDropdown>().CustomDropdownLabels = RegionSelectionDropdown.CustomEnumLabel.New<RegionSelectionDropdown.CustomEnumLabel>();
         menu.SetActive(true);
@@ -185,10 +184,10 @@ public class NetworkingTests : GameTest
     {
         SaveData.SetBool(SaveDataDefines.RoomCreation_Versus, false);
         SaveData.SetBool(SaveDataDefines.RoomCreation_Public, true);
-        GameObject prefab = PrefabStandIn.Create("CreateRoomWindow");
+        GameObject prefab = Prefab("CreateRoomWindow");
         CreateRoomWindow window = prefab.AddComponent<CreateRoomWindow>();
-        SetField(window, "_openWindowOnCreateCoop", PrefabStandIn.Create("CoopLobby").AddComponent<UIWindow>());
-        SetField(window, "_openWindowOnCreateVersus", PrefabStandIn.Create("VersusLobby").AddComponent<UIWindow>());
+        SetField(window, "_openWindowOnCreateCoop", Prefab("CoopLobby").AddComponent<UIWindow>());
+        SetField(window, "_openWindowOnCreateVersus", Prefab("VersusLobby").AddComponent<UIWindow>());
         SetField(window, "_publicGameSetting", Child(prefab, "Public").AddComponent<Toggle>());
         SetField(window, "_versusSetting", Child(prefab, "Versus").AddComponent<Toggle>());
         SetField(window, "_allowHotJoinToggle", Child(prefab, "HotJoin").AddComponent<Toggle>());
@@ -435,17 +434,16 @@ public class NetworkingTests : GameTest
 
     private void OpenRoomListWindow()
     {
-        GameObject listingPrefab = PrefabStandIn.Create("RoomListing");
+        GameObject listingPrefab = Prefab("RoomListing");
         listingPrefab.AddComponent<SelectConfirmButton>();
         RoomListing listing = listingPrefab.AddComponent<RoomListing>();
         SetField(listing, "_roomName", Child(listingPrefab, "Name").AddComponent<TMPro.TextMeshProUGUI>());
         SetField(listing, "_amtPlayers", Child(listingPrefab, "Players").AddComponent<TMPro.TextMeshProUGUI>());
 
-        GameObject prefab = PrefabStandIn.Create("RoomListWindow");
+        GameObject prefab = Prefab("RoomListWindow");
         RoomListWindow window = prefab.AddComponent<RoomListWindow>();
         SetField(window, "_roomListing", listingPrefab);
-        GameObject content = new GameObject("Content");
-        content.transform.SetParent(prefab.transform);
+        GameObject content = Child(prefab, "Content");
         SetField(window, "_content", content.transform);
         Child(prefab, "NameFilter").AddComponent<TMPro.TMP_InputField>().gameObject.AddComponent<FilterRoomNameTextInput>();
         Toggle showPrivate = Child(prefab, "ShowPrivate").AddComponent<Toggle>();
@@ -594,7 +592,7 @@ public class NetworkingTests : GameTest
     public void TheKickWindowRemovesPlayersAndClosesWhenTheHostIsAlone()
     {
         StartCouchGame(3);
-        GameObject prefab = PrefabStandIn.Create("KickWindow");
+        GameObject prefab = Prefab("KickWindow");
         KickWindow window = prefab.AddComponent<KickWindow>();
         window.CloseOnBack = true;
         for (int index = 1; index <= 3; index++)
@@ -661,7 +659,7 @@ public class NetworkingTests : GameTest
 
     private static void OpenPauseWindow()
     {
-        UIWindow.OpenWindow(PrefabStandIn.Create("PauseWindow").AddComponent<UIWindow>());
+        UIWindow.OpenWindow(Prefab("PauseWindow").AddComponent<UIWindow>());
         EngineLoop.RunFrames(3);
     }
 
@@ -830,7 +828,7 @@ public class NetworkingTests : GameTest
     public void InstantiatingAPrefabThatIsNotNetworkedGivesNothing()
     {
         Run(GGWPUNRoomManager.TryCreateRoom(false, true, new ZENMERENRoomProperties(false, true, "Room"), null), 20);
-        GameObject plain = PrefabStandIn.Create("Plain");
+        GameObject plain = Prefab("Plain");
 
         Assert.Null(GGWPUNUtility.PUNInstantiate(plain));
         Assert.Null(GGWPUNUtility.PUNInstantiate<Transform>(null));
@@ -878,7 +876,7 @@ public class NetworkingTests : GameTest
 
     private void OpenEnterRoomKeyWindow(string key)
     {
-        GameObject prefab = PrefabStandIn.Create("EnterRoomKeyWindow");
+        GameObject prefab = Prefab("EnterRoomKeyWindow");
         EnterRoomKeyWindow window = prefab.AddComponent<EnterRoomKeyWindow>();
         TMPro.TMP_InputField keyField = Child(prefab, "Key").AddComponent<TMPro.TMP_InputField>();
         SetField(window, "_roomkeyInputField", keyField);

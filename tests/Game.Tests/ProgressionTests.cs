@@ -26,12 +26,11 @@ public class ProgressionTests : GameTest
     private readonly List<HatDescription> _hats = new List<HatDescription>();
     private readonly GGWPUNWeaponReferenceManager.IntHashWeaponDescriptionDictionary _weapons = new GGWPUNWeaponReferenceManager.IntHashWeaponDescriptionDictionary();
 
-    private readonly Xunit.Abstractions.ITestOutputHelper _out;
+    private readonly Application.LogCallback _log;
 
     public ProgressionTests(Xunit.Abstractions.ITestOutputHelper output)
     {
-        _out = output;
-        Application.logMessageReceived += OnLog;
+        _log = LogTo(output);
         NewStart();
     }
 
@@ -65,18 +64,13 @@ public class ProgressionTests : GameTest
 
     public override void Dispose()
     {
-        Application.logMessageReceived -= OnLog;
+        Application.logMessageReceived -= _log;
         // What later tests expect of a fresh run: no room, no level played.
         Photon.Pun.PhotonNetwork.OfflineMode = false;
         GGWPUNLevelLoadManager.ActiveScene = null;
         GameManager.OnPlayerJoined = null;
         GameManager.OnPlayerLeft = null;
         base.Dispose();
-    }
-
-    private void OnLog(string message, string stackTrace, LogType type)
-    {
-        _out.WriteLine(type + ": " + message + (type == LogType.Exception ? "\n" + stackTrace : ""));
     }
 
     // ---- assets as the project holds them ----
@@ -209,7 +203,7 @@ public class ProgressionTests : GameTest
         GGWPUNLevelLoadManager.ActiveScene = _campaignLevel.Scene;
         TextMeshProUGUI label = new GameObject("CurrencyLabel").AddComponent<TextMeshProUGUI>();
         label.gameObject.AddComponent<CurrencyLabel>();
-        UIScrollingLabel scrollingPrefab = PrefabStandIn.Create("ScrollingLabel").AddComponent<UIScrollingLabel>();
+        UIScrollingLabel scrollingPrefab = Prefab("ScrollingLabel").AddComponent<UIScrollingLabel>();
         scrollingPrefab.Label = scrollingPrefab.gameObject.AddComponent<TextMeshProUGUI>();
         SpawnScrollingItemOnCurrencyChange spawner = Inactive("ScrollingLabels").AddComponent<SpawnScrollingItemOnCurrencyChange>();
         spawner.LabelToSpawnOnCurrencyChange = scrollingPrefab;
@@ -301,8 +295,7 @@ public class ProgressionTests : GameTest
 
     private static T Part<T>(GameObject prefab, string name) where T : Component
     {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(prefab.transform);
+        GameObject child = Child(prefab, name);
         child.AddComponent<TextMeshProUGUI>();
         return child.AddComponent<T>();
     }
@@ -322,7 +315,7 @@ public class ProgressionTests : GameTest
         ProfileManager.UnlockHat(ownedHat);
         new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
 
-        GameObject weaponEntry = PrefabStandIn.Create("WeaponEntry");
+        GameObject weaponEntry = Prefab("WeaponEntry");
         weaponEntry.AddComponent<WeaponUIContainer>();
         WeaponCostLabel cost = Part<WeaponCostLabel>(weaponEntry, "Cost");
         SetField(cost, "_unlockedTerm", (I2.Loc.LocalizedString)"Store/Owned");
@@ -334,7 +327,7 @@ public class ProgressionTests : GameTest
         WeaponStoreTabContent burnas = UnityEngine.Object.Instantiate(shootas);
         SetField(burnas, "_weaponCategory", WeaponCategory.Burna);
 
-        GameObject hatEntry = PrefabStandIn.Create("HatEntry");
+        GameObject hatEntry = Prefab("HatEntry");
         hatEntry.AddComponent<HatDescriptionUIContainer>();
         Part<HatValueLabel>(hatEntry, "Value");
         Part<ShowOnLockedHat>(hatEntry, "Lock");
@@ -390,7 +383,7 @@ public class ProgressionTests : GameTest
     /// </summary>
     private ZENMERENPlayer StartLocalGame()
     {
-        GameObject player = PrefabStandIn.Create("Player");
+        GameObject player = Prefab("Player");
         player.AddComponent<Photon.Pun.PhotonView>().AssetReferenceGuid = Key + "PlayerPrefab";
         player.AddComponent<ZENMERENPlayer>();
         player.AddComponent<PlayerInputComponent>();
@@ -399,15 +392,10 @@ public class ProgressionTests : GameTest
         Photon.Pun.PhotonNetwork.PrefabPool = new AssetReferencePool();
         StartGame(globals =>
         {
-            SetField(globals, "_gameManagerPrefab", PrefabStandIn.Create("GameManager").AddComponent<GameManager>());
+            SetField(globals, "_gameManagerPrefab", Prefab("GameManager").AddComponent<GameManager>());
             SetField(globals, "_playerToSpawn", player.GetComponent<ZENMERENPlayer>());
-            SetField(globals, "_canvasPrefab", PrefabStandIn.Create("Canvas").AddComponent<Canvas>());
-            CharacterClassDictionary classes = new CharacterClassDictionary();
-            foreach (CharacterClassId id in Enum.GetValues(typeof(CharacterClassId)))
-            {
-                classes[id] = ScriptableObject.CreateInstance<CharacterClass>();
-            }
-            SetField(globals, "_characterClasses", classes);
+            SetField(globals, "_canvasPrefab", Prefab("Canvas").AddComponent<Canvas>());
+            BlankCharacterClasses(globals);
             CharacterClanDescriptionDictionary clans = new CharacterClanDescriptionDictionary();
             foreach (CharacterClanId id in new[] { CharacterClanId.Clan_BadMoons, CharacterClanId.Clan_Goffs, CharacterClanId.Clan_DeathSkullz, CharacterClanId.Clan_EvilSunz })
             {
@@ -432,7 +420,7 @@ public class ProgressionTests : GameTest
     /// </summary>
     private static void StartCampaignLevel()
     {
-        GameObject character = PrefabStandIn.Create("Orc");
+        GameObject character = Prefab("Orc");
         character.AddComponent<Photon.Pun.PhotonView>().AssetReferenceGuid = Key + "Orc";
         character.AddComponent<CoreEntity>().EntityTeam = EntityTeam.ET_TEAM_1_Players;
         character.AddComponent<HealthComponent>();
@@ -489,8 +477,7 @@ public class ProgressionTests : GameTest
         LobbyPlayer lobby = Inactive("LobbyPlayer").AddComponent<LobbyPlayer>();
         UnityEngine.UI.Toggle[] toggles = Array.ConvertAll(new[] { helmet, crown }, hat =>
         {
-            GameObject entry = new GameObject(hat.name);
-            entry.transform.SetParent(lobby.transform);
+            GameObject entry = Child(lobby.gameObject, hat.name);
             entry.AddComponent<HatDescriptionUIContainer>().LinkedDescription = hat;
             entry.AddComponent<SelectHatToggle>();
             return entry.GetComponent<UnityEngine.UI.Toggle>();
@@ -514,8 +501,7 @@ public class ProgressionTests : GameTest
         ZENMERENPlayer second = GameManager.SpawnLocalPlayer(true);
         EngineLoop.RunFrame();
         LobbyPlayer lobby = Inactive("LobbyPlayer").AddComponent<LobbyPlayer>();
-        GameObject dropdownObject = new GameObject("ClassDropdown");
-        dropdownObject.transform.SetParent(lobby.transform);
+        GameObject dropdownObject = Child(lobby.gameObject, "ClassDropdown");
         TMP_Dropdown dropdown = dropdownObject.AddComponent<TMP_Dropdown>();
         dropdownObject.AddComponent<ClassSelectionDropdown>();
         lobby.SetOwner(second);
@@ -573,7 +559,7 @@ public class ProgressionTests : GameTest
         Assert.Equal(1, StatManager.GetInstantiatedStat("ACHIEVEMENTS_UNLOCKED").Value);
         GameObject tab = Inactive("UnlockedTab");
         tab.AddComponent<UnityEngine.UI.VerticalLayoutGroup>();
-        GameObject entryPrefab = PrefabStandIn.Create("UnlockedEntry");
+        GameObject entryPrefab = Prefab("UnlockedEntry");
         ProfileUnlockedAchievementEntry entry = entryPrefab.AddComponent<ProfileUnlockedAchievementEntry>();
         SetField(entry, "_title", entryPrefab.AddComponent<TextMeshProUGUI>());
         SetField(tab.AddComponent<ProfileUnlockedAchievementsTabFiller>(), "_unlockedAchievementPrefab", entryPrefab);

@@ -530,8 +530,7 @@ public class SaveProfileOptionsTests : GameTest
         Drain(Options.LoadAndApplyAsync());
         TMP_Dropdown framerate = EnumDropdown<FramerateDropdown, FramerateSetting>();
         Slider customFramerate = GetField<Slider>(framerate.GetComponent<FramerateDropdown>(), "_framerateSlider");
-        GameObject vsyncObject = new GameObject("Vsync");
-        vsyncObject.SetActive(false);
+        GameObject vsyncObject = Inactive("Vsync");
         Toggle vsync = vsyncObject.AddComponent<Toggle>();
         VsyncToggle vsyncToggle = vsyncObject.AddComponent<VsyncToggle>();
         SetField(vsyncToggle, "_option", ToggleOptions.Vsync);
@@ -725,8 +724,7 @@ public class SaveProfileOptionsTests : GameTest
     /// </summary>
     private static TControl Control<TSetting, TControl>(string optionField, object option) where TSetting : Component where TControl : Component
     {
-        GameObject go = new GameObject(typeof(TSetting).Name);
-        go.SetActive(false);
+        GameObject go = Inactive(typeof(TSetting).Name);
         TControl control = go.AddComponent<TControl>();
         if (control is Slider slider)
         {
@@ -743,8 +741,7 @@ public class SaveProfileOptionsTests : GameTest
 
     private static TMP_Dropdown EnumDropdown<TDropdown, TEnum>(bool saveSelectedValue = false) where TDropdown : EnumDropDown<TEnum> where TEnum : Enum
     {
-        GameObject go = new GameObject(typeof(TDropdown).Name);
-        go.SetActive(false);
+        GameObject go = Inactive(typeof(TDropdown).Name);
         TMP_Dropdown dropdown = go.AddComponent<TMP_Dropdown>();
         TDropdown enumDropdown = go.AddComponent<TDropdown>();
         enumDropdown.SaveSelectedValue = saveSelectedValue;
