@@ -17,12 +17,6 @@ public class AnalyticsAndGatingTests : GameTest
         AnalyticsStandIn.CustomEvents.Clear();
     }
 
-    public override void Dispose()
-    {
-        Photon.Pun.PhotonNetwork.OfflineMode = false;
-        base.Dispose();
-    }
-
     // ---------- 1. Analytics ----------
 
     [Fact]

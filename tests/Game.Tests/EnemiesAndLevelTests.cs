@@ -14,69 +14,13 @@ using Xunit.Abstractions;
 /// </summary>
 public class EnemiesAndLevelTests : GameTest
 {
-    private readonly Application.LogCallback _log;
-
     public EnemiesAndLevelTests(ITestOutputHelper output)
+        : base(output)
     {
-        _log = LogTo(output);
         // The game's references, as the start program registers them: the room needs the game manager prefab.
-        Program.RegisterAssets();
-        GameObject gameManager = Prefab("GameManager");
-        gameManager.AddComponent<GameManager>();
-        GlobalReferences globalReferences = ScriptableObject.CreateInstance<GlobalReferences>();
-        SetField(globalReferences, "_gameManagerPrefab", gameManager.GetComponent<GameManager>());
-        GameObject localPlayer = Prefab("LocalPlayer");
-        localPlayer.AddComponent<PhotonView>().AssetReferenceGuid = "LocalPlayer";
-        SetField(globalReferences, "_playerToSpawn", localPlayer.AddComponent<ZENMERENPlayer>());
-        UnityEngine.AddressableAssets.AddressablesStandIn.Register("LocalPlayer", localPlayer);
-        UnityEngine.AddressableAssets.AddressablesStandIn.Register("GlobalReferences", globalReferences);
-        // The campaign level being played, with its music.
-        LevelDescription level = new LevelDescription { Scene = new SceneReference("level-guid"), DevOnly = false, MusicEvent = "event:/Music/Level" };
-        level.MusicEventReference = FMODUnity.RuntimeManager.PathToEventReference(level.MusicEvent);
-        LevelCollection levels = ScriptableObject.CreateInstance<LevelCollection>();
-        SetField(levels, "_campaignLevels", new List<LevelDescription> { level });
-        UnityEngine.AddressableAssets.AddressablesStandIn.Register("LevelCollection", levels);
-        GGWPUNLevelLoadManager.ActiveScene = level.Scene;
-        // The game's room manager listens to Photon from the game's start on (its static constructor registers it).
-        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(GGWPUNRoomManager).TypeHandle);
-        PhotonNetwork.PrefabPool = new AssetReferencePool();
-        PhotonNetwork.OfflineMode = true;
-        PhotonNetwork.CreateRoom("enemies");
-    }
-
-    public override void Dispose()
-    {
-        Application.logMessageReceived -= _log;
-        PhotonNetwork.OfflineMode = false;
-        base.Dispose();
-    }
-
-    // An entity as its prefab holds it: components and fields are set before it wakes.
-    private static CoreEntity Entity(string name, EntityTeam team, Vector2 position, Action<GameObject> prefab, params Type[] components)
-    {
-        GameObject go = Inactive(name);
-        go.transform.position = position;
-        CoreEntity entity = go.AddComponent<CoreEntity>();
-        entity.EntityTeam = team;
-        foreach (Type type in components)
-        {
-            go.AddComponent(type);
-        }
-        prefab?.Invoke(go);
-        go.SetActive(true);
-        return entity;
-    }
-
-    private static FsmState State(Fsm fsm, string name, string onEvent, string toState, params FsmStateAction[] actions)
-    {
-        FsmState state = new FsmState(fsm);
-        state.Name = name;
-        state.Actions = actions;
-        if (onEvent != null)
-        {
-            state.Transitions = new[] { new FsmTransition { FsmEvent = new FsmEvent(onEvent), ToState = toState } };
-        }
-        return state;
+        LocalPlayerAssets(out _);
+        PlayingLevelWithMusic();
+        OfflineRoom("enemies");
     }
 
     private static FsmGameObject Var(string name)
@@ -220,26 +164,6 @@ public class EnemiesAndLevelTests : GameTest
     private static string Route(List<Edge> path)
     {
         return string.Join(" ", path.ConvertAll(edge => edge.StartNode.name + ">" + edge.EndNode.name));
-    }
-
-    // Calls a physics contact callback on the GameObject's behaviours, as the engine would on a contact.
-    private static void Contact(GameObject go, string callback, object other)
-    {
-        foreach (MonoBehaviour behaviour in go.GetComponents<MonoBehaviour>())
-        {
-            MethodInfo method = behaviour.GetType().GetMethod(callback, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            method?.Invoke(behaviour, new[] { other });
-        }
-    }
-
-    // An effect prefab: a particle system that plays once it is spawned.
-    private static FXDescription Effect(string name)
-    {
-        GameObject prefab = Prefab(name);
-        prefab.AddComponent<ParticleSystem>();
-        FXDescription fx = new FXDescription();
-        fx.VFX.WeightedObjects.Add(new WeightedGameObjectCollection.WeightedObject { Object = prefab });
-        return fx;
     }
 
     // The surface library the game loads through ManagerReferences.

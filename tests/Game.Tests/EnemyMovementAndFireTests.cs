@@ -14,67 +14,13 @@ using Xunit.Abstractions;
 /// </summary>
 public class EnemyMovementAndFireTests : GameTest
 {
-    private readonly ITestOutputHelper _out;
-
     public EnemyMovementAndFireTests(ITestOutputHelper output)
+        : base(output)
     {
-        _out = output;
-        Application.logMessageReceived += OnLog;
         // The game's references, as the start program registers them: the room needs the game manager prefab.
-        GameObject gameManager = PrefabStandIn.Create("GameManager");
-        gameManager.AddComponent<GameManager>();
-        GlobalReferences globalReferences = ScriptableObject.CreateInstance<GlobalReferences>();
-        Set(globalReferences, "_gameManagerPrefab", gameManager.GetComponent<GameManager>());
-        GameObject localPlayer = PrefabStandIn.Create("LocalPlayer");
-        localPlayer.AddComponent<PhotonView>().AssetReferenceGuid = "LocalPlayer";
-        Set(globalReferences, "_playerToSpawn", localPlayer.AddComponent<ZENMERENPlayer>());
-        UnityEngine.AddressableAssets.AddressablesStandIn.Register("LocalPlayer", localPlayer);
-        UnityEngine.AddressableAssets.AddressablesStandIn.Register("GlobalReferences", globalReferences);
-        ManagerReferences managerReferences = ScriptableObject.CreateInstance<ManagerReferences>();
-        foreach (FieldInfo field in typeof(ManagerReferences).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-        {
-            field.SetValue(managerReferences, Activator.CreateInstance(field.FieldType, field.FieldType.GetGenericArguments()[0].Name));
-        }
-        ResourcesStandIn.Register("ManagerReferences", managerReferences);
-        // The campaign level being played.
-        LevelDescription level = new LevelDescription { Scene = new SceneReference("level-guid"), DevOnly = false, MusicEvent = "event:/Music/Level" };
-        level.MusicEventReference = FMODUnity.RuntimeManager.PathToEventReference(level.MusicEvent);
-        LevelCollection levels = ScriptableObject.CreateInstance<LevelCollection>();
-        Set(levels, "_campaignLevels", new List<LevelDescription> { level });
-        UnityEngine.AddressableAssets.AddressablesStandIn.Register("LevelCollection", levels);
-        GGWPUNLevelLoadManager.ActiveScene = level.Scene;
-        // The game's room manager listens to Photon from the game's start on (its static constructor registers it).
-        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(GGWPUNRoomManager).TypeHandle);
-        PhotonNetwork.PrefabPool = new AssetReferencePool();
-        PhotonNetwork.OfflineMode = true;
-        PhotonNetwork.CreateRoom("enemies");
-    }
-
-    public override void Dispose()
-    {
-        Application.logMessageReceived -= OnLog;
-        PhotonNetwork.OfflineMode = false;
-        base.Dispose();
-    }
-
-    private void OnLog(string message, string stackTrace, LogType type)
-    {
-        _out.WriteLine(type + ": " + message + (type == LogType.Exception ? "\n" + stackTrace : ""));
-    }
-
-    // Sets a serialized field as the prefab or asset would hold it.
-    private static void Set(object target, string field, object value)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (info != null)
-            {
-                info.SetValue(target, value);
-                return;
-            }
-        }
-        throw new ArgumentException(field);
+        LocalPlayerAssets(out _);
+        PlayingLevelWithMusic();
+        OfflineRoom("enemies");
     }
 
     // The level's floor: a solid block on the impassable layer whose top is at y 0.
@@ -109,7 +55,7 @@ public class EnemyMovementAndFireTests : GameTest
         GameObject go = new GameObject("Grid");
         go.SetActive(false);
         GridManager grid = go.AddComponent<GridManager>();
-        Set(grid, "_generationSettings", settings);
+        SetField(grid, "_generationSettings", settings);
         grid.SetNodes(new List<Node>(nodes));
         go.SetActive(true);
         return nodes;
@@ -143,42 +89,6 @@ public class EnemyMovementAndFireTests : GameTest
         prefab?.Invoke(go);
         go.SetActive(true);
         return go.GetComponent<CoreEntity>();
-    }
-
-    // The gun's nozzle: a point attachment on a bone of the skeleton.
-    private static void Nozzle(Spine.Skeleton skeleton, Vector2 offset)
-    {
-        const BindingFlags Internal = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-        Spine.BoneData boneData = new Spine.BoneData();
-        Set(boneData, "<Name>k__BackingField", "muzzle");
-        Spine.Bone bone = (Spine.Bone)Activator.CreateInstance(typeof(Spine.Bone), Internal, null, new object[] { boneData, null }, null);
-        bone.X = offset.x;
-        bone.Y = offset.y;
-        bone.UpdateWorldTransform();
-        skeleton.Bones.Items = new[] { bone };
-        skeleton.Bones.Count = 1;
-        Spine.Slot slot = (Spine.Slot)Activator.CreateInstance(typeof(Spine.Slot), Internal, null, new object[] { new Spine.SlotData(), bone }, null);
-        slot.Attachment = (Spine.Attachment)Activator.CreateInstance(typeof(Spine.PointAttachment), Internal, null, new object[] { "Nozzle" }, null);
-        skeleton.Slots.Items = new[] { slot };
-        skeleton.Slots.Count = 1;
-    }
-
-    // The enemy's animator controller: its states play the placeholder clips that the animation component overrides
-    // per weapon.
-    private static RuntimeAnimatorController AnimatorController()
-    {
-        List<string> names = new List<string> { "PlaceHolder_Idle" };
-        foreach (FieldInfo field in typeof(AnimationComponent).GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
-        {
-            if (field.Name.StartsWith("Override_AnimationName"))
-            {
-                object value = field.GetValue(null);
-                names.AddRange(value as string[] ?? new[] { (string)value });
-            }
-        }
-        RuntimeAnimatorController controller = new RuntimeAnimatorController();
-        Set(controller, "clips", names.Select(name => new AnimationClip { name = name }).ToList());
-        return controller;
     }
 
     // The entity's FSM, starting in its first state.
@@ -287,7 +197,7 @@ public class EnemyMovementAndFireTests : GameTest
     // A gun asset firing pooled bullets on a timer (no fire events in its clips).
     private static RangedWeapon Gun(float trailTime = 0f)
     {
-        GameObject bullet = PrefabStandIn.Create("Bullet");
+        GameObject bullet = Prefab("Bullet");
         if (trailTime > 0f)
         {
             GameObject trail = new GameObject("Trail", typeof(TrailRenderer));
@@ -390,16 +300,6 @@ public class EnemyMovementAndFireTests : GameTest
         Assert.Same(first, third);
         Assert.True(third.activeSelf);
         Assert.Equal(new Vector3(3f, 0f, 0f), third.transform.position);
-    }
-
-    // An effect prefab: a particle system.
-    private static FXDescription Effect(string name)
-    {
-        GameObject prefab = PrefabStandIn.Create(name);
-        prefab.AddComponent<ParticleSystem>();
-        FXDescription fx = new FXDescription();
-        fx.VFX.WeightedObjects.Add(new WeightedGameObjectCollection.WeightedObject { Object = prefab });
-        return fx;
     }
 
     // The surface library the game loads through ManagerReferences, with footsteps for tiny to medium entities.

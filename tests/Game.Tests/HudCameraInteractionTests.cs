@@ -16,94 +16,39 @@ using Xunit.Abstractions;
 /// </summary>
 public class HudCameraInteractionTests : GameTest
 {
-    private readonly ITestOutputHelper _out;
-
     public HudCameraInteractionTests(ITestOutputHelper output)
+        : base(output)
     {
-        _out = output;
-        Application.logMessageReceived += OnLog;
         // The game's references, as the start program registers them: the room needs the game manager
         // and the local player prefabs.
-        GameObject gameManager = PrefabStandIn.Create("GameManager");
-        gameManager.AddComponent<GameManager>();
-        GlobalReferences globalReferences = ScriptableObject.CreateInstance<GlobalReferences>();
-        Set(globalReferences, "_gameManagerPrefab", gameManager.GetComponent<GameManager>());
-        GameObject localPlayer = PrefabStandIn.Create("LocalPlayer");
-        localPlayer.AddComponent<PhotonView>().AssetReferenceGuid = "LocalPlayer";
-        Set(globalReferences, "_playerToSpawn", localPlayer.AddComponent<ZENMERENPlayer>());
+        GameObject localPlayer = LocalPlayerAssets(out _);
         localPlayer.AddComponent<PlayerInputComponent>();
         localPlayer.AddComponent<PlayerLoadoutManager>();
-        UnityEngine.AddressableAssets.AddressablesStandIn.Register("LocalPlayer", localPlayer);
-        UnityEngine.AddressableAssets.AddressablesStandIn.Register("GlobalReferences", globalReferences);
-        ManagerReferences managerReferences = ScriptableObject.CreateInstance<ManagerReferences>();
-        foreach (FieldInfo field in typeof(ManagerReferences).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-        {
-            field.SetValue(managerReferences, Activator.CreateInstance(field.FieldType, field.FieldType.GetGenericArguments()[0].Name));
-        }
-        ResourcesStandIn.Register("ManagerReferences", managerReferences);
-        UnityEngine.AddressableAssets.AddressablesStandIn.Register("ZENMERENGlobalSettings", ScriptableObject.CreateInstance<ZENMERENGlobalSettings>());
-        int teams = Enum.GetValues(typeof(EntityTeam)).Length;
-        ZENMERENGlobalSettings.TeamDamageMultiplier = Enumerable.Repeat(1f, teams * teams).ToList();
-        DifficultyMultiplierDictionary multipliers = new DifficultyMultiplierDictionary();
-        foreach (Difficulty_Internal level in Enum.GetValues(typeof(Difficulty_Internal)))
-        {
-            multipliers[level] = 1f;
-        }
-        ZENMERENGlobalSettings.DifficultyMultiplier_Outgoing = multipliers;
-        ZENMERENGlobalSettings.DifficultyMultiplier_Incoming = multipliers;
-        GameSettings.SelectedDifficulty = Difficulty.Normal;
+        FullDamageSettings(ScriptableObject.CreateInstance<ZENMERENGlobalSettings>());
         new GameObject("Rewired").AddComponent<Rewired.InputManager>();
-        GameObject canvas = new GameObject("Canvas", typeof(Canvas));
-        GameObject safeArea = new GameObject("SafeArea");
-        safeArea.tag = "SafeArea";
-        safeArea.transform.SetParent(canvas.transform);
-        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(GGWPUNRoomManager).TypeHandle);
-        PhotonNetwork.PrefabPool = new AssetReferencePool();
-        PhotonNetwork.OfflineMode = true;
-        PhotonNetwork.CreateRoom("hud");
+        CanvasWithSafeArea();
+        OfflineRoom("hud");
         EngineLoop.RunFrame();
     }
 
     public override void Dispose()
     {
-        Application.logMessageReceived -= OnLog;
         Options.SetSliderValue(SliderOptions.CameraShakeIntensity, Options.GetDefault(SliderOptions.CameraShakeIntensity));
-        PhotonNetwork.OfflineMode = false;
         base.Dispose();
-    }
-
-    private void OnLog(string message, string stackTrace, LogType type)
-    {
-        _out.WriteLine(type + ": " + message + (type == LogType.Exception ? "\n" + stackTrace : ""));
-    }
-
-    // Sets a serialized field as the prefab or asset would hold it.
-    private static void Set(object target, string field, object value)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (info != null)
-            {
-                info.SetValue(target, value);
-                return;
-            }
-        }
-        throw new ArgumentException(field);
     }
 
     // The player character prefab: body, physics, movement, aiming, health with a hit zone, weapons and
     // rage, with its Spine skeleton and Animator on a child.
     private static GameObject CharacterPrefab()
     {
-        GameObject go = PrefabStandIn.Create("PlayerCharacter");
+        GameObject go = Prefab("PlayerCharacter");
         go.AddComponent<PhotonView>().AssetReferenceGuid = "PlayerCharacter";
         go.AddComponent<CoreEntity>().EntityTeam = EntityTeam.ET_TEAM_1_Players;
         go.AddComponent<Rigidbody2D>();
         go.AddComponent<CapsuleCollider2D>();
         GameObject skeleton = new GameObject("Skeleton", typeof(Animator), typeof(AnimationEventHandlerComponent));
         RuntimeAnimatorController controller = new RuntimeAnimatorController();
-        Set(controller, "clips", new List<AnimationClip> { new AnimationClip { name = "PlaceHolder_Idle" } });
+        SetField(controller, "clips", new List<AnimationClip> { new AnimationClip { name = "PlaceHolder_Idle" } });
         skeleton.GetComponent<Animator>().runtimeAnimatorController = controller;
         skeleton.AddComponent<Spine.Unity.SkeletonMecanim>().skeletonDataAsset = ScriptableObject.CreateInstance<Spine.Unity.SkeletonDataAsset>();
         skeleton.transform.SetParent(go.transform, false);
@@ -115,9 +60,7 @@ public class HudCameraInteractionTests : GameTest
         go.AddComponent<HealthComponent>();
         go.AddComponent<WAAAGHComponent>();
         go.AddComponent<PathfinderComponent>();
-        GameObject body = new GameObject("Body", typeof(BoxCollider2D));
-        body.transform.SetParent(go.transform, false);
-        Set(body.AddComponent<HealthComponentProxy>(), "_linkedHealthComponent", go.GetComponent<HealthComponent>());
+        HitZone(go);
         UnityEngine.AddressableAssets.AddressablesStandIn.Register("PlayerCharacter", go);
         return go;
     }
@@ -126,24 +69,7 @@ public class HudCameraInteractionTests : GameTest
     // level manager does, with the level's game camera.
     private static CoreEntity SpawnPlayer(Vector2 position, params Weapon[] loadout)
     {
-        CampaignLevelManager level = new GameObject("LevelManager").AddComponent<CampaignLevelManager>();
-        level.PlayerCharacterToSpawn = CharacterPrefab().GetComponent<CoreEntity>();
-        GameObject camera = new GameObject("GameCamera", typeof(Camera));
-        camera.tag = "MainCamera";
-        camera.AddComponent<GameCamera>();
-        ZENMERENPlayer player = GameManager.LocalPlayers[0];
-        foreach (Weapon weapon in loadout)
-        {
-            player.Loadout.WeaponLoadout[weapon.Category] = weapon;
-        }
-        CoreEntity character = level.SpawnPlayerCharacter(position, player, EntityTeam.ET_TEAM_1_Players, true);
-        EngineLoop.RunFrame();
-        return character;
-    }
-
-    private static Rewired.Player Input(CoreEntity character)
-    {
-        return character.Owner.InputComponent.RewiredPlayerController;
+        return SpawnPlayer(CharacterPrefab(), position, loadout);
     }
 
     // Presses a button for a frame and lets it go, as a player taps it.
@@ -153,28 +79,6 @@ public class HudCameraInteractionTests : GameTest
         EngineLoop.RunFrames(2);
         Input(character).SetButton(action, false);
         EngineLoop.RunFrames(2);
-    }
-
-    // Calls a physics contact callback on the GameObject's behaviours, as the engine would on a contact.
-    private static void Contact(GameObject go, string callback, object other)
-    {
-        foreach (MonoBehaviour behaviour in go.GetComponents<MonoBehaviour>())
-        {
-            MethodInfo method = behaviour.GetType().GetMethod(callback, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            method?.Invoke(behaviour, new[] { other });
-        }
-    }
-
-    private static FsmState State(Fsm fsm, string name, string onEvent, string toState, params FsmStateAction[] actions)
-    {
-        FsmState state = new FsmState(fsm);
-        state.Name = name;
-        state.Actions = actions;
-        if (onEvent != null)
-        {
-            state.Transitions = new[] { new FsmTransition { FsmEvent = new FsmEvent(onEvent), ToState = toState } };
-        }
-        return state;
     }
 
     // A turret as placed in a level: a networked entity that aims and fires, with the interaction zone
@@ -189,7 +93,7 @@ public class HudCameraInteractionTests : GameTest
         go.AddComponent<AimingComponent>();
         go.AddComponent<WeaponManagerComponent>();
         TurretWeaponComponent turret = go.AddComponent<TurretWeaponComponent>();
-        Set(turret, "_controlPosition", seat);
+        SetField(turret, "_controlPosition", seat);
         InteractableComponent seatZone = go.AddComponent<InteractableComponent>();
         seatZone.RequireAll = false;
         seatZone.LocalOnly = true;
@@ -291,13 +195,13 @@ public class HudCameraInteractionTests : GameTest
         go.SetActive(false);
         go.transform.SetParent(layout);
         PlayerInformationCard card = go.AddComponent<PlayerInformationCard>();
-        Set(card, "_playerCharacterInformationPrefab", PrefabStandIn.Create("InfoCardMessage"));
+        SetField(card, "_playerCharacterInformationPrefab", Prefab("InfoCardMessage"));
         HealthVisualization health = Hud<HealthVisualization>(go);
-        Set(health, "_healthBar", SlowBar(health.gameObject));
+        SetField(health, "_healthBar", SlowBar(health.gameObject));
         RageVisualizer rage = Hud<RageVisualizer>(go);
-        Set(rage, "_rageBar", SlowBar(rage.gameObject));
+        SetField(rage, "_rageBar", SlowBar(rage.gameObject));
         EnergyShieldBar shield = Hud<EnergyShieldBar>(go);
-        Set(shield, "_shieldImage", Hud<Image>(shield.gameObject));
+        SetField(shield, "_shieldImage", Hud<Image>(shield.gameObject));
         Hud<WeaponUIIndicatorHandler>(go);
         go.SetActive(true);
         return card;
@@ -318,7 +222,7 @@ public class HudCameraInteractionTests : GameTest
         {
             GameObject child = new GameObject(bar);
             child.transform.SetParent(image.transform);
-            Set(image, bar, child.AddComponent<SlicedFilledImage>());
+            SetField(image, bar, child.AddComponent<SlicedFilledImage>());
         }
         return image;
     }
@@ -336,7 +240,7 @@ public class HudCameraInteractionTests : GameTest
             HorizontalLayoutGroup layout = new GameObject(field, typeof(HorizontalLayoutGroup)).GetComponent<HorizontalLayoutGroup>();
             layout.transform.SetParent(bar.transform);
             cards = Enumerable.Range(0, 4).Select(_ => Card(layout.transform)).ToArray();
-            Set(component, field, layout);
+            SetField(component, field, layout);
         }
         bar.SetActive(true);
         return cards;
@@ -351,10 +255,10 @@ public class HudCameraInteractionTests : GameTest
         gun.UniqueHash = hash;
         gun.ClipSize = clipSize;
         // The weapon's HUD indicator prefab: its ammo counter with the clip size.
-        gun.UI_Indicator = PrefabStandIn.Create("AmmoIndicator" + hash);
+        gun.UI_Indicator = Prefab("AmmoIndicator" + hash);
         ActiveWeaponAmmoVisualizer ammo = gun.UI_Indicator.AddComponent<ActiveWeaponAmmoVisualizer>();
-        Set(ammo, "_showClipSize", true);
-        Set(ammo, "_ammoText", Hud<TMPro.TextMeshProUGUI>(gun.UI_Indicator));
+        SetField(ammo, "_showClipSize", true);
+        SetField(ammo, "_ammoText", Hud<TMPro.TextMeshProUGUI>(gun.UI_Indicator));
         return gun;
     }
 
@@ -483,8 +387,8 @@ public class HudCameraInteractionTests : GameTest
         go.transform.SetParent(target.transform, false);
         OffScreenIndicator indicator = go.AddComponent<OffScreenIndicator>();
         Image arrow = go.AddComponent<Image>();
-        Set(indicator, "_indicator", arrow);
-        Set(indicator, "_timeBeforeVisible", 0.5f);
+        SetField(indicator, "_indicator", arrow);
+        SetField(indicator, "_timeBeforeVisible", 0.5f);
         go.SetActive(true);
 
         EngineLoop.RunFrames((int)(0.4f / Time.deltaTime));
@@ -505,7 +409,7 @@ public class HudCameraInteractionTests : GameTest
         NotificationStack first = NotificationStackOn("Corner");
         NotificationStack second = NotificationStackOn("Corner");
         EngineLoop.RunFrame();
-        GameObject prefab = PrefabStandIn.Create("Notification");
+        GameObject prefab = Prefab("Notification");
         CornerNotification notification = prefab.AddComponent<CornerNotification>();
 
         CornerNotification shown = NotificationStackManager.AddNotification("Corner", notification);
@@ -520,20 +424,20 @@ public class HudCameraInteractionTests : GameTest
         GameObject go = new GameObject("NotificationStack", typeof(VerticalLayoutGroup));
         NotificationStack stack = go.AddComponent<NotificationStack>();
         stack.StackId = id;
-        Set(stack, "_verticalLayoutGroup", go.GetComponent<VerticalLayoutGroup>());
+        SetField(stack, "_verticalLayoutGroup", go.GetComponent<VerticalLayoutGroup>());
         return stack;
     }
 
     [Fact]
     public void WeaponWheelInputOpensTheWheelWithTheAmmoOfEachEquippedWeaponAndClosesIt()
     {
-        GameObject wheel = PrefabStandIn.Create("WeaponWheel");
+        GameObject wheel = Prefab("WeaponWheel");
         Hud<RadialLayout>(wheel);
-        WeaponWheelItem item = PrefabStandIn.Create("WeaponWheelItem").AddComponent<WeaponWheelItem>();
+        WeaponWheelItem item = Prefab("WeaponWheelItem").AddComponent<WeaponWheelItem>();
         item.WeaponAmmo = Hud<TMPro.TextMeshProUGUI>(item.gameObject);
         wheel.AddComponent<WeaponWheelWindow>().WeaponItemPrefab = item;
         // The game keeps the first copy of its global references that it loaded.
-        Set(GlobalReferences.Initialize(), "_weaponWheelWindowPrefab", wheel.GetComponent<WeaponWheelWindow>());
+        SetField(GlobalReferences.Initialize(), "_weaponWheelWindowPrefab", wheel.GetComponent<WeaponWheelWindow>());
         RangedWeapon shoota = Gun(300, 12);
         RangedWeapon slugga = Gun(301, 6);
         slugga.Category = WeaponCategory.Slugga;
@@ -556,9 +460,9 @@ public class HudCameraInteractionTests : GameTest
     {
         PlayerInformationCard[] cards = InformationBar();
         CoreEntity player = SpawnPlayer(Vector2.zero);
-        GameObject messageCard = PrefabStandIn.Create("MessageCard");
+        GameObject messageCard = Prefab("MessageCard");
         messageCard.AddComponent<Animator>();
-        Set(messageCard.AddComponent<PlayerInfoCardMessage>(), "_messageLocTarget", messageCard.AddComponent<I2.Loc.Localize>());
+        SetField(messageCard.AddComponent<PlayerInfoCardMessage>(), "_messageLocTarget", messageCard.AddComponent<I2.Loc.Localize>());
         GameObject tutorial = new GameObject("TutorialZone");
         GameObject respawn = new GameObject("Respawn");
 

@@ -13,64 +13,35 @@ using Xunit.Abstractions;
 /// </summary>
 public class PlayerAndCombatTests : GameTest
 {
-    private readonly ITestOutputHelper _out;
-
     public PlayerAndCombatTests(ITestOutputHelper output)
+        : base(output)
     {
-        _out = output;
-        Application.logMessageReceived += OnLog;
         // The game's references, as the start program registers them: the room needs the game manager
         // and the local player prefabs.
-        GameObject gameManager = PrefabStandIn.Create("GameManager");
-        gameManager.AddComponent<GameManager>();
-        GlobalReferences globalReferences = ScriptableObject.CreateInstance<GlobalReferences>();
-        Set(globalReferences, "_gameManagerPrefab", gameManager.GetComponent<GameManager>());
-        GameObject localPlayer = PrefabStandIn.Create("LocalPlayer");
-        localPlayer.AddComponent<PhotonView>().AssetReferenceGuid = "LocalPlayer";
-        Set(globalReferences, "_playerToSpawn", localPlayer.AddComponent<ZENMERENPlayer>());
-        UIWindow pauseWindow = PrefabStandIn.Create("PauseWindow").AddComponent<UIWindow>();
+        GameObject localPlayer = LocalPlayerAssets(out GlobalReferences globalReferences);
+        UIWindow pauseWindow = Prefab("PauseWindow").AddComponent<UIWindow>();
         pauseWindow.CloseOnBack = true;
-        Set(globalReferences, "_defaultPauseWindowPrefab", pauseWindow);
-        Set(globalReferences, "_pauseWindowName", "PauseWindow");
+        SetField(globalReferences, "_defaultPauseWindowPrefab", pauseWindow);
+        SetField(globalReferences, "_pauseWindowName", "PauseWindow");
         // The weapon wheel: a radial layout that gets one item (sprite and ammo) per weapon.
-        GameObject item = PrefabStandIn.Create("WeaponWheelItem");
+        GameObject item = Prefab("WeaponWheelItem");
         WeaponWheelItem itemComponent = item.AddComponent<WeaponWheelItem>();
         itemComponent.WeaponAmmo = item.AddComponent<TMPro.TextMeshProUGUI>();
-        GameObject wheel = PrefabStandIn.Create("WeaponWheel");
+        GameObject wheel = Prefab("WeaponWheel");
         new GameObject("Layout", typeof(RadialLayout)).transform.SetParent(wheel.transform, false);
         wheel.AddComponent<WeaponWheelWindow>().WeaponItemPrefab = itemComponent;
-        Set(globalReferences, "_weaponWheelWindowPrefab", wheel.GetComponent<WeaponWheelWindow>());
+        SetField(globalReferences, "_weaponWheelWindowPrefab", wheel.GetComponent<WeaponWheelWindow>());
         localPlayer.AddComponent<PlayerInputComponent>();
         localPlayer.AddComponent<PlayerLoadoutManager>();
-        UnityEngine.AddressableAssets.AddressablesStandIn.Register("LocalPlayer", localPlayer);
-        UnityEngine.AddressableAssets.AddressablesStandIn.Register("GlobalReferences", globalReferences);
-        ManagerReferences managerReferences = ScriptableObject.CreateInstance<ManagerReferences>();
-        foreach (FieldInfo field in typeof(ManagerReferences).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-        {
-            field.SetValue(managerReferences, Activator.CreateInstance(field.FieldType, field.FieldType.GetGenericArguments()[0].Name));
-        }
-        ResourcesStandIn.Register("ManagerReferences", managerReferences);
         // The global settings asset: every team hurts every team fully, no difficulty scaling.
         ZENMERENGlobalSettings settings = ScriptableObject.CreateInstance<ZENMERENGlobalSettings>();
-        Set(settings, "_amountOfStartGrenades", 3);
-        UnityEngine.AddressableAssets.AddressablesStandIn.Register("ZENMERENGlobalSettings", settings);
-        int teams = Enum.GetValues(typeof(EntityTeam)).Length;
-        ZENMERENGlobalSettings.TeamDamageMultiplier = Enumerable.Repeat(1f, teams * teams).ToList();
-        ZENMERENGlobalSettings.DifficultyMultiplier_Outgoing = Difficulties(1f);
-        ZENMERENGlobalSettings.DifficultyMultiplier_Incoming = Difficulties(1f);
-        GameSettings.SelectedDifficulty = Difficulty.Normal;
+        SetField(settings, "_amountOfStartGrenades", 3);
+        FullDamageSettings(settings);
         // The input manager with the controller manager, as the game's start adds them.
         new GameObject("Rewired").AddComponent<Rewired.InputManager>().gameObject.AddComponent<ControllerManager>();
         UIWindow.ActiveUIWindowStack.Clear();
-        // The level's canvas with its safe area.
-        GameObject canvas = new GameObject("Canvas", typeof(Canvas));
-        GameObject safeArea = new GameObject("SafeArea");
-        safeArea.tag = "SafeArea";
-        safeArea.transform.SetParent(canvas.transform);
-        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(GGWPUNRoomManager).TypeHandle);
-        PhotonNetwork.PrefabPool = new AssetReferencePool();
-        PhotonNetwork.OfflineMode = true;
-        PhotonNetwork.CreateRoom("combat");
+        CanvasWithSafeArea();
+        OfflineRoom("combat");
         EngineLoop.RunFrame();
         // The level load sets the player's room flags.
         GGWPUNCustomPlayerProperties.InitCustomPlayerProperties();
@@ -78,64 +49,15 @@ public class PlayerAndCombatTests : GameTest
 
     public override void Dispose()
     {
-        Application.logMessageReceived -= OnLog;
-        PhotonNetwork.OfflineMode = false;
         GameSettings.SelectedDifficulty = Difficulty.Normal;
         base.Dispose();
-    }
-
-    private void OnLog(string message, string stackTrace, LogType type)
-    {
-        _out.WriteLine(type + ": " + message + (type == LogType.Exception ? "\n" + stackTrace : ""));
-    }
-
-    // Sets a serialized field as the prefab or asset would hold it.
-    private static void Set(object target, string field, object value)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (info != null)
-            {
-                info.SetValue(target, value);
-                return;
-            }
-        }
-        throw new ArgumentException(field);
-    }
-
-    private static DifficultyMultiplierDictionary Difficulties(float value)
-    {
-        DifficultyMultiplierDictionary multipliers = new DifficultyMultiplierDictionary();
-        foreach (Difficulty_Internal level in Enum.GetValues(typeof(Difficulty_Internal)))
-        {
-            multipliers[level] = value;
-        }
-        return multipliers;
-    }
-
-    // An entity as its prefab holds it: components and fields are set before it wakes.
-    private static CoreEntity Entity(string name, EntityTeam team, Vector2 position, Action<GameObject> prefab, params Type[] components)
-    {
-        GameObject go = new GameObject(name);
-        go.SetActive(false);
-        go.transform.position = position;
-        CoreEntity entity = go.AddComponent<CoreEntity>();
-        entity.EntityTeam = team;
-        foreach (Type type in components)
-        {
-            go.AddComponent(type);
-        }
-        prefab?.Invoke(go);
-        go.SetActive(true);
-        return entity;
     }
 
     // The player character prefab: body, physics, movement, aiming, health with a hit zone, weapons and
     // rage, with its Spine skeleton and Animator on a child.
     private static GameObject CharacterPrefab(Action<GameObject> prefab = null)
     {
-        GameObject go = PrefabStandIn.Create("PlayerCharacter");
+        GameObject go = Prefab("PlayerCharacter");
         go.AddComponent<PhotonView>().AssetReferenceGuid = "PlayerCharacter";
         go.AddComponent<CoreEntity>().EntityTeam = EntityTeam.ET_TEAM_1_Players;
         go.AddComponent<Rigidbody2D>();
@@ -160,41 +82,13 @@ public class PlayerAndCombatTests : GameTest
         return go;
     }
 
-    // The character's animator controller: its states play the placeholder clips that the animation
-    // component overrides per weapon.
-    private static RuntimeAnimatorController AnimatorController()
-    {
-        List<string> names = new List<string> { "PlaceHolder_Idle" };
-        foreach (FieldInfo field in typeof(AnimationComponent).GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
-        {
-            if (field.Name.StartsWith("Override_AnimationName"))
-            {
-                object value = field.GetValue(null);
-                names.AddRange(value as string[] ?? new[] { (string)value });
-            }
-        }
-        RuntimeAnimatorController controller = new RuntimeAnimatorController();
-        Set(controller, "clips", names.Select(name => new AnimationClip { name = name }).ToList());
-        return controller;
-    }
-
-    // A hit zone (health proxy with its collider) on a child of the entity.
-    private static HealthComponentProxy HitZone(GameObject entity)
-    {
-        GameObject body = new GameObject("Body", typeof(BoxCollider2D));
-        body.transform.SetParent(entity.transform, false);
-        HealthComponentProxy proxy = body.AddComponent<HealthComponentProxy>();
-        Set(proxy, "_linkedHealthComponent", entity.GetComponent<HealthComponent>());
-        return proxy;
-    }
-
     private static int _prefabs;
 
     // A networked entity as its prefab holds it, spawned through Photon as the level spawns it.
     private static CoreEntity Networked(string name, EntityTeam team, Vector2 position, Action<GameObject> prefab, params Type[] components)
     {
         string guid = name + ++_prefabs;
-        GameObject go = PrefabStandIn.Create(guid);
+        GameObject go = Prefab(guid);
         go.AddComponent<PhotonView>().AssetReferenceGuid = guid;
         go.AddComponent<CoreEntity>().EntityTeam = team;
         foreach (Type type in components)
@@ -217,30 +111,6 @@ public class PlayerAndCombatTests : GameTest
             settings?.Invoke(component);
             HitZone(go);
         }, typeof(BoxCollider2D), typeof(HealthComponent));
-    }
-
-    // The level spawns the local player's character, as the campaign level manager does.
-    private static CoreEntity SpawnPlayer(GameObject characterPrefab, Vector2 position, params Weapon[] loadout)
-    {
-        CampaignLevelManager level = new GameObject("LevelManager").AddComponent<CampaignLevelManager>();
-        level.PlayerCharacterToSpawn = characterPrefab.GetComponent<CoreEntity>();
-        GameObject camera = new GameObject("GameCamera", typeof(Camera));
-        camera.tag = "MainCamera";
-        camera.AddComponent<GameCamera>();
-        // Joining the room spawned the local player.
-        ZENMERENPlayer player = GameManager.FirstLocalPlayer;
-        foreach (Weapon weapon in loadout)
-        {
-            player.Loadout.WeaponLoadout[weapon.Category] = weapon;
-        }
-        CoreEntity character = level.SpawnPlayerCharacter(position, player, EntityTeam.ET_TEAM_1_Players, true);
-        EngineLoop.RunFrame();
-        return character;
-    }
-
-    private static Rewired.Player Input(CoreEntity character)
-    {
-        return character.Owner.InputComponent.RewiredPlayerController;
     }
 
     [Fact]
@@ -365,7 +235,7 @@ public class PlayerAndCombatTests : GameTest
         pickup.TeamFilter = EntityTeam.ET_TEAM_1_Players;
         pickup.RequireAll = false;
         pickup.LocalOnly = true;
-        Set(pickup, "_addedHealthValue", 25f);
+        SetField(pickup, "_addedHealthValue", 25f);
         pickupObject.SetActive(true);
         EngineLoop.RunFrame();
         player.HealthComponent.ChangeHealth(-50f);
@@ -381,34 +251,11 @@ public class PlayerAndCombatTests : GameTest
         Assert.True(pickupObject == null);
     }
 
-    // Calls a physics contact callback on the GameObject's behaviours, as the engine would on a contact.
-    private static void Contact(GameObject go, string callback, object other)
-    {
-        foreach (MonoBehaviour behaviour in go.GetComponents<MonoBehaviour>())
-        {
-            MethodInfo method = behaviour.GetType().GetMethod(callback, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            method?.Invoke(behaviour, new[] { other });
-        }
-    }
-
     // A Spine slot showing a point attachment whose name holds "Nozzle", as the character's skeleton
     // file holds one for its weapon muzzle (the stand-in reads no skeleton file).
     private static void Nozzle(CoreEntity character, Vector2 offset)
     {
-        const BindingFlags Internal = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-        Spine.Skeleton skeleton = character.GetComponentInChildren<Spine.Unity.SkeletonMecanim>().skeleton;
-        Spine.BoneData boneData = new Spine.BoneData();
-        Set(boneData, "<Name>k__BackingField", "muzzle");
-        Spine.Bone bone = (Spine.Bone)Activator.CreateInstance(typeof(Spine.Bone), Internal, null, new object[] { boneData, null }, null);
-        bone.X = offset.x;
-        bone.Y = offset.y;
-        bone.UpdateWorldTransform();
-        skeleton.Bones.Items = new[] { bone };
-        skeleton.Bones.Count = 1;
-        Spine.Slot slot = (Spine.Slot)Activator.CreateInstance(typeof(Spine.Slot), Internal, null, new object[] { new Spine.SlotData(), bone }, null);
-        slot.Attachment = (Spine.Attachment)Activator.CreateInstance(typeof(Spine.PointAttachment), Internal, null, new object[] { "Nozzle" }, null);
-        skeleton.Slots.Items = new[] { slot };
-        skeleton.Slots.Count = 1;
+        Nozzle(character.GetComponentInChildren<Spine.Unity.SkeletonMecanim>().skeleton, offset);
     }
 
     // A gun asset firing pooled bullets that deal the given damage on impact.
@@ -419,7 +266,7 @@ public class PlayerAndCombatTests : GameTest
 
     private static T Gun<T>(WeaponCategory category, int hash, float damage, int clipSize = 6) where T : RangedWeapon
     {
-        GameObject bullet = PrefabStandIn.Create("Bullet" + hash);
+        GameObject bullet = Prefab("Bullet" + hash);
         bullet.AddComponent<BoxCollider2D>();
         bullet.AddComponent<Rigidbody2D>();
         bullet.AddComponent<ProjectileComponent>();
@@ -433,7 +280,7 @@ public class PlayerAndCombatTests : GameTest
         gun.FireEventInterval = 0.5f;
         gun.Projectile = bullet;
         gun.PregenerationPoolSize = 2;
-        Set(gun, "_maximumSpread", 0f);
+        SetField(gun, "_maximumSpread", 0f);
         return gun;
     }
 
@@ -564,7 +411,7 @@ public class PlayerAndCombatTests : GameTest
         {
             GameObject child = new GameObject(bar);
             child.transform.SetParent(go.transform);
-            Set(image, bar, child.AddComponent<SlicedFilledImage>());
+            SetField(image, bar, child.AddComponent<SlicedFilledImage>());
         }
         go.SetActive(true);
         return image;
@@ -584,22 +431,22 @@ public class PlayerAndCombatTests : GameTest
         {
             GameObject bar = new GameObject(barName, typeof(UnityEngine.UI.HorizontalLayoutGroup));
             bar.transform.SetParent(hud.transform, false);
-            Set(information, barName == "TopBar" ? "TopBarLayoutGroup" : "BottomBarLayoutGroup", bar.GetComponent<UnityEngine.UI.LayoutGroup>());
+            SetField(information, barName == "TopBar" ? "TopBarLayoutGroup" : "BottomBarLayoutGroup", bar.GetComponent<UnityEngine.UI.LayoutGroup>());
             for (int i = 0; i < 4; i++)
             {
                 GameObject card = new GameObject("Card" + i);
                 card.transform.SetParent(bar.transform, false);
-                Set(card.AddComponent<PlayerInformationCard>(), "_playerCharacterInformationPrefab", new GameObject("CharacterInformation"));
+                SetField(card.AddComponent<PlayerInformationCard>(), "_playerCharacterInformationPrefab", new GameObject("CharacterInformation"));
                 if (barName == "BottomBar" && i == 0)
                 {
-                    Set(card.AddComponent<HealthVisualization>(), "_healthBar", health = Bar(card.transform));
-                    Set(card.AddComponent<EnergyShieldVisualization>(), "_energyShieldBar", shield = Bar(card.transform));
-                    Set(card.AddComponent<RageVisualizer>(), "_rageBar", rage = Bar(card.transform));
+                    SetField(card.AddComponent<HealthVisualization>(), "_healthBar", health = Bar(card.transform));
+                    SetField(card.AddComponent<EnergyShieldVisualization>(), "_energyShieldBar", shield = Bar(card.transform));
+                    SetField(card.AddComponent<RageVisualizer>(), "_rageBar", rage = Bar(card.transform));
                     ammo = new GameObject("Ammo").AddComponent<TMPro.TextMeshProUGUI>();
                     ammo.transform.SetParent(card.transform, false);
                     ActiveWeaponAmmoVisualizer ammoVisualizer = card.AddComponent<ActiveWeaponAmmoVisualizer>();
-                    Set(ammoVisualizer, "_ammoText", ammo);
-                    Set(ammoVisualizer, "_showClipSize", true);
+                    SetField(ammoVisualizer, "_ammoText", ammo);
+                    SetField(ammoVisualizer, "_showClipSize", true);
                 }
             }
         }
@@ -710,8 +557,8 @@ public class PlayerAndCombatTests : GameTest
         player.HealthComponent.TakeDamage(new DamageDescription { Damage = 40f }, null, null, Vector2.zero);
         Weapon weapon = player.WeaponManagerComponent.GetEquippedWeapon(WeaponCategory.Slugga);
         weapon.ChangeAmmoInClip(-3);
-        Pickup pickup = kind == "Shield" ? PickupOf<ShieldPickup>(shield => Set(shield, "_addedShieldValue", 25f))
-            : kind == "Waaagh" ? PickupOf<WaaaghPickup>(waaagh => Set(waaagh, "_addedWaaaghValue", 25f))
+        Pickup pickup = kind == "Shield" ? PickupOf<ShieldPickup>(shield => SetField(shield, "_addedShieldValue", 25f))
+            : kind == "Waaagh" ? PickupOf<WaaaghPickup>(waaagh => SetField(waaagh, "_addedWaaaghValue", 25f))
             : (Pickup)PickupOf<AmmoPickup>(ammo => ammo.AmmoCategory = WeaponCategory.Slugga);
         EngineLoop.RunFrame();
         float rageBefore = player.WaaaghComponent.CurrentRage;
@@ -748,7 +595,7 @@ public class PlayerAndCombatTests : GameTest
     public void ClassWaaaghMakesTheCharacterInvincibleWithFrozenRageForItsDuration()
     {
         CharacterClassUniversalWaaagh characterClass = ScriptableObject.CreateInstance<CharacterClassUniversalWaaagh>();
-        Set(characterClass, "_waaaghDuration", 2f);
+        SetField(characterClass, "_waaaghDuration", 2f);
         GlobalReferences.CharacterClasses[GameManager.FirstLocalPlayer.Loadout.CharacterClass] = characterClass;
         CoreEntity player = SpawnPlayer(CharacterPrefab(go =>
         {
@@ -913,7 +760,7 @@ public class PlayerAndCombatTests : GameTest
     [Fact]
     public void KilledEnemyDropsItsDeathPiecesAroundItself()
     {
-        GameObject gib = PrefabStandIn.Create("Gib");
+        GameObject gib = Prefab("Gib");
         gib.AddComponent<Rigidbody2D>();
         CoreEntity enemy = Enemy(new Vector2(10f, 3f), 20f, health => health.gameObject.AddComponent<SpawnObjectOnDeath>().ObjectsToSpawnOnDeath.Add(
             new DeathObjectDescription { ObjectToSpawn = gib, MinimumAmount = 3, MaximumAmount = 3 }));
@@ -965,17 +812,17 @@ public class PlayerAndCombatTests : GameTest
     [InlineData(2f, 0.1f, false)]
     public void OffScreenIndicatorPointsAtAnEntityOutsideTheViewAfterItsDelay(float distance, float delay, bool shown)
     {
-        GameObject indicatorPrefab = PrefabStandIn.Create("OffScreenIndicator");
+        GameObject indicatorPrefab = Prefab("OffScreenIndicator");
         GameObject arrow = new GameObject("Arrow", typeof(UnityEngine.UI.Image));
         arrow.transform.SetParent(indicatorPrefab.transform, false);
-        Set(indicatorPrefab.AddComponent<OffScreenIndicator>(), "_indicator", arrow.GetComponent<UnityEngine.UI.Image>());
+        SetField(indicatorPrefab.AddComponent<OffScreenIndicator>(), "_indicator", arrow.GetComponent<UnityEngine.UI.Image>());
         CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero);
         player.PhysicsComponent.SetFreeze(true);
         CoreEntity enemy = Enemy(new Vector2(distance, 0f), 10f, health =>
         {
             OffScreenIndicatorEntity marker = health.gameObject.AddComponent<OffScreenIndicatorEntity>();
-            Set(marker, "_offScreenIndicator", indicatorPrefab);
-            Set(marker, "_timeBeforeVisible", delay);
+            SetField(marker, "_offScreenIndicator", indicatorPrefab);
+            SetField(marker, "_timeBeforeVisible", delay);
         });
 
         EngineLoop.RunFrames(30);
@@ -1013,7 +860,7 @@ public class PlayerAndCombatTests : GameTest
     {
         CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero);
         CoreEntity turret = Networked("Turret", EntityTeam.ET_TEAM_0_Environment, new Vector2(5f, 0f), go =>
-            Set(go.AddComponent<TurretWeaponComponent>(), "_controlPosition", new Vector2(-1f, 0.5f)), typeof(AimingComponent), typeof(WeaponManagerComponent));
+            SetField(go.AddComponent<TurretWeaponComponent>(), "_controlPosition", new Vector2(-1f, 0.5f)), typeof(AimingComponent), typeof(WeaponManagerComponent));
         PlayMakerFSM fsm = turret.gameObject.AddComponent<PlayMakerFSM>();
         HutongGames.PlayMaker.FsmState control = new HutongGames.PlayMaker.FsmState(fsm.Fsm) { Name = "Control" };
         control.Actions = new HutongGames.PlayMaker.FsmStateAction[]
@@ -1054,10 +901,10 @@ public class PlayerAndCombatTests : GameTest
             stack.SetActive(false);
             stacks[i] = stack.AddComponent<NotificationStack>();
             stacks[i].StackId = "Corner";
-            Set(stacks[i], "_verticalLayoutGroup", stack.GetComponent<UnityEngine.UI.VerticalLayoutGroup>());
+            SetField(stacks[i], "_verticalLayoutGroup", stack.GetComponent<UnityEngine.UI.VerticalLayoutGroup>());
             stack.SetActive(true);
         }
-        CornerNotification notification = PrefabStandIn.Create("Notification").AddComponent<CornerNotification>();
+        CornerNotification notification = Prefab("Notification").AddComponent<CornerNotification>();
         EngineLoop.RunFrame();
 
         CornerNotification shown = NotificationStackManager.AddNotification("Corner", notification);
@@ -1087,7 +934,7 @@ public class PlayerAndCombatTests : GameTest
     [Fact]
     public void ThrowInputThrowsAGrenadeThroughTheNetworkAndReturnsToTheGun()
     {
-        GameObject grenade = PrefabStandIn.Create("Grenade");
+        GameObject grenade = Prefab("Grenade");
         grenade.AddComponent<PhotonView>().AssetReferenceGuid = "Grenade";
         grenade.AddComponent<CoreEntity>();
         grenade.AddComponent<Rigidbody2D>();
@@ -1191,7 +1038,7 @@ public class PlayerAndCombatTests : GameTest
     [Fact]
     public void ParticleWeaponPlaysItsStreamAtTheNozzleWhileTheFireStateLasts()
     {
-        GameObject stream = PrefabStandIn.Create("FlameStream");
+        GameObject stream = Prefab("FlameStream");
         stream.AddComponent<ParticleSystem>();
         stream.AddComponent<ParticleEffectDamage>();
         stream.AddComponent<ParticleProjectileComponent>();

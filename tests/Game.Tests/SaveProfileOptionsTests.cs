@@ -78,12 +78,6 @@ public class SaveProfileOptionsTests : GameTest
         NewStart();
     }
 
-    public override void Dispose()
-    {
-        Photon.Pun.PhotonNetwork.OfflineMode = false;
-        base.Dispose();
-    }
-
     // ---------- 1. Save data store ----------
 
     [Fact]

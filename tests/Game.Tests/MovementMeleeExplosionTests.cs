@@ -1,0 +1,194 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Photon.Pun;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+/// <summary>
+/// Issue 17, the rest of jobs 2, 4 and 5: jumping, crouching and the shoulder bash on a floor, the melee swing and
+/// explosions reaching HealthComponent, each from the entry the engine or the player's input would use.
+/// </summary>
+public class MovementMeleeExplosionTests : GameTest
+{
+    private readonly Application.LogCallback _log;
+
+    public MovementMeleeExplosionTests(ITestOutputHelper output)
+    {
+        _log = LogTo(output);
+        // The game's references, as the start program registers them, with the room's game manager and local player.
+        Program.RegisterAssets();
+        GlobalReferences globals = ScriptableObject.CreateInstance<GlobalReferences>();
+        UnityEngine.AddressableAssets.AddressablesStandIn.Register("GlobalReferences", globals);
+        RoomAssets(globals, "Player").AddComponent<PlayerLoadoutManager>();
+        UnityEngine.AddressableAssets.AddressablesStandIn.Register("ZENMERENGlobalSettings", ScriptableObject.CreateInstance<ZENMERENGlobalSettings>());
+        // Every team hurts every team fully, no difficulty scaling.
+        int teams = Enum.GetValues(typeof(EntityTeam)).Length;
+        ZENMERENGlobalSettings.TeamDamageMultiplier = Enumerable.Repeat(1f, teams * teams).ToList();
+        DifficultyMultiplierDictionary multipliers = new DifficultyMultiplierDictionary();
+        foreach (Difficulty_Internal level in Enum.GetValues(typeof(Difficulty_Internal)))
+            multipliers[level] = 1f;
+        ZENMERENGlobalSettings.DifficultyMultiplier_Outgoing = multipliers;
+        ZENMERENGlobalSettings.DifficultyMultiplier_Incoming = multipliers;
+        GameSettings.SelectedDifficulty = Difficulty.Normal;
+        new GameObject("Rewired").AddComponent<Rewired.InputManager>();
+        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(GGWPUNRoomManager).TypeHandle);
+        PhotonNetwork.OfflineMode = true;
+        PhotonNetwork.CreateRoom("movement");
+        EngineLoop.RunFrame();
+    }
+
+    public override void Dispose()
+    {
+        Application.logMessageReceived -= _log;
+        PhotonNetwork.OfflineMode = false;
+        base.Dispose();
+    }
+
+    // The level's floor: a solid block on the impassable layer whose top is at y 0.
+    private static GameObject Floor()
+    {
+        GameObject floor = new GameObject("Floor", typeof(BoxCollider2D));
+        floor.layer = PhysicsDefines.ImpassableLayer;
+        floor.transform.position = new Vector2(0f, -0.5f);
+        floor.GetComponent<BoxCollider2D>().size = new Vector2(100f, 1f);
+        return floor;
+    }
+
+    // A hit zone (health proxy with its collider) on a child of the entity.
+    private static void HitZone(GameObject entity)
+    {
+        GameObject body = Child(entity, "Body");
+        body.transform.localPosition = new Vector3(0f, 1f, 0f);
+        body.AddComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
+        SetField(body.AddComponent<HealthComponentProxy>(), "_linkedHealthComponent", entity.GetComponent<HealthComponent>());
+    }
+
+    // The player character as its prefab holds it, spawned by the level for the local player on the floor at x.
+    private static CoreEntity SpawnPlayer(float x, Action<GameObject> prefab = null, params Weapon[] loadout)
+    {
+        GameObject go = Prefab("PlayerCharacter");
+        go.AddComponent<PhotonView>().AssetReferenceGuid = "PlayerCharacter";
+        go.AddComponent<CoreEntity>().EntityTeam = EntityTeam.ET_TEAM_1_Players;
+        go.AddComponent<Rigidbody2D>();
+        CapsuleCollider2D capsule = go.AddComponent<CapsuleCollider2D>();
+        capsule.size = new Vector2(1f, 2f);
+        capsule.offset = new Vector2(0f, 1f);
+        GameObject skeleton = Child(go, "Skeleton");
+        skeleton.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController();
+        skeleton.AddComponent<AnimationEventHandlerComponent>();
+        skeleton.AddComponent<Spine.Unity.SkeletonMecanim>().skeletonDataAsset = ScriptableObject.CreateInstance<Spine.Unity.SkeletonDataAsset>();
+        go.AddComponent<PhysicsComponent>();
+        go.AddComponent<PlayerWeaponManagerComponent>();
+        go.AddComponent<HealthComponent>()._baseMaxShieldHealth = 0f;
+        go.AddComponent<MovementController>();
+        go.AddComponent<AnimationComponent>().Skins = new List<SkinSet> { new SkinSet() };
+        go.AddComponent<PlayerAimingComponent>();
+        go.AddComponent<WAAAGHComponent>();
+        go.AddComponent<PathfinderComponent>();
+        HitZone(go);
+        prefab?.Invoke(go);
+        UnityEngine.AddressableAssets.AddressablesStandIn.Register("PlayerCharacter", go);
+
+        CampaignLevelManager level = new GameObject("LevelManager").AddComponent<CampaignLevelManager>();
+        level.PlayerCharacterToSpawn = go.GetComponent<CoreEntity>();
+        GameObject camera = new GameObject("GameCamera", typeof(Camera));
+        camera.tag = "MainCamera";
+        camera.AddComponent<GameCamera>();
+        foreach (Weapon weapon in loadout)
+            GameManager.FirstLocalPlayer.Loadout.WeaponLoadout[weapon.Category] = weapon;
+        CoreEntity character = level.SpawnPlayerCharacter(new Vector2(x, 0f), GameManager.FirstLocalPlayer, EntityTeam.ET_TEAM_1_Players, true);
+        EngineLoop.RunFrame();
+        return character;
+    }
+
+    // An enemy standing at x: body, health without shield and a hit zone.
+    private static CoreEntity Enemy(float x, float health)
+    {
+        GameObject go = Inactive("Enemy");
+        go.transform.position = new Vector2(x, 0f);
+        go.AddComponent<PhotonView>();
+        go.AddComponent<CoreEntity>().EntityTeam = EntityTeam.ET_TEAM_2_Enemies;
+        HealthComponent component = go.AddComponent<HealthComponent>();
+        component._baseMaxHealth = health;
+        component._baseMaxShieldHealth = 0f;
+        HitZone(go);
+        go.SetActive(true);
+        EngineLoop.RunFrame();
+        return go.GetComponent<CoreEntity>();
+    }
+
+    private static Rewired.Player Input(CoreEntity character)
+    {
+        return character.Owner.InputComponent.RewiredPlayerController;
+    }
+
+    [Fact]
+    public void CrouchInputShrinksTheGroundedPlayersCapsuleToACircle()
+    {
+        Floor();
+        CoreEntity player = SpawnPlayer(0f, go => go.GetComponent<MovementController>().CanCrouch = true);
+        RunUntil(() => player.PhysicsComponent.Grounded, 50);
+        CapsuleCollider2D capsule = player.GetComponent<CapsuleCollider2D>();
+        Vector2 standing = capsule.size;
+
+        Input(player).SetButton((int)RewiredConsts.Action.Crouch, true);
+        EngineLoop.RunFrames(3);
+
+        Assert.True(player.MovementController.IsCrouching);
+        // Half the height would leave it shorter than wide: the crouched capsule is a circle of its smaller side.
+        Assert.Equal(new Vector2(standing.x, standing.x), capsule.size);
+    }
+
+    [Fact]
+    public void DashInputBashesTheGroundedPlayerForwardForTheBashTimeAndSpendsACharge()
+    {
+        Floor();
+        CoreEntity player = SpawnPlayer(0f, go =>
+        {
+            MovementController movement = go.GetComponent<MovementController>();
+            movement.CanShoulderBash = true;
+            movement.ShoulderBashSpeed = 20f;
+            movement.ShoulderBashTime = 0.5f;
+        });
+        RunUntil(() => player.PhysicsComponent.Grounded, 50);
+        // The gap between bashes counts from time 0 as from a bash's end.
+        EngineLoop.RunFrames((int)(0.5f / Time.fixedDeltaTime));
+        Input(player).SetAxis((int)RewiredConsts.Action.HorizontalMovement, -1f);
+        EngineLoop.RunFrame();
+
+        Input(player).SetButton((int)RewiredConsts.Action.Dash, true);
+        EngineLoop.RunFrames(2);
+        Assert.True(player.MovementController.IsShoulderBashing);
+        Assert.Equal(1, player.MovementController.CurrentNumberOfShoulderBashCharges);
+        EngineLoop.RunFrames((int)(0.6f / Time.fixedDeltaTime));
+
+        Assert.False(player.MovementController.IsShoulderBashing);
+        Assert.True(player.transform.position.x < -5f, player.transform.position.ToString());
+    }
+
+    [Theory]
+    [InlineData(2.91f, false, 62.5f)]
+    [InlineData(2.91f, true, 100f)]
+    [InlineData(10f, false, 100f)]
+    public void ExplosionDamagesTheEntityInItsRadiusLessWithDistanceUnlessAWallIsBetween(float distance, bool wall, float healthLeft)
+    {
+        CoreEntity enemy = Enemy(distance, 100f);
+        if (wall)
+        {
+            GameObject block = new GameObject("Wall", typeof(BoxCollider2D));
+            block.layer = PhysicsDefines.ImpassableLayer;
+            block.transform.position = new Vector2(1f, 1f);
+            block.GetComponent<BoxCollider2D>().size = new Vector2(0.2f, 10f);
+        }
+        ExplosionDescription explosion = new ExplosionDescription { Radius = 4f, ExplosionFX = new FXDescription() };
+        explosion.Damage.Damage = 50f;
+
+        // The nearest ray reaches the hit zone 2 units out, half the radius: three quarters of the damage.
+        explosion.Explode(new Vector2(0f, 1f), Vector2.up, null);
+
+        Assert.Equal(healthLeft, enemy.HealthComponent.CurrentHealth, 1);
+        Assert.Equal(50f, explosion.Damage.Damage);
+    }
+}
