@@ -110,6 +110,7 @@ public class MovementMeleeExplosionTests : GameTest
         go.transform.position = new Vector2(x, 0f);
         go.AddComponent<PhotonView>();
         go.AddComponent<CoreEntity>().EntityTeam = EntityTeam.ET_TEAM_2_Enemies;
+        go.AddComponent<Rigidbody2D>().isKinematic = true;
         HealthComponent component = go.AddComponent<HealthComponent>();
         component._baseMaxHealth = health;
         component._baseMaxShieldHealth = 0f;
@@ -124,8 +125,69 @@ public class MovementMeleeExplosionTests : GameTest
         return character.Owner.InputComponent.RewiredPlayerController;
     }
 
+    // A state of the character's FSM that makes it jump, entered on the next frame.
+    private static void JumpAction(CoreEntity character, float height)
+    {
+        PlayMakerFSM fsm = character.gameObject.AddComponent<PlayMakerFSM>();
+        HutongGames.PlayMaker.FsmState jump = new HutongGames.PlayMaker.FsmState(fsm.Fsm) { Name = "Jump" };
+        jump.Actions = new HutongGames.PlayMaker.FsmStateAction[]
+        {
+            new HutongGames.PlayMaker.Actions.JumpInputAction { TargetCoreEntity = new HutongGames.PlayMaker.FsmOwnerDefault(), Height = height },
+        };
+        fsm.Fsm.States = new[] { jump };
+        fsm.Fsm.StartState = "Jump";
+    }
+
     [Fact]
-    public void CrouchInputShrinksTheGroundedPlayersCapsuleToACircle()
+    public void JumpActionOfTheCharactersFsmLiftsItOffTheFloorToTheJumpHeightAndItLandsAgain()
+    {
+        Floor();
+        CoreEntity player = SpawnPlayer(0f);
+        RunUntil(() => player.PhysicsComponent.Grounded, 50);
+        int jumps = 0;
+        player.MovementController.OnJump += () => jumps++;
+
+        JumpAction(player, 2f);
+        float top = 0f;
+        for (int i = 0; i < 100; i++)
+        {
+            EngineLoop.RunFrame();
+            top = Mathf.Max(top, player.transform.position.y);
+        }
+
+        Assert.Equal(1, jumps);
+        Assert.InRange(top, 1.8f, 2.1f);
+        Assert.True(player.PhysicsComponent.Grounded);
+        Assert.Equal(0f, player.transform.position.y, 1);
+    }
+
+    [Fact]
+    public void MidAirJumpsStopAtTheMaximumUntilTheCharacterLandsAgain()
+    {
+        Floor();
+        CoreEntity player = SpawnPlayer(0f, go => go.GetComponent<MovementController>().MaxMidAirJumps = 1);
+        RunUntil(() => player.PhysicsComponent.Grounded, 50);
+        int jumps = 0;
+        player.MovementController.OnJump += () => jumps++;
+
+        for (int i = 0; i < 3; i++)
+        {
+            JumpAction(player, 2f);
+            EngineLoop.RunFrames(10);
+        }
+        Assert.Equal(2, jumps);
+        RunUntil(() => player.PhysicsComponent.Grounded, 300);
+        EngineLoop.RunFrame();
+        JumpAction(player, 2f);
+        EngineLoop.RunFrames(10);
+        JumpAction(player, 2f);
+        EngineLoop.RunFrames(2);
+
+        Assert.Equal(4, jumps);
+    }
+
+    [Fact]
+    public void CrouchInputShrinksTheGroundedPlayersCapsuleToACircleAndWalksAtTheCrouchSpeed()
     {
         Floor();
         CoreEntity player = SpawnPlayer(0f, go => go.GetComponent<MovementController>().CanCrouch = true);
@@ -134,15 +196,22 @@ public class MovementMeleeExplosionTests : GameTest
         Vector2 standing = capsule.size;
 
         Input(player).SetButton((int)RewiredConsts.Action.Crouch, true);
-        EngineLoop.RunFrames(3);
+        Input(player).SetAxis((int)RewiredConsts.Action.HorizontalMovement, 1f);
+        EngineLoop.RunFrames((int)(0.5f / Time.fixedDeltaTime));
+        float x = player.transform.position.x;
+        int frames = (int)(1f / Time.fixedDeltaTime);
+        EngineLoop.RunFrames(frames);
 
         Assert.True(player.MovementController.IsCrouching);
         // Half the height would leave it shorter than wide: the crouched capsule is a circle of its smaller side.
         Assert.Equal(new Vector2(standing.x, standing.x), capsule.size);
+        Assert.Equal(player.MovementController.CrouchMoveSpeed * frames * Time.fixedDeltaTime, player.transform.position.x - x, 2);
     }
 
-    [Fact]
-    public void DashInputBashesTheGroundedPlayerForwardForTheBashTimeAndSpendsACharge()
+    [Theory]
+    [InlineData(false, 100f)]
+    [InlineData(true, 90f)]
+    public void DashInputBashesTheGroundedPlayerForTheBashTimeGrazingAnEnemyInItsPathOnce(bool collidesWithEntities, float enemyHealth)
     {
         Floor();
         CoreEntity player = SpawnPlayer(0f, go =>
@@ -151,7 +220,17 @@ public class MovementMeleeExplosionTests : GameTest
             movement.CanShoulderBash = true;
             movement.ShoulderBashSpeed = 20f;
             movement.ShoulderBashTime = 0.5f;
+            movement.ShoulderBashCollidesWithEntities = collidesWithEntities;
+            movement.ShoulderBashGrazeDamage = new DamageDescription { Damage = 10f };
+            movement.ShoulderBashFinalDamage = new DamageDescription { Damage = 25f };
+            GameObject shoulder = Child(go, "Shoulder");
+            shoulder.transform.localPosition = new Vector3(0f, 1f, 0f);
+            movement.ShoulderBashCollider = shoulder.AddComponent<BoxCollider2D>();
+            movement.ShoulderBashCollider.isTrigger = true;
         });
+        // The enemy's hit zone is a trigger: bodies pass through it.
+        CoreEntity enemy = Enemy(-4f, 100f);
+        enemy.GetComponentInChildren<HealthComponentProxy>().GetComponent<Collider2D>().isTrigger = true;
         RunUntil(() => player.PhysicsComponent.Grounded, 50);
         // The gap between bashes counts from time 0 as from a bash's end.
         EngineLoop.RunFrames((int)(0.5f / Time.fixedDeltaTime));
@@ -165,7 +244,59 @@ public class MovementMeleeExplosionTests : GameTest
         EngineLoop.RunFrames((int)(0.6f / Time.fixedDeltaTime));
 
         Assert.False(player.MovementController.IsShoulderBashing);
-        Assert.True(player.transform.position.x < -5f, player.transform.position.ToString());
+        Assert.True(player.transform.position.x < -6f, player.transform.position.ToString());
+        Assert.Equal(enemyHealth, enemy.HealthComponent.CurrentHealth);
+    }
+
+    // Calls a physics contact callback on the GameObject's behaviours, as the engine would on a contact.
+    private static void Contact(GameObject go, string callback, object other)
+    {
+        foreach (MonoBehaviour behaviour in go.GetComponents<MonoBehaviour>())
+            behaviour.GetType().GetMethod(callback, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)?.Invoke(behaviour, new[] { other });
+    }
+
+    [Fact]
+    public void MeleeInputSwingsTheBladeWhoseContactHitsTheEnemyOncePerSwing()
+    {
+        MeleeWeapon choppa = ScriptableObject.CreateInstance<MeleeWeapon>();
+        choppa.Category = WeaponCategory.Melee;
+        choppa.UniqueHash = 300;
+        choppa.InfiniteClipSize = true;
+        choppa.Damage = new DamageDescription { Damage = 30f };
+        choppa.DamageColliderSlots.Add(new MeleeWeapon.ColliderSlot { SlotName = "blade", BoneName = "blade" });
+        CoreEntity player = SpawnPlayer(0f, go =>
+        {
+            GameObject skeleton = go.transform.Find("Skeleton").gameObject;
+            // The controller's base, upper body and first weapon layers.
+            SetField(skeleton.GetComponent<Animator>().runtimeAnimatorController, "layers", 3);
+            Child(skeleton, "Melee").AddComponent<MeleeCollisionHandler>();
+        }, choppa);
+        player.PhysicsComponent.SetFreeze(true);
+        CoreEntity enemy = Enemy(1.5f, 100f);
+
+        Input(player).SetButton((int)RewiredConsts.Action.UseMeleeWeapon, true);
+        EngineLoop.RunFrames(2);
+        Assert.Equal(300, player.WeaponManagerComponent.DefaultActiveWeapon.UniqueHash);
+        // The Animator enters the swing on the first weapon layer, whose clip raises the swing's start event.
+        player.AnimationComponent.AnimationEventHandler.FireAnimationStarted(0);
+        Animator animator = player.GetComponentInChildren<Animator>();
+        animator.Play("Melee", 2, 0f);
+        AnimationEvent swing = new AnimationEvent();
+        SetField(swing, "m_StateInfo", animator.GetCurrentAnimatorStateInfo(2));
+        player.GetComponentInChildren<AnimationEventHandlerComponent>().MeleeStart(swing);
+        // The blade's bounding box collider over the enemy (the Spine stand-in reads no bounding boxes).
+        GameObject blade = player.GetComponentInChildren<MeleeCollisionProxy>().gameObject;
+        blade.transform.position = new Vector2(1.2f, 1f);
+        blade.AddComponent<BoxCollider2D>().isTrigger = true;
+        Collider2D hitZone = enemy.GetComponentInChildren<HealthComponentProxy>().GetComponent<Collider2D>();
+
+        Contact(blade, "OnTriggerEnter2D", hitZone);
+        Contact(blade, "OnTriggerStay2D", hitZone);
+        Assert.Equal(70f, enemy.HealthComponent.CurrentHealth);
+
+        player.GetComponentInChildren<AnimationEventHandlerComponent>().MeleeStop(swing);
+        Contact(blade, "OnTriggerStay2D", hitZone);
+        Assert.Equal(70f, enemy.HealthComponent.CurrentHealth);
     }
 
     [Theory]
@@ -190,5 +321,22 @@ public class MovementMeleeExplosionTests : GameTest
 
         Assert.Equal(healthLeft, enemy.HealthComponent.CurrentHealth, 1);
         Assert.Equal(50f, explosion.Damage.Damage);
+    }
+
+    [Theory]
+    [InlineData(false, false, 62.5f, 62.5f)]
+    [InlineData(true, false, 100f, 62.5f)]
+    [InlineData(false, true, 62.5f, 100f)]
+    public void ExplosionSparesItsImmuneSourceAndWithOnlyOtherTeamsTheSourcesTeammates(bool sourceIsImmune, bool onlyOtherTeams, float sourceHealth, float teammateHealth)
+    {
+        CoreEntity source = Enemy(2.91f, 100f);
+        CoreEntity teammate = Enemy(-2.91f, 100f);
+        ExplosionDescription explosion = new ExplosionDescription { Radius = 4f, ExplosionFX = new FXDescription(), SourceIsImmune = sourceIsImmune, OnlyAffectOtherTeams = onlyOtherTeams };
+        explosion.Damage.Damage = 50f;
+
+        explosion.Explode(new Vector2(0f, 1f), Vector2.up, source);
+
+        Assert.Equal(sourceHealth, source.HealthComponent.CurrentHealth, 1);
+        Assert.Equal(teammateHealth, teammate.HealthComponent.CurrentHealth, 1);
     }
 }

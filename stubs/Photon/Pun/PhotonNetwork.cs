@@ -3,6 +3,9 @@
 // What a real client gets back from the server (state changes, callbacks, events, properties) is queued and handed out on
 // a later frame (EngineLoop.FrameStarted) or by NetworkingClient.Service(); in offline mode it happens at once, as PUN
 // does offline.
+// The other clients' copies of this client's objects (PhotonNetworkStandIn.InstantiateOnRemoteClient) are kept aside:
+// each serialization tick the observed components of the views this client controls write one stream, which those
+// copies read on a later dispatch, and RPCs reach the copies of the clients they target.
 using System;
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
@@ -20,6 +23,8 @@ namespace Photon.Pun
         private static readonly Queue<Action> _incoming = new Queue<Action>();
         private static readonly Dictionary<int, PhotonView> _views = new Dictionary<int, PhotonView>();
         private static readonly List<Room> _serverRooms = new List<Room>();
+        private static readonly List<PhotonView> _remoteCopies = new List<PhotonView>();
+        private static float _nextSerializationTime;
 
         private static ClientState _state = ClientState.PeerCreated;
         private static bool _offlineMode;
@@ -202,6 +207,8 @@ namespace Photon.Pun
             _incoming.Clear();
             _views.Clear();
             _serverRooms.Clear();
+            _remoteCopies.Clear();
+            _nextSerializationTime = 0f;
             _offlineMode = false;
             _state = ClientState.PeerCreated;
             string nickName = LocalPlayer.NickName;
@@ -258,7 +265,91 @@ namespace Photon.Pun
             if (IsMessageQueueRunning)
             {
                 DispatchIncoming();
+                SerializeViews();
             }
+        }
+
+        // Once a serialization tick, in an online room: each view this client controls that other clients hold copies of
+        // writes its observed components into one stream; the copies read it on a later dispatch.
+        private static void SerializeViews()
+        {
+            _remoteCopies.RemoveAll(copy => copy == null);
+            if (!InRoom || _offlineMode || Time.realtimeSinceStartup < _nextSerializationTime)
+            {
+                return;
+            }
+            _nextSerializationTime = Time.realtimeSinceStartup + (SerializationRate > 0 ? 1f / SerializationRate : 0f);
+
+            foreach (PhotonView view in PhotonViews)
+            {
+                if (view == null || !view.IsMine || !view.isActiveAndEnabled)
+                {
+                    continue;
+                }
+                List<PhotonView> copies = _remoteCopies.FindAll(copy => copy.ViewID == view.ViewID && copy.Holder.Room == CurrentRoom);
+                if (copies.Count == 0)
+                {
+                    continue;
+                }
+                PhotonMessageInfo info = new PhotonMessageInfo(ServerTimestamp);
+                PhotonStream written = new PhotonStream(true, null);
+                view.Serialize(written, info);
+                object[] values = written.Values.ToArray();
+                foreach (PhotonView copy in copies)
+                {
+                    Deliver(() =>
+                    {
+                        if (copy != null)
+                        {
+                            copy.Serialize(new PhotonStream(false, new List<object>((object[])PhotonPeer.Transfer(values))), info);
+                        }
+                    });
+                }
+            }
+        }
+
+        // An RPC of a view of this client reaches the copies other clients hold of it (of the target player only, when one
+        // is given). What a copy sends is its holder's, whose client does not run here.
+        internal static void SendToCopies(PhotonView view, Player targetPlayer, string methodName, object[] parameters)
+        {
+            if (view.Holder != null)
+            {
+                return;
+            }
+            int timestamp = ServerTimestamp;
+            foreach (PhotonView copy in _remoteCopies.ToArray())
+            {
+                if (copy != null && copy.ViewID == view.ViewID && copy.Holder.Room == CurrentRoom && (targetPlayer == null || targetPlayer.ActorNumber == copy.Holder.ActorNumber))
+                {
+                    object[] arguments = (object[])PhotonPeer.Transfer(parameters);
+                    Deliver(() =>
+                    {
+                        if (copy != null)
+                        {
+                            copy.ExecuteRpc(methodName, arguments, timestamp);
+                        }
+                    });
+                }
+            }
+        }
+
+        // The object as another client's PhotonNetwork.Instantiate makes it there: through the prefab pool, its views
+        // taking the IDs, owner and data of the original's.
+        internal static GameObject InstantiateCopy(Player holder, PhotonView original)
+        {
+            GameObject go = PrefabPool.Instantiate(original.AssetReferenceGuid, original.transform.position, original.transform.rotation);
+            PhotonView[] originals = original.GetComponentsInChildren<PhotonView>(true);
+            PhotonView[] views = go.GetComponentsInChildren<PhotonView>(true);
+            for (int i = 0; i < views.Length && i < originals.Length; i++)
+            {
+                views[i].SetUpCopy(originals[i], holder);
+                _remoteCopies.Add(views[i]);
+            }
+            if (!go.activeSelf)
+            {
+                go.SetActive(true);
+            }
+            return go;
         }
 
         // Hands out what was queued before this call; what the handlers send arrives on a later dispatch.

@@ -1,8 +1,10 @@
 // Stand-in only (not part of Photon): lets a test stand for the other clients of the current room. One process has
 // one client, so another player is only a Player the stand-in's "server" puts in the room or takes out of it; the
-// in-room callbacks hear of it on a later dispatch, as they would from the server. Nothing sent reaches such a player.
+// in-room callbacks hear of it on a later dispatch, as they would from the server. What is sent reaches such a player
+// only through the copies it holds of this client's objects (InstantiateOnRemoteClient).
 using System;
 using Photon.Realtime;
+using UnityEngine;
 
 namespace Photon.Pun
 {
@@ -33,6 +35,14 @@ namespace Photon.Pun
                 }
             });
             return player;
+        }
+
+        // The copy that another client in the room (holder) makes of this client's network-instantiated object. It is the
+        // holder's: the holder's view of it (IsMine only if the holder controls it). It reads what the original's
+        // observed components write each serialization tick and runs the RPCs that reach the holder.
+        public static GameObject InstantiateOnRemoteClient(Player holder, PhotonView original)
+        {
+            return PhotonNetwork.InstantiateCopy(holder, original);
         }
 
         // This client's connection times out: it leaves its room and is disconnected with DisconnectCause.ClientTimeout.

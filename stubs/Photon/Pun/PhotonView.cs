@@ -1,5 +1,8 @@
 // Stand-in for Photon PUN's PhotonView: identifies a networked object by view ID, knows its owner and instantiation data,
 // and calls [PunRPC] methods by name on its GameObject's components when an RPC reaches the local player.
+// Stand-in addition: a copy that another client of the room holds (PhotonNetworkStandIn.InstantiateOnRemoteClient)
+// is that client's; it reads what the owner's ObservedComponents write each serialization tick and runs the RPCs
+// that reach that client.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -21,6 +24,12 @@ namespace Photon.Pun
         public string AssetReferenceGuid;
 
         public bool isRuntimeInstantiated;
+
+        // The components whose OnPhotonSerializeView the view calls, as the prefab lists them.
+        public List<Component> ObservedComponents;
+
+        // The other client holding this copy; null: this client.
+        internal Player Holder;
 
         public int ViewID
         {
@@ -75,7 +84,7 @@ namespace Photon.Pun
 
         public bool IsMine
         {
-            get { return ControllerActorNr == PhotonNetwork.LocalPlayer.ActorNumber; }
+            get { return ControllerActorNr == (Holder != null ? Holder : PhotonNetwork.LocalPlayer).ActorNumber; }
         }
 
         public static PhotonView Find(int viewID)
@@ -84,7 +93,7 @@ namespace Photon.Pun
             return view != null ? view : null;
         }
 
-        // All and AllBuffered run here at once; Others reaches nobody in one process.
+        // All and AllBuffered run here at once; every target reaches the copies other clients hold, on a later dispatch.
         public void RPC(string methodName, RpcTarget target, params object[] parameters)
         {
             if (!CanSendRpc(methodName))
@@ -95,9 +104,10 @@ namespace Photon.Pun
             {
                 ExecuteRpc(methodName, (object[])PhotonPeer.Transfer(parameters), PhotonNetwork.ServerTimestamp);
             }
+            PhotonNetwork.SendToCopies(this, null, methodName, parameters);
         }
 
-        // Runs here at once when the target is the local player; other players are not in this process.
+        // Runs here at once when the target is the local player; the copies the target player holds get it on a later dispatch.
         public void RPC(string methodName, Player targetPlayer, params object[] parameters)
         {
             if (!CanSendRpc(methodName))
@@ -113,6 +123,7 @@ namespace Photon.Pun
             {
                 ExecuteRpc(methodName, (object[])PhotonPeer.Transfer(parameters), PhotonNetwork.ServerTimestamp);
             }
+            PhotonNetwork.SendToCopies(this, targetPlayer, methodName, parameters);
         }
 
         private bool CanSendRpc(string methodName)
@@ -135,6 +146,34 @@ namespace Photon.Pun
             if (string.IsNullOrEmpty(AssetReferenceGuid))
             {
                 AssetReferenceGuid = prefabName;
+            }
+        }
+
+        // A copy of this view as the other client holds it: not registered here (the ID stays this client's view's).
+        internal void SetUpCopy(PhotonView original, Player holder)
+        {
+            Holder = holder;
+            _viewId = original._viewId;
+            _ownerActorNr = original._ownerActorNr;
+            InstantiationId = original.InstantiationId;
+            InstantiationData = original.InstantiationData;
+            isRuntimeInstantiated = true;
+        }
+
+        // One stream for all observed components, written or read in their order.
+        internal void Serialize(PhotonStream stream, PhotonMessageInfo info)
+        {
+            if (ObservedComponents == null)
+            {
+                return;
+            }
+            foreach (Component component in ObservedComponents)
+            {
+                IPunObservable observable = component as IPunObservable;
+                if (observable != null && component != null)
+                {
+                    observable.OnPhotonSerializeView(stream, info);
+                }
             }
         }
 
