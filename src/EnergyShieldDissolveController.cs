@@ -13,9 +13,6 @@ public class EnergyShieldDissolveController : MonoBehaviour
     protected float _targetDissolveValue = 1f;
     protected float _shimmerEndTime;
 
-    public float DissolveValue => _dissolveValue;
-    public bool IsShimmering => Time.time < _shimmerEndTime;
-
     public void BlendToDissolveValue(float value)
     {
         _targetDissolveValue = Mathf.Clamp01(value);
