@@ -1097,8 +1097,7 @@ public class LevelsAndMatchesTests : GameTest
         {
             RunSeconds(2f);
             // The physics engine reports the character's collider entering the hill's trigger.
-            typeof(EntityTrigger).GetMethod("OnTriggerEnter2D", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(hill, new object[] { goffs.PlayerCharacter.GetComponent<Collider2D>() });
+            Contact(hill.gameObject, "OnTriggerEnter2D", goffs.PlayerCharacter.GetComponent<Collider2D>());
             RunSeconds(15f);
             Assert.Empty(match.Winners);
             RunSeconds(6f);

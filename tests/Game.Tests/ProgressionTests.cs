@@ -191,7 +191,7 @@ public class ProgressionTests : GameTest
     {
         // What the physics engine sends when a collider enters the trigger.
         Collider2D collider = entity.GetComponent<Collider2D>() ?? entity.gameObject.AddComponent<BoxCollider2D>();
-        typeof(EntityTrigger).GetMethod("OnTriggerEnter2D", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(trigger, new object[] { collider });
+        Contact(trigger.gameObject, "OnTriggerEnter2D", collider);
     }
 
     // ---- 1. currency, collectables and weapon unlocks ----
