@@ -69,6 +69,7 @@ public class MovementMeleeExplosionTests : GameTest
     private static CoreEntity SpawnPlayer(float x, Action<GameObject> prefab = null, params Weapon[] loadout)
     {
         GameObject go = Prefab("PlayerCharacter");
+        go.layer = PhysicsDefines.GetTeamLayer(EntityTeam.ET_TEAM_1_Players);
         go.AddComponent<PhotonView>().AssetReferenceGuid = "PlayerCharacter";
         go.AddComponent<CoreEntity>().EntityTeam = EntityTeam.ET_TEAM_1_Players;
         go.AddComponent<Rigidbody2D>();
@@ -159,6 +160,68 @@ public class MovementMeleeExplosionTests : GameTest
         Assert.InRange(top, 1.8f, 2.1f);
         Assert.True(player.PhysicsComponent.Grounded);
         Assert.Equal(0f, player.transform.position.y, 1);
+    }
+
+    [Fact]
+    public void JumpButtonLiftsTheStandingPlayerOffTheFloor()
+    {
+        Floor();
+        CoreEntity player = SpawnPlayer(0f);
+        RunUntil(() => player.PhysicsComponent.Grounded, 50);
+
+        Input(player).SetButton((int)RewiredConsts.Action.Jump, true);
+        EngineLoop.RunFrames(10);
+
+        Assert.False(player.PhysicsComponent.Grounded);
+        Assert.True(player.transform.position.y > 0.5f, player.transform.position.ToString());
+    }
+
+    [Fact]
+    public void ReleasedCrouchWaitsUnderALowCeilingAndStandsUpOnceThereIsRoom()
+    {
+        Floor();
+        CoreEntity player = SpawnPlayer(0f, go => go.GetComponent<MovementController>().CanCrouch = true);
+        RunUntil(() => player.PhysicsComponent.Grounded, 50);
+        Vector2 standing = player.GetComponent<CapsuleCollider2D>().size;
+        Input(player).SetButton((int)RewiredConsts.Action.Crouch, true);
+        EngineLoop.RunFrames(5);
+        // A ceiling over the crouched circle, in the way of the standing capsule.
+        GameObject ceiling = new GameObject("Ceiling", typeof(BoxCollider2D));
+        ceiling.layer = PhysicsDefines.ImpassableLayer;
+        ceiling.transform.position = new Vector2(0f, 2f);
+        ceiling.GetComponent<BoxCollider2D>().size = new Vector2(4f, 1f);
+
+        Input(player).SetButton((int)RewiredConsts.Action.Crouch, false);
+        EngineLoop.RunFrames(5);
+        Assert.True(player.MovementController.IsCrouching);
+
+        UnityEngine.Object.Destroy(ceiling);
+        EngineLoop.RunFrames(5);
+        Assert.False(player.MovementController.IsCrouching);
+        Assert.Equal(standing, player.GetComponent<CapsuleCollider2D>().size);
+    }
+
+    [Theory]
+    [InlineData(true, 0f)]
+    [InlineData(false, 2f)]
+    public void JumpWithCrouchHeldDropsThroughATwoWayFloorOnly(bool twoWay, float landedHeight)
+    {
+        Floor();
+        GameObject platform = new GameObject("Platform", typeof(BoxCollider2D));
+        platform.layer = twoWay ? PhysicsDefines.TwoWayPassableLayer : PhysicsDefines.ImpassableLayer;
+        platform.transform.position = new Vector2(0f, 1.5f);
+        platform.GetComponent<BoxCollider2D>().size = new Vector2(4f, 1f);
+        CoreEntity player = SpawnPlayer(0f);
+        player.transform.position = new Vector2(0f, 2f);
+        RunUntil(() => player.PhysicsComponent.Grounded, 50);
+
+        Input(player).SetButton((int)RewiredConsts.Action.Crouch, true);
+        EngineLoop.RunFrame();
+        Input(player).SetButton((int)RewiredConsts.Action.Jump, true);
+        EngineLoop.RunFrames(100);
+
+        Assert.True(player.PhysicsComponent.Grounded);
+        Assert.Equal(landedHeight, player.transform.position.y, 1);
     }
 
     [Fact]

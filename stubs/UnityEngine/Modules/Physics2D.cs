@@ -1,6 +1,9 @@
 // Stand-in for the Unity engine's Physics2D (plain: no simulation; a query finds the colliders that exist
-// right now, and finds nothing where no collider is).
+// right now, and finds nothing where no collider is). The collision matrix comes from the game's
+// ProjectSettings/Physics2DSettings.txt beside the game assembly, as the engine reads it from the project settings.
+using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -10,20 +13,43 @@ namespace UnityEngine
 
         public static Vector2 gravity = DefaultGravity;
 
+        private static readonly int[] collisionMasks = LoadCollisionMatrix();
+
         // EngineLoop.Reset (for tests) brings back the default gravity.
         static Physics2D()
         {
             EngineLoop.ResetDone += () => gravity = DefaultGravity;
         }
 
-        // No project settings are loaded, so every layer collides with every layer (the engine's default).
+        // Each line of the settings names two layers that do not collide; without the file every layer collides
+        // with every layer (the engine's default).
+        private static int[] LoadCollisionMatrix()
+        {
+            int[] masks = new int[32];
+            Array.Fill(masks, -1);
+            string path = Path.Combine(AppContext.BaseDirectory, "ProjectSettings", "Physics2DSettings.txt");
+            foreach (string line in File.Exists(path) ? File.ReadAllLines(path) : new string[0])
+            {
+                string[] pair = line.Split('|');
+                if (line.StartsWith("#") || pair.Length != 2)
+                {
+                    continue;
+                }
+                int a = LayerMask.NameToLayer(pair[0].Trim());
+                int b = LayerMask.NameToLayer(pair[1].Trim());
+                masks[a] &= ~(1 << b);
+                masks[b] &= ~(1 << a);
+            }
+            return masks;
+        }
+
         public static int GetLayerCollisionMask(int layer)
         {
             if (layer < 0 || layer > 31)
             {
                 throw new System.ArgumentOutOfRangeException("layer", "Layer numbers must be in the range 0 to 31.");
             }
-            return -1;
+            return collisionMasks[layer];
         }
 
         private static List<Collider2D> Candidates(int layerMask)
