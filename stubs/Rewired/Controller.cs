@@ -1,5 +1,5 @@
 // Stand-in for the Rewired input library's controllers (plain: no device is attached; the
-// keyboard is the only controller and no joystick is ever connected).
+// keyboard is the only controller until a test plugs in a gamepad with ReInput.ConnectJoystick).
 using System;
 
 namespace Rewired
@@ -30,27 +30,43 @@ namespace Rewired
         }
     }
 
+    /// <summary>A gamepad with two vibration motors, which keep the level they were last set to.</summary>
     public sealed class Joystick : Controller
     {
+        private readonly float[] _motorLevels = new float[2];
+
         internal Joystick(int id) : base(id, ControllerType.Joystick)
         {
         }
 
-        public bool supportsVibration => false;
+        public bool supportsVibration => true;
 
-        public int vibrationMotorCount => 0;
+        public int vibrationMotorCount => _motorLevels.Length;
 
         public void SetVibration(int motorIndex, float motorLevel)
         {
+            _motorLevels[motorIndex] = motorLevel;
         }
 
         public void StopVibration()
         {
+            Array.Clear(_motorLevels, 0, _motorLevels.Length);
+        }
+
+        /// <summary>Stand-in only (not in the library): the level a motor was last set to.</summary>
+        public float GetVibration(int motorIndex)
+        {
+            return _motorLevels[motorIndex];
         }
     }
 
     public class ControllerStatusChangedEventArgs : EventArgs
     {
+        internal ControllerStatusChangedEventArgs(Controller controller)
+        {
+            this.controller = controller;
+        }
+
         public Controller controller { get; }
     }
 }

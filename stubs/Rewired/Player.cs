@@ -357,12 +357,12 @@ namespace Rewired
                 }
             }
 
-            /// <summary>Input set on the player counts as coming from its first controller.</summary>
+            /// <summary>Input set on the player counts as coming from the controller assigned to it last.</summary>
             internal void MarkActive()
             {
                 if (_controllers.Count > 0)
                 {
-                    _lastActive = _controllers[0];
+                    _lastActive = _controllers[_controllers.Count - 1];
                     ReInput.LastActiveController = _lastActive;
                 }
             }

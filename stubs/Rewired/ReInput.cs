@@ -1,6 +1,6 @@
 // Stand-in for the Rewired input library's ReInput (a device stand-in: ready while an InputManager
 // component lives; its players come from the generated player id constants, no device is attached
-// and the keyboard is the only controller).
+// and the keyboard is the only controller until a test plugs in a gamepad with ConnectJoystick).
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -66,6 +66,19 @@ namespace Rewired
             _players = new PlayerHelper(system ?? new Player(SystemPlayerId, "System"), players);
             EngineLoop.FrameStarted -= OnFrameStarted;
             EngineLoop.FrameStarted += OnFrameStarted;
+        }
+
+        /// <summary>
+        /// Stand-in only (not in the library): plugs in a gamepad and assigns it to owner (none when null), as the
+        /// library's auto-assignment would, then raises ControllerConnectedEvent.
+        /// </summary>
+        public static Joystick ConnectJoystick(Player owner)
+        {
+            Joystick joystick = new Joystick(_controllers.Joysticks.Count);
+            _controllers.Joysticks.Add(joystick);
+            owner?.controllers.AddController(joystick, true);
+            ControllerConnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(joystick));
+            return joystick;
         }
 
         internal static void Shutdown(InputManager owner)
@@ -210,6 +223,8 @@ namespace Rewired
 
             public Keyboard Keyboard { get; }
 
+            internal List<Joystick> Joysticks { get; } = new List<Joystick>();
+
             public bool GetAnyButtonDown()
             {
                 foreach (Player player in _players.AllPlayers)
@@ -249,9 +264,14 @@ namespace Rewired
                 return null;
             }
 
-            /// <summary>The keyboard for Keyboard; no other device is attached.</summary>
+            /// <summary>The keyboard for Keyboard, the plugged-in gamepads for Joystick; no other device is attached.</summary>
             public Controller[] GetControllers(ControllerType controllerType)
             {
+                if (controllerType == ControllerType.Joystick)
+                {
+                    return Joysticks.ToArray();
+                }
+
                 return controllerType == ControllerType.Keyboard ? new Controller[] { Keyboard } : new Controller[0];
             }
 

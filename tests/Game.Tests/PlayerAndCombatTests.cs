@@ -33,6 +33,7 @@ public class PlayerAndCombatTests : GameTest
         SetField(globalReferences, "_weaponWheelWindowPrefab", wheel.GetComponent<WeaponWheelWindow>());
         localPlayer.AddComponent<PlayerInputComponent>();
         localPlayer.AddComponent<PlayerLoadoutManager>();
+        localPlayer.AddComponent<PlayerHapticController>();
         // The global settings asset: every team hurts every team fully, no difficulty scaling.
         ZENMERENGlobalSettings settings = ScriptableObject.CreateInstance<ZENMERENGlobalSettings>();
         SetField(settings, "_amountOfStartGrenades", 3);
@@ -307,6 +308,65 @@ public class PlayerAndCombatTests : GameTest
         Assert.Equal(player.transform.position + new Vector3(1f, 1f, 0f), bullet.transform.position);
         Contact(bullet.gameObject, "OnTriggerEnter2D", enemy.GetComponentInChildren<HealthComponentProxy>().GetComponent<Collider2D>());
         Assert.Equal(38f, enemy.HealthComponent.CurrentHealth);
+    }
+
+    [Fact]
+    public void DamageVibratesTheGamepadFadingOverItsDurationByTheOptionsStrength()
+    {
+        CoreEntity player = SpawnPlayer(CharacterPrefab(go => go.GetComponent<HealthComponent>()._baseMaxShieldHealth = 0f), Vector2.zero);
+        Rewired.Joystick gamepad = Rewired.ReInput.ConnectJoystick(Input(player));
+        EngineLoop.RunFrame();
+
+        // 6 of the 15 damage that vibrates fully, for 0.1 s, at the default strength 6 of 10.
+        new DamageDescription { Damage = 6f }.Hit(player.GetComponentInChildren<HealthComponentProxy>(), (CoreEntity)null);
+        EngineLoop.RunFrame();
+        Assert.Equal(0.4f * (1f - Time.deltaTime / 0.1f) * 0.6f, gamepad.GetVibration(0), 4);
+        Assert.Equal(gamepad.GetVibration(0), gamepad.GetVibration(1));
+
+        EngineLoop.RunFrames((int)(0.1f / Time.deltaTime) + 1);
+        Assert.Equal(0f, gamepad.GetVibration(0));
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void AimAssistBendsTheGamepadAimTowardsAnEnemyNearTheStickDirectionWhenTheOptionIsOn(bool aimAssist)
+    {
+        RangedWeapon gun = Gun(WeaponCategory.Shoota, 101, 5f);
+        gun.AllowAutoAim = true;
+        CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero, Gun(WeaponCategory.Slugga, 100, 5f), gun);
+        Nozzle(player, new Vector2(1f, 1f));
+        Enemy(new Vector2(8f, 2f), 50f);
+        Options.SetToggleValue(ToggleOptions.AimAssist, aimAssist);
+        Rewired.ReInput.ConnectJoystick(Input(player));
+
+        Input(player).SetButton((int)RewiredConsts.Action.EquipShoota, true);
+        Input(player).SetAxis((int)RewiredConsts.Action.AimHorizontal, 1f);
+        EngineLoop.RunFrames(30);
+
+        Assert.True(player.Owner.InputComponent.IsUsingGamepad);
+        Vector2 aim = player.AimingComponent.CurrentAimDirection[0];
+        Assert.True(aim.x > 0f);
+        Assert.Equal(aimAssist, aim.y > 0.01f);
+    }
+
+    [Fact]
+    public void ButtonOnASpareGamepadHotJoinsASecondLocalPlayerOnIt()
+    {
+        LocalHotjoinManager hotjoin = Inactive("Hotjoin").AddComponent<LocalHotjoinManager>();
+        SetField(hotjoin, "_allowedHotJoinInput", new List<int> { (int)RewiredConsts.Action.Jump });
+        hotjoin.gameObject.SetActive(true);
+        EngineLoop.RunFrame();
+        Rewired.Player spare = Rewired.ReInput.players.Players[1];
+        Rewired.ReInput.ConnectJoystick(spare);
+
+        spare.SetButton((int)RewiredConsts.Action.Jump, true);
+        EngineLoop.RunFrames(3);
+
+        Assert.Equal(2, GameManager.PlayerCount);
+        ZENMERENPlayer joined = GameManager.Players[1];
+        Assert.Same(spare, joined.InputComponent.RewiredPlayerController);
+        Assert.True(joined.InputComponent.IsUsingGamepad);
     }
 
     [Fact]

@@ -40,9 +40,14 @@ namespace UnityEngine
                         }
                         f.SetValue(target, value);
                     }
-                    else if (!ft.IsValueType && !ft.IsArray && ft != typeof(string) && !(ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) && depth < MaxDepth)
+                    else if (!ft.IsPrimitive && !ft.IsEnum && !ft.IsArray && ft != typeof(string) && !(ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) && depth < MaxDepth)
                     {
+                        // A struct is filled in its boxed copy, which then goes back into the field.
                         Fill(value, depth + 1);
+                        if (ft.IsValueType)
+                        {
+                            f.SetValue(target, value);
+                        }
                     }
                 }
             }
