@@ -368,8 +368,8 @@ public static class GridPathfinder
 
 
     /// <summary>
-    /// Flee costs are negative and grow more negative with distance, so the loop favours the edge
-    /// with the largest distance and ends once the open list is empty.
+    /// Flee costs are negative and grow more negative with distance, so the loop expands the nearest
+    /// edges first and ends on the farthest, once nothing is left to open.
     /// </summary>
     public static bool GetFleePath(ref List<Edge> startEdges, Vector2 startPos,
         EdgeTypeWeightDictionary edgeTypeWeights, ref List<Edge> path, Func<Edge, Edge> validation,
@@ -425,6 +425,9 @@ public static class GridPathfinder
                 else if (_paths.TryGetValue(targetEdge.EndNode, out var endStep))
                     endStep.GetPath(ref path);
 
+                // A target edge leaving the node just reached was never opened, so it gets its cost here.
+                if (targetEdge.StartNode == addPaths.EndNode)
+                    targetEdge.Cost = costCalculation(targetEdge, addPaths);
                 path.Add(targetEdge);
                 return true;
             }
@@ -589,7 +592,8 @@ public static class GridPathfinder
 
     private static float CalculateCostToTargetReverse(Edge edge, Edge connectedEdge)
     {
-        return -CalculateEdgeCost(edge, connectedEdge);
+        // The start edges' costs are positive distances, the later ones negative running totals.
+        return -CalculateEdgeCost(edge, null) - (connectedEdge != null ? Mathf.Abs(connectedEdge.Cost) : 0);
     }
 
 
@@ -656,11 +660,11 @@ public static class GridPathfinder
 
     /// <summary>
     /// Never ends the search early; the last expanded edge is returned only once nothing is left to
-    /// open.
+    /// open, neither in the open list nor from its end node.
     /// </summary>
     public static Edge FurthestCostValidation(Edge prevEdge)
     {
-        return _openList.Count > 0 ? null : prevEdge;
+        return _openList.Count > 0 || prevEdge.EndNode.GetUsableEdges().Any(edge => edge && edge.Valid && !_paths.ContainsKey(edge.EndNode)) ? null : prevEdge;
     }
 
     /// <summary>

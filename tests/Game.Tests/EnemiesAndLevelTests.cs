@@ -408,6 +408,31 @@ public class EnemiesAndLevelTests : GameTest
         Assert.Equal(route, Route(path));
     }
 
+    [Theory]
+    [InlineData(5f, 20f)]
+    [InlineData(9f, -8f)]
+    [InlineData(19f, -8f)]
+    public void GridPathfinderFleePathEndsAtTheNodeFarthestAlongTheGrid(float fromX, float endX)
+    {
+        Grid(NodeType.None, -8f, -4f, 0f, 4f, 8f, 12f, 16f, 20f);
+        List<Edge> path = new List<Edge>();
+
+        Assert.True(GridPathfinder.GetFleePath(new Vector2(fromX, 0.2f), Weights(), ref path, EdgeType.Walk_All));
+
+        Assert.Equal(endX, path[path.Count - 1].EndNode.Position.x);
+    }
+
+    [Fact]
+    public void GridPathfinderPathCostIsTheRouteToItsLastNodePlusTheRestToThePosition()
+    {
+        Grid(NodeType.None, 0f, 4f, 8f, 12f);
+        List<Edge> path = new List<Edge>();
+        GridPathfinder.GetPath(new Vector2(1f, 0.2f), new Vector2(11f, 0.2f), Weights(), ref path);
+
+        // 3 to the first node, 4 and 4 to the last, then 1 back to x 11.
+        Assert.Equal(12f, GridPathfinder.CalculatePathCost(path, new Vector2(11f, 0.2f)), 3);
+    }
+
     [Fact]
     public void GridPathfinderFindsNoPathOverEdgesItCannotUse()
     {
