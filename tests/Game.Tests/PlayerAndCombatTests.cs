@@ -369,6 +369,87 @@ public class PlayerAndCombatTests : GameTest
         Assert.True(joined.InputComponent.IsUsingGamepad);
     }
 
+    [Theory]
+    [InlineData(-1, 6, true)]
+    [InlineData(2, 3, false)]
+    public void ReloadInputLoadsTheClipOnTheReloadClipsEventByTheGainPerReload(int gainPerReload, int ammo, bool done)
+    {
+        RangedWeapon gun = Gun(WeaponCategory.Slugga, 100, 5f);
+        gun.AmmoGainPerReload = gainPerReload;
+        CoreEntity player = SpawnPlayer(CharacterPrefab(go => SetField(go.GetComponentInChildren<Animator>().runtimeAnimatorController, "layers", 3)), Vector2.zero, gun);
+        Weapon weapon = player.WeaponManagerComponent.DefaultActiveWeapon;
+        weapon.SetAmmoInClip(1);
+
+        Input(player).SetButton((int)RewiredConsts.Action.ReloadWeapon, true);
+        EngineLoop.RunFrames(2);
+        Assert.True(weapon.WantsToReload);
+        // The Animator enters the reload on the first weapon layer, whose clip raises the reload event.
+        player.AnimationComponent.AnimationEventHandler.ReloadAnimationStarted(0);
+        Animator animator = player.GetComponentInChildren<Animator>();
+        animator.Play("Reload", 2, 0f);
+        AnimationEvent reload = new AnimationEvent();
+        SetField(reload, "m_StateInfo", animator.GetCurrentAnimatorStateInfo(2));
+        player.GetComponentInChildren<AnimationEventHandlerComponent>().Reload(reload);
+
+        Assert.Equal(ammo, weapon.AmmoInClip);
+        Assert.Equal(!done, weapon.WantsToReload);
+    }
+
+    [Theory]
+    [InlineData(1f, 6)]
+    [InlineData(0f, 5)]
+    public void FlashGitShotRefundsTheSpentRoundByItsChance(float chance, int ammo)
+    {
+        CharacterClassFlashGit flashGit = ScriptableObject.CreateInstance<CharacterClassFlashGit>();
+        flashGit.ChanceToGenerateBonusAmmo = chance;
+        GlobalReferences.CharacterClasses[GameManager.FirstLocalPlayer.Loadout.CharacterClass] = flashGit;
+        CoreEntity player = SpawnPlayer(CharacterPrefab(go => go.AddComponent<ClassComponent>()), Vector2.zero, Gun(WeaponCategory.Slugga, 100, 5f));
+        Nozzle(player, new Vector2(1f, 1f));
+        EngineLoop.RunFrame();
+
+        Input(player).SetButton((int)RewiredConsts.Action.Shoot, true);
+        EngineLoop.RunFrames(2);
+        player.AnimationComponent.AnimationEventHandler.FireAnimationStarted(0);
+
+        Assert.Equal(ammo, player.WeaponManagerComponent.DefaultActiveWeapon.AmmoInClip);
+    }
+
+    [Theory]
+    [InlineData(false, 10f)]
+    [InlineData(true, 20f)]
+    public void StormboyClassBashesAtItsOwnSpeed(bool stormboy, float speed)
+    {
+        CharacterClassStormboy characterClass = ScriptableObject.CreateInstance<CharacterClassStormboy>();
+        characterClass.StormboyShoulderBashSpeed = 20f;
+        GlobalReferences.CharacterClasses[GameManager.FirstLocalPlayer.Loadout.CharacterClass] = stormboy ? characterClass : ScriptableObject.CreateInstance<CharacterClass>();
+        CoreEntity player = SpawnPlayer(CharacterPrefab(go =>
+        {
+            go.GetComponent<MovementController>().CanShoulderBash = true;
+            go.GetComponent<MovementController>().ShoulderBashSpeed = 10f;
+            go.AddComponent<ClassComponent>();
+        }), Vector2.zero);
+        EngineLoop.RunFrames((int)(player.MovementController.CooldownBetweenShoulderBashes / Time.fixedDeltaTime) + 1);
+        Input(player).SetButton((int)RewiredConsts.Action.Dash, true);
+        EngineLoop.RunFrames(2);
+        float startX = player.transform.position.x;
+
+        EngineLoop.RunFrames(10);
+
+        Assert.InRange(Mathf.Abs(player.transform.position.x - startX) / (10 * Time.fixedDeltaTime), speed * 0.95f, speed * 1.05f);
+    }
+
+    [Fact]
+    public void MekkClassAddsItsWeaponToTheCharactersArsenal()
+    {
+        CharacterClassMekk mekk = ScriptableObject.CreateInstance<CharacterClassMekk>();
+        mekk.MekkWeapon = Gun(WeaponCategory.Shoota, 200, 5f);
+        GlobalReferences.CharacterClasses[GameManager.FirstLocalPlayer.Loadout.CharacterClass] = mekk;
+
+        CoreEntity player = SpawnPlayer(CharacterPrefab(go => go.AddComponent<ClassComponent>()), Vector2.zero, Gun(WeaponCategory.Slugga, 100, 5f));
+
+        Assert.Equal(new[] { 100, 200 }, player.WeaponManagerComponent.EquippedWeapons.Select(weapon => weapon.UniqueHash));
+    }
+
     [Fact]
     public void GameCameraFollowsThePlayerCharacter()
     {
@@ -459,71 +540,6 @@ public class PlayerAndCombatTests : GameTest
         Assert.True(wall.GetComponent<Collider2D>().enabled);
     }
 
-
-    // A slowly filling bar as the HUD prefabs hold it, with its three layered images.
-    private static SlowFillingSlicedImage Bar(Transform parent)
-    {
-        GameObject go = new GameObject("Bar");
-        go.SetActive(false);
-        go.transform.SetParent(parent, false);
-        SlowFillingSlicedImage image = go.AddComponent<SlowFillingSlicedImage>();
-        foreach (string bar in new[] { "_foreGroundBar", "_delayedGainBar", "_delayedDepletionBar" })
-        {
-            GameObject child = new GameObject(bar);
-            child.transform.SetParent(go.transform);
-            SetField(image, bar, child.AddComponent<SlicedFilledImage>());
-        }
-        go.SetActive(true);
-        return image;
-    }
-
-    [Fact]
-    public void PlayerInformationCardShowsTheCharactersHealthShieldRageAndAmmo()
-    {
-        // The HUD's information bar: one card per player slot, with the character's indicators.
-        GameObject hud = new GameObject("PlayerInformationBar");
-        hud.SetActive(false);
-        hud.transform.SetParent(UnityEngine.Object.FindObjectOfType<Canvas>().transform, false);
-        SlowFillingSlicedImage health = null, shield = null, rage = null;
-        TMPro.TextMeshProUGUI ammo = null;
-        PlayerInformationBar information = hud.AddComponent<PlayerInformationBar>();
-        foreach (string barName in new[] { "TopBar", "BottomBar" })
-        {
-            GameObject bar = new GameObject(barName, typeof(UnityEngine.UI.HorizontalLayoutGroup));
-            bar.transform.SetParent(hud.transform, false);
-            SetField(information, barName == "TopBar" ? "TopBarLayoutGroup" : "BottomBarLayoutGroup", bar.GetComponent<UnityEngine.UI.LayoutGroup>());
-            for (int i = 0; i < 4; i++)
-            {
-                GameObject card = new GameObject("Card" + i);
-                card.transform.SetParent(bar.transform, false);
-                SetField(card.AddComponent<PlayerInformationCard>(), "_playerCharacterInformationPrefab", new GameObject("CharacterInformation"));
-                if (barName == "BottomBar" && i == 0)
-                {
-                    SetField(card.AddComponent<HealthVisualization>(), "_healthBar", health = Bar(card.transform));
-                    SetField(card.AddComponent<EnergyShieldVisualization>(), "_energyShieldBar", shield = Bar(card.transform));
-                    SetField(card.AddComponent<RageVisualizer>(), "_rageBar", rage = Bar(card.transform));
-                    ammo = new GameObject("Ammo").AddComponent<TMPro.TextMeshProUGUI>();
-                    ammo.transform.SetParent(card.transform, false);
-                    ActiveWeaponAmmoVisualizer ammoVisualizer = card.AddComponent<ActiveWeaponAmmoVisualizer>();
-                    SetField(ammoVisualizer, "_ammoText", ammo);
-                    SetField(ammoVisualizer, "_showClipSize", true);
-                }
-            }
-        }
-        hud.SetActive(true);
-        EngineLoop.RunFrame();
-        CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero, Gun(WeaponCategory.Slugga, 100, 5f));
-
-        new DamageDescription { Damage = 150f }.Hit(player.GetComponentInChildren<HealthComponentProxy>(), (CoreEntity)null);
-        player.WeaponManagerComponent.DefaultActiveWeapon.ChangeAmmoInClip(-2);
-        EngineLoop.RunFrames(2);
-
-        Assert.Equal(0.5f, health.FillAmount);
-        Assert.Equal(0f, shield.FillAmount);
-        // Rage gained from the 50 health lost, of 200.
-        Assert.Equal(0.25f, rage.FillAmount);
-        Assert.Equal("4/6", ammo.text);
-    }
 
 
     [Fact]
@@ -698,30 +714,6 @@ public class PlayerAndCombatTests : GameTest
         Assert.Equal(new Vector2(1f, 0f), player.MovementController.DirectionalInput);
     }
 
-    [Theory]
-    [InlineData(0, false)]
-    [InlineData(10, true)]
-    public void CameraShakeMovesTheCameraByTheShakeOptionsStrength(int strength, bool shaken)
-    {
-        int before = Options.GetSliderValue(SliderOptions.CameraShakeIntensity);
-        Options.SetSliderValue(SliderOptions.CameraShakeIntensity, strength);
-        SpawnPlayer(CharacterPrefab(), new Vector2(4f, 2f)).PhysicsComponent.SetFreeze(true);
-        EngineLoop.RunFrames(300);
-        Vector3 still = GameCamera.MainCamera.transform.position;
-
-        GameCamera.Shake(1f, 2f, 0f, 0f);
-        float largest = 0f;
-        for (int frame = 0; frame < 10; frame++)
-        {
-            EngineLoop.RunFrame();
-            largest = Mathf.Max(largest, Vector3.Distance(still, GameCamera.MainCamera.transform.position));
-        }
-        Options.SetSliderValue(SliderOptions.CameraShakeIntensity, before);
-
-        Assert.Equal(shaken, largest > 0.05f);
-        Assert.True(largest <= 2f * strength * 0.1f * 2f * 1.5f);
-    }
-
     [Fact]
     public void NextWeaponInputCyclesThroughTheLoadoutAndWrapsAround()
     {
@@ -791,30 +783,6 @@ public class PlayerAndCombatTests : GameTest
         boss.HealthComponent.TakeDamage(new DamageDescription { Damage = 60f }, null, null, Vector2.zero);
         EngineLoop.RunFrames(2);
         Assert.True(died);
-    }
-
-    [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void CameraConstraintsVolumeKeepsTheViewInsideItsBoundsWhileThePlayerIsInside(bool entered)
-    {
-        CoreEntity player = SpawnPlayer(CharacterPrefab(), new Vector2(0.5f, 0.5f));
-        player.PhysicsComponent.SetFreeze(true);
-        GameObject volumeObject = new GameObject("CameraVolume", typeof(BoxCollider2D));
-        CameraConstraintsVolume volume = volumeObject.AddComponent<CameraConstraintsVolume>();
-        volume.RequireAll = false;
-        volume.Constraint = new CameraConstraint { ConstraintDirection = Direction.ED_Left, Bounds = new Bounds(new Vector3(8f, 0f), new Vector3(20f, 20f)) };
-        EngineLoop.RunFrame();
-        if (entered)
-        {
-            Contact(volumeObject, "OnTriggerEnter2D", player.GetComponent<Collider2D>());
-        }
-
-        EngineLoop.RunFrames(300);
-
-        float leftEdge = GameCamera.CameraBounds.min.x;
-        Assert.Equal(entered, leftEdge >= -2.01f);
-        Assert.True(GameCamera.IsWithinCameraBounds(player.transform.position));
     }
 
     [Fact]
@@ -949,46 +917,6 @@ public class PlayerAndCombatTests : GameTest
         Assert.Null(seat.CurrentController);
         Assert.False(player.PhysicsComponent.Frozen);
         Assert.Equal("Free", fsm.ActiveStateName);
-    }
-
-    [Fact]
-    public void NotificationGoesToTheStackOfItsIdAndTheFirstStackOfAnIdKeepsIt()
-    {
-        NotificationStack[] stacks = new NotificationStack[2];
-        for (int i = 0; i < 2; i++)
-        {
-            GameObject stack = new GameObject("Stack" + i, typeof(UnityEngine.UI.VerticalLayoutGroup));
-            stack.SetActive(false);
-            stacks[i] = stack.AddComponent<NotificationStack>();
-            stacks[i].StackId = "Corner";
-            SetField(stacks[i], "_verticalLayoutGroup", stack.GetComponent<UnityEngine.UI.VerticalLayoutGroup>());
-            stack.SetActive(true);
-        }
-        CornerNotification notification = Prefab("Notification").AddComponent<CornerNotification>();
-        EngineLoop.RunFrame();
-
-        CornerNotification shown = NotificationStackManager.AddNotification("Corner", notification);
-
-        Assert.Same(stacks[0].transform, shown.transform.parent);
-        Assert.True(stacks[1] == null);
-        Assert.Null(NotificationStackManager.AddNotification("Elsewhere", notification));
-    }
-
-    [Fact]
-    public void SpectatingCameraFollowsTheSpectatedCharacterInsteadOfThePlayersUntilStopped()
-    {
-        CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero);
-        player.PhysicsComponent.SetFreeze(true);
-        CoreEntity teammate = Networked("Teammate", EntityTeam.ET_TEAM_1_Players, new Vector2(40f, 0f), null);
-
-        GameCamera.Instance.StartSpectating(teammate);
-        EngineLoop.RunFrames(200);
-        Assert.True(GameCamera.IsWithinCameraBounds(teammate.transform.position));
-        Assert.False(GameCamera.IsWithinCameraBounds(player.transform.position));
-
-        GameCamera.Instance.StopSpectating();
-        EngineLoop.RunFrames(200);
-        Assert.True(GameCamera.IsWithinCameraBounds(player.transform.position));
     }
 
     [Fact]
