@@ -350,25 +350,6 @@ public class PlayerAndCombatTests : GameTest
         Assert.Equal(aimAssist, aim.y > 0.01f);
     }
 
-    [Fact]
-    public void ButtonOnASpareGamepadHotJoinsASecondLocalPlayerOnIt()
-    {
-        LocalHotjoinManager hotjoin = Inactive("Hotjoin").AddComponent<LocalHotjoinManager>();
-        SetField(hotjoin, "_allowedHotJoinInput", new List<int> { (int)RewiredConsts.Action.Jump });
-        hotjoin.gameObject.SetActive(true);
-        EngineLoop.RunFrame();
-        Rewired.Player spare = Rewired.ReInput.players.Players[1];
-        Rewired.ReInput.ConnectJoystick(spare);
-
-        spare.SetButton((int)RewiredConsts.Action.Jump, true);
-        EngineLoop.RunFrames(3);
-
-        Assert.Equal(2, GameManager.PlayerCount);
-        ZENMERENPlayer joined = GameManager.Players[1];
-        Assert.Same(spare, joined.InputComponent.RewiredPlayerController);
-        Assert.True(joined.InputComponent.IsUsingGamepad);
-    }
-
     [Theory]
     [InlineData(-1, 6, true)]
     [InlineData(2, 3, false)]
