@@ -286,6 +286,25 @@ public class EnemiesAndLevelTests : GameTest
         Assert.Empty(Pooled("DefaultBullet"));
     }
 
+    [Fact]
+    public void DecalPoolFadesOutTheOldestDecalOnceMoreThanFiftyLie()
+    {
+        List<DecalPool> decals = new List<DecalPool>();
+        for (int i = 0; i < 51; i++)
+        {
+            decals.Add(new GameObject("Decal" + i, typeof(SpriteRenderer)).AddComponent<DecalPool>());
+        }
+        EngineLoop.RunFrame();
+
+        EngineLoop.RunFrames((int)(0.5f / Time.deltaTime));
+        Assert.InRange(decals[0].GetComponent<SpriteRenderer>().color.a, 0.4f, 0.6f);
+        Assert.Equal(1f, decals[1].GetComponent<SpriteRenderer>().color.a);
+        EngineLoop.RunFrames((int)(0.6f / Time.deltaTime));
+
+        Assert.True(decals[0] == null);
+        Assert.Equal(50, decals.Count(decal => decal != null));
+    }
+
     [Theory]
     [InlineData(Difficulty.Normal, 2, 0)]
     [InlineData(Difficulty.Hard, 2, 1)]
