@@ -224,6 +224,24 @@ public class MovementMeleeExplosionTests : GameTest
         Assert.Equal(landedHeight, player.transform.position.y, 1);
     }
 
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void SidewaysKnockbackIsBentUpOffTheFloorOnlyWhenGrounded(bool grounded)
+    {
+        Floor();
+        CoreEntity player = SpawnPlayer(grounded ? 0f : 200f);
+        EngineLoop.RunFrames(10);
+        Assert.Equal(grounded, player.PhysicsComponent.Grounded);
+        float y = player.transform.position.y;
+
+        player.MovementController.Knockback(new Vector2(20f, 0f));
+        EngineLoop.RunFrames(5);
+
+        Assert.True(player.transform.position.x > 0.5f + (grounded ? 0f : 200f), player.transform.position.ToString());
+        Assert.Equal(grounded, player.transform.position.y > y);
+    }
+
     [Fact]
     public void MidAirJumpsStopAtTheMaximumUntilTheCharacterLandsAgain()
     {
