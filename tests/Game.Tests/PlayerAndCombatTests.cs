@@ -1005,11 +1005,12 @@ public class PlayerAndCombatTests : GameTest
     }
 
     [Fact]
-    public void ParticleWeaponPlaysItsStreamAtTheNozzleWhileTheFireStateLasts()
+    public void ParticleWeaponPlaysItsStreamAtTheNozzleWhoseFlamesBurnWhatTheyTouchWhileTheFireStateLasts()
     {
         GameObject stream = Prefab("FlameStream");
-        stream.AddComponent<ParticleSystem>();
-        stream.AddComponent<ParticleEffectDamage>();
+        ParticleSystem.MainModule main = stream.AddComponent<ParticleSystem>().main;
+        main.simulationSpace = ParticleSystemSimulationSpace.World;
+        stream.AddComponent<ParticleEffectDamage>().Damage = new DamageDescription { Damage = 4f };
         stream.AddComponent<ParticleProjectileComponent>();
         ParticleWeapon burna = ScriptableObject.CreateInstance<ParticleWeapon>();
         burna.Category = WeaponCategory.Burna;
@@ -1031,6 +1032,12 @@ public class PlayerAndCombatTests : GameTest
         Assert.True(flames.IsPlaying());
         Assert.Same(player, flames.Owner);
         Assert.InRange(player.WeaponManagerComponent.DefaultActiveWeapon.AmmoInClip, 44, 46);
+        // A flame reaches the enemy's hit zone: it burns every damage interval.
+        CoreEntity enemy = Enemy(new Vector2(3f, 0f), 50f);
+        ParticleSystem.Particle flame = new ParticleSystem.Particle { position = new Vector2(3f, 0f), remainingLifetime = 1f, startSize3D = Vector3.one };
+        flames.GetComponent<ParticleSystem>().SetParticles(new[] { flame }, 1);
+        EngineLoop.RunFrames((int)(0.3f / Time.fixedDeltaTime));
+        Assert.Equal(42f, enemy.HealthComponent.CurrentHealth);
 
         player.AnimationComponent.AnimationEventHandler.FireAnimationFinished(0);
         Assert.False(flames.IsPlaying());

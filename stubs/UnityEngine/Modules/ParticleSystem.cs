@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine's ParticleSystem (plain: keeps its settings and whether it plays; emits no particle).
+// Stand-in for the Unity engine's ParticleSystem (plain: keeps its settings and whether it plays; emits no particle,
+// and keeps the particles that SetParticles places where they are put).
 namespace UnityEngine
 {
     public enum ParticleSystemSimulationSpace
@@ -18,6 +19,7 @@ namespace UnityEngine
         private ParticleSystemSimulationSpace _simulationSpace;
         private int _maxParticles = 1000;
         private ParticleSystemStopAction _stopAction;
+        private Particle[] _particles = new Particle[0];
 
         public bool isPlaying
         {
@@ -56,15 +58,22 @@ namespace UnityEngine
             return false;
         }
 
-        // No particle is ever alive.
         public int GetParticles(Particle[] particles)
         {
-            return 0;
+            return GetParticles(particles, particles.Length);
         }
 
         public int GetParticles(Particle[] particles, int size)
         {
-            return 0;
+            int count = System.Math.Min(System.Math.Min(size, particles.Length), _particles.Length);
+            System.Array.Copy(_particles, particles, count);
+            return count;
+        }
+
+        public void SetParticles(Particle[] particles, int size)
+        {
+            _particles = new Particle[size];
+            System.Array.Copy(particles, _particles, size);
         }
 
         // Like the engine's module, a view on the system's own settings: a copy changes the system.
@@ -98,7 +107,7 @@ namespace UnityEngine
 
         public struct Particle
         {
-            internal Vector3 startSize3D;
+            public Vector3 startSize3D { get; set; }
             internal Color32 startColor;
 
             public Vector3 position { get; set; }
