@@ -637,6 +637,32 @@ public class NetworkingTests : GameTest
     }
 
     // An offline game with local players added as the couch co-op menu adds them.
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void TheHostsGamepadKickPromptShowsOnlyOnAGamepadAndOpensTheKickWindow(bool gamepad)
+    {
+        StartCouchGame(2);
+        Rewired.Player host = GameManager.Players[0].InputComponent.RewiredPlayerController;
+        if (gamepad)
+        {
+            Rewired.ReInput.ConnectJoystick(host);
+        }
+        host.SetAxis(RewiredConsts.Action.HorizontalMovement, 1f);
+        EngineLoop.RunFrames(2);
+        GameObject entry = new GameObject("LobbyPlayer");
+        entry.AddComponent<LobbyPlayer>().SetOwner(GameManager.Players[0]);
+        GameObject prompt = Child(entry, "KickPrompt");
+        SetField(prompt.AddComponent<GlobalKick>(), "_kickWindow", Prefab("KickWindow").AddComponent<UIWindow>());
+        EngineLoop.RunFrame();
+        Assert.Equal(gamepad, prompt.activeSelf);
+
+        host.SetButton(RewiredConsts.Action.Kick, true);
+        EngineLoop.RunFrames(2);
+
+        Assert.Equal(gamepad, Live("KickWindow(Clone)") != null);
+    }
+
     private static void StartCouchGame(int players)
     {
         Run(GGWPUNConnectionManager.TryConnectToMasterServer(true, null), 5);
