@@ -91,17 +91,7 @@ public class MovementMeleeExplosionTests : GameTest
         HitZone(go);
         prefab?.Invoke(go);
         UnityEngine.AddressableAssets.AddressablesStandIn.Register("PlayerCharacter", go);
-
-        CampaignLevelManager level = new GameObject("LevelManager").AddComponent<CampaignLevelManager>();
-        level.PlayerCharacterToSpawn = go.GetComponent<CoreEntity>();
-        GameObject camera = new GameObject("GameCamera", typeof(Camera));
-        camera.tag = "MainCamera";
-        camera.AddComponent<GameCamera>();
-        foreach (Weapon weapon in loadout)
-            GameManager.FirstLocalPlayer.Loadout.WeaponLoadout[weapon.Category] = weapon;
-        CoreEntity character = level.SpawnPlayerCharacter(new Vector2(x, 0f), GameManager.FirstLocalPlayer, EntityTeam.ET_TEAM_1_Players, true);
-        EngineLoop.RunFrame();
-        return character;
+        return SpawnPlayer(go, new Vector2(x, 0f), loadout);
     }
 
     // An enemy standing at x: body, health without shield and a hit zone.
@@ -119,11 +109,6 @@ public class MovementMeleeExplosionTests : GameTest
         go.SetActive(true);
         EngineLoop.RunFrame();
         return go.GetComponent<CoreEntity>();
-    }
-
-    private static Rewired.Player Input(CoreEntity character)
-    {
-        return character.Owner.InputComponent.RewiredPlayerController;
     }
 
     // A state of the character's FSM that makes it jump, entered on the next frame.
@@ -327,13 +312,6 @@ public class MovementMeleeExplosionTests : GameTest
         Assert.False(player.MovementController.IsShoulderBashing);
         Assert.True(player.transform.position.x < -6f, player.transform.position.ToString());
         Assert.Equal(enemyHealth, enemy.HealthComponent.CurrentHealth);
-    }
-
-    // Calls a physics contact callback on the GameObject's behaviours, as the engine would on a contact.
-    private static void Contact(GameObject go, string callback, object other)
-    {
-        foreach (MonoBehaviour behaviour in go.GetComponents<MonoBehaviour>())
-            behaviour.GetType().GetMethod(callback, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)?.Invoke(behaviour, new[] { other });
     }
 
     [Fact]
