@@ -86,6 +86,7 @@ public class AchievementManager : ScriptableObject
 	public void AchievementUnlocked_Internal(AchievementItem unlockedAchievement)
 	{
 		OnAchievementUnlocked?.Invoke(unlockedAchievement);
+		NotificationStackManager.AddNotification(notificationStackId, _achievementNotificationPrefab)?.SetData(unlockedAchievement);
 
 		SaveAchievements();
 	}

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Cycles through every clan enum value and writes the choice to the player's loadout.
+/// Cycles through the clans (every CharacterClanId but the draw marker Count) and writes the choice to the player's loadout.
 /// </summary>
 public class ClanSelectionCarousel : UICarousel
 {

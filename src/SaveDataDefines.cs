@@ -56,8 +56,8 @@ public class SaveDataDefines
     public static readonly string Options_ResolutionWidth = "SelectedResolutionWidth";
     public static readonly string Options_ResolutionHeight = "SelectedResolutionHeight";
     /// <summary>
-    /// Derived from type names, so renaming EnumDropdown, FullScreenMode or FramerateSetting
-    /// changes the key and loses the saved value.
+    /// Derived from type names, so renaming FullScreenMode or FramerateSetting changes the key and
+    /// loses the saved value.
     /// </summary>
     public static readonly string Options_WindowMode = $"EnumDropdown_{typeof(FullScreenMode)}";
     public static readonly string Options_Vsync = "VsyncEnabled";

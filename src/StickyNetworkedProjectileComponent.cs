@@ -24,7 +24,7 @@ public class StickyNetworkedProjectileComponent : NetworkedProjectileComponent
         }
 
         _savedLayer = hitLayer;
-        // Falls back to terrain when the hit has no FXSurface.
+        // Falls back to Default when the hit has no FXSurface.
         _savedSurface = FXLayer ? FXLayer.SurfaceType : FXSurfaceType.Default;
 
         // Sent to all clients so every copy parents itself to the same entity.

@@ -4,7 +4,7 @@
 public struct WeaponAction
 {
 	/// <summary>
-	/// Shared value of type None with every other field at zero.
+	/// Shared value of type Invalid with every other field at zero.
 	/// </summary>
 	public static readonly WeaponAction NullAction = new WeaponAction(WeaponActionType.Invalid);
 

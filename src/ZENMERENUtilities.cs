@@ -72,7 +72,7 @@ public enum CharacterClanId
     Clan_Goffs,
     Clan_DeathSkullz,
     Clan_EvilSunz,
-    Count,
+    Count = -1,
 }
 
 [Serializable]

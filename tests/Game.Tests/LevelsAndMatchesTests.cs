@@ -1002,8 +1002,8 @@ public class LevelsAndMatchesTests : GameTest
     [Theory]
     [InlineData(1, 0, false, CharacterClanId.Clan_BadMoons)]
     [InlineData(0, 1, false, CharacterClanId.Clan_Goffs)]
-    [InlineData(0, 0, false, (CharacterClanId)(-1))]
-    public void VersusTimedMatch_WhenTheTimeRunsOut_TheClanWithMoreKillsWins(int badMoonsKills, int goffsKills, bool suddenDeath, CharacterClanId winner)
+    [InlineData(0, 0, false, CharacterClanId.Count)]
+    public void VersusTimedMatch_WhenTheTimeRunsOut_TheClanWithMoreKillsWinsOrItIsADraw(int badMoonsKills, int goffsKills, bool suddenDeath, CharacterClanId winner)
     {
         StartVersusMatch(VersusMode.DeathMatch, s =>
         {
@@ -1011,6 +1011,9 @@ public class LevelsAndMatchesTests : GameTest
             s.AmountOfKills = Versus_Kills.Unlimited;
             s.SuddenDeath = suddenDeath;
         });
+        CreateCelebrateMessageBox celebrate = new GameObject("CelebrateMessageBox").AddComponent<CreateCelebrateMessageBox>();
+        foreach (string term in new[] { "_drawTitle", "_playAgain", "_backToLobby", "_toMainMenu" })
+            SetField(celebrate, term, new I2.Loc.LocalizedString(term));
         ZENMERENPlayer badMoons = GameManager.Players[0];
         ZENMERENPlayer goffs = GameManager.Players[1];
 
@@ -1026,7 +1029,9 @@ public class LevelsAndMatchesTests : GameTest
         }
 
         Assert.Equal(new[] { winner }, match.Winners);
-        Assert.Equal(new[] { winner != (CharacterClanId)(-1) }, match.Won);
+        Assert.Equal(new[] { winner != CharacterClanId.Count }, match.Won);
+        Assert.True(LevelManager.Paused);
+        Assert.Equal(winner == CharacterClanId.Count ? "_drawTitle" : winner.ToString(), GetField<TMPro.TMP_Text>(UIWindow.GetTopLevelWindow(), "_title").text);
     }
 
     [Fact]
@@ -1105,6 +1110,23 @@ public class LevelsAndMatchesTests : GameTest
 
         Assert.Equal(new[] { CharacterClanId.Clan_Goffs }, match.Winners);
         Assert.Equal(new[] { true }, match.Won);
+    }
+
+    [Fact]
+    public void VersusKingOfTheHill_ADrawWithSuddenDeath_KeepsPlaying()
+    {
+        StartVersusMatch(VersusMode.KingOfTheHill, s =>
+        {
+            s.AmountOfTime = Versus_Time.One_Minute;
+            s.SuddenDeath = true;
+        });
+
+        MatchWatch match = new MatchWatch();
+        using (match)
+            RunSeconds(65f);
+
+        Assert.Empty(match.Winners);
+        Assert.False(LevelManager.Paused);
     }
 
     [Fact]

@@ -24,6 +24,7 @@ public class ProgressionTests : GameTest
     private readonly List<StatItem> _stats = new List<StatItem>();
     private readonly List<AchievementItem> _achievements = new List<AchievementItem>();
     private readonly List<HatDescription> _hats = new List<HatDescription>();
+    private AchievementNotification _achievementNotification;
     private readonly GGWPUNWeaponReferenceManager.IntHashWeaponDescriptionDictionary _weapons = new GGWPUNWeaponReferenceManager.IntHashWeaponDescriptionDictionary();
 
     private readonly Application.LogCallback _log;
@@ -154,6 +155,7 @@ public class ProgressionTests : GameTest
 
         AchievementManager achievementManager = ScriptableObject.CreateInstance<AchievementManager>();
         SetField(achievementManager, "_achievements", new List<AchievementItem>(_achievements));
+        SetField(achievementManager, "_achievementNotificationPrefab", _achievementNotification);
         AddressablesStandIn.Register(Key + "AchievementManager", achievementManager);
 
         PUNHatReferenceManager hatManager = ScriptableObject.CreateInstance<PUNHatReferenceManager>();
@@ -569,10 +571,21 @@ public class ProgressionTests : GameTest
     }
 
     [Fact]
-    public void UnlockAchievementActionUnlocksTheTemplatesInstanceAndIgnoresAnythingElse()
+    public void UnlockAchievementActionUnlocksTheTemplatesInstanceShowsItsPopUpAndIgnoresAnythingElse()
     {
         AchievementItem template = Achievement("FOUND_IT", null, 1, null);
+        template.Title = new I2.Loc.LocalizedString("FOUND_IT_TITLE");
+        GameObject popUp = Prefab("AchievementNotification");
+        _achievementNotification = popUp.AddComponent<AchievementNotification>();
+        SetField(_achievementNotification, "_title", Child(popUp, "Title").AddComponent<I2.Loc.Localize>());
+        SetField(_achievementNotification, "_description", Child(popUp, "Description").AddComponent<I2.Loc.Localize>());
+        SetField(_achievementNotification, "_iconImage", popUp.AddComponent<UnityEngine.UI.Image>());
+        GameObject corner = new GameObject("RightTopCorner", typeof(UnityEngine.UI.VerticalLayoutGroup));
+        NotificationStack stack = corner.AddComponent<NotificationStack>();
+        stack.StackId = "RightTopCorner";
+        SetField(stack, "_verticalLayoutGroup", corner.GetComponent<UnityEngine.UI.VerticalLayoutGroup>());
         StartGame();
+        EngineLoop.RunFrame();
         var notAnAchievement = new HutongGames.PlayMaker.UnlockAchievement { Achievement = new HutongGames.PlayMaker.FsmObject { Value = Hat("Helmet", true, 5) }, Verbose = true };
         var action = new HutongGames.PlayMaker.UnlockAchievement { Achievement = new HutongGames.PlayMaker.FsmObject { Value = template }, Verbose = true };
 
@@ -584,6 +597,8 @@ public class ProgressionTests : GameTest
         Assert.True(action.Finished);
         Assert.False(template.Achieved);
         Assert.Same(AchievementManager.GetInstantiatedAchievementFromTemplate(template), Assert.Single(AchievementManager.UnlockedAchievements));
+        AchievementNotification shown = Assert.Single(corner.GetComponentsInChildren<AchievementNotification>());
+        Assert.Equal("FOUND_IT_TITLE", GetField<I2.Loc.Localize>(shown, "_title").Term);
     }
 
     [Theory]
