@@ -195,6 +195,8 @@ public static class ProfileManager
 
         for (int i = 0; i < SavedWeaponLoadout.Length; i++)
         {
+            // A fresh loadout of the same categories, so only the starting weapons fill it.
+            SavedWeaponLoadout[i] = new WeaponLoadout(SavedWeaponLoadout[i].Keys.ToArray());
             SavedWeaponLoadout[i].Init();
             SaveWeaponLoadout(SavedWeaponLoadout[i], i);
         }

@@ -630,6 +630,8 @@ public class SaveProfileOptionsTests : GameTest
         ProfileManager.LoadProfileProgress();
         ProfileManager.AddCurrency(40);
         ProfileManager.UnlockWeapon(_boughtSlugga);
+        ProfileManager.SavedWeaponLoadout[0][WeaponCategory.Slugga] = _boughtSlugga;
+        ProfileManager.SaveWeaponLoadout(ProfileManager.SavedWeaponLoadout[0], 0);
         ProfileManager.UnlockHat(_boughtHat);
         ProfileManager.CompleteCampaignLevel(_level1);
         ProfileManager.UnlockLevel(_level2);
@@ -642,6 +644,8 @@ public class SaveProfileOptionsTests : GameTest
     {
         Assert.Equal(0, ProfileManager.Currency);
         Assert.Equal(new[] { _startingShoota }, ProfileManager.UnlockedWeapons);
+        Assert.Equal(_startingShoota, ProfileManager.SavedWeaponLoadout[0][WeaponCategory.Shoota]);
+        Assert.Null(ProfileManager.SavedWeaponLoadout[0][WeaponCategory.Slugga]);
         Assert.Equal(new[] { _startingHat }, ProfileManager.UnlockedHatCollection);
         Assert.True(ProfileManager.IsLevelUnlocked(_level1));
         Assert.False(ProfileManager.IsLevelComplete(_level1));
