@@ -1,4 +1,7 @@
-// Stand-in only (not part of Galaxy): lets tests read what the game gave the friends interface.
+// Stand-in only (not part of Galaxy): lets tests read what the game gave the friends interface, and show or
+// hide the overlay as a player would.
+using System.Collections.Generic;
+
 namespace Galaxy.Api
 {
     public static class GalaxyStandIn
@@ -7,6 +10,18 @@ namespace Galaxy.Api
         public static string LastInviteConnectionString
         {
             get { return GalaxyInstance.Friends().InviteConnectionString; }
+        }
+
+        // Shows or hides the overlay: the global overlay listeners hear of it on a later frame.
+        public static void SetOverlayVisible(bool visible)
+        {
+            GalaxyCallbacks.Queue(() =>
+            {
+                foreach (GlobalOverlayVisibilityChangeListener listener in new List<GlobalOverlayVisibilityChangeListener>(GlobalOverlayVisibilityChangeListener.Registered))
+                {
+                    listener.OnOverlayVisibilityChanged(visible);
+                }
+            });
         }
     }
 }

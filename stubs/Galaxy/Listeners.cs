@@ -28,6 +28,21 @@ namespace Galaxy.Api
         }
     }
 
+    public abstract class IOverlayVisibilityChangeListener
+    {
+        public abstract void OnOverlayVisibilityChanged(bool overlayVisible);
+    }
+
+    public abstract class GlobalOverlayVisibilityChangeListener : IOverlayVisibilityChangeListener
+    {
+        internal static readonly List<GlobalOverlayVisibilityChangeListener> Registered = new List<GlobalOverlayVisibilityChangeListener>();
+
+        protected GlobalOverlayVisibilityChangeListener()
+        {
+            Registered.Add(this);
+        }
+    }
+
     public abstract class IUserStatsAndAchievementsRetrieveListener
     {
         public enum FailureReason

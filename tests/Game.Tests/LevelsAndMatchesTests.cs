@@ -581,6 +581,34 @@ public class LevelsAndMatchesTests : GameTest
         Assert.Equal(1f, Time.timeScale);
     }
 
+    [Fact]
+    public void GalaxyOverlay_ShownInAnOfflineLevel_OpensThePauseWindowAndHidingItIsReported()
+    {
+        AddLevel("L1");
+        SetField(_globals, "_defaultPauseWindowPrefab", Prefab("PauseWindow").AddComponent<UIWindow>());
+        Boot();
+        SceneHolds("L1", () => ScenePlaced<CampaignLevelManager>("LevelManager", 1));
+        CreateRoom(true);
+        LoadAndWait(LevelCollection.CampaignLevels[0]);
+        int hidden = 0;
+        GenericOverlayEvents.OverlayEvent onHidden = () => hidden++;
+        GenericOverlayEvents.OnOverlayDeactivated += onHidden;
+        try
+        {
+            Galaxy.Api.GalaxyStandIn.SetOverlayVisible(true);
+            EngineLoop.RunFrames(3);
+            Assert.Equal("PauseWindow(Clone)", UIWindow.GetTopLevelWindow().name);
+            Assert.True(LevelManager.Paused);
+            Galaxy.Api.GalaxyStandIn.SetOverlayVisible(false);
+            EngineLoop.RunFrames(3);
+        }
+        finally
+        {
+            GenericOverlayEvents.OnOverlayDeactivated -= onHidden;
+        }
+        Assert.Equal(1, hidden);
+    }
+
     // ---------- 9. versus settings ----------
 
     /// <summary>
