@@ -132,6 +132,24 @@ public class EnemiesAndLevelTests : GameTest
         Assert.Null(UnityEngine.Object.FindObjectOfType<EncounterProgressBar>());
     }
 
+    [Fact]
+    public void ANetworkedEnemyDestroyedClearsItsBufferedRpcsWhileItsViewIsThere()
+    {
+        EnemyPrefab("grunt", 1f);
+        CoreEntity enemy = PhotonNetwork.Instantiate("grunt", Vector3.zero, Quaternion.identity).GetComponent<CoreEntity>();
+        EngineLoop.RunFrame();
+        List<string> errors = new List<string>();
+        Application.LogCallback onLog = (message, stackTrace, type) => { if (type == LogType.Error) errors.Add(message); };
+        Application.logMessageReceived += onLog;
+
+        enemy.NetworkedDestroy();
+        EngineLoop.RunFrame();
+        Application.logMessageReceived -= onLog;
+
+        Assert.True(enemy == null);
+        Assert.Empty(errors);
+    }
+
     // A level's navigation grid: walk edges both ways between nodes on the floor (y 0.2, the grid offset above it).
     private static Node[] Grid(NodeType type, params float[] xs)
     {

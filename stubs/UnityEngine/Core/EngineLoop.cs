@@ -360,6 +360,7 @@ namespace UnityEngine
             else if (obj is Component c)
             {
                 DestroyComponent(c);
+                c.destroyed = true;
                 c.gameObject?.components.Remove(c);
             }
             else if (obj is ScriptableObject so)
@@ -375,6 +376,7 @@ namespace UnityEngine
             }
         }
 
+        // The object and its components stay usable while their OnDisable and OnDestroy run, and are gone after.
         private static void DestroyGameObject(GameObject go)
         {
             foreach (Component c in new List<Component>(go.components))
@@ -385,6 +387,7 @@ namespace UnityEngine
             {
                 DestroyGameObject(child.gameObject);
             }
+            go.components.ForEach(c => c.destroyed = true);
             go.destroyed = true;
             gameObjects.Remove(go);
         }
@@ -409,7 +412,6 @@ namespace UnityEngine
                 }
                 behaviours.Remove(mb);
             }
-            c.destroyed = true;
         }
 
         // ---- frame phases ----
