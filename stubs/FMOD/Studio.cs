@@ -70,6 +70,7 @@ namespace FMOD.Studio
         public IntPtr UserData;
         public EVENT_CALLBACK Callback;
         public EVENT_CALLBACK_TYPE CallbackMask;
+        public bool Released;
         public readonly Dictionary<string, float> Parameters = new Dictionary<string, float>();
     }
 
@@ -122,7 +123,7 @@ namespace FMOD.Studio
         }
     }
 
-    /// <summary>An instance of an event: valid until released; started it is PLAYING, stopped STOPPED.</summary>
+    /// <summary>An instance of an event: valid until released and stopped; started it is PLAYING, stopped STOPPED.</summary>
     public struct EventInstance
     {
         internal IntPtr handle;
@@ -160,16 +161,25 @@ namespace FMOD.Studio
             }
 
             state.PlaybackState = PLAYBACK_STATE.STOPPED;
-            return RESULT.OK;
+            return state.Released ? release() : RESULT.OK;
         }
 
-        /// <summary>Destroys the instance: its DESTROYED callback runs and the handle is no longer valid.</summary>
+        /// <summary>
+        /// Destroys the instance once it is stopped (a playing one plays on until then): its DESTROYED callback runs and
+        /// the handle is no longer valid.
+        /// </summary>
         public RESULT release()
         {
             EventInstanceState state = State;
             if (state == null)
             {
                 return RESULT.ERR_INVALID_HANDLE;
+            }
+
+            state.Released = true;
+            if (state.PlaybackState == PLAYBACK_STATE.PLAYING)
+            {
+                return RESULT.OK;
             }
 
             if (state.Callback != null && (state.CallbackMask & EVENT_CALLBACK_TYPE.DESTROYED) != 0)

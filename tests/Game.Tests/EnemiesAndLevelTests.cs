@@ -281,6 +281,26 @@ public class EnemiesAndLevelTests : GameTest
         Assert.InRange(wait, waitTime - 1, waitTime);
     }
 
+    [Fact]
+    public void DyingStopsTheVoiceLineStillPlaying()
+    {
+        AudioManager.VoiceLockedStack.Clear();
+        AudioManager.SetVoiceTime(DateTime.MinValue);
+        CoreEntity killed = Entity("Killed", EntityTeam.ET_TEAM_2_Enemies, Vector2.zero, null);
+        CoreEntity player = Entity("Player", EntityTeam.ET_TEAM_1_Players, Vector2.zero,
+            go => go.AddComponent<VoiceComponent>().VoiceLines.Add(Line(VoiceEvents.Kill, 5f, TagFilterSetting.CantHaveAny, "Boss")),
+            typeof(PhotonView), typeof(HealthComponent));
+        EngineLoop.RunFrame();
+        player.BroadcastOnKill(killed, 0);
+        FMOD.Studio.EventInstance line = GetField<FMOD.Studio.EventInstance>(player.GetComponent<VoiceComponent>(), "_activeInstance");
+        Assert.True(AudioManager.GetIsEventInstancePlaying(line));
+
+        player.HealthComponent.Kill();
+        EngineLoop.RunFrame();
+
+        Assert.False(AudioManager.GetIsEventInstancePlaying(line));
+    }
+
     [Theory]
     [InlineData(true, "Blood", "Sparks")]
     [InlineData(false, "Sparks", "Blood")]
