@@ -201,7 +201,7 @@ public class NetworkingTests : GameTest
         EngineLoop.RunFrames(20);
 
         Assert.True(PhotonNetwork.InRoom);
-        Assert.Matches("^L[ABCDEFGHJKLMNPQRSTUVWXYZ1-9]{4}$", PhotonNetwork.CurrentRoom.Name);
+        Assert.Matches("^E[ABCDEFGHJKLMNPQRSTUVWXYZ1-9]{4}$", PhotonNetwork.CurrentRoom.Name);
         Assert.Equal("Friday night", GGWPUNRoomManager.GetCustomProperty<string>("C0"));
         Assert.Equal(Application.version, GGWPUNRoomManager.GetCustomProperty<string>("C1"));
         Assert.Equal("Standalone", GGWPUNRoomManager.GetCustomProperty<string>("C2"));

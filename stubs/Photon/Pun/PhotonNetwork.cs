@@ -395,7 +395,8 @@ namespace Photon.Pun
                     return;
                 }
                 string fixedRegion = PhotonServerSettings.AppSettings.FixedRegion;
-                CloudRegion = string.IsNullOrEmpty(fixedRegion) ? null : fixedRegion + "/*";
+                // With no fixed region Photon connects to the best region it finds; with nothing to ping, that is "eu" here.
+                CloudRegion = string.IsNullOrEmpty(fixedRegion) ? "eu" : fixedRegion + "/*";
                 _state = ClientState.ConnectedToMasterServer;
                 Raise<IConnectionCallbacks>(target => target.OnConnected());
                 Raise<IConnectionCallbacks>(target => target.OnConnectedToMaster());
