@@ -132,6 +132,24 @@ public class EnemiesAndLevelTests : GameTest
         Assert.Null(UnityEngine.Object.FindObjectOfType<EncounterProgressBar>());
     }
 
+    [Fact]
+    public void ANetworkedEnemyDestroyedClearsItsBufferedRpcsWhileItsViewIsThere()
+    {
+        EnemyPrefab("grunt", 1f);
+        CoreEntity enemy = PhotonNetwork.Instantiate("grunt", Vector3.zero, Quaternion.identity).GetComponent<CoreEntity>();
+        EngineLoop.RunFrame();
+        List<string> errors = new List<string>();
+        Application.LogCallback onLog = (message, stackTrace, type) => { if (type == LogType.Error) errors.Add(message); };
+        Application.logMessageReceived += onLog;
+
+        enemy.NetworkedDestroy();
+        EngineLoop.RunFrame();
+        Application.logMessageReceived -= onLog;
+
+        Assert.True(enemy == null);
+        Assert.Empty(errors);
+    }
+
     // A level's navigation grid: walk edges both ways between nodes on the floor (y 0.2, the grid offset above it).
     private static Node[] Grid(NodeType type, params float[] xs)
     {
@@ -261,6 +279,26 @@ public class EnemiesAndLevelTests : GameTest
 
         double wait = (AudioManager.EligibleForVoiceTime - DateTime.Now).TotalSeconds;
         Assert.InRange(wait, waitTime - 1, waitTime);
+    }
+
+    [Fact]
+    public void DyingStopsTheVoiceLineStillPlaying()
+    {
+        AudioManager.VoiceLockedStack.Clear();
+        AudioManager.SetVoiceTime(DateTime.MinValue);
+        CoreEntity killed = Entity("Killed", EntityTeam.ET_TEAM_2_Enemies, Vector2.zero, null);
+        CoreEntity player = Entity("Player", EntityTeam.ET_TEAM_1_Players, Vector2.zero,
+            go => go.AddComponent<VoiceComponent>().VoiceLines.Add(Line(VoiceEvents.Kill, 5f, TagFilterSetting.CantHaveAny, "Boss")),
+            typeof(PhotonView), typeof(HealthComponent));
+        EngineLoop.RunFrame();
+        player.BroadcastOnKill(killed, 0);
+        FMOD.Studio.EventInstance line = GetField<FMOD.Studio.EventInstance>(player.GetComponent<VoiceComponent>(), "_activeInstance");
+        Assert.True(AudioManager.GetIsEventInstancePlaying(line));
+
+        player.HealthComponent.Kill();
+        EngineLoop.RunFrame();
+
+        Assert.False(AudioManager.GetIsEventInstancePlaying(line));
     }
 
     [Theory]
