@@ -440,19 +440,12 @@ public static class GridPathfinder
                 {
                     var edges = addPaths.EndNode.GetUsableEdges();
                     foreach (var prospectiveEdge in edges)
-                        if (prospectiveEdge
-                            && prospectiveEdge.Valid
-                            && prospectiveEdge.Modifier != EdgeModifierType.Stop
-                            && (!_paths.ContainsKey(prospectiveEdge.EndNode))
-                            && !_openList.Contains(prospectiveEdge)
-                            && !_closedList.Contains(prospectiveEdge))
-                            if (ignoreObstructed || prospectiveEdge.UpdateObstructedEdge())
-                                if (!Mathf.Approximately(_edgeTypeWeights[prospectiveEdge.Type], 0))
-                                {
-                                    prospectiveEdge.Cost =
-                                        costCalculation(prospectiveEdge, addPaths);
-                                    _openList.Add(prospectiveEdge);
-                                }
+                        if (CanOpen(prospectiveEdge, ignoreObstructed))
+                        {
+                            prospectiveEdge.Cost =
+                                costCalculation(prospectiveEdge, addPaths);
+                            _openList.Add(prospectiveEdge);
+                        }
                 }
             }
 
@@ -526,6 +519,23 @@ public static class GridPathfinder
         if (_openList.Count == 0)
             DebugLogWarning("Did not find target, loop simply ended because there were no points in openList left");
         return false;
+    }
+
+
+    /// <summary>
+    /// Whether the loop opens this edge from the node just reached; the obstruction check updates
+    /// the edge.
+    /// </summary>
+    private static bool CanOpen(Edge prospectiveEdge, bool ignoreObstructed)
+    {
+        return prospectiveEdge
+               && prospectiveEdge.Valid
+               && prospectiveEdge.Modifier != EdgeModifierType.Stop
+               && (!_paths.ContainsKey(prospectiveEdge.EndNode))
+               && !_openList.Contains(prospectiveEdge)
+               && !_closedList.Contains(prospectiveEdge)
+               && (ignoreObstructed || prospectiveEdge.UpdateObstructedEdge())
+               && !Mathf.Approximately(_edgeTypeWeights[prospectiveEdge.Type], 0);
     }
 
 
@@ -659,12 +669,13 @@ public static class GridPathfinder
     }
 
     /// <summary>
-    /// Never ends the search early; the last expanded edge is returned only once nothing is left to
-    /// open, neither in the open list nor from its end node.
+    /// Never ends the search early; the edge just taken from the open list is returned only once
+    /// nothing is left to open, neither in the open list nor from its end node by the loop's own
+    /// test (obstruction checked; nothing past a Block edge).
     /// </summary>
     public static Edge FurthestCostValidation(Edge prevEdge)
     {
-        return _openList.Count > 0 || prevEdge.EndNode.GetUsableEdges().Any(edge => edge && edge.Valid && !_paths.ContainsKey(edge.EndNode)) ? null : prevEdge;
+        return _openList.Count > 0 || prevEdge.Modifier != EdgeModifierType.Block && prevEdge.EndNode.GetUsableEdges().Any(edge => CanOpen(edge, false)) ? null : prevEdge;
     }
 
     /// <summary>

@@ -433,10 +433,14 @@ public class EnemiesAndLevelTests : GameTest
     [InlineData(19f, -8f)]
     public void GridPathfinderFleePathEndsAtTheNodeFarthestAlongTheGrid(float fromX, float endX)
     {
-        Grid(NodeType.None, -8f, -4f, 0f, 4f, 8f, 12f, 16f, 20f);
+        Node[] nodes = Grid(NodeType.None, -8f, -4f, 0f, 4f, 8f, 12f, 16f, 20f);
+        // A jump from the far right node that the entity cannot use: the search never opens it.
+        ScriptableObject.CreateInstance<Edge>().Init(nodes[7], ScriptableObject.CreateInstance<Node>().Init(NodeType.None, new Vector2(24f, 4.2f), "Ledge"), EdgeType.Jump);
+        EdgeTypeWeightDictionary weights = Weights();
+        weights[EdgeType.Jump] = 0f;
         List<Edge> path = new List<Edge>();
 
-        Assert.True(GridPathfinder.GetFleePath(new Vector2(fromX, 0.2f), Weights(), ref path, EdgeType.Walk_All));
+        Assert.True(GridPathfinder.GetFleePath(new Vector2(fromX, 0.2f), weights, ref path, EdgeType.Walk_All));
 
         Assert.Equal(endX, path[path.Count - 1].EndNode.Position.x);
     }
