@@ -56,15 +56,6 @@ public class MovementMeleeExplosionTests : GameTest
         return floor;
     }
 
-    // A hit zone (health proxy with its collider) on a child of the entity.
-    private static void HitZone(GameObject entity)
-    {
-        GameObject body = Child(entity, "Body");
-        body.transform.localPosition = new Vector3(0f, 1f, 0f);
-        body.AddComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
-        SetField(body.AddComponent<HealthComponentProxy>(), "_linkedHealthComponent", entity.GetComponent<HealthComponent>());
-    }
-
     // The player character as its prefab holds it, spawned by the level for the local player on the floor at x.
     private static CoreEntity SpawnPlayer(float x, Action<GameObject> prefab = null, params Weapon[] loadout)
     {
@@ -105,7 +96,7 @@ public class MovementMeleeExplosionTests : GameTest
         HealthComponent component = go.AddComponent<HealthComponent>();
         component._baseMaxHealth = health;
         component._baseMaxShieldHealth = 0f;
-        HitZone(go);
+        HitZone(go).transform.localPosition = new Vector3(0f, 1f, 0f);
         go.SetActive(true);
         EngineLoop.RunFrame();
         return go.GetComponent<CoreEntity>();
