@@ -429,33 +429,6 @@ public class HudCameraInteractionTests : GameTest
     }
 
     [Fact]
-    public void WeaponWheelInputOpensTheWheelWithTheAmmoOfEachEquippedWeaponAndClosesIt()
-    {
-        GameObject wheel = Prefab("WeaponWheel");
-        Hud<RadialLayout>(wheel);
-        WeaponWheelItem item = Prefab("WeaponWheelItem").AddComponent<WeaponWheelItem>();
-        item.WeaponAmmo = Hud<TMPro.TextMeshProUGUI>(item.gameObject);
-        wheel.AddComponent<WeaponWheelWindow>().WeaponItemPrefab = item;
-        // The game keeps the first copy of its global references that it loaded.
-        SetField(GlobalReferences.Initialize(), "_weaponWheelWindowPrefab", wheel.GetComponent<WeaponWheelWindow>());
-        RangedWeapon shoota = Gun(300, 12);
-        RangedWeapon slugga = Gun(301, 6);
-        slugga.Category = WeaponCategory.Slugga;
-        CoreEntity player = SpawnPlayer(Vector2.zero, shoota, slugga);
-        player.WeaponManagerComponent.EquippedWeapons.Single(weapon => weapon && weapon.UniqueHash == 300).ChangeAmmoInClip(-1);
-
-        Tap(player, (int)RewiredConsts.Action.OpenWeaponWheel);
-
-        WeaponWheelWindow open = UnityEngine.Object.FindObjectOfType<WeaponWheelWindow>();
-        Assert.Same(player, open.Owner);
-        string[] shown = open.GetComponentsInChildren<WeaponWheelItem>().Select(entry => entry.WeaponAmmo.text).OrderBy(text => text).ToArray();
-        Assert.Equal(new[] { "11 / 12", "6 / 6" }, shown);
-
-        Tap(player, (int)RewiredConsts.Action.OpenWeaponWheel);
-        Assert.True(open == null);
-    }
-
-    [Fact]
     public void InformationCardShowsTheLatestMessageAndTheEarlierOneWhenTheLatestSourceClearsIt()
     {
         PlayerInformationCard[] cards = InformationBar();

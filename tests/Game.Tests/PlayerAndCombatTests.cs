@@ -849,11 +849,12 @@ public class PlayerAndCombatTests : GameTest
     public void WeaponWheelInputOpensAWheelOfTheLoadoutThatAShotClosesWithoutFiring()
     {
         CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero, Gun(WeaponCategory.Slugga, 100, 5f), Gun(WeaponCategory.Shoota, 101, 5f, 12));
+        player.WeaponManagerComponent.DefaultActiveWeapon.ChangeAmmoInClip(-1);
 
         Input(player).SetButton((int)RewiredConsts.Action.OpenWeaponWheel, true);
         EngineLoop.RunFrames(2);
         WeaponWheelWindow open = UnityEngine.Object.FindObjectOfType<WeaponWheelWindow>();
-        Assert.Equal(new[] { "12 / 12", "6 / 6" }, open.GetComponentsInChildren<WeaponWheelItem>().Select(entry => entry.WeaponAmmo.text));
+        Assert.Equal(new[] { "12 / 12", "5 / 6" }, open.GetComponentsInChildren<WeaponWheelItem>().Select(entry => entry.WeaponAmmo.text));
         Assert.True(player.Owner.InputComponent.FreezeScreenPosition);
 
         Input(player).SetButton((int)RewiredConsts.Action.Shoot, true);
