@@ -133,6 +133,7 @@ public class HudCameraInteractionTests : GameTest
 
         Assert.Null(turret.CurrentController);
         Assert.False(player.CharacterWeaponManagerComponent.CurrentTurret);
+        Assert.False(player.PhysicsComponent.Frozen);
         Assert.Equal("Wait", turret.GetComponent<PlayMakerFSM>().ActiveStateName);
     }
 

@@ -866,42 +866,6 @@ public class PlayerAndCombatTests : GameTest
     }
 
     [Fact]
-    public void PlayerTakesControlOfATurretFromItsFsmAndInteractReleasesIt()
-    {
-        CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero);
-        CoreEntity turret = Networked("Turret", EntityTeam.ET_TEAM_0_Environment, new Vector2(5f, 0f), go =>
-            SetField(go.AddComponent<TurretWeaponComponent>(), "_controlPosition", new Vector2(-1f, 0.5f)), typeof(AimingComponent), typeof(WeaponManagerComponent));
-        PlayMakerFSM fsm = turret.gameObject.AddComponent<PlayMakerFSM>();
-        HutongGames.PlayMaker.FsmState control = new HutongGames.PlayMaker.FsmState(fsm.Fsm) { Name = "Control" };
-        control.Actions = new HutongGames.PlayMaker.FsmStateAction[]
-        {
-            new HutongGames.PlayMaker.ControlTurretAction
-            {
-                CoreEntity = new HutongGames.PlayMaker.FsmOwnerDefault { OwnerOption = HutongGames.PlayMaker.OwnerDefaultOption.SpecifyGameObject, GameObject = new HutongGames.PlayMaker.FsmGameObject { Value = player.gameObject } },
-                Turret = new HutongGames.PlayMaker.FsmGameObject { Value = turret.gameObject },
-                OnTurretReleased = new HutongGames.PlayMaker.FsmEvent("RELEASED"),
-            },
-        };
-        control.Transitions = new[] { new HutongGames.PlayMaker.FsmTransition { FsmEvent = new HutongGames.PlayMaker.FsmEvent("RELEASED"), ToState = "Free" } };
-        fsm.Fsm.States = new[] { control, new HutongGames.PlayMaker.FsmState(fsm.Fsm) { Name = "Free" } };
-        fsm.Fsm.StartState = "Control";
-
-        EngineLoop.RunFrames(3);
-        TurretWeaponComponent seat = turret.GetComponent<TurretWeaponComponent>();
-        Assert.Same(player.CharacterWeaponManagerComponent, seat.CurrentController);
-        Assert.Same(seat, player.CharacterWeaponManagerComponent.CurrentTurret);
-        Assert.True(player.PhysicsComponent.Frozen);
-        Assert.Equal(new Vector2(4f, 0.5f), (Vector2)player.transform.position);
-
-        Input(player).SetButton((int)RewiredConsts.Action.Interact, true);
-        EngineLoop.RunFrames(2);
-
-        Assert.Null(seat.CurrentController);
-        Assert.False(player.PhysicsComponent.Frozen);
-        Assert.Equal("Free", fsm.ActiveStateName);
-    }
-
-    [Fact]
     public void ThrowInputThrowsAGrenadeThroughTheNetworkAndReturnsToTheGun()
     {
         GameObject grenade = Prefab("Grenade");
