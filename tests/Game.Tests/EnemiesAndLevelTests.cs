@@ -374,6 +374,7 @@ public class EnemiesAndLevelTests : GameTest
         VentEntrance entrance = vent.AddComponent<VentEntrance>();
         entrance.Entry = new Vector2(1f, 2f);
         entrance.Exit = new Vector2(-1f, 5f);
+        entrance.Facing = StartingFacingDirection.Right;
         CoreEntity enemy = Entity("Enemy", EntityTeam.ET_TEAM_2_Enemies, Vector2.zero, null, typeof(AimingComponent), typeof(PhysicsComponent));
         PlayMakerFSM fsm = enemy.gameObject.AddComponent<PlayMakerFSM>();
         fsm.Fsm.States = new[]
@@ -384,14 +385,14 @@ public class EnemiesAndLevelTests : GameTest
         AimingComponent aiming = enemy.GetComponent<AimingComponent>();
 
         EngineLoop.RunFrame();
-        Assert.Equal(13f, enemy.transform.position.x);
+        Assert.Equal(9f, enemy.transform.position.x);
         Assert.Equal(2f, enemy.transform.position.y, 1);
-        Assert.True(aiming.CurrentAimDirection[0].x < 0f);
+        Assert.True(aiming.CurrentAimDirection[0].x > 0f);
 
         fsm.SendEvent("LEAVE");
-        Assert.Equal(11f, enemy.transform.position.x);
+        Assert.Equal(7f, enemy.transform.position.x);
         Assert.Equal(5f, enemy.transform.position.y, 1);
-        Assert.True(aiming.CurrentAimDirection[0].x > 0f);
+        Assert.True(aiming.CurrentAimDirection[0].x < 0f);
     }
 
     [Theory]

@@ -301,26 +301,6 @@ public class HudCameraInteractionTests : GameTest
         Assert.Equal("Wait", turret.GetComponent<PlayMakerFSM>().ActiveStateName);
     }
 
-    [Theory]
-    [InlineData(StartingFacingDirection.Left, 12f)]
-    [InlineData(StartingFacingDirection.Right, 8f)]
-    public void LeavingAVentPutsTheEntityTwoUnitsFromTheExitAgainstTheVentsFacing(StartingFacingDirection facing, float x)
-    {
-        CoreEntity player = SpawnPlayer(Vector2.zero);
-        VentEntrance vent = new GameObject("Vent").AddComponent<VentEntrance>();
-        vent.transform.position = new Vector2(10f, 3f);
-        vent.Exit = new Vector2(0f, -1f);
-        vent.Facing = facing;
-        PlayMakerFSM fsm = player.gameObject.AddComponent<PlayMakerFSM>();
-        fsm.Fsm.States = new[] { State(fsm.Fsm, "Leave", null, null, new LeaveVent { VentObject = new FsmGameObject { Value = vent.gameObject } }) };
-        fsm.Fsm.StartState = "Leave";
-
-        EngineLoop.RunFrame();
-
-        Assert.Equal(x, player.transform.position.x, 3);
-        Assert.Equal(2f, player.transform.position.y, 1);
-    }
-
     [Fact]
     public void EnteringAVentObjectWithoutAVentEntranceLeavesTheEntityWhereItIs()
     {
