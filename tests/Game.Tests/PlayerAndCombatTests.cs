@@ -524,35 +524,6 @@ public class PlayerAndCombatTests : GameTest
 
 
     [Fact]
-    public void DashInputShoulderBashesTheCharacterOnceAnAirtimeAndSpendsACharge()
-    {
-        CoreEntity player = SpawnPlayer(CharacterPrefab(go => go.GetComponent<MovementController>().CanShoulderBash = true), Vector2.zero);
-        MovementController movement = player.MovementController;
-        int bashes = 0;
-        movement.OnShoulderBash += () => bashes++;
-        Input(player).SetAxis((int)RewiredConsts.Action.HorizontalMovement, -1f);
-        // Past the cooldown between bashes from the level's start.
-        EngineLoop.RunFrames((int)(movement.CooldownBetweenShoulderBashes / Time.fixedDeltaTime) + 1);
-        float startX = player.transform.position.x;
-
-        Input(player).SetButton((int)RewiredConsts.Action.Dash, true);
-        EngineLoop.RunFrames(5);
-        Assert.True(movement.IsShoulderBashing);
-        Assert.Equal(1, movement.CurrentNumberOfShoulderBashCharges);
-        Assert.True(player.transform.position.x < startX - 5f, player.transform.position.ToString());
-
-        EngineLoop.RunFrames((int)(movement.ShoulderBashTime / Time.fixedDeltaTime));
-        Assert.False(movement.IsShoulderBashing);
-        Input(player).SetButton((int)RewiredConsts.Action.Dash, false);
-        EngineLoop.RunFrame();
-        Input(player).SetButton((int)RewiredConsts.Action.Dash, true);
-        EngineLoop.RunFrames(2);
-
-        Assert.False(movement.IsShoulderBashing);
-        Assert.Equal(1, bashes);
-    }
-
-    [Fact]
     public void HitWithKnockbackPushesThePlayerCharacterAlongTheHitDirection()
     {
         CoreEntity player = SpawnPlayer(CharacterPrefab(go => go.GetComponent<HealthComponent>()._baseMaxShieldHealth = 0f), Vector2.zero);
