@@ -20,7 +20,7 @@ public class AnalyticsAndGatingTests : GameTest
     // ---------- 1. Analytics ----------
 
     [Fact]
-    public void PlayerDataTracker_ReportsTheOwnedPlayersMovementDamageAndLevelSection()
+    public void PlayerDataTracker_ReportsTheOwnedPlayersMovementAndDamage()
     {
         CoreEntity player = Player();
         CoreEntity enemy = Enemy();
@@ -28,9 +28,6 @@ public class AnalyticsAndGatingTests : GameTest
 
         player.HealthComponent.TakeDamage(new DamageDescription { Damage = 10f }, enemy, null, Vector2.zero);
         EngineLoop.RunFrame();
-        Checkpoint checkpoint = new GameObject("Checkpoint").AddComponent<Checkpoint>();
-        checkpoint.CheckpointUniqueId = 7;
-        checkpoint.ActivateCheckpoint(true);
 
         AnalyticsStandIn.RecordedEvent movement = Event(AnalyticsCustomEvents.MovementEventName);
         Assert.Equal(player.Owner.LocalPlayerIndex, movement.Parameters["PlayerIndex"]);
@@ -39,7 +36,6 @@ public class AnalyticsAndGatingTests : GameTest
         Assert.Equal(enemy.FullNetworkedName, damage.Parameters["Attacker"]);
         Assert.Equal(10f, damage.Parameters["Damage"]);
         Assert.Equal(player.Owner.Loadout.CharacterClass.ToString(), damage.Parameters["CharacterClass"]);
-        Assert.Equal(7, Event(AnalyticsCustomEvents.LevelSectionCompleteEventName).Parameters["UniqueID"]);
     }
 
     [Fact]
@@ -73,6 +69,7 @@ public class AnalyticsAndGatingTests : GameTest
         Checkpoint.OnActivatedCheckpointGlobal(2);
 
         List<AnalyticsStandIn.RecordedEvent> sections = AnalyticsStandIn.CustomEvents.FindAll(e => e.Name == AnalyticsCustomEvents.LevelSectionCompleteEventName);
+        Assert.Equal(1, sections[0].Parameters["UniqueID"]);
         Assert.Equal(5f, sections[0].Parameters["DamageDealt"]);
         Assert.Equal(1, sections[0].Parameters["AmountOfDeaths"]);
         Assert.Equal(0f, sections[1].Parameters["DamageDealt"]);
