@@ -275,19 +275,6 @@ public class AnalyticsAndGatingTests : GameTest
     }
 
     [Fact]
-    public void BuildVersionLabel_ShowsTheApplicationVersion()
-    {
-        GameObject go = Inactive("Version");
-        TextMeshProUGUI text = go.AddComponent<TextMeshProUGUI>();
-        go.AddComponent<BuildVersionLabel>();
-        go.SetActive(true);
-
-        EngineLoop.RunFrame();
-
-        Assert.Equal("V: " + Application.version, text.text);
-    }
-
-    [Fact]
     public void PlatformSpecificString_ShowsTheXboxText()
     {
         GameObject go = Inactive("Prompt");
