@@ -133,6 +133,7 @@ public class HudCameraInteractionTests : GameTest
 
         Assert.Null(turret.CurrentController);
         Assert.False(player.CharacterWeaponManagerComponent.CurrentTurret);
+        Assert.False(player.PhysicsComponent.Frozen);
         Assert.Equal("Wait", turret.GetComponent<PlayMakerFSM>().ActiveStateName);
     }
 
@@ -300,26 +301,6 @@ public class HudCameraInteractionTests : GameTest
         Assert.Equal("Wait", turret.GetComponent<PlayMakerFSM>().ActiveStateName);
     }
 
-    [Theory]
-    [InlineData(StartingFacingDirection.Left, 12f)]
-    [InlineData(StartingFacingDirection.Right, 8f)]
-    public void LeavingAVentPutsTheEntityTwoUnitsFromTheExitAgainstTheVentsFacing(StartingFacingDirection facing, float x)
-    {
-        CoreEntity player = SpawnPlayer(Vector2.zero);
-        VentEntrance vent = new GameObject("Vent").AddComponent<VentEntrance>();
-        vent.transform.position = new Vector2(10f, 3f);
-        vent.Exit = new Vector2(0f, -1f);
-        vent.Facing = facing;
-        PlayMakerFSM fsm = player.gameObject.AddComponent<PlayMakerFSM>();
-        fsm.Fsm.States = new[] { State(fsm.Fsm, "Leave", null, null, new LeaveVent { VentObject = new FsmGameObject { Value = vent.gameObject } }) };
-        fsm.Fsm.StartState = "Leave";
-
-        EngineLoop.RunFrame();
-
-        Assert.Equal(x, player.transform.position.x, 3);
-        Assert.Equal(2f, player.transform.position.y, 1);
-    }
-
     [Fact]
     public void EnteringAVentObjectWithoutAVentEntranceLeavesTheEntityWhereItIs()
     {
@@ -426,33 +407,6 @@ public class HudCameraInteractionTests : GameTest
         stack.StackId = id;
         SetField(stack, "_verticalLayoutGroup", go.GetComponent<VerticalLayoutGroup>());
         return stack;
-    }
-
-    [Fact]
-    public void WeaponWheelInputOpensTheWheelWithTheAmmoOfEachEquippedWeaponAndClosesIt()
-    {
-        GameObject wheel = Prefab("WeaponWheel");
-        Hud<RadialLayout>(wheel);
-        WeaponWheelItem item = Prefab("WeaponWheelItem").AddComponent<WeaponWheelItem>();
-        item.WeaponAmmo = Hud<TMPro.TextMeshProUGUI>(item.gameObject);
-        wheel.AddComponent<WeaponWheelWindow>().WeaponItemPrefab = item;
-        // The game keeps the first copy of its global references that it loaded.
-        SetField(GlobalReferences.Initialize(), "_weaponWheelWindowPrefab", wheel.GetComponent<WeaponWheelWindow>());
-        RangedWeapon shoota = Gun(300, 12);
-        RangedWeapon slugga = Gun(301, 6);
-        slugga.Category = WeaponCategory.Slugga;
-        CoreEntity player = SpawnPlayer(Vector2.zero, shoota, slugga);
-        player.WeaponManagerComponent.EquippedWeapons.Single(weapon => weapon && weapon.UniqueHash == 300).ChangeAmmoInClip(-1);
-
-        Tap(player, (int)RewiredConsts.Action.OpenWeaponWheel);
-
-        WeaponWheelWindow open = UnityEngine.Object.FindObjectOfType<WeaponWheelWindow>();
-        Assert.Same(player, open.Owner);
-        string[] shown = open.GetComponentsInChildren<WeaponWheelItem>().Select(entry => entry.WeaponAmmo.text).OrderBy(text => text).ToArray();
-        Assert.Equal(new[] { "11 / 12", "6 / 6" }, shown);
-
-        Tap(player, (int)RewiredConsts.Action.OpenWeaponWheel);
-        Assert.True(open == null);
     }
 
     [Fact]

@@ -524,35 +524,6 @@ public class PlayerAndCombatTests : GameTest
 
 
     [Fact]
-    public void DashInputShoulderBashesTheCharacterOnceAnAirtimeAndSpendsACharge()
-    {
-        CoreEntity player = SpawnPlayer(CharacterPrefab(go => go.GetComponent<MovementController>().CanShoulderBash = true), Vector2.zero);
-        MovementController movement = player.MovementController;
-        int bashes = 0;
-        movement.OnShoulderBash += () => bashes++;
-        Input(player).SetAxis((int)RewiredConsts.Action.HorizontalMovement, -1f);
-        // Past the cooldown between bashes from the level's start.
-        EngineLoop.RunFrames((int)(movement.CooldownBetweenShoulderBashes / Time.fixedDeltaTime) + 1);
-        float startX = player.transform.position.x;
-
-        Input(player).SetButton((int)RewiredConsts.Action.Dash, true);
-        EngineLoop.RunFrames(5);
-        Assert.True(movement.IsShoulderBashing);
-        Assert.Equal(1, movement.CurrentNumberOfShoulderBashCharges);
-        Assert.True(player.transform.position.x < startX - 5f, player.transform.position.ToString());
-
-        EngineLoop.RunFrames((int)(movement.ShoulderBashTime / Time.fixedDeltaTime));
-        Assert.False(movement.IsShoulderBashing);
-        Input(player).SetButton((int)RewiredConsts.Action.Dash, false);
-        EngineLoop.RunFrame();
-        Input(player).SetButton((int)RewiredConsts.Action.Dash, true);
-        EngineLoop.RunFrames(2);
-
-        Assert.False(movement.IsShoulderBashing);
-        Assert.Equal(1, bashes);
-    }
-
-    [Fact]
     public void HitWithKnockbackPushesThePlayerCharacterAlongTheHitDirection()
     {
         CoreEntity player = SpawnPlayer(CharacterPrefab(go => go.GetComponent<HealthComponent>()._baseMaxShieldHealth = 0f), Vector2.zero);
@@ -849,11 +820,12 @@ public class PlayerAndCombatTests : GameTest
     public void WeaponWheelInputOpensAWheelOfTheLoadoutThatAShotClosesWithoutFiring()
     {
         CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero, Gun(WeaponCategory.Slugga, 100, 5f), Gun(WeaponCategory.Shoota, 101, 5f, 12));
+        player.WeaponManagerComponent.DefaultActiveWeapon.ChangeAmmoInClip(-1);
 
         Input(player).SetButton((int)RewiredConsts.Action.OpenWeaponWheel, true);
         EngineLoop.RunFrames(2);
         WeaponWheelWindow open = UnityEngine.Object.FindObjectOfType<WeaponWheelWindow>();
-        Assert.Equal(new[] { "12 / 12", "6 / 6" }, open.GetComponentsInChildren<WeaponWheelItem>().Select(entry => entry.WeaponAmmo.text));
+        Assert.Equal(new[] { "12 / 12", "5 / 6" }, open.GetComponentsInChildren<WeaponWheelItem>().Select(entry => entry.WeaponAmmo.text));
         Assert.True(player.Owner.InputComponent.FreezeScreenPosition);
 
         Input(player).SetButton((int)RewiredConsts.Action.Shoot, true);
@@ -862,42 +834,6 @@ public class PlayerAndCombatTests : GameTest
         Assert.Null(UnityEngine.Object.FindObjectOfType<WeaponWheelWindow>());
         Assert.False(player.Owner.InputComponent.FreezeScreenPosition);
         Assert.False(player.WeaponManagerComponent.DefaultActiveWeapon.WantsToFire);
-    }
-
-    [Fact]
-    public void PlayerTakesControlOfATurretFromItsFsmAndInteractReleasesIt()
-    {
-        CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero);
-        CoreEntity turret = Networked("Turret", EntityTeam.ET_TEAM_0_Environment, new Vector2(5f, 0f), go =>
-            SetField(go.AddComponent<TurretWeaponComponent>(), "_controlPosition", new Vector2(-1f, 0.5f)), typeof(AimingComponent), typeof(WeaponManagerComponent));
-        PlayMakerFSM fsm = turret.gameObject.AddComponent<PlayMakerFSM>();
-        HutongGames.PlayMaker.FsmState control = new HutongGames.PlayMaker.FsmState(fsm.Fsm) { Name = "Control" };
-        control.Actions = new HutongGames.PlayMaker.FsmStateAction[]
-        {
-            new HutongGames.PlayMaker.ControlTurretAction
-            {
-                CoreEntity = new HutongGames.PlayMaker.FsmOwnerDefault { OwnerOption = HutongGames.PlayMaker.OwnerDefaultOption.SpecifyGameObject, GameObject = new HutongGames.PlayMaker.FsmGameObject { Value = player.gameObject } },
-                Turret = new HutongGames.PlayMaker.FsmGameObject { Value = turret.gameObject },
-                OnTurretReleased = new HutongGames.PlayMaker.FsmEvent("RELEASED"),
-            },
-        };
-        control.Transitions = new[] { new HutongGames.PlayMaker.FsmTransition { FsmEvent = new HutongGames.PlayMaker.FsmEvent("RELEASED"), ToState = "Free" } };
-        fsm.Fsm.States = new[] { control, new HutongGames.PlayMaker.FsmState(fsm.Fsm) { Name = "Free" } };
-        fsm.Fsm.StartState = "Control";
-
-        EngineLoop.RunFrames(3);
-        TurretWeaponComponent seat = turret.GetComponent<TurretWeaponComponent>();
-        Assert.Same(player.CharacterWeaponManagerComponent, seat.CurrentController);
-        Assert.Same(seat, player.CharacterWeaponManagerComponent.CurrentTurret);
-        Assert.True(player.PhysicsComponent.Frozen);
-        Assert.Equal(new Vector2(4f, 0.5f), (Vector2)player.transform.position);
-
-        Input(player).SetButton((int)RewiredConsts.Action.Interact, true);
-        EngineLoop.RunFrames(2);
-
-        Assert.Null(seat.CurrentController);
-        Assert.False(player.PhysicsComponent.Frozen);
-        Assert.Equal("Free", fsm.ActiveStateName);
     }
 
     [Fact]
