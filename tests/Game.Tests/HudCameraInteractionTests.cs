@@ -400,15 +400,6 @@ public class HudCameraInteractionTests : GameTest
         Assert.Null(NotificationStackManager.AddNotification("Elsewhere", notification));
     }
 
-    private static NotificationStack NotificationStackOn(string id)
-    {
-        GameObject go = new GameObject("NotificationStack", typeof(VerticalLayoutGroup));
-        NotificationStack stack = go.AddComponent<NotificationStack>();
-        stack.StackId = id;
-        SetField(stack, "_verticalLayoutGroup", go.GetComponent<VerticalLayoutGroup>());
-        return stack;
-    }
-
     [Fact]
     public void InformationCardShowsTheLatestMessageAndTheEarlierOneWhenTheLatestSourceClearsIt()
     {

@@ -580,10 +580,7 @@ public class ProgressionTests : GameTest
         SetField(_achievementNotification, "_title", Child(popUp, "Title").AddComponent<I2.Loc.Localize>());
         SetField(_achievementNotification, "_description", Child(popUp, "Description").AddComponent<I2.Loc.Localize>());
         SetField(_achievementNotification, "_iconImage", popUp.AddComponent<UnityEngine.UI.Image>());
-        GameObject corner = new GameObject("RightTopCorner", typeof(UnityEngine.UI.VerticalLayoutGroup));
-        NotificationStack stack = corner.AddComponent<NotificationStack>();
-        stack.StackId = "RightTopCorner";
-        SetField(stack, "_verticalLayoutGroup", corner.GetComponent<UnityEngine.UI.VerticalLayoutGroup>());
+        NotificationStack corner = NotificationStackOn("RightTopCorner");
         StartGame();
         EngineLoop.RunFrame();
         var notAnAchievement = new HutongGames.PlayMaker.UnlockAchievement { Achievement = new HutongGames.PlayMaker.FsmObject { Value = Hat("Helmet", true, 5) }, Verbose = true };
