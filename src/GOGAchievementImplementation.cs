@@ -12,9 +12,9 @@ public class GOGAchievementImplementation : PlatformDependentAchievementImplemen
     {
         if (GalaxyInstance.User().SignedIn())
         {
-            // Results arrive later through the Galaxy callbacks, so achievement states are not
-            // updated when this returns.
-            GalaxyInstance.Stats().RequestUserStatsAndAchievements();
+            // The listener reads the achievement states once Galaxy has retrieved them, so they
+            // are not updated when this returns.
+            GalaxyInstance.Stats().RequestUserStatsAndAchievements(GalaxyInstance.User().GetGalaxyID(), _achievementListener);
         }
         else
         {
@@ -32,6 +32,27 @@ public class GOGAchievementImplementation : PlatformDependentAchievementImplemen
             }
         }
     }
+
+    protected class UserStatsAndAchievementListener : IUserStatsAndAchievementsRetrieveListener
+    {
+        public override void OnUserStatsAndAchievementsRetrieveFailure(GalaxyID userID, FailureReason failureReason)
+        {
+            Debug.LogError("[GOG] Failed to retrieve achievements from online");
+        }
+
+        public override void OnUserStatsAndAchievementsRetrieveSuccess(GalaxyID userID)
+        {
+            foreach (var achievement in AchievementManager.Achievements)
+            {
+                bool unlocked = false;
+                uint unlockTime = 0;
+                GalaxyInstance.Stats().GetAchievement(achievement.Id, ref unlocked, ref unlockTime);
+                achievement.Achieved = unlocked;
+            }
+        }
+    }
+
+    protected UserStatsAndAchievementListener _achievementListener = new UserStatsAndAchievementListener();
 
     protected override void ResetAchievements_internal()
     {

@@ -10,7 +10,7 @@ namespace Galaxy.Api
     public static class GalaxyInstance
     {
         private static IUser _user = new IUser();
-        private static IStats _stats = new IStats();
+        private static IStats _stats;
         private static IFriends _friends = new IFriends();
 
         internal static bool Initialized;
@@ -39,6 +39,10 @@ namespace Galaxy.Api
 
         public static IStats Stats()
         {
+            if (_stats == null)
+            {
+                _stats = IStats.Load();
+            }
             return _stats;
         }
 

@@ -571,6 +571,32 @@ public class ProgressionTests : GameTest
     }
 
     [Fact]
+    public void SignedInAchievementsAreReadBackFromGalaxyAndDoNotUnlockAgain()
+    {
+        Weapon caw = Weapon("Caw", WeaponCategory.Shoota, 11, true, 40);
+        Weapon kustom = Weapon("Kustom", WeaponCategory.Slugga, 12, true, 60);
+        Achievement("GUN_COLLECTOR", Stat<BoughtWeaponsInShopStatItem>("WEAPONS_PURCHASED"), 1, null);
+        Stat<UnlockedAchievementsStatItem>("ACHIEVEMENTS_UNLOCKED");
+        SignInToGalaxy();
+        StartGame();
+        int unlocks = 0;
+        AchievementManager.OnAchievementUnlocked += achievement => unlocks++;
+        ProfileManager.UnlockWeapon(caw);
+        EngineLoop.RunFrame();
+
+        AchievementManager.Achievements[0].Achieved = false;
+        SaveData.DeleteKey(SaveDataDefines.SavedAchievements);
+        PlatformDependentAchievementImplementation.LoadAchievements();
+        EngineLoop.RunFrame();
+        Assert.True(AchievementManager.Achievements[0].Achieved);
+
+        ProfileManager.UnlockWeapon(kustom);
+        EngineLoop.RunFrame();
+        Assert.Equal(1, unlocks);
+        Assert.Equal(1, StatManager.GetInstantiatedStat("ACHIEVEMENTS_UNLOCKED").Value);
+    }
+
+    [Fact]
     public void UnlockAchievementActionUnlocksTheTemplatesInstanceShowsItsPopUpAndIgnoresAnythingElse()
     {
         AchievementItem template = Achievement("FOUND_IT", null, 1, null);
