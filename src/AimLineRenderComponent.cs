@@ -40,7 +40,8 @@ public class AimLineRenderComponent : EntitySubComponent
             if (WeaponManagerComponent.ActiveWeapons[i] != null)
             {
                 CreateRenderer(i);
-                SetAimlineEnabled(!DisableOnStart, i);
+                if (WeaponManagerComponent.ActiveWeapons[i].ShowAimLine)
+                    SetAimlineEnabled(!DisableOnStart, i);
             }
             WeaponManagerComponent.OnSwitchWeapons[i] += UpdateRenderer;
 
