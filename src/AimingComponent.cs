@@ -220,7 +220,7 @@ public class AimingComponent : EntitySubComponent
             }
             // Compares against the unsmoothed target angle, so the event fires only once the aim
             // is within the validation angle.
-            if (Mathf.Abs(newZRot - initialRot) < AimingAtTargetValidationAngle)
+            if (Mathf.Abs(Mathf.DeltaAngle(newZRot, initialRot)) < AimingAtTargetValidationAngle)
             {
                 OnAimingAtCurrentTarget?.Invoke(slot);
             }
