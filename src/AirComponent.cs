@@ -92,13 +92,13 @@ public class AirComponent : EntitySubComponent
                 _airLeft = Mathf.Max(0f, _airLeft - _airLosingSpeed * Time.deltaTime);
                 AirChangedEvent?.Invoke(_airLeft / _maxAirLeft);
             }
-            else if (_intervalTimer < Time.time)
+            else if (_chokeDamage != null && _intervalTimer < Time.time)
             {
                 // Damage grows before the hit, so the first choke tick already deals
                 // ChokeDamage.Damage plus one increase, e.g. 5 and 1 give 6, 7, 8.
                 _chokeDamage.Damage += ChokeDamageIncreasePerTick;
                 _intervalTimer = Time.time + Interval;
-                // This dereferences _chokeDamage, which is null when ChokeDamage is unset.
+                // _chokeDamage is null when ChokeDamage is unset, in which case no hit is dealt.
                 _chokeDamage.Hit(CoreEntity, null);
             }
         }
