@@ -21,6 +21,8 @@ public class AnimationStateEvent : StateMachineBehaviour
 
     public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
+        _cachedAnimtime = 0.0f;
+
         if (IsStateMachine)
         {
             return;
