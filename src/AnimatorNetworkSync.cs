@@ -115,6 +115,7 @@ public class AnimatorNetworkSync : ZENMERENNetworkBehaviour
 			if(_animationHash != info2.shortNameHash)
 			{
 				GoToState(_animationHash, animationProgress / _animationLength);
+				_animationTimeAtLastPacket = animationProgress;
 			}
 		}
 	}
