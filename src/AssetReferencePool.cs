@@ -30,7 +30,7 @@ public class AssetReferencePool : MonoBehaviour, IPunPrefabPool
     public virtual GameObject Instantiate(string prefabGUID, Vector3 position, Quaternion rotation)
     {
         var assetRef = GetAssetReference(prefabGUID);
-        var original = assetRef.Asset as GameObject;
+        var original = assetRef?.Asset as GameObject;
         if (!original) return null;
 
         // Temporarily deactivate the prefab so the instance starts inactive
@@ -91,8 +91,15 @@ public class AssetReferencePool : MonoBehaviour, IPunPrefabPool
             yield break;
         }
 
-        // The key is checked only before the async load, so two overlapping calls for the same new
-        // GUID could both reach this Add.
+        // Two overlapping calls for the same new GUID may both finish loading; the later one drops
+        // its own reference and uses the cached one.
+        if (guidToAssetReference.ContainsKey(prefabGUID))
+        {
+            assetRef.ReleaseAsset();
+            clbk.Invoke(guidToAssetReference[prefabGUID]);
+            yield break;
+        }
+
         guidToAssetReference.Add(prefabGUID, assetRef);
         clbk.Invoke(assetRef);
     }
