@@ -34,7 +34,7 @@ public class AttachOnImpactProjectileComponent : ProjectileSubComponent
                 // Unsubscribed in OnDestroy; without that, the dead projectile would stay
                 // referenced by the health component.
                 _hitHealthComponent.OnDeathEvent += OnHitEntityDeath;
-                _targetShield = GetComponentInParent<EnergyShieldActiveFX>();
+                _targetShield = impactedProxy.GetComponentInParent<EnergyShieldActiveFX>();
                 if (_targetShield)
                 {
                     _targetShield.OnEnergyShieldActivated += OnHitEntityDeath;
