@@ -91,6 +91,7 @@ public class Burst : WeaponMod
         if (_activeBurstRoutine != null)
         {
             _owner.StopCoroutine(_activeBurstRoutine);
+            _activeBurstRoutine = null;
         }
 
         if (BurstShotLength > 0)
