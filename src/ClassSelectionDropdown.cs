@@ -56,6 +56,7 @@ public class ClassSelectionDropdown : MonoBehaviour
             return;
         }
 
+        _dropDown.onValueChanged.RemoveAllListeners();
         _dropDown.onValueChanged.AddListener(delegate (int changedValue)
         {
             playerLoadout.SetSelectedClass((CharacterClassId)_dropDown.value);

@@ -27,6 +27,11 @@ namespace UnityEngine.Events
             _listeners.RemoveAll(d => d.Equals(listener));
         }
 
+        public void RemoveAllListeners()
+        {
+            _listeners.Clear();
+        }
+
         internal Delegate[] Snapshot()
         {
             return _listeners.ToArray();
