@@ -267,7 +267,10 @@ public class ControllerManager : MonoBehaviour
 			if (spareController.type == ControllerType.Mouse)
 			{
 				// A free mouse maps to the keyboard so mouse and keyboard make up one input.
-				return ReInput.controllers.Keyboard;
+				if (!ReInput.controllers.IsControllerAssigned(ControllerType.Keyboard, 0))
+				{
+					return ReInput.controllers.Keyboard;
+				}
 			}
 			//Otherwise we just return the last active controller
 			else
