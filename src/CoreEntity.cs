@@ -241,14 +241,15 @@ public class CoreEntity : EntitySubComponent
     [PunRPC]
     void RPCSetHidden(bool newHidden, float time, float delay)
     {
-        // Repeating the current state does nothing, so it neither restarts a fade nor fires the
-        // hide or reveal events twice.
-        if (Hidden != newHidden)
+        // Repeating the current state does nothing unless a fade is running, so it neither restarts
+        // a settled state nor fires the hide or reveal events twice.
+        if (Hidden != newHidden || FadeToHiddenRoutine != null)
         {
             //If we are currently fading abort the current fade
             if (FadeToHiddenRoutine != null)
             {
                 StopCoroutine(FadeToHiddenRoutine);
+                FadeToHiddenRoutine = null;
             }
             
             //If we've got a time value we gradually fade. Otherwise we just cut instantly
@@ -396,9 +397,6 @@ public class CoreEntity : EntitySubComponent
         OnDealtDamage = null;
         OnKill = null;
         OnEnteredEntityTrigger = null;
-        // This delegate is static, so clearing it here drops every spawn listener of all entities,
-        // not just this one.
-        OnEntitySpawned = null;
         OwnerAssignedEvent = null;
         OnEntityDestroy = null;
         
