@@ -122,7 +122,7 @@ public class CreateCelebrateMessageBox : MonoBehaviour
     
     private void AssignLocalLocalizedStrings(CharacterClanId winningTeam, bool playersInSameTeam)
     {
-        if (playersInSameTeam)
+        if (playersInSameTeam && CoreEntity.All[VersusLevelManager.ClanToTeam(winningTeam)].Count > 0)
         {
             // When all players share one clan, the winner is named by player instead of by team.
             _title = CoreEntity.All[VersusLevelManager.ClanToTeam(winningTeam)].First().Owner.PlayerName;
