@@ -271,7 +271,9 @@ public class CustomSkeletonRagdoll : MonoBehaviour {
         AnimationEventHandlerComponent eventHandler = GetComponent<AnimationEventHandlerComponent>();
         // Keeps animation steps in the physics loop so cached velocities line up with the
         // rigidbody step.
-        GetComponent<Animator>().updateMode = AnimatorUpdateMode.AnimatePhysics;
+        Animator animator = GetComponent<Animator>();
+        if (animator)
+            animator.updateMode = AnimatorUpdateMode.AnimatePhysics;
 
         if (eventHandler && force.magnitude == 0) {
             eventHandler.OnDeathAnimationEnded += DeathAnimationFinished;
@@ -811,9 +813,9 @@ public class CustomSkeletonRagdoll : MonoBehaviour {
         if (bone != null && _boneTable.ContainsKey(bone) && _boneTable[bone] && _boneTable[bone].gameObject.activeInHierarchy) {
             Rigidbody2D rigidbody = _boneTable[bone].GetComponent<Rigidbody2D>();
             if (rigidbody) {
-                // The impulse is divided by mass, so bones of any mass gain the same velocity
+                // The impulse is scaled by mass, so bones of any mass gain the same velocity
                 // change from a given force.
-                rigidbody.AddForceAtPosition(force / rigidbody.mass, impactPosition, ForceMode2D.Impulse);
+                rigidbody.AddForceAtPosition(force * rigidbody.mass, impactPosition, ForceMode2D.Impulse);
             }
         }
 
