@@ -189,6 +189,7 @@ public class Cutscenes : MonoBehaviour
         // VideoEnded fires before Stop, so listeners run while the clip is still assigned.
         VideoEnded?.Invoke();
         source?.Stop();
+        _isSkipping = false;
         _cinematicBlackBG.SetActive(false);
         _skipImageInstance.SetActive(false);
         _currentlyPlaying = null;
