@@ -143,8 +143,8 @@ public class DamageTypeEffect : ScriptableObject
             
         _owner.HealthComponent.OnDeathEvent -= OnDeath;
         
-        // Destroying the asset runs OnDestroy, whose immediate destroy of the VFX comes before the
-        // delay set in RemoveVisualEffect.
+        // Destroying the asset runs OnDestroy, which leaves the VFX to the delay set in
+        // RemoveVisualEffect.
         Destroy(this);
     }
 
@@ -157,6 +157,7 @@ public class DamageTypeEffect : ScriptableObject
         if (_activeVisualEffect)
         {
             Destroy(_activeVisualEffect, TimeToKeepVFXAfterDeath);
+            _activeVisualEffect = null;
         }
     }
 
