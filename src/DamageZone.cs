@@ -47,8 +47,7 @@ public class DamageZone : EntityTrigger
         // hit.
         if (!_timers.ContainsKey(entity))
         {
-            // In once-only mode DamageEntity still starts a timer, so Update keeps hitting the
-            // entity after the first hit.
+            // In once-only mode DamageEntity starts no timer, so the entity is hit only once.
             if (_onlyOnce)
             {
                 if (!_previouslyHitEntities.Contains(entity))
@@ -120,6 +119,9 @@ public class DamageZone : EntityTrigger
 
         // Schedules the next hit; with an interval of 0.2 and a hit at t = 10, the next one comes
         // at 10.2.
-        _timers[entity] = Time.time + DamageInterval;
+        if (!_onlyOnce)
+        {
+            _timers[entity] = Time.time + DamageInterval;
+        }
     }
 }
