@@ -53,9 +53,12 @@ public class DamageZoneProjectileManager : MonoBehaviour
 		// they are iterated.
 		foreach (CoreEntity key in _timers.Keys.ToList())
 		{
+			if (!_timers.ContainsKey(key))
+				continue;
+
 			foreach (string id in _timers[key].Keys.ToList())
 			{
-				if (_timers[key][id] <= Time.time && _timers[key].ContainsKey(id))
+				if (_timers.ContainsKey(key) && _timers[key].ContainsKey(id) && _timers[key][id] <= Time.time)
 				{
 					DamageEntity(key, id);
 				}
