@@ -77,6 +77,8 @@ public class DealDamageOnImpactProjectileComponent : ProjectileSubComponent
             if (_impactedEntities.Contains(entity))
             {
                 SecondaryDamage.Hit(impactedProxy, _projectileSelf.Owner ? _projectileSelf.Owner.photonView : null, _projectileSelf.Direction, impactPoint);
+                _modifiedDamage.Damage = previousDamage;
+                _modifiedDamage.KnockbackPower = previousKnockback;
                 return;
             }
             else
