@@ -99,7 +99,9 @@ public class DynamicInputActionIndicator : ShowOnInputMethod
 
         // A null last-active controller falls back to the first joystick, then to the keyboard.
         // Mouse falls back to keyboard because prompts never show mouse bindings.
-        var controller = rewiredPlayer.controllers.GetLastActiveController();
+        var controller = ForceKeyboardInput
+            ? rewiredPlayer.controllers.Keyboard
+            : rewiredPlayer.controllers.GetLastActiveController();
         if (controller == null)
         {
             if (rewiredPlayer.controllers.joystickCount > 0)
@@ -118,7 +120,9 @@ public class DynamicInputActionIndicator : ShowOnInputMethod
         
         ActionElementMap actionElementMap = null;
         // find relevant action
-        var allElementMaps = rewiredPlayer.controllers.maps.ElementMapsWithAction(controller, ActionID, true);
+        var allElementMaps = OverrideActionName
+            ? rewiredPlayer.controllers.maps.ElementMapsWithAction(controller, ActionName, true)
+            : rewiredPlayer.controllers.maps.ElementMapsWithAction(controller, ActionID, true);
         foreach (var elementMap in allElementMaps)
         {
             // Normal axes match whatever the pole. Split axes must match AxisContribution, so a

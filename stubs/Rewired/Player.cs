@@ -386,6 +386,11 @@ namespace Rewired
                 return Array.Empty<ActionElementMap>();
             }
 
+            public IEnumerable<ActionElementMap> ElementMapsWithAction(Controller controller, string actionName, bool skipDisabledMaps)
+            {
+                return Array.Empty<ActionElementMap>();
+            }
+
             public void LoadDefaultMaps(ControllerType controllerType)
             {
             }
