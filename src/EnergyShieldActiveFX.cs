@@ -49,9 +49,12 @@ public class EnergyShieldActiveFX : EntitySubComponent
 
     public void OnDestroy()
     {
-        // Assumes HealthComponent still exists; StartClient may have destroyed this component
+        // HealthComponent may be missing; StartClient may have destroyed this component
         // before subscribing.
-        HealthComponent.OnShieldChangedEvent -= OnEnergyShieldChanged;
+        if (HasHealthComponent)
+        {
+            HealthComponent.OnShieldChangedEvent -= OnEnergyShieldChanged;
+        }
 
         if (_energyShieldActiveSFX.isValid())
         {
