@@ -159,6 +159,7 @@ public class EntityTrigger : MonoBehaviour
 		{
 			EntityLeft(list[num], list[num].photonView.ViewID);
 		}
+		_enteredNonLocalEntities.UnionWith(list);
 	}
 
 	protected virtual void OnTriggerEnter2D(Collider2D collision)
