@@ -51,8 +51,9 @@ public abstract class EnumDropDown<T> : MonoBehaviour where T : Enum
         {
             // The key is per enum type, so all dropdowns of one enum type share one saved value;
             // the default is the current value.
-            var selectedValue = JsonUtility.FromJson<T>(SaveData.GetString("EnumDropdown_" + typeof(T).ToString(), JsonUtility.ToJson(GetCurrentValue())));
-            // A saved value missing from the enum gives index -1.
+            var savedValue = SaveData.GetString("EnumDropdown_" + typeof(T).ToString(), GetCurrentValue().ToString());
+            // A saved value missing from the enum falls back to the current value.
+            var selectedValue = Enum.IsDefined(typeof(T), savedValue) ? (T)Enum.Parse(typeof(T), savedValue) : GetCurrentValue();
             _dropdown.value = Array.IndexOf(_EnumArray, selectedValue);
         }
         else
@@ -83,7 +84,7 @@ public abstract class EnumDropDown<T> : MonoBehaviour where T : Enum
     {
         if (SaveSelectedValue)
         {
-            SaveData.SetString("EnumDropdown_" + typeof(T).ToString(), JsonUtility.ToJson(_EnumArray[selectedValue]));
+            SaveData.SetString("EnumDropdown_" + typeof(T).ToString(), _EnumArray[selectedValue].ToString());
         }
 
         OnSelectedEnum(_EnumArray[selectedValue]);
