@@ -123,6 +123,7 @@ public class FootstepComponent : EntitySubComponent
             _idleLoopEventInstance = RuntimeManager.CreateInstance(IdleAudioLoopEventReference);
             FMODUnity.RuntimeManager.AttachInstanceToGameObject(_idleLoopEventInstance, base.transform, GetComponent<Rigidbody2D>());
             ContinuousAudioLoopSettings.Apply(_idleLoopEventInstance);
+            _idleLoopEventInstance.start();
         }
         if (AudioManager.IsValidEvent(MotionAudioLoopEventReference))
         {
@@ -270,7 +271,9 @@ public class FootstepComponent : EntitySubComponent
         // Both loops are stopped without a validity check. They stay unset when their event
         // reference was invalid at StartClient.
         _motionLoopEventInstance.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+        _motionLoopEventInstance.release();
         _idleLoopEventInstance.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+        _idleLoopEventInstance.release();
         if (_foleyEventInstance.isValid())
         {
             _foleyEventInstance.release();
