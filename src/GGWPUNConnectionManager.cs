@@ -253,7 +253,7 @@ public class GGWPUNConnectionManager : IConnectionCallbacks, IOnEventCallback
 	{
 		// Event 203 is the one PUN sends to close a client's connection; this client then leaves
 		// and shows the kicked message.
-		if (photonEvent.Code == 203)
+		if (photonEvent.Code == 203 && PhotonNetwork.CurrentRoom != null && photonEvent.Sender == PhotonNetwork.CurrentRoom.MasterClientId)
 		{
 			// disconnect & quit to menu
 			PhotonNetwork.Disconnect();

@@ -5,5 +5,6 @@ namespace ExitGames.Client.Photon
     {
         public byte Code;
         public object CustomData;
+        public int Sender;
     }
 }

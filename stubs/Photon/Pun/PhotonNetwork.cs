@@ -823,7 +823,7 @@ namespace Photon.Pun
                 return true;
             }
 
-            EventData eventData = new EventData { Code = eventCode, CustomData = PhotonPeer.Transfer(eventContent) };
+            EventData eventData = new EventData { Code = eventCode, CustomData = PhotonPeer.Transfer(eventContent), Sender = LocalPlayer.ActorNumber };
             Deliver(() => OnEvent(eventData));
             return true;
         }

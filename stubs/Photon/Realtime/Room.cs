@@ -51,7 +51,7 @@ namespace Photon.Realtime
 
     public class Room : RoomInfo
     {
-        internal int MasterClientId;
+        public int MasterClientId { get; internal set; }
         internal int LastActorNumber;
         internal TypedLobby Lobby;
         internal string[] LobbyKeys;
