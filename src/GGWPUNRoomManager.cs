@@ -88,9 +88,9 @@ public class GGWPUNRoomManager : IInRoomCallbacks, IMatchmakingCallbacks
     {
         get
         {
-            // Treats the master-server hop states as still joining, so the wait loops after
+            // Treats the server hop states as still joining, so the wait loops after
             // CreateRoom/JoinRoom do not end while the client is switching servers.
-            return PhotonNetwork.NetworkClientState == ClientState.Joining || PhotonNetwork.NetworkClientState == ClientState.DisconnectingFromMasterServer || PhotonNetwork.NetworkClientState == ClientState.ConnectingToMasterServer;
+            return PhotonNetwork.NetworkClientState == ClientState.Joining || PhotonNetwork.NetworkClientState == ClientState.DisconnectingFromMasterServer || PhotonNetwork.NetworkClientState == ClientState.ConnectingToGameServer;
         }
     }
 

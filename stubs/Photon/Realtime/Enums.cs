@@ -12,6 +12,7 @@ namespace Photon.Realtime
         Joined,
         Leaving,
         DisconnectingFromMasterServer,
+        ConnectingToGameServer,
         Disconnecting,
         Disconnected
     }
