@@ -73,7 +73,7 @@ public class GGWPUNWeaponReferenceManager : ScriptableObject
 
 	/// <summary>
 	/// Returns null for an unregistered hash. An asset already loaded through this reference is
-	/// returned without a new load. On either path the reference is released before returning.
+	/// returned without a new load, and the reference is released before returning. A new load stays held.
 	/// </summary>
 	private Weapon GetWeaponObjectForHash_internal(int weaponHash)
 	{
@@ -88,13 +88,12 @@ public class GGWPUNWeaponReferenceManager : ScriptableObject
 				return loadededWeapon;
 			}
 
-			var op = _dicWeaponReferences[weaponHash].AssetReference.LoadAssetAsync<Weapon>();
+			var op = Addressables.LoadAssetAsync<Weapon>(_dicWeaponReferences[weaponHash].AssetReference);
 
 			// Blocks until the load finishes, so callers get a result in the same frame.
 			op.WaitForCompletion();
 
 			weapon = op.Result;
-			_dicWeaponReferences[weaponHash].AssetReference.ReleaseAsset();
 		}	
 
 		return weapon;

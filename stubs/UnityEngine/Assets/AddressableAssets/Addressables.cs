@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine.AddressableAssets.ResourceLocators;
+using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.ResourceManagement.ResourceLocations;
 
 namespace UnityEngine.AddressableAssets
@@ -12,6 +13,16 @@ namespace UnityEngine.AddressableAssets
         private static readonly IResourceLocator[] s_Locators = { new RegisteredLocator() };
 
         public static IEnumerable<IResourceLocator> ResourceLocators => s_Locators;
+
+        // The key may be an AssetReference, which stands for its runtime key.
+        public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(object key)
+        {
+            if (key is AssetReference reference)
+            {
+                key = reference.RuntimeKey;
+            }
+            return new AsyncOperationHandle<TObject>(new LoadOperation<TObject>(() => (TObject)(object)AddressablesStandIn.Load(key, typeof(TObject))));
+        }
 
         private sealed class RegisteredLocator : IResourceLocator
         {
