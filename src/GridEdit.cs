@@ -85,7 +85,7 @@ public class GridEdit : ScriptableObject
 					node.DistanceToNextCheckpoint = num;
 				}
 			}
-			node.PreviousCheckpoint = forcedCheckpointArea.ForcedCheckpoint.PreviousCheckpoint;
+			node.PreviousCheckpoint = ((bool)forcedCheckpointArea.ForcedCheckpoint) ? forcedCheckpointArea.ForcedCheckpoint.PreviousCheckpoint : null;
 			if ((bool)node.PreviousCheckpoint && GridPathfinder.GetPath(node.PreviousCheckpoint.transform.position, node.Position, edgeTypeWeightDictionary, ref path, true, true))
 			{
 				float num2 = GridPathfinder.CalculatePathCost(path, node.PreviousCheckpoint.transform.position);
