@@ -24,8 +24,8 @@ public class GridLayoutAutoExpand : MonoBehaviour
 			var referenceResolution = canvasScaler.referenceResolution;
 			var cellSize = gridLayout.cellSize;
 			var spacing = gridLayout.spacing;
-			// Integer division drops a partial row: 7 items at 3 per row gives 2 rows.
-			int rowCount = itemCount / amountPerRow;
+			// A partial row counts as a full row: 7 items at 3 per row gives 3 rows.
+			int rowCount = Mathf.Max(1, (itemCount + amountPerRow - 1) / amountPerRow);
 
 
 			// Cells fill the canvas reference resolution, not the grid's own rect. For example,
