@@ -477,7 +477,7 @@ public class GridManager : MonoBehaviour
                     // Goes on to the ground check when nothing impassable is hit, or when an
                     // Obstacle-tagged hit is in the buffer. Otherwise Valid keeps its previous
                     // value.
-                    if (hitCount <= 0 || (hitCount > 0 && _raycastHit2DBuffer.Any(hit => hit.collider && hit.collider.CompareTag("Obstacle"))))
+                    if (hitCount <= 0 || (hitCount > 0 && _raycastHit2DBuffer.Take(hitCount).Any(hit => hit.collider && hit.collider.CompareTag("Obstacle"))))
                     {
                         // Obstacles should be ignored
 
@@ -487,7 +487,7 @@ public class GridManager : MonoBehaviour
 
                         // Needs floor within Offset*2 below the midpoint. Hits at distance 0,
                         // where the cast starts inside a collider, do not count.
-                        liveEdge.Valid = hitCount >= 1 && _raycastHit2DBuffer.Any(hit => hit.collider && hit.distance > 0);
+                        liveEdge.Valid = hitCount >= 1 && _raycastHit2DBuffer.Take(hitCount).Any(hit => hit.collider && hit.distance > 0);
 
                         return;
                     }
@@ -634,14 +634,17 @@ public class GridManager : MonoBehaviour
     #endregion
 
     /// <summary>
-    /// Clears the static state and destroys the node and edge objects this manager holds before
+    /// Clears the static state when this is the live manager, and destroys the node and edge objects this manager holds before
     /// emptying its lists.
     /// </summary>
     private void OnDestroy()
     {
-        GridPathfinder.ResetReferences();
+        if (_instance == this)
+        {
+            GridPathfinder.ResetReferences();
 
-        HideNodeOccupationState.Clear();
+            HideNodeOccupationState.Clear();
+        }
 
         foreach (Node node in _nodes)
             Destroy(node);
