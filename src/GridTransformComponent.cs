@@ -75,7 +75,7 @@ public class GridTransformComponent : EntitySubComponent
         }
 
         // check we have a walk node, otherwise we need to regenerate the lists
-        var walkCheck = _currentEdges.Find(edge => { return GridManager.IsWalkEdge(edge.Type); });
+        var walkCheck = _currentEdges.Find(edge => { return edge != false && GridManager.IsWalkEdge(edge.Type); });
         // Edges that hold the unit but include no walk edge still count as stale.
         if (walkCheck == false) { return false; };
 
