@@ -74,6 +74,7 @@ public class GrotVacuum : WeaponMod
 							// nozzle that no longer pulls.
 							grot?.StopPull();
 						}
+						_pulls.Clear();
 
 
 						_ownerWeapon.OnStartFiring += TeleportGrotToMouse;
