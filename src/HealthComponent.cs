@@ -438,21 +438,21 @@ public class HealthComponent : EntitySubComponent
     }
 
     /// <summary>
-    /// Ids start at 1, and each new proxy takes the last entry's id + 1. Removing a proxy leaves a
-    /// gap in the ids, and they are never reused.
+    /// Ids start at 1, and each new proxy takes the highest registered id + 1. Removing a proxy
+    /// other than the one with the highest id leaves a gap in the ids.
     /// </summary>
     public void RegisterProxy(HealthComponentProxy newProxy)
     {
-        HealthComponentProxies.Add(newProxy);
-
-        if (HealthComponentProxies.Count > 1)
+        if (HealthComponentProxies.Count > 0)
         {
-            newProxy.ProxyId = HealthComponentProxies.Last().ProxyId + 1;
+            newProxy.ProxyId = HealthComponentProxies.Max(proxy => proxy.ProxyId) + 1;
         }
         else
         {
             newProxy.ProxyId = 1;
         }
+
+        HealthComponentProxies.Add(newProxy);
     }
 
     public void UnregisterProxy(HealthComponentProxy newProxy)
