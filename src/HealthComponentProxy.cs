@@ -218,6 +218,12 @@ public class HealthComponentProxy : MonoBehaviour
 
     protected void OnDestroy()
     {
+        if (_continuousEnergyShield.isValid())
+        {
+            _continuousEnergyShield.stop(STOP_MODE.ALLOWFADEOUT);
+            _continuousEnergyShield.release();
+        }
+
         // Can happen on exiting playmode
         if (!HealthComponent)
             return;
