@@ -64,6 +64,10 @@ public class HealthVisualization : OwnedEntityUI
         }
         else
         {
+            if (_ownerHealthComp)
+            {
+                _ownerHealthComp.OnHealthChangedEvent -= UpdateHealth;
+            }
             InitHealth(owner);
         }
     }
@@ -94,14 +98,12 @@ public class HealthVisualization : OwnedEntityUI
         {
             _ownerHealthComp.OnHealthChangedEvent -= UpdateHealth;
         }
-        else
+
+        foreach(CoreEntity c in characters)
         {
-            foreach(CoreEntity c in characters)
+            if (c)
             {
-                if (c)
-                {
-                    c.HealthComponent.OnHealthChangedEvent -= UpdateHealthMulti;
-                }
+                c.HealthComponent.OnHealthChangedEvent -= UpdateHealthMulti;
             }
         }
     }
