@@ -38,6 +38,14 @@ public class CheckpointActivatedAction : FsmStateAction
 		}
 	}
 
+	public override void OnExit()
+	{
+		if (_checkpoint != null)
+		{
+			_checkpoint.OnActivatedCheckpoint -= Activate;
+		}
+	}
+
 	public void Activate(int checkpointId)
 	{
 		base.Fsm.Event(EventOnActivation);
