@@ -42,11 +42,12 @@ namespace HutongGames.PlayMaker.Actions
             fromFloats[2] = _fromRotation.Value.z;
             fromFloats[3] = _fromRotation.Value.w;
 
+            float sign = Quaternion.Dot(_fromRotation.Value, _toRotation.Value) < 0f ? -1f : 1f;
             toFloats = new float[4];
-            toFloats[0] = _toRotation.Value.x;
-            toFloats[1] = _toRotation.Value.y;
-            toFloats[2] = _toRotation.Value.z;
-            toFloats[3] = _toRotation.Value.w;
+            toFloats[0] = sign * _toRotation.Value.x;
+            toFloats[1] = sign * _toRotation.Value.y;
+            toFloats[2] = sign * _toRotation.Value.z;
+            toFloats[3] = sign * _toRotation.Value.w;
 
             // Starting the result at the 'from' rotation means the first update applies no jump.
             resultFloats = new float[4];
