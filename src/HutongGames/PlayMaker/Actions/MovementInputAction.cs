@@ -40,8 +40,8 @@ namespace HutongGames.PlayMaker.Actions
 
         protected override void OnValidatedEnter()
         {
-            // With StopCrouchOnExit off, the action finishes at once. OnExit still releases crouch
-            // either way.
+            // With StopCrouchOnExit off, the action finishes at once. OnExit releases crouch only
+            // when the flag is on.
             _component.OnCrouchInputDown();
             if (StopCrouchOnExit.Value == false)
                 Finish();
@@ -52,7 +52,7 @@ namespace HutongGames.PlayMaker.Actions
             base.OnExit();
             // The presence check covers exits where the controller was never resolved or has since
             // been destroyed.
-            if (_component)
+            if (_component && StopCrouchOnExit.Value)
                 _component.OnCrouchInputUp();
         }
     }
