@@ -27,11 +27,20 @@ namespace HutongGames.PlayMaker.Actions
 		}
 
 		/// <summary>
-		/// Nothing in these files calls OnFinish.
+		/// Called from OnExit when the state is left.
 		/// </summary>
 		protected void OnFinish()
 		{
 			_component.OnKnockback -= SendEvent;
+		}
+
+		public override void OnExit()
+		{
+			if ( _component != null )
+			{
+				OnFinish();
+			}
+			base.OnExit();
 		}
 	}
 }
