@@ -24,5 +24,14 @@ namespace HutongGames.PlayMaker.Actions
 		{
 			_component.OnStumble -= SendEvent;
 		}
+
+		public override void OnExit()
+		{
+			if( _component != null )
+			{
+				OnFinish();
+			}
+			base.OnExit();
+		}
 	}
 }
