@@ -59,6 +59,7 @@ public class RandomWaveSpawnAction : FsmStateAction
 	private void ResetPrivateValues()
 	{
 		_currentSpawnId = 0;
+		_totalCombatWeightToSpawn = 0f;
 	}
 
 	public override void OnEnter()
@@ -110,7 +111,10 @@ public class RandomWaveSpawnAction : FsmStateAction
 
 	protected void CreateWaveBuffer()
 	{
-		_createdWave.AddBuffer(TotalEnemiesToSpawn.Value, _totalCombatWeightToSpawn);
+		if (_createdWave != null)
+		{
+			_createdWave.AddBuffer(TotalEnemiesToSpawn.Value, _totalCombatWeightToSpawn);
+		}
 	}
 
 	protected void FillSpawnOrder()
