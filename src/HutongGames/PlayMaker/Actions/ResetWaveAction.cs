@@ -14,6 +14,7 @@ public class ResetWaveAction : FsmStateAction
 			UnityEngine.Debug.LogWarning("You forgot to assign a wave to the playmaker ResetWaveAction");
 		}
 		(Wave?.Value as Wave)?.MarkWaveNotCleared();
+		Finish();
 	}
 }
 }
