@@ -19,8 +19,8 @@ namespace HutongGames.PlayMaker.Actions
             
             base.OnEnter();
 
-            // A null ParticleEffect value is dereferenced before the component check.
-            var particles = ParticleEffect.Value.GetComponent<ParticleSystem>();
+            // A null ParticleEffect value is treated as having no particle system.
+            var particles = ParticleEffect.Value ? ParticleEffect.Value.GetComponent<ParticleSystem>() : null;
 
             if (!particles)
             {
