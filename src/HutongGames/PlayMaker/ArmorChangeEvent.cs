@@ -23,8 +23,8 @@ namespace HutongGames.PlayMaker
 
         public void OnArmorValueChanged(HealthComponent context, CoreEntity source, int previousArmor, int newArmor)
         {
-            PrevArmorValue = previousArmor;
-            NewArmorValue = newArmor;
+            PrevArmorValue.Value = previousArmor;
+            NewArmorValue.Value = newArmor;
             Fsm.Event(SendEventOnChange);
         }
 
