@@ -50,9 +50,10 @@ namespace HutongGames.PlayMaker
 			}
 			Vector2 fromCenter = (((Object)SourceObject.Value == (Object)null) ? SourcePosition.Value : ((Vector2)SourceObject.Value.transform.position));
 			bool fleePath = false;
-			// With a source object, the search starts from the edges it currently occupies;
+			// With a source object on the grid, the search starts from the edges it currently occupies;
 			// otherwise it starts from the point alone.
-			fleePath = (((bool)(Object)SourceObject.Value) ? GridPathfinder.GetFleePath(SourceObject.Value.GetComponent<GridTransformComponent>().GetCurrentEdges(), fromCenter, _component.EdgeTypeWeights, ref _path, EdgeType.Walk_All) : GridPathfinder.GetFleePath(fromCenter, _component.EdgeTypeWeights, ref _path, EdgeType.Walk_All));
+			GridTransformComponent sourceGrid = (((bool)(Object)SourceObject.Value) ? SourceObject.Value.GetComponent<GridTransformComponent>() : null);
+			fleePath = (((Object)sourceGrid != (Object)null) ? GridPathfinder.GetFleePath(sourceGrid.GetCurrentEdges(), fromCenter, _component.EdgeTypeWeights, ref _path, EdgeType.Walk_All) : GridPathfinder.GetFleePath(fromCenter, _component.EdgeTypeWeights, ref _path, EdgeType.Walk_All));
 			if (!fleePath)
 			{
 				((Fsm)base.Fsm).Event(EventIfNoTargetFound);
