@@ -15,8 +15,8 @@ namespace HutongGames.PlayMaker
 
             foreach (FsmGameObject edgeObject in TargetEdgeWeightZones)
             {
-                // Reads Value directly, so an array entry with no object assigned is not guarded
-                // here.
+                // An array entry with no object assigned is skipped.
+                if (edgeObject == null || edgeObject.Value == null) continue;
                 EdgeWeightMultiplierZone edgeWeightZone = edgeObject.Value.GetComponent<EdgeWeightMultiplierZone>();
                 if (edgeWeightZone) {
                     edgeWeightZone.Multiplier = NewMultiplier.Value;
