@@ -43,7 +43,7 @@ namespace HutongGames.PlayMaker
         {
             base.OnExit();
             
-            if (RevertOnExit.Value)
+            if (RevertOnExit.Value && _component.ColorController != null)
             {
                // Passes the same NewColor instance that was added so the controller can match and
                // remove it.
