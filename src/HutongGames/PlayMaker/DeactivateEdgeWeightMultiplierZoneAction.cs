@@ -14,6 +14,10 @@ namespace HutongGames.PlayMaker
 
             foreach (FsmGameObject target in TargetEdgeWeightZones)
             {
+                if (target == null || target.Value == null)
+                {
+                    continue;
+                }
                 var edgeWeightZone = target.Value.GetComponent<EdgeWeightMultiplierZone>();
                 if (edgeWeightZone && edgeWeightZone.Active)
                 {
