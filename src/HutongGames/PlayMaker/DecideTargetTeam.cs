@@ -67,7 +67,7 @@ namespace HutongGames.PlayMaker
 						// Dividing by the weight makes heavier teams look closer, e.g. squared
 						// distance 100 at weight 2 scores 50.
 						float weightedDistance = sqrDistance / TeamWeights[i];
-						if (!(bestScore > weightedDistance))
+						if (hasVisibleTarget && !(bestScore > weightedDistance))
 						{
 							continue;
 						}
@@ -77,7 +77,7 @@ namespace HutongGames.PlayMaker
 						// and a visible one always replaces them.
 						if ((bool)Physics2D.Raycast(_component.AimingComponent.SensePosition, direction, Mathf.Sqrt(sqrDistance), PhysicsDefines.ImpassableLayerOnlyMask))
 						{
-							if (!hasVisibleTarget)
+							if (!hasVisibleTarget && bestScore > weightedDistance)
 							{
 								SetTargettedTeam(entityTeam, item);
 								bestScore = weightedDistance;
