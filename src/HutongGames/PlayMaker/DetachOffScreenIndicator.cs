@@ -14,7 +14,8 @@ namespace HutongGames.PlayMaker
             var original = Fsm.GetOwnerDefaultTarget(Target);
             // Removes the first OffScreenIndicator found under the target, including inactive-free
             // children only as GetComponentInChildren finds them.
-            var indicator = original?.GetComponentInChildren<OffScreenIndicator>().gameObject;
+            var found = original?.GetComponentInChildren<OffScreenIndicator>();
+            var indicator = found ? found.gameObject : null;
 
             if (indicator)
             {
