@@ -23,8 +23,8 @@ namespace HutongGames.PlayMaker
 
         public void OnShieldValueChanged(HealthComponent context, CoreEntity source, float previousShield, float newShield)
         {
-            PrevEnergyShieldValue = previousShield;
-            NewEnergyShieldValue = newShield;
+            PrevEnergyShieldValue.Value = previousShield;
+            NewEnergyShieldValue.Value = newShield;
             Fsm.Event(SendEventOnChange);
         }
 
