@@ -91,6 +91,7 @@ namespace HutongGames.PlayMaker
 				// Disables the trigger component before unsubscribing.
 				cachedProxy.enabled = false;
 			}
+			this.gameObject.GameObject.OnChange -= UpdateCallback;
 			RemoveCallback();
 		}
 
