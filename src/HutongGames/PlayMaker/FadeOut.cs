@@ -14,12 +14,17 @@ namespace HutongGames.PlayMaker
             base.OnEnter();
             
             var fadeImage = CanvasManager.GetCanvasTransform()?.GetComponentInChildren<FadeToImage>();
-            // When no fade image exists, Finish is never called, so the action stays active.
+            // When no fade image exists, the action finishes at once.
             if (fadeImage)
             {
                 fadeImage.StartFadeOut(FadeOutTime.Value);
                 fadeImage.OnFadeCompleted += Finish;
                 fadeImage.OnFadeCompleted += FadeCompleted;
+            }
+            else
+            {
+                Finish();
+                FadeCompleted();
             }
         }
 
