@@ -154,14 +154,18 @@ namespace HutongGames.PlayMaker
                 {
                     if (Bitmask.CompareBitmask(teamPool.Key, EntityTeamFilter))
                     {
-                        // The class filter only skips the whole players pool when no player has
-                        // the class. It does not filter individual players.
+                        // The class filter skips the whole players pool when no player has
+                        // the class, and skips individual players of other classes below.
                         if (EntityTeamFilter == EntityTeam.ET_TEAM_1_Players && SpecificClass && !System.Linq.Enumerable.Any(teamPool.Value, (playerCharacter) => playerCharacter.ClassComponent.GetCharacterClassId() == this.CharacterClass))
                         {
                             continue;
                         }
                         foreach (CoreEntity coreEntity in teamPool.Value)
                         {
+                            if (EntityTeamFilter == EntityTeam.ET_TEAM_1_Players && SpecificClass && coreEntity.ClassComponent.GetCharacterClassId() != this.CharacterClass)
+                            {
+                                continue;
+                            }
                             Validate(coreEntity, ref filteredPool, ref maxDistanceSqrd);
                         }
                     }
