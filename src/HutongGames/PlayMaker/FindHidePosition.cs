@@ -71,6 +71,14 @@ namespace HutongGames.PlayMaker
             if (hideNode != null)
             {
                 Fsm.Event(FoundHideNode);
+                foreach (var node in GridManager.HideNodeOccupationState)
+                {
+                    if (node.Value == _owner && node.Key != hideNode)
+                    {
+                        GridManager.HideNodeOccupationState[node.Key] = null;
+                        break;
+                    }
+                }
                 // Claiming the node here makes other entities skip it in FindHideNode.
                 GridManager.HideNodeOccupationState[hideNode] = _owner;
                 
@@ -112,7 +120,7 @@ namespace HutongGames.PlayMaker
             // The hide position is shifted by the owner's sense offset so the check runs from
             // where the eyes would be at that node.
             if (_target && 
-                !_component.IsTargetHittableFromPoint(_target.AimingComponent.SensePosition, 
+                !_component.IsTargetHittableFromPoint(_target.HasAimingComponent ? _target.AimingComponent.SensePosition : (Vector2) _target.transform.position, 
                     TargetHidePosition.Value + (_component.SensePosition - (Vector2) _component.transform.position)))
             {
                 Fsm.Event(DidNotFindHideNode);
