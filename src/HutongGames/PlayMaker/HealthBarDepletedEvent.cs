@@ -20,7 +20,7 @@ namespace HutongGames.PlayMaker
 
         public void OnDepletedHealthBar(HealthComponent source, int barsRemaining)
         {
-            HealthBarsRemaining = barsRemaining;
+            HealthBarsRemaining.Value = barsRemaining;
             Fsm.Event(EventOnDepleted);
         }
 
