@@ -59,8 +59,8 @@ namespace HutongGames.PlayMaker
             if (Mathf.Abs(newHealth - prevHealth) < MinimumChangeToFireEvent.Value)
                 return;
             
-            PrevHealth = prevHealth;
-            NewHealth = newHealth;
+            PrevHealth.Value = prevHealth;
+            NewHealth.Value = newHealth;
             // A plain health change never counts as a weak-point hit.
             HitWeakPoint.Value = false;
             // The attacker is left unchanged when there is no source, so it may still hold an
@@ -81,8 +81,8 @@ namespace HutongGames.PlayMaker
             if (Mathf.Abs(description.NewHealth - description.PreviousHealth) < MinimumChangeToFireEvent.Value)
                 return;
             
-            PrevHealth = description.PreviousHealth;
-            NewHealth = description.NewHealth;
+            PrevHealth.Value = description.PreviousHealth;
+            NewHealth.Value = description.NewHealth;
             HitWeakPoint.Value = description.Proxy ? description.Proxy.WeakPoint : false;
             
             if (description.Source != null)
