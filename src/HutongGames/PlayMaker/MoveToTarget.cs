@@ -70,6 +70,20 @@ namespace HutongGames.PlayMaker
             _lastMoveInstructionUpdateTimestamp = Time.time;
             _aimDirection = Vector2.zero;
 
+            _component.MoveAsCloseAsPossible = MoveAsCloseAsPossible.Value;
+            _component.OnFailClosestOffset = OnFailClosestOffset.Value;
+            
+            _component.OnCurrentTargetReached += OnTargetReached;
+            _component.OnFailedToFindPath += OnFailedToPathToTarget;
+            _component.OnSucceedPathfinding += OnSucceedPathfinding;
+
+            // Only subscribes when stalling is enabled. OnExit unsubscribes every time, which is
+            // harmless when nothing was added.
+            if (StallTimeOnHit.Value > 0)
+            {
+                _owner.HealthComponent.OnTakeDamageEvent += StallMovement;
+            }
+
             float groundSearchLength = 100.0f;
             // The ray starts at the player object when one is set and at Target otherwise, and
             // looks up to 100 units down for floor.
@@ -91,24 +105,7 @@ namespace HutongGames.PlayMaker
             else if (!groundHit)
             {
                 Debug.LogWarning("Trying to move to a target that does not have ground underneath (casted for " + groundSearchLength + " units)");
-                // This may send the failure event and finish before the settings and subscriptions
-                // below are applied.
                 OnFailedToPathToTarget();
-            }
-            
-            
-            _component.MoveAsCloseAsPossible = MoveAsCloseAsPossible.Value;
-            _component.OnFailClosestOffset = OnFailClosestOffset.Value;
-            
-            _component.OnCurrentTargetReached += OnTargetReached;
-            _component.OnFailedToFindPath += OnFailedToPathToTarget;
-            _component.OnSucceedPathfinding += OnSucceedPathfinding;
-
-            // Only subscribes when stalling is enabled. OnExit unsubscribes every time, which is
-            // harmless when nothing was added.
-            if (StallTimeOnHit.Value > 0)
-            {
-                _owner.HealthComponent.OnTakeDamageEvent += StallMovement;
             }
         }
 
@@ -121,7 +118,7 @@ namespace HutongGames.PlayMaker
             {
                 _component.StopPathfinding();
             }
-            else if (!PauseMovement.Value && !_component.MovingToTarget || PauseMovement.Value && _stallEndTime < Time.time)
+            else if (!PauseMovement.Value && !_component.MovingToTarget || PauseMovement.Value && _stallEndTime >= 0f && _stallEndTime < Time.time)
             {
                 // This also resumes movement after a stall once Time.time passes _stallEndTime.
                 _component.StartPathfinding();
@@ -130,6 +127,7 @@ namespace HutongGames.PlayMaker
                 {
                     PauseMovement.Value = false; //If we have the stall check enabled then we dont want to enter this loop just because we've expired the timer of the stall
                 }
+                _stallEndTime = -1f;
             }
 
             // Targets are polled at most once per interval. An interval of zero or less turns
