@@ -15,7 +15,7 @@ namespace HutongGames.PlayMaker
         /// </summary>
         public override void StartMovement()
         {
-            if (VentObject != null)
+            if (VentObject != null && VentObject.Value != null)
                 _vent = VentObject.Value.GetComponent<VentEntrance>();
             if (_vent == null)
             {
