@@ -158,14 +158,13 @@ namespace HutongGames.PlayMaker
 			//HEALTH DATA
 			CurrentHealth.Value = _component.CurrentHealth;
 			MaxHealth.Value = _component.MaxHealth;
-			// These ratios divide by the maximum, so a maximum of zero yields infinity or NaN
-			// instead of a fraction in 0..1.
-			CurrentHealthNormalized.Value = _component.CurrentHealth / _component.MaxHealth;
+			// These ratios divide by the maximum; a maximum of zero gives a ratio of zero.
+			CurrentHealthNormalized.Value = _component.MaxHealth > 0 ? _component.CurrentHealth / _component.MaxHealth : 0f;
 
 			//ENERGY SHIELD
 			CurrentEnergyShield.Value = _component.CurrentShieldHealth;
 			MaxEnergyShield.Value = _component.MaxShieldHealth;
-			CurrentEnergyShieldNormalized.Value = _component.CurrentShieldHealth / _component.MaxShieldHealth;
+			CurrentEnergyShieldNormalized.Value = _component.MaxShieldHealth > 0 ? _component.CurrentShieldHealth / _component.MaxShieldHealth : 0f;
 
 			//ARMOR
 			CurrentArmor.Value = _component.ArmorValue;
@@ -364,8 +363,10 @@ namespace HutongGames.PlayMaker
 		{
 			if ( Target?.Value || TargetPosition != null )
 			{
-				// Only x and y count. The distance is taken from the owner to TargetPosition, so
-				// with a target it stays frozen at the position captured on enter.
+				// Only x and y count. The distance is taken from the owner to TargetPosition, which
+				// follows the target's current position when a target is set.
+				if ( Target != null && Target.Value )
+					TargetPosition.Value = Target.Value.transform.position;
 				StoreSqrDistance.Value = ( ( Vector2 )( Owner.transform.position - ( Vector3 )TargetPosition.Value ) ).sqrMagnitude;
 			}
 			else
@@ -429,8 +430,10 @@ namespace HutongGames.PlayMaker
 				return;
 			}
 
-			// Center is never written. Only the four edges come from the bounds.
+			// Center and the four edges come from the bounds.
 			var bounds = ( LevelSectionBoundsObject.Value as LevelSectionBounds ).Bounds;
+
+			Center.Value = bounds.center;
 
 			Right.Value = bounds.max.x;
 			Left.Value = bounds.min.x;
@@ -751,6 +754,11 @@ namespace HutongGames.PlayMaker
 
 			foreach ( FsmGameObject entity in Entities )
 			{
+				if ( entity == null || !entity.Value )
+				{
+					continue;
+				}
+
 				CoreEntity entityScript = entity.Value.GetComponent<CoreEntity>();
 				if ( entityScript == null )
 				{
