@@ -11,7 +11,8 @@ namespace HutongGames.PlayMaker
         public override void OnEnter()
         {
             base.OnEnter();
-            _turret = Fsm.GetOwnerDefaultTarget(Turret).GetComponent<TurretWeaponComponent>();
+            var turretObject = Fsm.GetOwnerDefaultTarget(Turret);
+            _turret = turretObject ? turretObject.GetComponent<TurretWeaponComponent>() : null;
 
             if (!_turret)
             {
