@@ -42,7 +42,7 @@ namespace HutongGames.PlayMaker
         {
             base.OnExit();
 
-            if (RevertOnExit.Value)
+            if (RevertOnExit.Value && _component.ScaleController != null)
             {
                // Removes the same NewScale instance that OnEnter added.
                _component.ScaleController.RemoveActiveScale(NewScale, RemoveBlendTime.Value); 
