@@ -64,7 +64,7 @@ namespace HutongGames.PlayMaker
         {
             // The current weapon's hash is stored so OnExit can look the weapon up again when
             // reverting.
-            _cachedWeaponHash = _component.ActiveWeapons[Slot.Value].UniqueHash;
+            _cachedWeaponHash = _component.ActiveWeapons[Slot.Value] != null ? _component.ActiveWeapons[Slot.Value].UniqueHash : default(int);
             // Re-equipping is skipped when the same weapon, judged by UniqueHash, is already
             // active.
             if (_component.ActiveWeapons[Slot.Value] != null && _weapon.UniqueHash != _component.ActiveWeapons[Slot.Value].UniqueHash)
