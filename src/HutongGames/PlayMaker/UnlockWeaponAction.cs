@@ -10,6 +10,7 @@ namespace HutongGames.PlayMaker
             base.OnEnter();
             // Runs on every entry to the state.
             ProfileManager.UnlockWeapon(Weapon);
+            Finish();
         }
     }
 }
