@@ -225,6 +225,7 @@ namespace HutongGames.PlayMaker
 			if (!_animationFinished) //If we got a different state then we take it as a hint to stop the animation
 			{
 				_coreEntity.AnimationComponent.OnAnimationCompleted -= AnimationFinished;
+				_animationFinished = true;
 			}
 			
 			if (!_coreEntity.HasPathfinder)
