@@ -37,14 +37,19 @@ public class InputCycleButton : UIButton
 
     protected void Update()
     {
+        bool show = _linkedPlayer && _linkedPlayer.IsLocal && ControllerManager.FindFirstAvailableController() != null;
         // The bound action presses this button from the player's own controller.
-        if (_linkedPlayer && _linkedPlayer.InputComponent.RewiredPlayerController.GetButtonDown(_actionID))
+        if (show && _linkedPlayer.InputComponent.RewiredPlayerController.GetButtonDown(_actionID))
         {
             OnButtonPress();
         }
-        // Shown only when a free controller exists to claim; once hidden, Update stops running and
-        // does not show it again.
-        gameObject.SetActive(_linkedPlayer && _linkedPlayer.IsLocal && ControllerManager.FindFirstAvailableController() != null);
+        // Shown only when a free controller exists to claim; the object stays active so Update
+        // keeps checking and shows it again when one becomes free.
+        foreach (Graphic graphic in GetComponentsInChildren<Graphic>(true))
+        {
+            graphic.enabled = show;
+        }
+        GetComponent<Button>().interactable = show;
     }
 
     public override void OnButtonPress()
