@@ -22,6 +22,7 @@ public class KickListing : UIButton
         if (_playerIndex > 0 && _playerIndex < GameManager.PlayerCount)
         {
             _linkedPlayer = GameManager.Players[_playerIndex];
+            gameObject.SetActive(true);
 
             var text = GetComponentInChildren<TMPro.TMP_Text>();
             if (text && _linkedPlayer)
