@@ -84,7 +84,7 @@ public class KingOfTheHillManagerExtension : VersusManagerExtension
             PickNextHill();
         }
         
-        if (_settings.MaxScoreBasedEvent <= 0 || _scoringTeam == EntityTeam.ET_TEAM_0_Environment || _gameEnded)
+        if (_settings.MaxTimeBasedEvent <= 0 || _scoringTeam == EntityTeam.ET_TEAM_0_Environment || _gameEnded)
             return;
         
         if (_teamTime[_scoringTeam] >= (int)_settings.MaxTimeBasedEvent)
@@ -120,7 +120,7 @@ public class KingOfTheHillManagerExtension : VersusManagerExtension
     {
         int index = -1;
         
-        if (_prevHill != null)
+        if (_prevHill != null && _hills.Count > 1)
         {
             // Picks from Count-1 slots and shifts past the previous hill's index, so the same hill
             // is never chosen twice in a row. With 3 hills and prev at 1, picks 0 or 1 become 0 or
