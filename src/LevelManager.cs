@@ -365,6 +365,7 @@ public abstract class LevelManager : ZENMERENNetworkBehaviour
         {
             toSort.Sort((CoreEntity A, CoreEntity B) =>
             {
+                if (!A || !B || !A.HasGridTransform || !B.HasGridTransform) return 0;
                 float dummyA = float.MinValue; float dummyB = float.MinValue;
                 Checkpoint nextA = A.GridTransform.GetNextCheckpoint(ref dummyA);
                 Checkpoint nextB = B.GridTransform.GetNextCheckpoint(ref dummyB);
