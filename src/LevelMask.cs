@@ -76,9 +76,8 @@ public class LevelMask : PolygonColliderVisualiser
         {
             if (!material.HasProperty("_Color"))
             {
-                // Returns straight away, so a material without _Color skips every later material
-                // and leaves the renderer state and _currentOpacity unchanged.
-                return;
+                // A material without _Color is skipped; the remaining materials are still updated.
+                continue;
             }
 
             Color currentColor = material.GetColor("_Color");
