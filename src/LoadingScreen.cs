@@ -227,13 +227,13 @@ public class LoadingScreen : MonoBehaviour
     {
         // OnDisable runs on SetActive(false) as well as on destruction, which keeps IsVisible
         // accurate however the object is hidden.
-        IsVisible = false;
+        if (_instance == this) IsVisible = false;
     }
 
     /// <summary> Flagging the loading screen as hidden when it is destroyed </summary>
     protected void OnDestroy()
     {
-        IsVisible = false;
+        if (_instance == this) IsVisible = false;
     }
 
     /// <summary> Setting the loading screen loading progress from 0 to 1 </summary>
