@@ -11,6 +11,8 @@ public class LoadingScreenMusic : StudioEventEmitter
 
     private string _toLoad;
 
+    private bool _loaded;
+
     protected override void HandleGameEvent(EmitterGameEvent gameEvent)
     {
         if (!RuntimeManager.IsInitialized)
@@ -35,7 +37,7 @@ public class LoadingScreenMusic : StudioEventEmitter
         }
         try
         {
-            AudioManager.LoadBanks(_toLoad);
+            _loaded = AudioManager.LoadBanks(_toLoad);
         }
         catch (BankLoadException exception)
         {
@@ -50,7 +52,10 @@ public class LoadingScreenMusic : StudioEventEmitter
     protected override void OnDestroy()
     {
         base.OnDestroy();
-        Unload();
+        if (_loaded)
+        {
+            Unload();
+        }
     }
 
     public void Unload()
