@@ -254,9 +254,9 @@ public class MeleeCollisionHandler : MonoBehaviour
 
         if (!other.attachedRigidbody.isKinematic)
         {
-            // Dividing by mass makes the velocity change independent of mass: force 10 gives a
+            // Scaling by mass makes the velocity change independent of mass: force 10 gives a
             // light and a heavy body the same kick.
-            other.attachedRigidbody.AddForceAtPosition(forceVector / other.attachedRigidbody.mass, point, ForceMode2D.Impulse);
+            other.attachedRigidbody.AddForceAtPosition(forceVector * other.attachedRigidbody.mass, point, ForceMode2D.Impulse);
         }
 
 
@@ -383,6 +383,7 @@ public class MeleeCollisionHandler : MonoBehaviour
 
             for (int i = 0; i < ActiveMeleeWeapon.DamageColliderSlots.Count; i++)
             {
+                _collisionProxies[i].ActiveMeleeWeaponKnockbackForce = ActiveMeleeWeapon.Damage.KnockbackPower;
                 _collisionProxies[i].LinkSlot(ActiveMeleeWeapon.DamageColliderSlots[i].SlotName, ActiveMeleeWeapon.DamageColliderSlots[i].BoneName, MeleeLayer);
             }
         }
@@ -393,8 +394,8 @@ public class MeleeCollisionHandler : MonoBehaviour
         GameObject proxyGo = new GameObject("DamageCollisonProxy_" + _collisionProxies.Count);
         proxyGo.transform.SetParent(transform);
         MeleeCollisionProxy proxyComponent = proxyGo.AddComponent<MeleeCollisionProxy>();
-        // Knockback is copied only when the proxy is created, so reused proxies keep the first
-        // weapon's value.
+        // Knockback is copied here and refreshed on each swap, so reused proxies take the
+        // current weapon's value.
         proxyComponent.ActiveMeleeWeaponKnockbackForce = ActiveMeleeWeapon.Damage.KnockbackPower;
         _collisionProxies.Add(proxyComponent);
 
