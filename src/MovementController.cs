@@ -670,14 +670,13 @@ public class MovementController : EntitySubComponent
         {
             return;
         }
-        // The tag is added even if the bash then fails the checks below; it is removed in
-        // EndShoulderBash.
-        CoreEntity.EntityTag.AddTag("Dashing");
 
         if (CanShoulderBash && _shoulderBashingEndTime <= 0f)
         {
             if (!IsCrouching || CanStand())
             {
+                // The tag is removed in EndShoulderBash.
+                CoreEntity.EntityTag.AddTag("Dashing");
                 if (DirectionalInput.x == 0f)
                 {
                     // With no horizontal input, the bash follows the aim direction.
@@ -820,15 +819,15 @@ public class MovementController : EntitySubComponent
     {
         _lastShoulderBashEndTime = Time.time;
 
+        CoreEntity.EntityTag.RemoveTag("Dashing");
+        LogVerbose("Ending shoulderbash");
+
         //we only do this on the bonus frame we are still dashing, but we'll do a quick cast forward to see if we are close to any entities
         if (ShoulderBashCollider)
         {
             // Casts forward along the current velocity by OnBashCastForwardDistance so entities
             // just ahead still take the final hit.
             int projectileCount = ShoulderBashCollider.attachedRigidbody.Cast(PhysicsComponent.GetVelocity(), _hitBuffer, OnBashCastForwardDistance);
-
-            CoreEntity.EntityTag.RemoveTag("Dashing");
-            LogVerbose("Ending shoulderbash");
 
             for (int i = 0; i < projectileCount; i++)
             {
@@ -850,6 +849,7 @@ public class MovementController : EntitySubComponent
         _shoulderBashGrazedEntities.Clear();
         PhysicsComponent.RemovePhysicsModifier(gameObject);
         PhysicsComponent.OnHitWall -= ShoulderBashCollidedWithWall;
+        PhysicsComponent.OnHitWall -= ShoulderBashAfterSpeedCollidedWithWall;
         OnKnockback -= KnockBackWhileDashing;
 
         // Setting this to -1 is what makes IsShoulderBashing false.
@@ -863,16 +863,16 @@ public class MovementController : EntitySubComponent
         {
             // After a bash ending in the air, the wall handler stays attached until landing, so
             // keeping dash momentum into a wall still bounces.
-            PhysicsComponent.OnHitWall += ShoulderBashCollidedWithWall;
+            PhysicsComponent.OnHitWall += ShoulderBashAfterSpeedCollidedWithWall;
             PhysicsComponent  .OnLanded += ShoulderAfterSpeedLanded;
         }
 
         RPC(nameof(RPCShoulderBashEnd), collided);
     }
 
-    protected void ShoulderBashAfterSpeedCollidedWithWall(Collider2D collider, Vector2 collisionNormal, Vector2 velocity)
+    protected void ShoulderBashAfterSpeedCollidedWithWall(Collider2D collider, Vector2 collisionNormal, Vector2 velocity, Vector2 pos)
     {
-        PhysicsComponent.OnHitWall -= ShoulderBashCollidedWithWall;
+        PhysicsComponent.OnHitWall -= ShoulderBashAfterSpeedCollidedWithWall;
         PhysicsComponent.OnLanded -= ShoulderAfterSpeedLanded;
 
         if (PhysicsComponent.Grounded || Mathf.Abs(PhysicsComponent.GetVelocity().x) <= MoveSpeed)
@@ -886,7 +886,7 @@ public class MovementController : EntitySubComponent
 
     protected void ShoulderAfterSpeedLanded(Collider2D collider, Vector2 collisionNormal, Vector2 velocity, Vector2 pos)
     {
-        PhysicsComponent.OnHitWall -= ShoulderBashCollidedWithWall;
+        PhysicsComponent.OnHitWall -= ShoulderBashAfterSpeedCollidedWithWall;
         PhysicsComponent.OnLanded -= ShoulderAfterSpeedLanded;
     }
 
@@ -988,7 +988,7 @@ public class MovementController : EntitySubComponent
         knockbackForce *= _KnockbackModifier;
 
         //Tiny knockback
-        if (knockbackForce.magnitude < MinForceToStumble || IsShoulderBashing)
+        if (knockbackForce.magnitude < MinForceToStumble || (IsShoulderBashing && knockbackForce.magnitude <= MinKnockbackForceToInteruptBash))
         {
             return;
         }
