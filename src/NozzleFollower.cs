@@ -92,6 +92,7 @@ public class NozzleFollower : MonoBehaviour
 
     public void InitNozzleFollower(CoreEntity owner, int weaponslot, WeaponAnimationClipCollection visuals, Bone nozzleBone, PointAttachment attachment, Slot slot) 
     {
+        DelinkNozzleEffect();
         LinkCoreEntity(owner);
 
         WeaponSlot = weaponslot;
@@ -112,6 +113,7 @@ public class NozzleFollower : MonoBehaviour
         // weapons does not leak FMOD instances.
         if (_continuousFireEventInstance.isValid())
         {
+            _continuousFireEventInstance.stop(STOP_MODE.ALLOWFADEOUT);
             _continuousFireEventInstance.release();
         }
         if (_continuousIdleEventInstance.isValid())
@@ -280,8 +282,8 @@ public class NozzleFollower : MonoBehaviour
 
         if (_weaponManagerComponent)
         {
-            // Always reads slot 0's weapon, whatever slot this follower tracks.
-            WeaponAnimationClipCollection weaponVisuals = _weaponManagerComponent.GetActiveWeapon(0).WeaponAnimations;
+            // Reads the weapon in the slot this follower tracks.
+            WeaponAnimationClipCollection weaponVisuals = _weaponManagerComponent.GetActiveWeapon(WeaponSlot).WeaponAnimations;
             if (AudioManager.IsValidEvent(weaponVisuals.ContinuousAudioStopEventReference))
             {
                 AudioManager.PlayOneShot(weaponVisuals.ContinuousAudioStopEventReference, weaponVisuals.ContinuousAudioSettings, transform.position);
