@@ -66,12 +66,12 @@ public static class Options
     
     private static int _selectedResolutionWidth = DEFAULT_SelectedResolutionWidth;
     /// <summary>
-    /// The defaults are 1080 wide and 1920 high, so restoring defaults gives a portrait size.
+    /// The defaults are 1920 wide and 1080 high, so restoring defaults gives a landscape size.
     /// </summary>
-    public const int DEFAULT_SelectedResolutionWidth = 1080;
+    public const int DEFAULT_SelectedResolutionWidth = 1920;
     
     private static int _selectedResolutionHeight = DEFAULT_SelectedResolutionHeight;
-    public const int DEFAULT_SelectedResolutionHeight = 1920;
+    public const int DEFAULT_SelectedResolutionHeight = 1080;
 
     public static int SelectedResolutionWidth
     {
