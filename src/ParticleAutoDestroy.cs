@@ -194,8 +194,8 @@ public class ParticleEffectDamage : ZENMERENNetworkBehaviour
 
             if (!overlapsExisting)
             {
-                // Dictionary.Add throws if two particles share exactly the same position.
-                _validatedPosAndRange.Add(_particles[i].Particle.position, particleRadius);
+                // A particle at an already recorded position replaces that entry.
+                _validatedPosAndRange[_particles[i].Particle.position] = particleRadius;
                 // The hit buffer holds 16 colliders; further overlaps in one circle are dropped.
                 Physics2D.OverlapCircleNonAlloc(_particles[i].Particle.position, particleRadius, _hitColliders, _layerMask);
 
@@ -240,9 +240,9 @@ public class ParticleEffectDamage : ZENMERENNetworkBehaviour
 
                     if (emitter.main.simulationSpace == ParticleSystemSimulationSpace.Local)
                     {
-                        // Local-space positions are offset by the emitter position only; rotation
-                        // and scale are not applied.
-                        _particles[_collectedParticleCount].Particle.position += emitter.transform.position;
+                        // Local-space positions are transformed by the emitter's position, rotation
+                        // and scale.
+                        _particles[_collectedParticleCount].Particle.position = emitter.transform.TransformPoint(_particles[_collectedParticleCount].Particle.position);
                     }
 
                     _collectedParticleCount++;
