@@ -529,7 +529,7 @@ public class PathfinderComponent : EntitySubComponent
             // one.
             if (_path[i].UpdateObstructedEdge() == false)
             {
-                _path.RemoveRange(i, _path.Count - (i + 1));
+                _path.RemoveRange(i + 1, _path.Count - (i + 1));
                 break;
             }
         }
@@ -578,7 +578,7 @@ public class PathfinderComponent : EntitySubComponent
             dir.Normalize();
             // Pulls the target back from the end node toward the start node along the edge
             // direction, by the remaining offset divided by the edge's weighted length.
-            _targetPos = _path[i].EndNode.Position - (offset * dir) / (_path[i].Distance * EdgeTypeWeights[_path[i].Type]);
+            _targetPos = _path[i].EndNode.Position + (offset * dir) / (_path[i].Distance * EdgeTypeWeights[_path[i].Type]);
         }
         
         // The new partial path replaces any pending jump, so the landing handler is dropped and
