@@ -653,6 +653,9 @@ public class PhysicsComponent : ZENMERENTransformView {
 						if (DoWeCollideWithCollider(hitBuffer.collider)) {
 							// The combined count is capped at HITBUFFERSIZE because both buffers
 							// share that size.
+							if (HITBUFFERSIZE <= _hitBufferCount)
+								break;
+
 							_hitBufferList[_hitBufferCount] = hitBuffer;
 							++_hitBufferCount;
 
@@ -818,7 +821,7 @@ public class PhysicsComponent : ZENMERENTransformView {
 			// If we are unfreezing, reset our velocity to the fixed velocity,
 			// to account for any root motion that was applied while freezing
 			if (!freeze && Frozen) {
-				SetVelocity(_rootMotionVelocityBuffer);
+				_velocity = _rootMotionVelocityBuffer;
 			}
 
 			Frozen = freeze;
