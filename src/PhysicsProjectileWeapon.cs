@@ -32,6 +32,10 @@ public class PhysicsProjectileWeapon : RangedWeapon
 		{
 			_projectile = projectile.GetComponent<PhysicsProjectileComponent>();
 		}
+		else
+		{
+			_projectile = null;
+		}
 
 		// Also catches a spawned object that has no PhysicsProjectileComponent, or a failed spawn.
 		if (_projectile == null)
@@ -130,7 +134,7 @@ public class PhysicsProjectileWeapon : RangedWeapon
             Vector2 result = origin + forceVector * time + Physics2D.gravity * (time * time) / 2f;
             // The one-way platform layer is tested only while descending, so rising arcs pass
             // through platforms from below.
-            int hits = Physics2D.RaycastNonAlloc(previous, (result - previous).normalized, _cachedhitInfo, forceVector.magnitude * _trajectoryTimeStep,
+            int hits = Physics2D.RaycastNonAlloc(previous, (result - previous).normalized, _cachedhitInfo, (result - previous).magnitude,
 	            result.y < previous.y ? layerMask : PhysicsDefines.ImpassableLayerOnlyMask);
 
 	        for (int j = 0; j < hits; j++)
