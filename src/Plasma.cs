@@ -122,9 +122,6 @@ public class Plasma : WeaponMod
     {
         StartFireTime = Time.time;
         _damage = MinDamage;
-        // This reset runs before the check below, so !_wasOverheated there always holds.
-        _wasOverheated = false;
-
         if (_endFireTime > 0)
         {
             float fireTime = StartFireTime - _endFireTime;
@@ -137,6 +134,7 @@ public class Plasma : WeaponMod
                 _damage = Mathf.Clamp(_damage, MinDamage, MaxDamage);
             }
         }
+        _wasOverheated = false;
 
         // Starting to fire re-enables the weapon if the reset period passed without the coroutine
         // finishing.
@@ -163,6 +161,8 @@ public class Plasma : WeaponMod
         _ownerWeapon.OnStartFiring -= ResetTimers;
         _ownerWeapon.OnFire -= UpdateOverheat;
         _ownerWeapon.OnStopFiring -= SetTimers;
+        _ownerWeapon.OnChangeAmmoInClip -= EndReload;
+        _owner.WeaponManagerComponent.OnReloadStarted[WeaponSlot] -= StartReload;
     }
     #endregion
 
