@@ -219,7 +219,7 @@ public class PlayerAimingComponent : AimingComponent
         if (projectileSpeed > 0.0f)
         {
             //With PhysicsComponent
-            timePlateau = (tempPosition - nozzlePosition).sqrMagnitude / projectileSpeed;
+            timePlateau = (tempPosition - nozzlePosition).magnitude / projectileSpeed;
             if (proxy.HealthComponent.HasPhysicsComponent)
             {
                 tempPosition += proxy.HealthComponent.PhysicsComponent.GetVelocity(true) * timePlateau;
