@@ -20,12 +20,12 @@ public class PlayerIndicator : MonoBehaviour
 
     protected void Awake()
     {
-        Destroy( gameObject );
+        LinkPlayer();
     }
 
     public void LinkPlayer() {
-        // Index 0 and the unassigned -1 both fail this check and remove the indicator.
-        if ( _playerIndex > 0 && GameManager.Players[_playerIndex] != null ) {
+        // The unassigned -1 fails this check and removes the indicator.
+        if ( _playerIndex >= 0 && GameManager.Players[_playerIndex] != null ) {
             _linkedPlayer = GameManager.Players[_playerIndex];
             _linkedPlayer.OnAssignedPlayerCharacter += OnPlayerRespawned;
             _linkedPlayer.OnPlayerCharacterDied += OnPlayerDied;
