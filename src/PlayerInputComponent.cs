@@ -208,9 +208,9 @@ public class PlayerInputComponent : ZENMERENNetworkBehaviour
                 {
                     if (_playerCharacter.HealthComponent && _playerCharacter.PhysicsComponent)
                     {
-                        // The knockback only runs when _cameraPushIsActive is already true;
-                        // nothing in this class sets it true beforehand.
-                        if (!_playerCharacter.HealthComponent.IsInvincible && _cameraPushIsActive)
+                        // The knockback runs once per edge contact; _cameraPushIsActive clears
+                        // when the player is back within the camera bounds.
+                        if (!_playerCharacter.HealthComponent.IsInvincible && !_cameraPushIsActive)
                         {
                             _cameraPushIsActive = true;
                             _playerCharacter.PhysicsComponent.SetVelocity(Vector2.zero);
@@ -285,6 +285,8 @@ public class PlayerInputComponent : ZENMERENNetworkBehaviour
                     {
                         if (!GameCamera.IsWithinCameraBounds(_playerCharacter.transform.position, IsOnEdgeOfScreenDistance))
                             _isOnEdgeOfScreen = true;
+                        else
+                            _cameraPushIsActive = false;
                     }
                     else
                     {
