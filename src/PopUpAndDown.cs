@@ -83,7 +83,7 @@ public class PopUpAndDown : MonoBehaviour
 
 		if ( _elapsedPopTime < 0f ) {
 			if ( _objectToKillOnComplete ) {
-				Destroy( transform.parent.gameObject );
+				Destroy( _objectToKillOnComplete );
 			}
 			else {
 				// Without an object to remove, state is reset and the script disabled so enabling
