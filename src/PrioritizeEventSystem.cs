@@ -18,7 +18,7 @@ public class PrioritizeEventSystem : MonoBehaviour
     {
         // Searching starts at the parent so that an event system on this same object is never
         // picked up as the one to disable.
-        _parentEventSystem = this.transform.parent.GetComponentInParent<RewiredEventSystem>();
+        _parentEventSystem = this.transform.parent ? this.transform.parent.GetComponentInParent<RewiredEventSystem>() : null;
 
         // If not in hierarchy, try using EventSystem.current
         if (!_parentEventSystem)
