@@ -152,7 +152,7 @@ public class ProjectileHomingMovementComponent : NetworkedProjectileSubComponent
             CalculateDistanceWeight(_currentTargetLock) / StickyTargetPriority : 
             MaxDistanceForTargetlock * MaxDistanceForTargetlock);
 
-        CoreEntity optimal = _currentTargetLock;
+        CoreEntity optimal = CalculateDistanceWeight(_currentTargetLock) < float.MaxValue ? _currentTargetLock : null;
         
         foreach (var team in EnumValueCollections.ENTITY_TEAMS)
         {
