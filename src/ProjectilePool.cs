@@ -105,7 +105,7 @@ public class ProjectilePool : MonoBehaviour
             _projectilePools[weapon.UniqueHash].Add(instance.GetComponent<ProjectileComponent>());
         }
 
-        return _projectilePools[weapon.UniqueHash].Last();
+        return _projectilePools[weapon.UniqueHash].LastOrDefault();
     }
 
     private void SetUpInstanceForPooling(GameObject instance)
