@@ -109,9 +109,13 @@ public class ProjectileWeapon : Weapon
             }
             else if (!_spawnedProjectileIsNetworked)
             {
-                // Pooled projectiles take the owner's team layer directly; InitDamageObject is not
-                // called on this path.
+                // Pooled projectiles take the owner's team layer directly; InitDamageObject then
+                // sets the final layer.
                 instantiated = ProjectilePool.InstantiateProjectile(this, position, Quaternion.Euler(0, 0, damageAngle), PhysicsDefines.GetTeamProjectileLayer(Owner.EntityTeam), null);
+                if (instantiated)
+                {
+                    InitDamageObject(instantiated);
+                }
                 
             }
         }
