@@ -52,7 +52,7 @@ public class Pushzone : EntityTrigger
     //Used to calculate the applied force vector to cause pushing or pulling
     private Vector2 CalculateForce(Vector2 centerPoint)
     {
-        Vector2 dir = GetWorldSpaceForceCenter() - centerPoint;
+        Vector2 dir = centerPoint - GetWorldSpaceForceCenter();
 
         if (!PointDirection)
         {
