@@ -33,9 +33,12 @@ public class ResolutionDropdown : MonoBehaviour, ISettingsControl
 		_revertableResolution = new Vector2Int( Options.SelectedResolutionWidth, Options.SelectedResolutionHeight );
 
 		// FindIndex gives -1 when the saved size is not among the screen's resolutions.
-		_dropdown.value = _resolutionOptions.FindIndex( ( Resolution res ) => {
+		int index = _resolutionOptions.FindIndex( ( Resolution res ) => {
 			return res.width == _currentResolution.x && res.height == _currentResolution.y;
 		} );
+		if ( index >= 0 ) {
+			_dropdown.value = index;
+		}
 
 		Options.OnApply += ApplyValue;
 		Options.OnRevert += RevertValue;
@@ -55,9 +58,12 @@ public class ResolutionDropdown : MonoBehaviour, ISettingsControl
 	public void RevertValue() {
 		_currentResolution = _revertableResolution;
 
-		_dropdown.value = _resolutionOptions.FindIndex( ( Resolution res ) => {
+		int index = _resolutionOptions.FindIndex( ( Resolution res ) => {
 			return res.width == _currentResolution.x && res.height == _currentResolution.y;
 		} );
+		if ( index >= 0 ) {
+			_dropdown.value = index;
+		}
 	}
 
 	public void ResetValue() {
@@ -65,9 +71,12 @@ public class ResolutionDropdown : MonoBehaviour, ISettingsControl
 		// no match.
 		_currentResolution = new Vector2Int( 1920, 1080 );
 
-		_dropdown.value = _resolutionOptions.FindIndex( ( Resolution res ) => {
+		int index = _resolutionOptions.FindIndex( ( Resolution res ) => {
 			return res.width == _currentResolution.x && res.height == _currentResolution.y;
 		} );
+		if ( index >= 0 ) {
+			_dropdown.value = index;
+		}
 	}
 
 	public void OnAppliedConfirmed() {
