@@ -85,7 +85,7 @@ public class ScaleController : MonoBehaviour
     public void Reset()
     {
         _activeScales.Clear();
-        BlendToScale(_cachedScale, 0.0f);
+        BlendToScale(Vector3.one, 0.0f);
     }
 
     /// <summary>
@@ -144,7 +144,7 @@ public class ScaleController : MonoBehaviour
         if (time <= 0.0f)
         {
             _currentScale = _currentTargetScale;
-            transform.localScale = _currentTargetScale;
+            transform.localScale = Vector3.Scale(_currentTargetScale, _cachedScale);
         }
 
         _smoothTime = time;
