@@ -46,6 +46,7 @@ public class SettingsSlider : MonoBehaviour, ISettingsControl
 
 	public void RevertValue() {
 		_slider.value = _revertableValue;
+		_currentValue = _revertableValue;
 	}
 
 	public void OnAppliedConfirmed() {
