@@ -63,6 +63,8 @@ public class ShowOnInputMethod : MonoBehaviour
             if (_ownedEntityUI != null && 
                 _ownedEntityUI.Owner.Owner != _player)
             {
+                if (_player)
+                    _player.InputComponent.OnClaimedController -= UpdateInputDisplay;
                 _player = _ownedEntityUI.Owner.Owner;
                 _rewiredPlayer = _player.InputComponent.RewiredPlayerController;
                 _player.InputComponent.OnClaimedController += UpdateInputDisplay;
