@@ -79,13 +79,13 @@ public class SkeletonColorController : MonoBehaviour
 
     /// <summary>
     /// Averages RGB over the lowest Priority value. Example: red and blue at priority 0 give (0.5,
-    /// 0, 0.5). An empty list returns white.
+    /// 0, 0.5). An empty list returns white at the current target alpha.
     /// </summary>
     protected Color GetActiveAverageColor()
     {
         if (_activeColors.Count <= 0)
         {
-            return Color.white;
+            return new Color(1f, 1f, 1f, _targetLerpColor.a);
         }
 
         Color finalColor = Color.black;
@@ -109,9 +109,9 @@ public class SkeletonColorController : MonoBehaviour
 
         // If we had multiple, average the color.
         finalColor = finalColor / colorsFound;
-        // Alpha is not averaged; it is taken from the blend start, so colour requests leave the
+        // Alpha is not averaged; it is taken from the current target, so colour requests leave the
         // current fade untouched.
-        finalColor.a = _startLerpColor.a;
+        finalColor.a = _targetLerpColor.a;
 
         return finalColor;
     }
