@@ -21,16 +21,18 @@ public class SkipImageFiller : MonoBehaviour
         // Needs Cutscenes.Instance to already exist when this Awake runs.
         Cutscenes.Instance.SkipStarted += StartFilling;
         Cutscenes.Instance.SkipEnded += EndFilling;
-        Cutscenes.Instance.VideoEnded += () =>
-        {
-            gameObject.SetActive(false);
-            DisableCounter();
-            _skippedThisAlready = false;
-        };
+        Cutscenes.Instance.VideoEnded += OnVideoEnded;
         
         SetFill(0);
         gameObject.SetActive(false);
         DisableCounter();
+    }
+
+    private void OnVideoEnded()
+    {
+        gameObject.SetActive(false);
+        DisableCounter();
+        _skippedThisAlready = false;
     }
 
     protected void StartFilling(float skipEnd)
@@ -106,5 +108,6 @@ public class SkipImageFiller : MonoBehaviour
     {
         Cutscenes.Instance.SkipStarted -= StartFilling;
         Cutscenes.Instance.SkipEnded -= EndFilling;
+        Cutscenes.Instance.VideoEnded -= OnVideoEnded;
     }
 }
