@@ -11,6 +11,7 @@ public class SortingLayerAnimationController : MonoBehaviour
   private int _newLayerID;
 
   private int _originalLayerID;
+  private bool _hasOriginalLayer;
 
   // Use this for initialization
   public void Start()
@@ -18,6 +19,7 @@ public class SortingLayerAnimationController : MonoBehaviour
     if (Sprite)
     {
       _originalLayerID = Sprite.sortingLayerID;
+      _hasOriginalLayer = true;
     }
 
     // An empty name leaves the new layer ID at 0, and SetNewSortingLayer treats 0 as not set.
@@ -25,12 +27,14 @@ public class SortingLayerAnimationController : MonoBehaviour
     {
       _newLayerID = SortingLayer.NameToID(NewLayerName);
     }
+
+    SetNewSortingLayer();
   }
 
 
   /// <summary>
-  /// OnEnable runs before Start on the first enable, so the IDs are still 0 then and the first
-  /// switch does nothing.
+  /// OnEnable runs before Start on the first enable, so the IDs are still 0 then and Start
+  /// applies the first switch.
   /// </summary>
   private void OnEnable()
   {
@@ -44,7 +48,7 @@ public class SortingLayerAnimationController : MonoBehaviour
 
   void SetNewSortingLayer()
   {
-    // Layer ID 0 is treated as unset, so the layer with ID 0 can never be switched to or restored.
+    // Layer ID 0 is treated as unset, so the layer with ID 0 can never be switched to.
     if (Sprite && _newLayerID != 0)
     {
       Sprite.sortingLayerID = _newLayerID;
@@ -53,7 +57,7 @@ public class SortingLayerAnimationController : MonoBehaviour
 
   void SetOriginalSortingLayer()
   {
-    if (Sprite && _originalLayerID != 0)
+    if (Sprite && _hasOriginalLayer)
     {
       Sprite.sortingLayerID = _originalLayerID;
     }
