@@ -49,13 +49,13 @@ public class SpawnOnStartDestroyOnStop : WeaponMod
         {
             _charging = false;
             // If the owner had no aiming component, _spawnedObject was never created here.
-            ProjectileComponent projectileComponent = _spawnedObject.GetComponent<ProjectileComponent>();
+            ProjectileComponent projectileComponent = _spawnedObject != null ? _spawnedObject.GetComponent<ProjectileComponent>() : null;
             if (projectileComponent)
             {
                 // Projectiles go through their own teardown. Other objects are destroyed directly.
                 projectileComponent.DestroyProjectile();
             }
-            else
+            else if (_spawnedObject != null)
             {
                 Destroy(_spawnedObject);
             }
@@ -70,7 +70,7 @@ public class SpawnOnStartDestroyOnStop : WeaponMod
         }
         _charging = true;
 
-        if (FxOnSpawnObject != null && FxOnSpawnObject.HasContent())
+        if (_owner.HasAimingComponent && FxOnSpawnObject != null && FxOnSpawnObject.HasContent())
         {
             FxOnSpawnObject.SpawnFX(_owner.AimingComponent.SensePosition, Quaternion.identity, _owner.transform);
         }
@@ -84,6 +84,7 @@ public class SpawnOnStartDestroyOnStop : WeaponMod
         {
             (_ownerWeapon as MeleeWeapon).OnMeleeStop -= OnMeleeStop;
         }
+        OnMeleeStop(0);
         // Disabling forces listeners to stop, so no charge is left waiting on a melee stop.
         OnStopWantToFireOverrideEvent?.Invoke(true);
     }
