@@ -15,8 +15,8 @@ public class SpawnScrollingItemOnAmmoGain : OwnedEntityUI
         if(owner && owner.HasWeaponManagerComponent)
         {
             _linkedWeapon = owner.WeaponManagerComponent.GetEquippedWeapon(WeaponCategory);
-            // Throws if no weapon of this category is equipped.
-            _linkedWeapon.OnChangeAmmoInClip += OnAmmoChanged;
+            // Nothing to hook if no weapon of this category is equipped.
+            if (_linkedWeapon) _linkedWeapon.OnChangeAmmoInClip += OnAmmoChanged;
         }
     }
 
