@@ -18,6 +18,16 @@ public class StartGameOnInput : MonoBehaviour
         }
     }
 
+    protected void OnDestroy()
+    {
+        if (!ReInput.isReady)
+            return;
+        foreach (Player player in ReInput.players.Players)
+        {
+            player.RemoveInputEventDelegate(ListenToNonPlayerController);
+        }
+    }
+
     private void ReInput_ControllerConnectedEvent(ControllerStatusChangedEventArgs obj)
     {
         foreach (Player player in ReInput.players.Players)
