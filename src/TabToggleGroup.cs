@@ -15,8 +15,7 @@ public class TabToggleGroup : MonoBehaviour
     {
         _toggleGroup = GetComponent<ToggleGroup>();
 
-        // Re-setting the already active toggle triggers its listener so the initial tab content is
-        // created.
+        // Invoking the already active toggle's listener creates the initial tab content.
         Toggle firstActive = _toggleGroup.GetFirstActiveToggle();
 
         if (!TargetTabContentTransform)
@@ -26,7 +25,7 @@ public class TabToggleGroup : MonoBehaviour
 
         if (firstActive)
         {
-            firstActive.isOn = true;
+            firstActive.onValueChanged.Invoke(true);
         }
     }
 
