@@ -36,6 +36,7 @@ public class TurretWeaponComponent : EntitySubComponent {
     }
 
     public override void ResetForReuse() {
+        Release();
         base.ResetForReuse();
         // Leaves the registry the same way destruction does.
         OnDestroy();
