@@ -122,6 +122,11 @@ public class VersusLevelManager : LevelManager
         float largestMinDist = 0f;
         foreach (SpawnPointComponent spawnPoint in _playerSpawnpoints)
         {
+            if (spawnPoint == null)
+            {
+                continue;
+            }
+
             // Holds a squared distance despite the name; it stays at float.MaxValue when there are
             // no player characters.
             float minDistanceToPlayer = float.MaxValue;
