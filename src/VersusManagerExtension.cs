@@ -196,7 +196,7 @@ public class VersusManagerExtension : ZENMERENNetworkBehaviour
         }
 
         // On a suicide, the last player who hit the victim gets the credit if there is one.
-        if(suicide && context.LastPlayerHit)
+        if(suicide)
         {
             killer = context.LastPlayerHit;
         }
@@ -313,6 +313,14 @@ public class VersusManagerExtension : ZENMERENNetworkBehaviour
 
     protected virtual void CelebrateWinner(CharacterClanId winningTeam)
     {
+        if (_gameEnded)
+        {
+            return;
+        }
+
+        // A tie with SuddenDeath on keeps the match running, so only a deciding result marks the end here.
+        _gameEnded = winningTeam != (CharacterClanId)(-1) || !_settings.SuddenDeath;
+
         RPC(nameof(RPCCelebrateWinner), winningTeam);
     }
 
