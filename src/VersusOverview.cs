@@ -23,6 +23,11 @@ public class VersusOverview : MonoBehaviour
         VersusSettings.OnValueChange += VersusSettingsChanged;
     }
 
+    protected void OnDestroy()
+    {
+        VersusSettings.OnValueChange -= VersusSettingsChanged;
+    }
+
     protected void VersusSettingsChanged()
     {
         GGWPUNRoomManager.HasCustomProperty("C5", out VersusMode versusMode);
