@@ -32,6 +32,11 @@ public class VersusOverviewLabel : MonoBehaviour
         VersusSettings.OnValueChange += ValueChanged;
     }
 
+    protected void OnDestroy()
+    {
+        VersusSettings.OnValueChange -= ValueChanged;
+    }
+
     protected void ValueChanged()
     {
         VersusSettings currentSettings  = VersusSettingsLibrary.GetCurrentSettings();
