@@ -31,6 +31,7 @@ public class VoiceComponent : EntitySubComponent
     private FMOD.Studio.EventInstance _activeInstance;
     protected VoiceLine _prevVoiceLine;
     protected FMOD.Studio.EVENT_CALLBACK _voiceCallback;
+    private Weapon _voiceLinesWeapon;
 
     protected override void StartClient()
     {
@@ -361,6 +362,7 @@ public class VoiceComponent : EntitySubComponent
                 TryPlayVoiceLine(VoiceEvents.WeaponSwap, false, false, newWeapon.Owner.EntityTag);
             }
         }
+        _voiceLinesWeapon = newWeapon;
     }
     
     protected void ReloadWeapon()
@@ -539,6 +541,10 @@ public class VoiceComponent : EntitySubComponent
     {
         base.ResetForReuse();
         OnDestroy();
+        if (_voiceLinesWeapon != null)
+        {
+            SwapWeapon(_voiceLinesWeapon, null, 0);
+        }
         TempVoiceLines = new List<VoiceLine>();
         _eligibleTimeForNextRandomVoiceLine = 0;
         _currentValidVoiceLines = null;
