@@ -677,8 +677,8 @@ public class Weapon : ScriptableObject
 
         DebugLog("Reloading " + Name  + " with " + AmmoInClip + "/" + ClipSize + " ammo left");
 
-        // Non-positive AmmoGainPerReload loads up to a full clip in one go.
-        int ammoToGain = ClipSize;
+        // Negative AmmoGainPerReload loads up to a full clip in one go; zero loads nothing.
+        int ammoToGain = (AmmoGainPerReload == 0) ? 0 : ClipSize;
         if (AmmoGainPerReload > 0)
         {
             ammoToGain = AmmoGainPerReload;
