@@ -1353,7 +1353,7 @@ public class WeaponManagerComponent : EntitySubComponent
     {
         // Same gating as a stop: a remote reload waits in the queue until this copy has fired the
         // shots reported by the owner.
-        if (HasOwner && Owner.IsLocal || (_incomingWeaponActions.Count <= 0 && (intendedShotsFired <= 0 || intendedShotsFired <= _currentWeaponAction.ShotsFired)))
+        if (HasOwner && Owner.IsLocal || (_incomingWeaponActions.Count <= 0 && (intendedShotsFired <= 0 || _currentWeaponAction.ActionType == WeaponActionType.Invalid || intendedShotsFired <= _currentWeaponAction.ShotsFired)))
         {
             ReloadWeaponAction(slot);
         }
@@ -1421,7 +1421,7 @@ public class WeaponManagerComponent : EntitySubComponent
         TriggerIsLocked = false;
         if (IsLocal)
         {
-            EquipWeapon(EquippedWeapons[_weaponIndex]);
+            EquipWeapon(FallBackToEquippedWeapon());
         }
     }
 
@@ -1433,9 +1433,10 @@ public class WeaponManagerComponent : EntitySubComponent
             return;
         }
 
+        InitCurrentWeaponModifiers();
         for (var i = 0; i < MAX_ACTIVE_WEAPONS; i++)
         {
-            // Expects the six sets to exist; they are created on the first add or remove.
+            // The six sets are created above if no add or remove has made them yet.
             _currentWeaponModifiers[i].Clear();
             RecalculateWeaponModifier(i);
         }
