@@ -83,7 +83,7 @@ public class WeaponWheelWindow : OwnedEntityUI
 
 		// Items and dividers share the circle. With 4 weapons and 4 dividers this gives 360 / 8 =
 		// 45 degrees. The division is integer, so the result is truncated.
-		float minAngle = 360 / (_weaponImages.Count + dividers.Count);
+		float minAngle = 360 / Mathf.Max(1, _weaponImages.Count + dividers.Count);
 		_targetLayout.MinAngle = minAngle;
 
 		for(int i = 0; i < dividers.Count; i++)
@@ -136,7 +136,7 @@ public class WeaponWheelWindow : OwnedEntityUI
     /// </summary>
     protected void LateUpdate()
     {
-		float selectionAngle = DetermineSelectionAngle();
+		float selectionAngle = _weaponImages.Count > 0 ? DetermineSelectionAngle() : -1;
 		int selectedIndex = -1;
 
 		if (selectionAngle >= 0)
