@@ -97,6 +97,7 @@ public class ZENMERENPlayer : ZENMERENNetworkBehaviour
     }
 
     //Remote implementation
+    [PunRPC]
     protected void RPCSetName(string playername)
     {
         PlayerName = playername;
