@@ -29,9 +29,9 @@ public class DamageZone : EntityTrigger
         // runs.
         foreach (CoreEntity entity in _timers.Keys.ToList())
         {
-            if (_timers[entity] <= Time.time)
+            if (_timers.ContainsKey(entity))
             {
-                if (_timers.ContainsKey(entity))
+                if (_timers[entity] <= Time.time)
                 {
                     DamageEntity(entity);
                 }
