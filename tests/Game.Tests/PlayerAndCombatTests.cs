@@ -561,6 +561,42 @@ public class PlayerAndCombatTests : GameTest
         Assert.Equal(modifier, inside / player.PhysicsComponent.GetVelocity().x, 1);
     }
 
+    [Fact]
+    public void OnceOnlyDamageZoneHitsAnEntityStayingInsideOnlyOnce()
+    {
+        CoreEntity enemy = Enemy(Vector2.zero, 100f);
+        DamageZone zone = Trigger<DamageZone>(trigger =>
+        {
+            trigger.Damage = new DamageDescription { Damage = 10f };
+            SetField(trigger, "_onlyOnce", true);
+        });
+        EngineLoop.RunFrame();
+
+        Contact(zone.gameObject, "OnTriggerEnter2D", enemy.GetComponent<Collider2D>());
+        EngineLoop.RunFrames(60);
+
+        Assert.Equal(90f, enemy.HealthComponent.CurrentHealth);
+    }
+
+    [Fact]
+    public void RevealDuringAHidingFadeLeavesTheCharacterShown()
+    {
+        CoreEntity player = SpawnPlayer(CharacterPrefab(go =>
+        {
+            GameObject skeleton = go.transform.Find("Skeleton").gameObject;
+            skeleton.AddComponent<MeshRenderer>();
+            skeleton.AddComponent<SkeletonColorController>();
+        }), Vector2.zero);
+        player.SetHidden(true, 1f);
+        EngineLoop.RunFrames(10);
+
+        player.SetHidden(false);
+        EngineLoop.RunFrames(100);
+
+        Assert.False(player.Hidden);
+        Assert.Equal(1f, player.AnimationComponent.ColorController.Alpha);
+    }
+
     // A pickup as its prefab holds it: a local-only player trigger with its effect descriptions.
     private static T PickupOf<T>(Action<T> settings) where T : Pickup
     {
