@@ -59,6 +59,7 @@ public class EnergyShieldActiveFX : EntitySubComponent
         if (_energyShieldActiveSFX.isValid())
         {
             _energyShieldActiveSFX.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+            _energyShieldActiveSFX.release();
             _energyShieldActiveSFX.clearHandle();
         }
 
@@ -77,6 +78,7 @@ public class EnergyShieldActiveFX : EntitySubComponent
             if (_energyShieldActiveSFX.isValid())
             {
                 _energyShieldActiveSFX.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+                _energyShieldActiveSFX.release();
                 _energyShieldActiveSFX.clearHandle();
             }
 
