@@ -202,6 +202,20 @@ public class PlayerAndCombatTests : GameTest
     }
 
     [Fact]
+    public void AHitOnOneOfSeveralHitZonesArrivesThroughTheNetworkAsThatHitZone()
+    {
+        CoreEntity enemy = Enemy(Vector2.zero, 100f, component => { HitZone(component.gameObject); HitZone(component.gameObject); });
+        EngineLoop.RunFrame();
+        HealthComponentProxy[] zones = enemy.GetComponentsInChildren<HealthComponentProxy>();
+
+        foreach (HealthComponentProxy zone in zones)
+        {
+            new DamageDescription { Damage = 10f }.Hit(zone, (CoreEntity)null);
+            Assert.Same(zone, enemy.HealthComponent.LastDamagedProxy);
+        }
+    }
+
+    [Fact]
     public void DamageDealtAndKillsFillRageAndAWaaaghFromInputBoostsTeammates()
     {
         CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero);
