@@ -608,6 +608,22 @@ public class SaveProfileOptionsTests : GameTest
         Assert.Equal(FullScreenMode.MaximizedWindow, reopened.GetComponent<WindowModeDropdown>().GetCurrentValue());
     }
 
+    [Fact]
+    public void ARoomListFilterChosenInADropdownThatSavesItsChoiceComesBackAfterANewStart()
+    {
+        TMP_Dropdown filter = EnumDropdown<RoomlistGameTypeFilterDropdown, GameModeFilterSetting>(true);
+        filter.value = (int)GameModeFilterSetting.Versus;
+        GGWPUNLobbyManager.GameModeFilter = GameModeFilterSetting.All;
+        SaveData.WriteSaveData();
+
+        NewStart();
+        EnumDropdown<RoomlistGameTypeFilterDropdown, GameModeFilterSetting>(true);
+        GameModeFilterSetting restored = GGWPUNLobbyManager.GameModeFilter;
+        GGWPUNLobbyManager.GameModeFilter = GameModeFilterSetting.All;
+
+        Assert.Equal(GameModeFilterSetting.Versus, restored);
+    }
+
     // ---------- helpers shared by the tests ----------
 
     /// <summary>
