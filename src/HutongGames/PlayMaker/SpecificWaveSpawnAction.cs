@@ -136,6 +136,7 @@ namespace HutongGames.PlayMaker
         {
             _currentSpawnId = 0;
             _totalNumberOfEntitiesToAddToWave = 0;
+            _totalCombatWeightToSpawn = 0;
             _totalNumberOfEntitiesToSpawn = 0;
         }
 
