@@ -219,6 +219,28 @@ public class MovementMeleeExplosionTests : GameTest
     }
 
     [Fact]
+    public void AKnockbackReachesOnlyTheKnockbackEventOfTheFsmsCurrentState()
+    {
+        CoreEntity player = SpawnPlayer(200f);
+        PlayMakerFSM fsm = player.gameObject.AddComponent<PlayMakerFSM>();
+        fsm.Fsm.States = new[]
+        {
+            State(fsm.Fsm, "Idle", "KNOCKED", "Staggered", new HutongGames.PlayMaker.Actions.OnKnockbackEvent { KnockbackEvent = new HutongGames.PlayMaker.FsmEvent("KNOCKED") }),
+            State(fsm.Fsm, "Staggered", "KNOCKED", "Down", new HutongGames.PlayMaker.Actions.OnKnockbackEvent { KnockbackEvent = new HutongGames.PlayMaker.FsmEvent("KNOCKED"), MinKnockbackPower = 50f }),
+            State(fsm.Fsm, "Down", null, null),
+        };
+        EngineLoop.RunFrame();
+
+        player.MovementController.Knockback(new Vector2(60f, 0f));
+        EngineLoop.RunFrame();
+        Assert.Equal("Staggered", fsm.ActiveStateName);
+        // Below the staggered state's own threshold: the idle state's listener, left behind, must not answer.
+        player.MovementController.Knockback(new Vector2(20f, 0f));
+        EngineLoop.RunFrame();
+        Assert.Equal("Staggered", fsm.ActiveStateName);
+    }
+
+    [Fact]
     public void MidAirJumpsStopAtTheMaximumUntilTheCharacterLandsAgain()
     {
         Floor();
