@@ -165,6 +165,26 @@ public class PlayerAndCombatTests : GameTest
         Assert.Equal(armorLeft, enemy.HealthComponent.ArmorValue);
     }
 
+    [Fact]
+    public void ArmorLostToAHitReachesTheArmorVariableOfTheEnemysFsm()
+    {
+        CoreEntity enemy = Enemy(Vector2.zero, 100f, component => component.ArmorValue = 2);
+        // The FSM variable that the action's field is bound to.
+        HutongGames.PlayMaker.FsmInt armor = new HutongGames.PlayMaker.FsmInt();
+        PlayMakerFSM fsm = enemy.gameObject.AddComponent<PlayMakerFSM>();
+        fsm.Fsm.States = new[]
+        {
+            State(fsm.Fsm, "Armored", "ARMOR", "Cracked", new HutongGames.PlayMaker.ArmorChangeEvent { SendEventOnChange = new HutongGames.PlayMaker.FsmEvent("ARMOR"), NewArmorValue = armor }),
+            State(fsm.Fsm, "Cracked", null, null),
+        };
+        EngineLoop.RunFrame();
+
+        enemy.HealthComponent.TakeDamage(new DamageDescription { Damage = 50f }, null, null, Vector2.zero);
+
+        Assert.Equal("Cracked", fsm.ActiveStateName);
+        Assert.Equal(1, armor.Value);
+    }
+
     [Theory]
     [InlineData(Difficulty.Normal, 10f)]
     [InlineData(Difficulty.Hard, 20f)]
