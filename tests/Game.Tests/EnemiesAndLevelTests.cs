@@ -603,6 +603,22 @@ public class EnemiesAndLevelTests : GameTest
     }
 
     [Fact]
+    public void FadeOutWithNoFadeOnTheCanvasSendsItsEventAtOnce()
+    {
+        CanvasWithSafeArea();
+        PlayMakerFSM fsm = new GameObject("Level").AddComponent<PlayMakerFSM>();
+        fsm.Fsm.States = new[]
+        {
+            State(fsm.Fsm, "Fade", "FADED", "Play", new FadeOut { FinishEvent = new FsmEvent("FADED"), FadeOutTime = 0.5f }),
+            State(fsm.Fsm, "Play", null, null),
+        };
+
+        EngineLoop.RunFrames(2);
+
+        Assert.Equal("Play", fsm.ActiveStateName);
+    }
+
+    [Fact]
     public void WaveSpawnerWithoutSpawnPointsFinishesWithoutSpawning()
     {
         WaveLevel();
