@@ -40,24 +40,37 @@ public class SubtitleDisplay : MonoBehaviour
     {
         gameObject.SetActive(false);
 
-        Cutscenes.Instance.VideoStarted += () =>
-        {
-            gameObject.SetActive(true);
-            // GetSubtitleFileForCurrentScene needs a prepared cutscene, so VideoStarted must only
-            // fire after Prepare.
-            _subtitleCoroutine = StartCoroutine(Begin(Cutscenes.Instance.GetSubtitleFileForCurrentScene()));
-        };
+        Cutscenes.Instance.VideoStarted += OnVideoStarted;
         
-        Cutscenes.Instance.VideoEnded += () =>
-        {
-            if(_subtitleCoroutine != null)
-            {
-                StopCoroutine(_subtitleCoroutine);
-            }
+        Cutscenes.Instance.VideoEnded += OnVideoEnded;
+    }
 
-            _text.text = string.Empty;
-            gameObject.SetActive(false);
-        };
+    private void OnVideoStarted()
+    {
+        gameObject.SetActive(true);
+        // GetSubtitleFileForCurrentScene needs a prepared cutscene, so VideoStarted must only
+        // fire after Prepare.
+        _subtitleCoroutine = StartCoroutine(Begin(Cutscenes.Instance.GetSubtitleFileForCurrentScene()));
+    }
+
+    private void OnVideoEnded()
+    {
+        if(_subtitleCoroutine != null)
+        {
+            StopCoroutine(_subtitleCoroutine);
+        }
+
+        _text.text = string.Empty;
+        gameObject.SetActive(false);
+    }
+
+    protected void OnDestroy()
+    {
+        if (Cutscenes.Instance)
+        {
+            Cutscenes.Instance.VideoStarted -= OnVideoStarted;
+            Cutscenes.Instance.VideoEnded -= OnVideoEnded;
+        }
     }
 
     public IEnumerator Begin(TextAsset subtitleFile)
