@@ -15,6 +15,11 @@ public class WeaponCategoryAmmoVisualizer : AmmoVisualizer
         // The weapon is resolved once, on linking, so a later change of equipped weapon in this
         // category is not followed.
         _linkedWeapon = _weaponManagerComponent.GetEquippedWeapon(WeaponCategory);
+        // Nothing to hook or draw if no weapon of this category is equipped.
+        if (!_linkedWeapon)
+        {
+            return;
+        }
         _linkedWeapon.OnChangeAmmoInClip += UpdateAmmo;
 
         // Draws the current value right away instead of waiting for the first ammo change event.
@@ -30,7 +35,10 @@ public class WeaponCategoryAmmoVisualizer : AmmoVisualizer
         }
 
         // Detaches before the base unlink so the weapon stops calling into this visualizer.
-        _linkedWeapon.OnChangeAmmoInClip -= UpdateAmmo;
+        if (_linkedWeapon)
+        {
+            _linkedWeapon.OnChangeAmmoInClip -= UpdateAmmo;
+        }
 
         base.UnlinkOwner();
     }
