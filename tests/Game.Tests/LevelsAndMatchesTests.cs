@@ -944,8 +944,8 @@ public class LevelsAndMatchesTests : GameTest
         });
     }
 
-    /// <summary>An offline versus match of two local players, one a clan, in V1.</summary>
-    private VersusSettings StartVersusMatch(VersusMode mode, Action<VersusSettings> configure)
+    /// <summary>An offline versus match of two local players, one a clan, in V1 (and a third local player of thirdClan, if given).</summary>
+    private VersusSettings StartVersusMatch(VersusMode mode, Action<VersusSettings> configure, CharacterClanId? thirdClan = null)
     {
         AddLevel("V1", true);
         AddLevel("L1");
@@ -964,9 +964,11 @@ public class LevelsAndMatchesTests : GameTest
         ZENMERENPlayer second = GameManager.SpawnLocalPlayer(true);
         GameManager.Players[0].Loadout.SetSelectedClan(CharacterClanId.Clan_BadMoons);
         second.Loadout.SetSelectedClan(CharacterClanId.Clan_Goffs);
+        if (thirdClan.HasValue)
+            GameManager.SpawnLocalPlayer(true).Loadout.SetSelectedClan(thirdClan.Value);
         LoadAndWait(LevelCollection.VersusLevels[0]);
         EngineLoop.RunFrames(2);
-        Assert.Equal(2, LevelManager.PlayerCharacters.Count);
+        Assert.Equal(thirdClan.HasValue ? 3 : 2, LevelManager.PlayerCharacters.Count);
         return VersusSettingsLibrary.GetCurrentSettings();
     }
 
@@ -995,6 +997,31 @@ public class LevelsAndMatchesTests : GameTest
         Assert.Equal(new[] { CharacterClanId.Clan_Goffs }, match.Winners);
         Assert.Equal(new[] { true }, match.Won);
         Assert.True(LevelManager.Paused);
+    }
+
+    [Fact]
+    public void VersusDeathMatch_KillingOnesOwnCharacterScoresNoKill()
+    {
+        StartVersusMatch(VersusMode.DeathMatch, s => s.AmountOfKills = Versus_Kills.One);
+        ZENMERENPlayer badMoons = GameManager.Players[0];
+        MatchWatch match = new MatchWatch();
+        using (match)
+            Kill(badMoons, badMoons);
+
+        Assert.Empty(match.Winners);
+        Assert.False(LevelManager.Paused);
+    }
+
+    [Fact]
+    public void VersusDeathMatch_AClanOfTwoReachingTheKillLimitEndsTheMatchOnce()
+    {
+        StartVersusMatch(VersusMode.DeathMatch, s => s.AmountOfKills = Versus_Kills.One, CharacterClanId.Clan_Goffs);
+        MatchWatch match = new MatchWatch();
+        using (match)
+            Kill(GameManager.Players[1], GameManager.Players[0]);
+
+        Assert.Equal(new[] { CharacterClanId.Clan_Goffs }, match.Winners);
+        Assert.Equal(new[] { true }, match.Won);
     }
 
     /// <summary>Records the match ends and the recorded versus results (won or not, of V1) while it lives.</summary>
