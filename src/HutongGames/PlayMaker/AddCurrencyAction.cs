@@ -15,8 +15,9 @@ namespace HutongGames.PlayMaker
         public override void OnEnter()
         {
             base.OnEnter();
-            // Runs on every client and never calls Finish.
+            // Runs on every client.
             ProfileManager.AddCurrency(Currency.Value);
+            Finish();
         }
 
     }
