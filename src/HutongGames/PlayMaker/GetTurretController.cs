@@ -9,7 +9,8 @@ namespace HutongGames.PlayMaker
         public override void OnEnter()
         {
             base.OnEnter();
-            var turret = Fsm.GetOwnerDefaultTarget(TurretEntity).GetComponent<TurretWeaponComponent>();
+            var turretObject = Fsm.GetOwnerDefaultTarget(TurretEntity);
+            var turret = turretObject ? turretObject.GetComponent<TurretWeaponComponent>() : null;
             if (!turret)
             {
                 Debug.LogError("Passed gameobject is not a turret");
