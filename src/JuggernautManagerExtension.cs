@@ -80,7 +80,7 @@ public class JuggernautManagerExtension : VersusManagerExtension
     {
         base.UpdateMasterClient();
         //Skip rest of function if there is no juggernaut or if game has ended
-        if (JuggernautSettings.MaxScoreBasedEvent < 0 || _currentJuggernautTeam==EntityTeam.ET_TEAM_0_Environment || _gameEnded)
+        if (JuggernautSettings.MaxTimeBasedEvent < 0 || _currentJuggernautTeam==EntityTeam.ET_TEAM_0_Environment || _gameEnded)
         {
             return;
         }
