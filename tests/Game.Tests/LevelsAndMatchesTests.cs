@@ -1168,6 +1168,30 @@ public class LevelsAndMatchesTests : GameTest
     }
 
     [Fact]
+    public void VersusKingOfTheHill_TheOnlyHillComesBackAndItsHolderWinsAtTheTimeLimitOfTheMenu()
+    {
+        // Only the time limit is set, as the menu sets it; the level has a single hill.
+        StartVersusMatch(VersusMode.KingOfTheHill, s =>
+        {
+            s.MaxTimeBasedEvent = Versus_MaxTime.Twenty_Seconds;
+            ((KingOfTheHillSettings)s).TimePerHill = 5f;
+            ((KingOfTheHillSettings)s).TimeInBetweenHills = 1f;
+        });
+        ZENMERENPlayer goffs = GameManager.Players[1];
+        HillHandler hill = UnityEngine.Object.FindObjectOfType<HillHandler>();
+
+        MatchWatch match = new MatchWatch();
+        using (match)
+        {
+            RunSeconds(2f);
+            Contact(hill.gameObject, "OnTriggerEnter2D", goffs.PlayerCharacter.GetComponent<Collider2D>());
+            RunSeconds(30f);
+        }
+
+        Assert.Equal(new[] { CharacterClanId.Clan_Goffs }, match.Winners);
+    }
+
+    [Fact]
     public void VersusKingOfTheHill_ADrawWithSuddenDeath_KeepsPlaying()
     {
         StartVersusMatch(VersusMode.KingOfTheHill, s =>
