@@ -535,6 +535,21 @@ public class ProgressionTests : GameTest
     }
 
     [Fact]
+    public void AnFsmStateUnlockingAWeaponFinishesAndMovesOn()
+    {
+        Weapon caw = Weapon("Caw", WeaponCategory.Shoota, 11, true, 40);
+        StartGame();
+        PlayMakerFSM fsm = new GameObject("WeaponReward").AddComponent<PlayMakerFSM>();
+        fsm.Fsm.States = new[] { State(fsm.Fsm, "Unlock", "FINISHED", "Done", new HutongGames.PlayMaker.UnlockWeaponAction { Weapon = caw }), State(fsm.Fsm, "Done", null, null) };
+        fsm.Fsm.StartState = "Unlock";
+
+        EngineLoop.RunFrames(2);
+
+        Assert.True(ProfileManager.HasUnlockedWeapon(caw));
+        Assert.Equal("Done", fsm.ActiveStateName);
+    }
+
+    [Fact]
     public void WeaponUnlockPassesTheThresholdAndUnlocksTheAchievementOnceWithItsHat()
     {
         Weapon caw = Weapon("Caw", WeaponCategory.Shoota, 11, true, 40);
