@@ -33,6 +33,10 @@ public class FireRateBuildup : WeaponMod
 	public override void DisableWeaponModAuthority()
 	{
 		base.DisableWeaponModAuthority();
+		_ownerWeapon.OnFire -= OnFire;
+		_ownerWeapon.OnStartFiring -= OnStartFiring;
+		_ownerWeapon.OnStopFiring -= OnStopFiring;
+		_ownerWeapon.OnStopReloading -= OnReload;
 
 		_owner.WeaponManagerComponent.RemoveWeaponModifier(_weaponMod, WeaponSlot);
 	}
