@@ -519,6 +519,22 @@ public class SaveProfileOptionsTests : GameTest
     }
 
     [Fact]
+    public void Options_ARevertedSliderLeavesTheConfirmedValueWhenItsWindowCloses()
+    {
+        Drain(Options.LoadAndApplyAsync());
+        Slider shake = Control<SettingsSlider, Slider>("_option", SliderOptions.CameraShakeIntensity);
+        EngineLoop.RunFrame();
+        shake.value = 4;
+        Options.ApplyOptions();
+        Options.RevertSettings();
+
+        UnityEngine.Object.Destroy(shake.gameObject);
+        EngineLoop.RunFrame();
+
+        Assert.Equal(10, Options.GetSliderValue(SliderOptions.CameraShakeIntensity));
+    }
+
+    [Fact]
     public void Options_VsyncToggleLocksTheFramerateControlsAndIsAppliedAsVsync()
     {
         Drain(Options.LoadAndApplyAsync());
