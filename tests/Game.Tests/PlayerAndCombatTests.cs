@@ -631,6 +631,26 @@ public class PlayerAndCombatTests : GameTest
         Assert.Equal(1f, player.AnimationComponent.ColorController.Alpha);
     }
 
+    [Fact]
+    public void PushzonePushesACharacterInsideAwayFromItsForcePoint()
+    {
+        CoreEntity player = SpawnPlayer(CharacterPrefab(), new Vector2(2f, 0f));
+        GameObject zoneObject = new GameObject("Pushzone", typeof(BoxCollider2D));
+        zoneObject.GetComponent<BoxCollider2D>().isTrigger = true;
+        Pushzone zone = zoneObject.AddComponent<Pushzone>();
+        zone.RequireAll = false;
+        zone.PointDirection = true;
+        zone.FallOffDistance = 0f;
+        zone.PushForce = 100f;
+        zone.ForceCenter = Vector2.zero;
+        EngineLoop.RunFrame();
+        Contact(zoneObject, "OnTriggerEnter2D", player.GetComponent<Collider2D>());
+
+        EngineLoop.RunFrames(10);
+
+        Assert.True(player.transform.position.x > 2.1f, player.transform.position.ToString());
+    }
+
     // A pickup as its prefab holds it: a local-only player trigger with its effect descriptions.
     private static T PickupOf<T>(Action<T> settings) where T : Pickup
     {
