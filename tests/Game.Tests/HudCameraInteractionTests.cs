@@ -480,4 +480,17 @@ public class HudCameraInteractionTests : GameTest
         Assert.Equal("5", shown.HeatText.text);
         Assert.Equal(45f, shown.OverheatArrowIndicator.localRotation.eulerAngles.z, 1);
     }
+
+    [Fact]
+    public void PlayerIndicatorOfTheFirstPlayerShowsThatPlayersName()
+    {
+        GameObject go = Inactive("PlayerIndicator");
+        TMPro.TMP_Text label = Child(go, "Name").AddComponent<TMPro.TextMeshProUGUI>();
+        SetField(go.AddComponent<PlayerIndicator>(), "_playerIndex", 0);
+        go.SetActive(true);
+        EngineLoop.RunFrame();
+
+        Assert.True(go);
+        Assert.Equal(GameManager.Players[0].PlayerName, label.text);
+    }
 }
