@@ -174,7 +174,7 @@ public class MovementController : EntitySubComponent
     }
 
     public int CurrentNumberOfShoulderBashCharges { get; protected set; }
-    public float ShoulderBashCooldownRemaining { get; protected set; }
+    public float ShoulderBashCooldownElapsed { get; protected set; }
 
     public bool IsCrouching { get; protected set; }
     public bool IsHiding { get; protected set; }
@@ -748,10 +748,10 @@ public class MovementController : EntitySubComponent
         // charge.
         if (CurrentNumberOfShoulderBashCharges < MaxShoulderBashCharges)
         {
-            ShoulderBashCooldownRemaining += Time.deltaTime;
-            if (ShoulderBashCooldownRemaining > ShoulderBashChargeCooldown)
+            ShoulderBashCooldownElapsed += Time.deltaTime;
+            if (ShoulderBashCooldownElapsed > ShoulderBashChargeCooldown)
             {
-                ShoulderBashCooldownRemaining -= ShoulderBashChargeCooldown;
+                ShoulderBashCooldownElapsed -= ShoulderBashChargeCooldown;
                 CurrentNumberOfShoulderBashCharges++;
             }
         }
@@ -1402,7 +1402,7 @@ public class MovementController : EntitySubComponent
 
         // Charges start at zero after reuse until PreStartClient refills them.
         CurrentNumberOfShoulderBashCharges = 0;
-        ShoulderBashCooldownRemaining = 0f;
+        ShoulderBashCooldownElapsed = 0f;
 
         BaseGroundMovementForce = 0f;
         BaseAirMovementForce = 0f;

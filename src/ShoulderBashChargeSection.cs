@@ -32,9 +32,9 @@ public class ShoulderBashChargeSection : MonoBehaviour
             return;
         }
 
-        // Used only for the section that is currently recharging, e.g. 2 s left of a 4 s cooldown
-        // gives 0.5.
-        float chargeFill = (_movementController.ShoulderBashCooldownRemaining / _movementController.ShoulderBashChargeCooldown);
+        // Used only for the section that is currently recharging, e.g. 1 s into a 4 s cooldown
+        // gives 0.25.
+        float chargeFill = (_movementController.ShoulderBashCooldownElapsed / _movementController.ShoulderBashChargeCooldown);
 
 
         //outside checks if it has enough charges
