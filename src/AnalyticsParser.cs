@@ -46,7 +46,7 @@ public class AnalyticsParser
         foreach (string line in lines)
         {
             int pos = line.IndexOf(SESSION_IDENTIFIER);
-            // Skips the space after the colon and the opening quote. For "sessionid": "abc", pos
+            // Skips the opening quote, with no space after the colon. For "sessionid":"abc", pos
             // lands on a.
             pos += SESSION_IDENTIFIER.Length + 1; //Account for space
             int compare = line.IndexOf("\"", pos);
