@@ -7,7 +7,7 @@ using UnityEngine.Analytics;
 using Xunit;
 
 /// <summary>
-/// Issue 19: analytics, and the build and platform gating, through the game's own classes on the
+/// Analytics, and the build and platform gating, through the game's own classes on the
 /// engine stand-in.
 /// </summary>
 public class AnalyticsAndGatingTests : GameTest

@@ -9,7 +9,7 @@ using Xunit;
 using Xunit.Abstractions;
 
 /// <summary>
-/// Issue 18: enemy AI on the PlayMaker stand-in, waves and encounters, pathfinding, surface effects and pools,
+/// Enemy AI on the PlayMaker stand-in, waves and encounters, pathfinding, surface effects and pools,
 /// level audio and voice lines, each run from its component's own entry in an offline room.
 /// </summary>
 public class EnemiesAndLevelTests : GameTest

@@ -9,7 +9,7 @@ using Xunit;
 using Xunit.Abstractions;
 
 /// <summary>
-/// Issue 18, second part: enemies moving through their AI actions on the level's floor and grid, an enemy firing its
+/// Enemies moving through their AI actions on the level's floor and grid, an enemy firing its
 /// weapon through its FSM, footsteps by surface and the projectile pool, each run from the component's own entry.
 /// </summary>
 public class EnemyMovementAndFireTests : GameTest

@@ -11,7 +11,7 @@ using Xunit;
 using Xunit.Abstractions;
 
 /// <summary>
-/// Issue 17, jobs 8-10: turrets and vents, the game camera's volumes, spectating and shake, and the
+/// Turrets and vents, the game camera's volumes, spectating and shake, and the
 /// HUD's player cards, each run from its component's own entry in an offline room.
 /// </summary>
 public class HudCameraInteractionTests : GameTest

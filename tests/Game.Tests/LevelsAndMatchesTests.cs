@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Issue 14: level loading, campaign select/start, lobby, campaign run and completion, checkpoints, pause,
+/// Level loading, campaign select/start, lobby, campaign run and completion, checkpoints, pause,
 /// versus matches and versus settings, run through the game's own classes on the engine stand-in.
 /// </summary>
 public class LevelsAndMatchesTests : GameTest

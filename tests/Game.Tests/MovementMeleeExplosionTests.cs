@@ -7,7 +7,7 @@ using Xunit;
 using Xunit.Abstractions;
 
 /// <summary>
-/// Issue 17, the rest of jobs 2, 4 and 5: jumping, crouching and the shoulder bash on a floor, the melee swing and
+/// Jumping, crouching and the shoulder bash on a floor, the melee swing and
 /// explosions reaching HealthComponent, each from the entry the engine or the player's input would use.
 /// </summary>
 public class MovementMeleeExplosionTests : GameTest

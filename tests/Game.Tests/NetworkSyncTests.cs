@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// Issue 15, job 6: observed views and RPCs of networked objects. An object this client instantiates in an online room
+/// Observed views and RPCs of networked objects. An object this client instantiates in an online room
 /// writes its observed components each serialization tick; the copy a remote player's client holds of it reads them
 /// and runs the RPCs that reach that player.
 /// </summary>

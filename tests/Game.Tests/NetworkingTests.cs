@@ -12,7 +12,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Issue 15: connecting, rooms, the room list, hot-join and kick, invites and networked spawning, run through the
+/// Connecting, rooms, the room list, hot-join and kick, invites and networked spawning, run through the
 /// game's networking classes on the Photon stand-in.
 /// </summary>
 public class NetworkingTests : GameTest
@@ -79,7 +79,7 @@ public class NetworkingTests : GameTest
     }
 
     // A game still running at the end is ended as leaving it ends it, so its static handlers do not outlive the test.
-    // ---- Job 1: connection and region ----
+    // ---- Connection and region ----
 
     [Fact]
     public void ConnectingReachesTheMasterServerWithTheGamesSettings()
@@ -177,7 +177,7 @@ public class NetworkingTests : GameTest
         Assert.Equal("kicked", OpenMessage());
     }
 
-    // ---- Job 2: rooms ----
+    // ---- Rooms ----
 
     [Fact]
     public void CreateRoomWindowCreatesTheRoomAndOpensTheCoopLobby()
@@ -351,7 +351,7 @@ public class NetworkingTests : GameTest
         Assert.Equal("full", OpenMessage());
     }
 
-    // ---- Job 3: room list and filters ----
+    // ---- Room list and filters ----
 
     [Fact]
     public void RoomListWindowListsTheRoomsAndJoinsTheChosenOne()
@@ -468,7 +468,7 @@ public class NetworkingTests : GameTest
         return names.ToArray();
     }
 
-    // ---- Job 4: hot-join and kick ----
+    // ---- Hot-join and kick ----
 
     [Fact]
     public void JoiningARunningGameWaitsForTheHostAndGivesUpAfterTheTimeout()
@@ -711,7 +711,7 @@ public class NetworkingTests : GameTest
         return null;
     }
 
-    // ---- Job 5: invites and rich presence ----
+    // ---- Invites and rich presence ----
 
     [Fact]
     public void RichPresenceFollowsTheRoomFromLobbyToLevelToMainMenu()
@@ -760,7 +760,7 @@ public class NetworkingTests : GameTest
         return presence.TryGetValue(key, out value) ? value : null;
     }
 
-    // ---- Job 6: networked spawning and sync ----
+    // ---- Networked spawning and sync ----
 
     [Fact]
     public void LocalCoopPlayersJoinByPressingAButtonUpToFour()

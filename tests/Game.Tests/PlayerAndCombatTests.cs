@@ -8,7 +8,7 @@ using Xunit;
 using Xunit.Abstractions;
 
 /// <summary>
-/// Issue 17: player control, aiming, weapons, damage and death, WAAAGH, pickups, interactables,
+/// Player control, aiming, weapons, damage and death, WAAAGH, pickups, interactables,
 /// camera and HUD, each run from its component's own entry in an offline room.
 /// </summary>
 public class PlayerAndCombatTests : GameTest

@@ -9,7 +9,7 @@ using TMPro;
 using Xunit;
 
 /// <summary>
-/// Issue 12: the save data store, profile progress, reset, game selection and options, through the
+/// The save data store, profile progress, reset, game selection and options, through the
 /// game's own classes on the engine stand-in.
 /// </summary>
 public class SaveProfileOptionsTests : GameTest

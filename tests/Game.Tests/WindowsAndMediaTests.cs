@@ -13,7 +13,7 @@ using UnityEngine.Video;
 using Xunit;
 
 /// <summary>
-/// Issue 13: the window stack, message boxes, quitting and returning to the main menu or the lobby, the menu
+/// The window stack, message boxes, quitting and returning to the main menu or the lobby, the menu
 /// music, subtitles and cutscenes, run through the game's own classes on the engine stand-in.
 /// </summary>
 public class WindowsAndMediaTests : GameTest
