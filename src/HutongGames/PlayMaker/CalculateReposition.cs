@@ -40,10 +40,10 @@ namespace HutongGames.PlayMaker
 		public override void Reset()
 		{
 			base.Reset();
-			SourcePosition = (FsmVector2)Vector2.zero;
-			TargetPosition = (FsmVector2)Vector2.zero;
-			OuterRange = (FsmFloat)15f;
-			InnerRange = (FsmFloat)5f;
+			SourcePosition = Vector2.zero;
+			TargetPosition = Vector2.zero;
+			OuterRange = 15f;
+			InnerRange = 5f;
 		}
 
 		public override void OnEnter()
@@ -52,59 +52,59 @@ namespace HutongGames.PlayMaker
 			// up at once.
 			if (InnerRange.Value > OuterRange.Value)
 			{
-				Debug.LogWarning((object)("The reposition has incorrect values. The InnerRange is larger than the OuterRange (Entity: " + ((FsmStateAction)this).Owner.name + "). Reposition will be skipped."));
-				((FsmStateAction)this).Fsm.Event(SendEventIfNoTargetFound);
-				((FsmStateAction)this).Finish();
+				Debug.LogWarning("The reposition has incorrect values. The InnerRange is larger than the OuterRange (Entity: " + Owner.name + "). Reposition will be skipped.");
+				Fsm.Event(SendEventIfNoTargetFound);
+				Finish();
 				return;
 			}
-			_entity = ((FsmStateAction)this).Owner.GetComponent<CoreEntity>();
-			if ((bool)(Object)_entity && _entity.HasPathfinder)
+			_entity = Owner.GetComponent<CoreEntity>();
+			if (_entity && _entity.HasPathfinder)
 			{
 				_pathfinderComponent = _entity.PathfinderComponent;
 			}
-			if (!(bool)(Object)_pathfinderComponent)
+			if (!_pathfinderComponent)
 			{
-				((FsmStateAction)this).Fsm.Event(SendEventIfNoTargetFound);
-				Debug.LogWarning((object)("No pathfinderComponent on " + ((Object)_entity).name + ", Calculate reposition failed."));
-				((FsmStateAction)this).Finish();
+				Fsm.Event(SendEventIfNoTargetFound);
+				Debug.LogWarning("No pathfinderComponent on " + _entity.name + ", Calculate reposition failed.");
+				Finish();
 			}
 			else
 			{
 				FindReposition();
-				((FsmStateAction)this).Finish();
+				Finish();
 			}
 		}
 
 		public void FindReposition()
 		{
-			if (SourcePosition.Value == Vector2.zero && (Object)SourceObject.Value == (Object)null)
+			if (SourcePosition.Value == Vector2.zero && SourceObject.Value == null)
 			{
-				((FsmStateAction)this).Fsm.Event(SendEventIfNoTargetFound);
+				Fsm.Event(SendEventIfNoTargetFound);
 				if (DebugVerbose)
 				{
-					Debug.LogWarning((object)("No reposition found for entity: " + ((Object)_entity).name + " because there is no source object / source position"));
+					Debug.LogWarning("No reposition found for entity: " + _entity.name + " because there is no source object / source position");
 				}
-				((FsmStateAction)this).Finish();
+				Finish();
 				return;
 			}
 			// A non-zero SourcePosition takes priority over the object's transform, but an
 			// AimingComponent on the object then overrides both.
 			Vector2 center = ((!(SourcePosition.Value == Vector2.zero)) ? SourcePosition.Value : ((Vector2)SourceObject.Value.transform.position));
-			if ((bool)(Object)SourceObject.Value && (bool)(Object)SourceObject.Value.GetComponent<AimingComponent>())
+			if (SourceObject.Value && SourceObject.Value.GetComponent<AimingComponent>())
 			{
 				center = SourceObject.Value.GetComponent<AimingComponent>().SensePosition;
 			}
 			bool pathFound = false;
-			GridTransformComponent gridTransform = (((bool)(Object)SourceObject.Value) ? SourceObject.Value.GetComponent<GridTransformComponent>() : null);
-			pathFound = (((bool)(Object)gridTransform) ? GridPathfinder.GetRandomPath(gridTransform.GetCurrentEdges(), center, InnerRange.Value, OuterRange.Value, _pathfinderComponent.EdgeTypeWeights, ref _path, EdgeType.Walk_All) : GridPathfinder.GetRandomPath(center, InnerRange.Value, OuterRange.Value, _pathfinderComponent.EdgeTypeWeights, ref _path, EdgeType.Walk_All));
+			GridTransformComponent gridTransform = (SourceObject.Value ? SourceObject.Value.GetComponent<GridTransformComponent>() : null);
+			pathFound = (gridTransform ? GridPathfinder.GetRandomPath(gridTransform.GetCurrentEdges(), center, InnerRange.Value, OuterRange.Value, _pathfinderComponent.EdgeTypeWeights, ref _path, EdgeType.Walk_All) : GridPathfinder.GetRandomPath(center, InnerRange.Value, OuterRange.Value, _pathfinderComponent.EdgeTypeWeights, ref _path, EdgeType.Walk_All));
 			if (!pathFound)
 			{
-				((FsmStateAction)this).Fsm.Event(SendEventIfNoTargetFound);
+				Fsm.Event(SendEventIfNoTargetFound);
 				if (DebugVerbose)
 				{
-					Debug.LogWarning((object)("No reposition found for entity: " + ((Object)_entity).name));
+					Debug.LogWarning("No reposition found for entity: " + _entity.name);
 				}
-				((FsmStateAction)this).Finish();
+				Finish();
 				return;
 			}
 			// Only the last walk edge is used; the point is placed somewhere along it, not at its
@@ -147,10 +147,10 @@ namespace HutongGames.PlayMaker
 			{
 				if (DebugVerbose)
 				{
-					Debug.LogWarning((object)("Something went wrong while calculating the possible range on the targetEdge. Entity " + ((Object)((FsmStateAction)this).Owner).name + " might show some unintended behaviour.\nInformation: \n   TargetEdge between:" + ((Object)edge.StartNode).name + " and " + ((Object)edge.EndNode).name + "\n   startPercentage: " + startPercentage + ", endPercentage: " + endPercentage));
+					Debug.LogWarning("Something went wrong while calculating the possible range on the targetEdge. Entity " + Owner.name + " might show some unintended behaviour.\nInformation: \n   TargetEdge between:" + edge.StartNode.name + " and " + edge.EndNode.name + "\n   startPercentage: " + startPercentage + ", endPercentage: " + endPercentage);
 				}
-				((FsmStateAction)this).Fsm.Event(SendEventIfNoTargetFound);
-				((FsmStateAction)this).Finish();
+				Fsm.Event(SendEventIfNoTargetFound);
+				Finish();
 				return;
 			}
 			float percentage = Random.Range(startPercentage, endPercentage);
@@ -163,12 +163,12 @@ namespace HutongGames.PlayMaker
 			// offset sense position at the candidate point.
 			if ((_entity.HasAimingComponent && !_entity.AimingComponent.IsTargetHittableFromPoint(center, _entity.AimingComponent.OffsetSenseposition(repositionPoint))) || !hasFreeSpace)
 			{
-				((FsmStateAction)this).Fsm.Event(SendEventIfNoTargetFound);
+				Fsm.Event(SendEventIfNoTargetFound);
 				if (DebugVerbose)
 				{
-					Debug.LogWarning((object)("No reposition found for entity: " + ((Object)_entity).name + ", target was not hittable from found pos"));
+					Debug.LogWarning("No reposition found for entity: " + _entity.name + ", target was not hittable from found pos");
 				}
-				((FsmStateAction)this).Finish();
+				Finish();
 			}
 			else
 			{
