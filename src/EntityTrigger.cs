@@ -73,7 +73,7 @@ public class EntityTrigger : MonoBehaviour
 		// on those events.
 		if (RequireAll)
 		{
-			if ((bool)LevelManager.Instance)
+			if (LevelManager.Instance)
 			{
 				LevelManager.Instance.OnPlayerUnregistered += OnPlayerUnregistered;
 				LevelManager.Instance.OnPlayerRegistered += OnPlayerRegistered;
@@ -129,7 +129,7 @@ public class EntityTrigger : MonoBehaviour
 			{
 				foreach (CoreEntity enteredEntity in _enteredEntities)
 				{
-					if ((bool)enteredEntity && enteredEntity.HasOwner && enteredEntity.IsLocal)
+					if (enteredEntity && enteredEntity.HasOwner && enteredEntity.IsLocal)
 					{
 						PlayerInformationBar.ClearPlayerInformationCard(enteredEntity.Owner, this);
 					}
@@ -149,49 +149,49 @@ public class EntityTrigger : MonoBehaviour
 		LocalOnly = true;
 		foreach (CoreEntity enteredEntity in _enteredEntities)
 		{
-			if ((bool)enteredEntity && !enteredEntity.IsLocal)
+			if (enteredEntity && !enteredEntity.IsLocal)
 			{
 				_enteredNonLocalEntities.Add(enteredEntity);
 			}
 		}
-		List<CoreEntity> list = _enteredNonLocalEntities.ToList();
-		for (int num = list.Count - 1; num >= 0; num--)
+		List<CoreEntity> nonLocalEntities = _enteredNonLocalEntities.ToList();
+		for (int i = nonLocalEntities.Count - 1; i >= 0; i--)
 		{
-			EntityLeft(list[num], list[num].photonView.ViewID);
+			EntityLeft(nonLocalEntities[i], nonLocalEntities[i].photonView.ViewID);
 		}
-		_enteredNonLocalEntities.UnionWith(list);
+		_enteredNonLocalEntities.UnionWith(nonLocalEntities);
 	}
 
 	protected virtual void OnTriggerEnter2D(Collider2D collision)
 	{
-		CoreEntity component = collision.GetComponent<CoreEntity>();
-		if ((bool)component)
+		CoreEntity entity = collision.GetComponent<CoreEntity>();
+		if (entity)
 		{
 			// Entities of another team, or lacking the required tags, are never tracked, not even
 			// as non-local.
-			if (!Bitmask.CompareBitmask(component.EntityTeam, TeamFilter) || !component.HasTag(EntityTagFilter, RequireAllTags))
+			if (!Bitmask.CompareBitmask(entity.EntityTeam, TeamFilter) || !entity.HasTag(EntityTagFilter, RequireAllTags))
 			{
 				return;
 			}
 			// Remote entities are only parked when LocalOnly is on, so they can be entered later
 			// if LocalOnly is dropped.
-			if (LocalOnly && !component.IsLocal)
+			if (LocalOnly && !entity.IsLocal)
 			{
-				_enteredNonLocalEntities.Add(component);
+				_enteredNonLocalEntities.Add(entity);
 			}
 			else
 			{
-				EntityEntered(component);
+				EntityEntered(entity);
 			}
 		}
 	}
 
 	protected virtual void OnTriggerExit2D(Collider2D collision)
 	{
-		CoreEntity component = collision.GetComponent<CoreEntity>();
-		if ((bool)component)
+		CoreEntity entity = collision.GetComponent<CoreEntity>();
+		if (entity)
 		{
-			EntityLeft(component, component.photonView.ViewID);
+			EntityLeft(entity, entity.photonView.ViewID);
 		}
 	}
 
@@ -233,7 +233,7 @@ public class EntityTrigger : MonoBehaviour
 					{
 						foreach (CoreEntity enteredEntity in _enteredEntities)
 						{
-							if ((bool)enteredEntity && enteredEntity.HasOwner && enteredEntity.IsLocal)
+							if (enteredEntity && enteredEntity.HasOwner && enteredEntity.IsLocal)
 							{
 								PlayerInformationBar.ClearPlayerInformationCard(enteredEntity.Owner, this);
 							}
@@ -247,7 +247,7 @@ public class EntityTrigger : MonoBehaviour
 				}
 				PlayerInfoCardMessage playerInfoCardMessage = PlayerInformationBar.ShowPlayerInformationCard(entity.Owner, GlobalReferences.DefaultPlayerCard.GetComponent<PlayerInfoCardMessage>(), this, GlobalReferences.DefaultWaitingForPlayersText.mTerm);
 				PlayerInformationBar.SetPlayerInformationCardType(entity.Owner, false);
-				if ((bool)playerInfoCardMessage)
+				if (playerInfoCardMessage)
 				{
 					playerInfoCardMessage.SetMessage(GlobalReferences.DefaultWaitingForPlayersText);
 				}
@@ -263,11 +263,11 @@ public class EntityTrigger : MonoBehaviour
 	protected virtual void EntityLeft(CoreEntity entity, int viewId)
 	{
 		bool bAllEntitiesWereInside = AllMatchingEntitiesAreInside();
-		if (ShowWaitingMessage && (bool)entity && entity.HasOwner && entity.IsLocal)
+		if (ShowWaitingMessage && entity && entity.HasOwner && entity.IsLocal)
 		{
 			PlayerInformationBar.ClearPlayerInformationCard(entity.Owner, this);
 		}
-		if (LocalOnly && (bool)entity && !entity.IsLocal)
+		if (LocalOnly && entity && !entity.IsLocal)
 		{
 			_enteredNonLocalEntities.Remove(entity);
 		}
@@ -289,8 +289,8 @@ public class EntityTrigger : MonoBehaviour
 		if (RequireAll)
 		{
 			_currentActiveAmountOfEntityType = CalculateCurrentAmountOfEligibleEntities();
-			bool flag = AllMatchingEntitiesAreInside();
-			if (bAllEntitiesWereInside && !flag)
+			bool bAllEntitiesAreInside = AllMatchingEntitiesAreInside();
+			if (bAllEntitiesWereInside && !bAllEntitiesAreInside)
 			{
 				TriggerLeaveEvent?.Invoke(entity);
 				TriggerLeft(entity);
@@ -315,7 +315,7 @@ public class EntityTrigger : MonoBehaviour
 		// Counts registered entities whose team matches the filter and that pass the same local
 		// and tag rules used for entry; the result is the target that AllMatchingEntitiesAreInside
 		// compares against.
-		int num = 0;
+		int count = 0;
 		Func<CoreEntity, bool> predicate = null;
 		if (LocalOnly)
 		{
@@ -332,21 +332,21 @@ public class EntityTrigger : MonoBehaviour
 		{
 			predicate = (CoreEntity entity) => entity.HasTag(EntityTagFilter, RequireAllTags);
 		}
-		foreach (KeyValuePair<EntityTeam, HashSet<CoreEntity>> item in CoreEntity.All)
+		foreach (KeyValuePair<EntityTeam, HashSet<CoreEntity>> teamEntities in CoreEntity.All)
 		{
-			if (Bitmask.CompareBitmask(item.Key, TeamFilter))
+			if (Bitmask.CompareBitmask(teamEntities.Key, TeamFilter))
 			{
 				if (predicate == null)
 				{
-					num += item.Value.Count;
+					count += teamEntities.Value.Count;
 				}
 				else
 				{
-					num += item.Value.Count(predicate);
+					count += teamEntities.Value.Count(predicate);
 				}
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public int AmountOfEntitiesInside()
@@ -405,7 +405,7 @@ public class EntityTrigger : MonoBehaviour
 
 	protected virtual void OnDestroy()
 	{
-		if (RequireAll && (bool)LevelManager.Instance)
+		if (RequireAll && LevelManager.Instance)
 		{
 			LevelManager.Instance.OnPlayerUnregistered -= OnPlayerUnregistered;
 			LevelManager.Instance.OnPlayerRegistered -= OnPlayerRegistered;
