@@ -50,19 +50,19 @@ public class PlayerInformationCard : MonoBehaviour
 	/// </summary>
 	private void Update()
 	{
-		foreach (KeyValuePair<uint, InformationCard> item in _informationCardStack)
+		foreach (KeyValuePair<uint, InformationCard> entry in _informationCardStack)
 		{
-			if (item.Value._instantiatedInformationCard.activeSelf)
+			if (entry.Value._instantiatedInformationCard.activeSelf)
 			{
-				HandleAnimationPause((int)item.Key);
-				HandleCardDestroyBasedOnAnimation((int)item.Key);
+				HandleAnimationPause((int)entry.Key);
+				HandleCardDestroyBasedOnAnimation((int)entry.Key);
 			}
 		}
 	}
 
 	private void OnDestroy()
 	{
-		if ((bool)LinkedPlayer)
+		if (LinkedPlayer)
 		{
 			UnlinkPlayer();
 		}
@@ -77,41 +77,41 @@ public class PlayerInformationCard : MonoBehaviour
 	{
 		// Starts from the count and steps past taken keys, so ids freed by removals are not reused
 		// wrongly: keys {0,2} give count 2, which is taken, so 3 is used.
-		uint num = (uint)_informationCardStack.Count;
-		while (_informationCardStack.ContainsKey(num))
+		uint cardId = (uint)_informationCardStack.Count;
+		while (_informationCardStack.ContainsKey(cardId))
 		{
-			num++;
+			cardId++;
 		}
-		_informationCardStack.Add(num, InstantiatePlayerCard(cardPrefab));
-		_informationCardStack[num]._infoCardMessage.SetMessage(message);
-		_informationCardStack[num]._instantiatedInformationCard.SetActive(value: false);
-		_informationCardStack[num]._playerInfoCardStack.Add(new InfoCardStackEntry
+		_informationCardStack.Add(cardId, InstantiatePlayerCard(cardPrefab));
+		_informationCardStack[cardId]._infoCardMessage.SetMessage(message);
+		_informationCardStack[cardId]._instantiatedInformationCard.SetActive(value: false);
+		_informationCardStack[cardId]._playerInfoCardStack.Add(new InfoCardStackEntry
 		{
 			message = message,
 			Source = source
 		});
-		return (int)num;
+		return (int)cardId;
 	}
 
 	public InformationCard InstantiatePlayerCard(GameObject cardPrefab)
 	{
 		// Cards are parented under this object so the child searches for owned UI also find them.
-		GameObject gameObject = UnityEngine.Object.Instantiate(cardPrefab, base.transform);
-		if (gameObject == null)
+		GameObject cardObject = UnityEngine.Object.Instantiate(cardPrefab, base.transform);
+		if (cardObject == null)
 		{
 			Debug.LogWarning("Unable to spawn player information card");
 			return default(InformationCard);
 		}
 		InformationCard result = default(InformationCard);
-		result._instantiatedInformationCard = gameObject;
-		result._infoCardMessage = gameObject.GetComponent<PlayerInfoCardMessage>();
-		result._cardAnimator = gameObject.GetComponent<Animator>();
+		result._instantiatedInformationCard = cardObject;
+		result._infoCardMessage = cardObject.GetComponent<PlayerInfoCardMessage>();
+		result._cardAnimator = cardObject.GetComponent<Animator>();
 		result._playerInfoCardStack = new List<InfoCardStackEntry>();
 		// If a character already exists, new cards are bound to it at once, because the spawn
 		// event that binds the others has already fired.
-		if ((bool)LinkedPlayer && (bool)LinkedPlayer.PlayerCharacter)
+		if (LinkedPlayer && LinkedPlayer.PlayerCharacter)
 		{
-			IOwnedEntityUI[] componentsInChildren = gameObject.GetComponentsInChildren<IOwnedEntityUI>();
+			IOwnedEntityUI[] componentsInChildren = cardObject.GetComponentsInChildren<IOwnedEntityUI>();
 			foreach (IOwnedEntityUI ownedEntityUI in componentsInChildren)
 			{
 				if (ownedEntityUI != null)
@@ -125,7 +125,7 @@ public class PlayerInformationCard : MonoBehaviour
 
 	public void ShowInformationCard(GameObject informationCardPrefab, Object source, string message, int id = -1)
 	{
-		if ((bool)informationCardPrefab)
+		if (informationCardPrefab)
 		{
 			// Pulls this source's message from whichever card is showing before the new one slides
 			// in.
@@ -184,7 +184,7 @@ public class PlayerInformationCard : MonoBehaviour
 				message = message,
 				Source = source
 			});
-			if ((bool)informationCard._infoCardMessage)
+			if (informationCard._infoCardMessage)
 			{
 				// The most recent message is the one shown.
 				informationCard._infoCardMessage.SetMessage(informationCard._playerInfoCardStack.Last().message);
@@ -193,7 +193,7 @@ public class PlayerInformationCard : MonoBehaviour
 		// Speed 1 with a restart at time 0 plays the slide-in from the start even if it was mid
 		// slide-out.
 		ChangeAnimationSpeed(1f, id);
-		if ((bool)informationCard._cardAnimator)
+		if (informationCard._cardAnimator)
 		{
 			informationCard._cardAnimator.Play("Base Layer.OnboardingCardSlide", 0, 0f);
 		}
@@ -229,12 +229,12 @@ public class PlayerInformationCard : MonoBehaviour
 			// With the stack empty, the slide animation is played backwards from its end; Update
 			// hides the card once it reaches time 0.
 			ChangeAnimationSpeed(-1f, id);
-			if ((bool)informationCard._cardAnimator)
+			if (informationCard._cardAnimator)
 			{
 				informationCard._cardAnimator.Play("Base Layer.OnboardingCardSlide", 0, 1f);
 			}
 		}
-		else if (informationCard._playerInfoCardStack.Count > 0 && (bool)informationCard._infoCardMessage)
+		else if (informationCard._playerInfoCardStack.Count > 0 && informationCard._infoCardMessage)
 		{
 			informationCard._infoCardMessage.SetMessage(informationCard._playerInfoCardStack.Last().message);
 		}
@@ -274,7 +274,7 @@ public class PlayerInformationCard : MonoBehaviour
 		// Hooked before the current character is checked, so a character assigned later is still
 		// bound.
 		LinkedPlayer.OnAssignedPlayerCharacter += OnPlayerCharacterSpawned;
-		if ((bool)LinkedPlayer.PlayerCharacter)
+		if (LinkedPlayer.PlayerCharacter)
 		{
 			OnPlayerCharacterSpawned(LinkedPlayer.PlayerCharacter);
 		}
@@ -299,7 +299,7 @@ public class PlayerInformationCard : MonoBehaviour
 	private void ChangeAnimationSpeed(float animationSpeed, int id = -1)
 	{
 		InformationCard informationCard = ((id < 0) ? _defaultCard : _informationCardStack[(uint)id]);
-		if ((bool)informationCard._cardAnimator)
+		if (informationCard._cardAnimator)
 		{
 			informationCard._cardAnimator.SetFloat("AnimationSpeed", animationSpeed);
 		}
