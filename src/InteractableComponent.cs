@@ -68,11 +68,11 @@ public class InteractableComponent : NetworkedEntityTrigger
 		set
 		{
 			_active = value;
-			if ((bool)InteractableActivePopup)
+			if (InteractableActivePopup)
 			{
 				InteractableActivePopup.SetActive(value);
 			}
-			if ((bool)InteractorInRangePopup)
+			if (InteractorInRangePopup)
 			{
 				InteractorInRangePopup.SetActive(_active && _enteredEntities.Count > 0);
 			}
@@ -99,11 +99,11 @@ public class InteractableComponent : NetworkedEntityTrigger
 	protected override void Awake()
 	{
 		base.Awake();
-		if ((bool)InteractableActivePopup)
+		if (InteractableActivePopup)
 		{
 			InteractableActivePopup.SetActive(Active);
 		}
-		if ((bool)InteractorInRangePopup)
+		if (InteractorInRangePopup)
 		{
 			InteractorInRangePopup.SetActive(Active && _enteredEntities.Count > 0);
 		}
@@ -154,7 +154,7 @@ public class InteractableComponent : NetworkedEntityTrigger
 			{
 				entity.Owner.InputComponent.OnSecondaryInteraction += OnSecondaryInteract;
 			}
-			if ((bool)InteractorInRangePopup)
+			if (InteractorInRangePopup)
 			{
 				InteractorInRangePopup.SetActive(_active);
 			}
@@ -169,7 +169,7 @@ public class InteractableComponent : NetworkedEntityTrigger
 			// Leaving the zone mid-hold releases the interaction on every client.
 			PhotonView.RPC("RPCReleaseInteract", RpcTarget.All, entity);
 		}
-		if ((bool)entity && (entity.HasOwner || entity.IsLocalPlayer))
+		if (entity && (entity.HasOwner || entity.IsLocalPlayer))
 		{
 			entity.Owner.InputComponent.OnPressedInteract -= OnInteract;
 			entity.Owner.InputComponent.OnReleaseInteract -= OnReleaseInteract;
@@ -177,7 +177,7 @@ public class InteractableComponent : NetworkedEntityTrigger
 			{
 				entity.Owner.InputComponent.OnSecondaryInteraction -= OnSecondaryInteract;
 			}
-			if ((bool)InteractorInRangePopup)
+			if (InteractorInRangePopup)
 			{
 				// The in-range popup stays up while any local player remains inside.
 				InteractorInRangePopup.SetActive(_active && _enteredEntities.Any((CoreEntity ce) => ce.IsLocalPlayer));
@@ -189,7 +189,7 @@ public class InteractableComponent : NetworkedEntityTrigger
 	{
 		// Only the interactor's own client sends completion, so it is broadcast once rather than
 		// by every client.
-		if (TimeToHoldUntillTriggered > 0f && (bool)_interactor && _active && _interactor.IsLocal && Progress >= 1f)
+		if (TimeToHoldUntillTriggered > 0f && _interactor && _active && _interactor.IsLocal && Progress >= 1f)
 		{
 			PhotonView.RPC("RPCCompleteInteraction", RpcTarget.All, _interactor);
 		}
