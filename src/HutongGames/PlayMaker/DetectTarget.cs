@@ -11,12 +11,12 @@ namespace HutongGames.PlayMaker
 		public const float DETECTION_INTERVAL = 0.5f;
 
 		[ActionSection("Detection Settings")]
-		public FsmInt WeaponSlot = (FsmInt)0;
+		public FsmInt WeaponSlot = 0;
 
 		[ObjectType(typeof(EntityTeam))]
-		public FsmEnum TargetTeam = (FsmEnum)(System.Enum)EntityTeam.ET_TEAM_1_Players;
+		public FsmEnum TargetTeam = EntityTeam.ET_TEAM_1_Players;
 
-		public FsmBool UseCurrentFacingDirection = (FsmBool)false;
+		public FsmBool UseCurrentFacingDirection = false;
 
 		[TooltipAttribute("The target position will be saved to this var")]
 		public FsmVector2 StorePositionResult;
@@ -32,12 +32,12 @@ namespace HutongGames.PlayMaker
 		[HideIf("ShowOverrideField")]
 		public FsmVector2 PositionOverride;
 
-		public FsmBool AccountForFreeSpace = (FsmBool)true;
+		public FsmBool AccountForFreeSpace = true;
 
 		[ActionSection("Vision")]
-		public FsmFloat VisionDistance = (FsmFloat)20f;
+		public FsmFloat VisionDistance = 20f;
 
-		public FsmBool ForceOnScreen = (FsmBool)true;
+		public FsmBool ForceOnScreen = true;
 
 		[ActionSection("Events")]
 		[TooltipAttribute("The event that will be sent once we can see a target")]
@@ -125,24 +125,24 @@ namespace HutongGames.PlayMaker
 			bool visionBlocked = false;
 			// Targets are searched from the override position or the transform, but attack ranges
 			// are measured from the component's SensePosition.
-			Vector2 sensePosition = (OverridePosition.Value ? PositionOverride.Value : ((Vector2)((Component)_component).transform.position));
+			Vector2 sensePosition = (OverridePosition.Value ? PositionOverride.Value : ((Vector2)_component.transform.position));
 			// With AccountForFreeSpace on, an entity with no grid transform never counts as
 			// standing on free space.
 			bool hasFreeSpace = !AccountForFreeSpace.Value || (_component.HasGridTransform && _component.GridTransform.StandingOnFreeSpace());
-			foreach (CoreEntity item in CoreEntity.All[(EntityTeam)(object)TargetTeam.Value])
+			foreach (CoreEntity target in CoreEntity.All[(EntityTeam)TargetTeam.Value])
 			{
-				BodyHitsStruct unobstructedBodyPartHits = _component.GetUnobstructedBodyPartHits(item.HealthComponent, sensePosition);
+				BodyHitsStruct unobstructedBodyPartHits = _component.GetUnobstructedBodyPartHits(target.HealthComponent, sensePosition);
 				if (unobstructedBodyPartHits.HasHit)
 				{
 					// When facing is used, a target at the same x is never accepted. A closer
 					// visible target replaces the current one.
-					if ((!UseCurrentFacingDirection.Value || (((Component)item).transform.position.x < ((Component)_component).transform.position.x && _component.FacingDirection < 0f) || (((Component)item).transform.position.x > ((Component)_component).transform.position.x && _component.FacingDirection > 0f)) && unobstructedBodyPartHits.IsCloserThan(VisionDistance.Value) && (!targetVisible || (targetVisible && unobstructedBodyPartHits.IsCloserThan(closestDistance))))
+					if ((!UseCurrentFacingDirection.Value || (target.transform.position.x < _component.transform.position.x && _component.FacingDirection < 0f) || (target.transform.position.x > _component.transform.position.x && _component.FacingDirection > 0f)) && unobstructedBodyPartHits.IsCloserThan(VisionDistance.Value) && (!targetVisible || (targetVisible && unobstructedBodyPartHits.IsCloserThan(closestDistance))))
 					{
 						targetVisible = true;
 						visionBlocked = false;
 						closestDistance = unobstructedBodyPartHits.GetClosestDistance();
-						StorePositionResult.Value = (item.HasAimingComponent ? item.AimingComponent.SensePosition : ((Vector2)((Component)item).transform.position));
-						StoreGameObjectResult.Value = ((Component)item).gameObject;
+						StorePositionResult.Value = (target.HasAimingComponent ? target.AimingComponent.SensePosition : ((Vector2)target.transform.position));
+						StoreGameObjectResult.Value = target.gameObject;
 						// Always true inside this branch, so the range check always runs here.
 						if (unobstructedBodyPartHits.HasHit)
 						{
@@ -160,7 +160,7 @@ namespace HutongGames.PlayMaker
 					{
 						continue;
 					}
-					float sqrDistance = Vector2.SqrMagnitude((Vector2)((Component)item).transform.position - sensePosition);
+					float sqrDistance = Vector2.SqrMagnitude((Vector2)target.transform.position - sensePosition);
 					float sqrClosestDistance = closestDistance * closestDistance;
 					// A target with a clear line of sight is never replaced by one seen through a
 					// wall.
@@ -177,8 +177,8 @@ namespace HutongGames.PlayMaker
 					targetVisible = true;
 					visionBlocked = true;
 					closestDistance = Mathf.Sqrt(sqrDistance);
-					StorePositionResult.Value = (item.HasAimingComponent ? item.AimingComponent.SensePosition : ((Vector2)((Component)item).transform.position));
-					StoreGameObjectResult.Value = ((Component)item).gameObject;
+					StorePositionResult.Value = (target.HasAimingComponent ? target.AimingComponent.SensePosition : ((Vector2)target.transform.position));
+					StoreGameObjectResult.Value = target.gameObject;
 					// Always false in this branch, so targets seen through walls never become
 					// hittable.
 					if (unobstructedBodyPartHits.HasHit)
@@ -203,7 +203,7 @@ namespace HutongGames.PlayMaker
 						{
 							LogVerbose("Target Is Hittable");
 						}
-						((Fsm)base.Fsm).Event(PlayerIsHittableEvent);
+						Fsm.Event(PlayerIsHittableEvent);
 					}
 					else if (meleeHittable && !rangedHittable)
 					{
@@ -211,7 +211,7 @@ namespace HutongGames.PlayMaker
 						{
 							LogVerbose("Target Is Hittable with Melee");
 						}
-						((Fsm)base.Fsm).Event(PlayerIsHittableMeleeEvent);
+						Fsm.Event(PlayerIsHittableMeleeEvent);
 					}
 					else if (rangedHittable && !meleeHittable)
 					{
@@ -219,7 +219,7 @@ namespace HutongGames.PlayMaker
 						{
 							LogVerbose("Target Is Hittable with Range");
 						}
-						((Fsm)base.Fsm).Event(PlayerIsHittableRangedEvent);
+						Fsm.Event(PlayerIsHittableRangedEvent);
 					}
 				}
 			}
@@ -232,11 +232,11 @@ namespace HutongGames.PlayMaker
 				}
 				if (targetInInnerRange)
 				{
-					((Fsm)base.Fsm).Event(TargetIsInInnerRangeEvent);
+					Fsm.Event(TargetIsInInnerRangeEvent);
 				}
 				if (targetOutOfRange || !targetVisible)
 				{
-					((Fsm)base.Fsm).Event(PlayerIsNotHittableEvent);
+					Fsm.Event(PlayerIsNotHittableEvent);
 				}
 			}
 			else if (!hasFreeSpace && targetVisible)
@@ -245,7 +245,7 @@ namespace HutongGames.PlayMaker
 				{
 					LogVerbose("Can't find offensive position");
 				}
-				((Fsm)base.Fsm).Event(NoFreeOffensiveSpot);
+				Fsm.Event(NoFreeOffensiveSpot);
 			}
 			// The visibility event is sent on every check, alongside whatever hit event was sent.
 			if (targetVisible)
@@ -254,7 +254,7 @@ namespace HutongGames.PlayMaker
 				{
 					LogVerbose("Target is visible");
 				}
-				((Fsm)base.Fsm).Event(PlayerIsVisibleEvent);
+				Fsm.Event(PlayerIsVisibleEvent);
 			}
 			else
 			{
@@ -262,7 +262,7 @@ namespace HutongGames.PlayMaker
 				{
 					LogVerbose("Target is not visible");
 				}
-				((Fsm)base.Fsm).Event(PlayerIsNotVisibleEvent);
+				Fsm.Event(PlayerIsNotVisibleEvent);
 			}
 		}
 
