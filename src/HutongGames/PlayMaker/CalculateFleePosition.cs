@@ -14,15 +14,15 @@ namespace HutongGames.PlayMaker
 
 		[TooltipAttribute("The position we want to flee from")]
 		[TitleAttribute("IN Source Position")]
-		public FsmVector2 SourcePosition = (FsmVector2)Vector2.zero;
+		public FsmVector2 SourcePosition = Vector2.zero;
 
 		[TitleAttribute("OUT Target result")]
-		public FsmVector2 TargetPosition = (FsmVector2)Vector2.zero;
+		public FsmVector2 TargetPosition = Vector2.zero;
 
 		public FsmEvent EventIfNoTargetFound;
 		public FsmEvent EventOnTargetFound;
 
-		public FsmBool EveryFrame = (FsmBool)false;
+		public FsmBool EveryFrame = false;
 
 		private List<Edge> _path = new List<Edge>();
 
@@ -39,25 +39,25 @@ namespace HutongGames.PlayMaker
 		{
 			// A zero SourcePosition with no SourceObject counts as "nothing to flee from"; the
 			// origin itself can never be a flee source.
-			if (SourcePosition.Value == Vector2.zero && (Object)SourceObject.Value == (Object)null)
+			if (SourcePosition.Value == Vector2.zero && SourceObject.Value == null)
 			{
-				((Fsm)base.Fsm).Event(EventIfNoTargetFound);
+				Fsm.Event(EventIfNoTargetFound);
 				if (!EveryFrame.Value)
 				{
 					Finish();
 				}
 				return;
 			}
-			Vector2 fromCenter = (((Object)SourceObject.Value == (Object)null) ? SourcePosition.Value : ((Vector2)SourceObject.Value.transform.position));
+			Vector2 fromCenter = ((SourceObject.Value == null) ? SourcePosition.Value : ((Vector2)SourceObject.Value.transform.position));
 			bool fleePath = false;
 			// With a source object on the grid, the search starts from the edges it currently occupies;
 			// otherwise it starts from the point alone.
-			GridTransformComponent sourceGrid = (((bool)(Object)SourceObject.Value) ? SourceObject.Value.GetComponent<GridTransformComponent>() : null);
-			fleePath = (((Object)sourceGrid != (Object)null) ? GridPathfinder.GetFleePath(sourceGrid.GetCurrentEdges(), fromCenter, _component.EdgeTypeWeights, ref _path, EdgeType.Walk_All) : GridPathfinder.GetFleePath(fromCenter, _component.EdgeTypeWeights, ref _path, EdgeType.Walk_All));
+			GridTransformComponent sourceGrid = (SourceObject.Value ? SourceObject.Value.GetComponent<GridTransformComponent>() : null);
+			fleePath = ((sourceGrid != null) ? GridPathfinder.GetFleePath(sourceGrid.GetCurrentEdges(), fromCenter, _component.EdgeTypeWeights, ref _path, EdgeType.Walk_All) : GridPathfinder.GetFleePath(fromCenter, _component.EdgeTypeWeights, ref _path, EdgeType.Walk_All));
 			if (!fleePath)
 			{
-				((Fsm)base.Fsm).Event(EventIfNoTargetFound);
-				Debug.LogWarning((object)("No Flee target found for entity: " + ((Object)_owner).name));
+				Fsm.Event(EventIfNoTargetFound);
+				Debug.LogWarning("No Flee target found for entity: " + _owner.name);
 				if (!EveryFrame.Value)
 				{
 					Finish();
@@ -69,7 +69,7 @@ namespace HutongGames.PlayMaker
 				// of the path are ignored.
 				Edge edge = _path.FindLast((Edge pathEdge) => GridManager.IsWalkEdge(pathEdge.Type));
 				TargetPosition.Value = edge.EndNode.Position;
-				((Fsm)base.Fsm).Event(EventOnTargetFound);
+				Fsm.Event(EventOnTargetFound);
 				// Finishes even with EveryFrame set, so a found target stops further searches.
 				Finish();
 			}
