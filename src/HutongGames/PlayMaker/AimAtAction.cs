@@ -16,13 +16,13 @@ namespace HutongGames.PlayMaker
 		public FsmVector2 TargetPosition;
 
 		public FsmBool UseSensePositionOnTargetObject;
-		public FsmFloat TimeToReachAimTarget = (FsmFloat)(-1f);
+		public FsmFloat TimeToReachAimTarget = -1f;
 
 		[ActionSection("Aiming")]
 		public FsmEvent ReachedTargetAim;
 
 		[ActionSection("On Exit")]
-		public FsmBool ResetAimDirectionOnExit = (FsmBool)false;
+		public FsmBool ResetAimDirectionOnExit = false;
 
 		public bool EveryFrame = true;
 
@@ -34,11 +34,11 @@ namespace HutongGames.PlayMaker
 			UpdateTargetPosition();
 			if (TimeToReachAimTarget.Value > 0f)
 			{
-				Vector2 vector = (TargetPosition.Value - _component.SensePosition).normalized;
+				Vector2 targetDirection = (TargetPosition.Value - _component.SensePosition).normalized;
 				// Rotation speed is degrees per second: a 90 degree turn with TimeToReachAimTarget
 				// 0.5 gives 180. The override is cleared once this slot reports it reached the
 				// aim.
-				float rotationSpeed = Vector2.Angle(_component.CurrentAimDirection[WeaponSlot.Value], vector) / TimeToReachAimTarget.Value;
+				float rotationSpeed = Vector2.Angle(_component.CurrentAimDirection[WeaponSlot.Value], targetDirection) / TimeToReachAimTarget.Value;
 				_component.OverrideAimRotationSpeed(WeaponSlot.Value, rotationSpeed);
 			}
 			Aim();
@@ -64,13 +64,13 @@ namespace HutongGames.PlayMaker
 		{
 			// With no Target object, TargetPosition keeps whatever value it was given, so a fixed
 			// point can be aimed at.
-			if ((bool)(Object)Target.Value)
+			if (Target.Value)
 			{
-				if (UseSensePositionOnTargetObject.Value && (bool)(Object)Target.Value.GetComponent<AimingComponent>())
+				if (UseSensePositionOnTargetObject.Value && Target.Value.GetComponent<AimingComponent>())
 				{
 					TargetPosition.Value = Target.Value.GetComponent<AimingComponent>().SensePosition;
 				}
-				else if ((bool)(Object)Target.Value.GetComponent<CoreEntity>())
+				else if (Target.Value.GetComponent<CoreEntity>())
 				{
 					TargetPosition.Value = Target.Value.GetComponent<CoreEntity>().PivotPosition;
 				}
@@ -91,7 +91,7 @@ namespace HutongGames.PlayMaker
 				{
 					_component.ClearAimRotationSpeedOverride(WeaponSlot.Value);
 				}
-				((Fsm)base.Fsm).Event(ReachedTargetAim);
+				Fsm.Event(ReachedTargetAim);
 			}
 		}
 
@@ -99,7 +99,7 @@ namespace HutongGames.PlayMaker
 		{
 			base.OnExit();
 			// The component may already be destroyed on exit, so unsubscribing is guarded.
-			if ((bool)(Object)_component)
+			if (_component)
 			{
 				_component.OnAimingAtCurrentTarget -= OnReachedTargetAim;
 				if (ResetAimDirectionOnExit.Value)
