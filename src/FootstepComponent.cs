@@ -136,7 +136,7 @@ public class FootstepComponent : EntitySubComponent
             _foleyEventInstance = RuntimeManager.CreateInstance(FoleyEventReference);
             FMODUnity.RuntimeManager.AttachInstanceToGameObject(_foleyEventInstance, base.transform, GetComponent<Rigidbody2D>());
         }
-        if ((bool)MovementEmitter)
+        if (MovementEmitter)
         {
             // Emitters are parented to this transform and repositioned each frame from the stored
             // offsets.
@@ -160,13 +160,13 @@ public class FootstepComponent : EntitySubComponent
         {
             return;
         }
-        FXSurface fXSurface = null;
-        if ((bool)this.PhysicsComponent && (bool)this.PhysicsComponent.GetFloorCollider())
+        FXSurface surface = null;
+        if (this.PhysicsComponent && this.PhysicsComponent.GetFloorCollider())
         {
-            fXSurface = this.PhysicsComponent.GetFloorCollider().GetComponent<FXSurface>();
+            surface = this.PhysicsComponent.GetFloorCollider().GetComponent<FXSurface>();
         }
         // Without a floor collider or an FXSurface on it, Default is used.
-        FXSurfaceType type = ((bool)fXSurface ? fXSurface.SurfaceType : FXSurfaceType.Default);
+        FXSurfaceType type = (surface ? surface.SurfaceType : FXSurfaceType.Default);
         if (CustomFootstepFX != null && CustomFootstepFX.HasContent())
         {
             // The surface type goes to the custom FX as a float parameter value, so the enum's
@@ -221,11 +221,11 @@ public class FootstepComponent : EntitySubComponent
         }
         // Signed speed relative to facing: positive means moving forwards, negative means moving
         // backwards.
-        float num = this.PhysicsComponent.GetVelocity(true).x * (HasAimingComponent ? this.AimingComponent.FacingDirection : 1f);
-        if ((bool)ForwardsEmitter)
+        float facingSpeed = this.PhysicsComponent.GetVelocity(true).x * (HasAimingComponent ? this.AimingComponent.FacingDirection : 1f);
+        if (ForwardsEmitter)
         {
             ForwardsEmitter.transform.localPosition = Vector2.Scale(_forwardsEmitterPosition, HasAimingComponent ? this.AimingComponent.FacingDirectionVectorMultiplier : Vector2.one);
-            if (num > MinimumSpeedToPlayMotionLoop)
+            if (facingSpeed > MinimumSpeedToPlayMotionLoop)
             {
                 if (!ForwardsEmitter.isPlaying)
                 {
@@ -237,10 +237,10 @@ public class FootstepComponent : EntitySubComponent
                 ForwardsEmitter.Stop();
             }
         }
-        if ((bool)BackwardsEmitter)
+        if (BackwardsEmitter)
         {
             BackwardsEmitter.transform.localPosition = Vector2.Scale(_backwardsEmitterPosition, HasAimingComponent ? this.AimingComponent.FacingDirectionVectorMultiplier : Vector2.one);
-            if (num < -MinimumSpeedToPlayMotionLoop)
+            if (facingSpeed < -MinimumSpeedToPlayMotionLoop)
             {
                 if (!BackwardsEmitter.isPlaying)
                 {
@@ -254,16 +254,16 @@ public class FootstepComponent : EntitySubComponent
         }
         // Shake requires the entity to be within camera bounds with a -10 margin. The wasShaking
         // edge check calls StartShake and StopShake only once per transition.
-        bool flag = ScreenshakeWhileMoving > 0f && GameCamera.IsWithinCameraBounds(base.transform.position, -10f) && Mathf.Abs(num) >= MinimumSpeedToPlayMotionLoop;
-        if (flag && !wasShaking)
+        bool shouldShake = ScreenshakeWhileMoving > 0f && GameCamera.IsWithinCameraBounds(base.transform.position, -10f) && Mathf.Abs(facingSpeed) >= MinimumSpeedToPlayMotionLoop;
+        if (shouldShake && !wasShaking)
         {
             GameCamera.StartShake(this, ScreenshakeWhileMoving, ScreenshakeFadeInTime);
         }
-        else if (wasShaking && !flag)
+        else if (wasShaking && !shouldShake)
         {
             GameCamera.StopShake(this, ScreenshakeFadeOutTime);
         }
-        wasShaking = flag;
+        wasShaking = shouldShake;
     }
 
     private void OnDestroy()
