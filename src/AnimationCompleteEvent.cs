@@ -10,17 +10,17 @@ public class AnimationCompleteEvent : StateMachineBehaviour
 
 	public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 	{
-		if ((bool)(Object)(object)animator && !IsStateMachine)
+		if (animator && !IsStateMachine)
 		{
-			CoreEntity val = ((Component)animator).GetComponent<CoreEntity>();
+			CoreEntity entity = animator.GetComponent<CoreEntity>();
 			// Falls back to a parent so the Animator can sit on a child object of the entity.
-			if (!(bool)(Object)(object)val)
+			if (!entity)
 			{
-				val = ((Component)animator).GetComponentInParent<CoreEntity>();
+				entity = animator.GetComponentInParent<CoreEntity>();
 			}
-			if ((bool)(Object)(object)val && val.HasAnimationComponent)
+			if (entity && entity.HasAnimationComponent)
 			{
-				val.AnimationComponent.AnimationComplete();
+				entity.AnimationComponent.AnimationComplete();
 			}
 		}
 	}
@@ -30,14 +30,14 @@ public class AnimationCompleteEvent : StateMachineBehaviour
 		// Unlike OnStateExit, no null check on the animator is made here.
 		if (IsStateMachine)
 		{
-			CoreEntity val = ((Component)animator).GetComponent<CoreEntity>();
-			if (!(bool)(Object)(object)val)
+			CoreEntity entity = animator.GetComponent<CoreEntity>();
+			if (!entity)
 			{
-				val = ((Component)animator).GetComponentInParent<CoreEntity>();
+				entity = animator.GetComponentInParent<CoreEntity>();
 			}
-			if ((bool)(Object)(object)val && val.HasAnimationComponent)
+			if (entity && entity.HasAnimationComponent)
 			{
-				val.AnimationComponent.AnimationComplete();
+				entity.AnimationComponent.AnimationComplete();
 			}
 		}
 	}
