@@ -27,19 +27,19 @@ public class EnvironmentDestructable : MonoBehaviour
 		{
 			return;
 		}
-		foreach (DeathObjectDescription item in ObjectsToSpawnOnDeath)
+		foreach (DeathObjectDescription deathObject in ObjectsToSpawnOnDeath)
 		{
 			// A null entry stops the whole destruction, so the later spawns, detaches and FX are
 			// skipped and the object is not destroyed.
-			if (item == null)
+			if (deathObject == null)
 			{
 				return;
 			}
-			item.SpawnObjects(base.transform, destroyForce, 0f);
+			deathObject.SpawnObjects(base.transform, destroyForce, 0f);
 		}
-		foreach (GameObject item2 in ChildrenToDetach)
+		foreach (GameObject child in ChildrenToDetach)
 		{
-			DisconnectChildAndApplyForce(item2, destroyForce);
+			DisconnectChildAndApplyForce(child, destroyForce);
 		}
 		if (DestructionFX != null)
 		{
@@ -57,27 +57,27 @@ public class EnvironmentDestructable : MonoBehaviour
 		}
 		child.SetActive(value: true);
 		child.transform.SetParent(null);
-		if ((bool)child.GetComponent<AbstractObjectPool>())
+		if (child.GetComponent<AbstractObjectPool>())
 		{
 			child.GetComponent<AbstractObjectPool>().RegisterObject();
 		}
 		// Children inherit this object's velocity on top of the hit, e.g. hit (3,0) plus own
 		// velocity (1,2) gives an impulse of (4,2) before the outward push.
-		Vector2 vector = destroyForce;
-		if ((bool)GetComponent<Rigidbody2D>())
+		Vector2 force = destroyForce;
+		if (GetComponent<Rigidbody2D>())
 		{
-			vector += GetComponent<Rigidbody2D>().velocity;
+			force += GetComponent<Rigidbody2D>().velocity;
 		}
-		if ((bool)child.GetComponent<CustomSkeletonRagdoll>())
+		if (child.GetComponent<CustomSkeletonRagdoll>())
 		{
 			// Ragdolled children take the combined force and skip the outward push.
-			child.GetComponent<CustomSkeletonRagdoll>().StartRagdoll(vector, "", Vector2.zero, false);
+			child.GetComponent<CustomSkeletonRagdoll>().StartRagdoll(force, "", Vector2.zero, false);
 			return;
 		}
-		if ((bool)child.GetComponent<Rigidbody2D>() && !child.GetComponent<Rigidbody2D>().isKinematic)
+		if (child.GetComponent<Rigidbody2D>() && !child.GetComponent<Rigidbody2D>().isKinematic)
 		{
-			vector += ForceAwayFromCenterToApply * (Vector2)(child.transform.position - base.transform.position).normalized;
-			child.GetComponent<Rigidbody2D>().AddForce(vector, ForceMode2D.Impulse);
+			force += ForceAwayFromCenterToApply * (Vector2)(child.transform.position - base.transform.position).normalized;
+			child.GetComponent<Rigidbody2D>().AddForce(force, ForceMode2D.Impulse);
 		}
 	}
 }
