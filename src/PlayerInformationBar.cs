@@ -42,11 +42,11 @@ public class PlayerInformationBar : MonoBehaviour
 		if (GameManager.Initialized)
 		{
 			ZENMERENPlayer[] players = GameManager.Players;
-			foreach (ZENMERENPlayer zenmeRenPlayer in players)
+			foreach (ZENMERENPlayer player in players)
 			{
-				if ((bool)zenmeRenPlayer)
+				if (player)
 				{
-					LinkPlayerCard(zenmeRenPlayer);
+					LinkPlayerCard(player);
 				}
 			}
 		}
@@ -99,14 +99,14 @@ public class PlayerInformationBar : MonoBehaviour
 		switch (informationBarPosition)
 		{
 		case InformationBarPosition.Top:
-			if ((bool)Instance)
+			if (Instance)
 			{
 				// The player index is not range checked here, unlike in LinkPlayerCard.
 				id = Instance._playerInformationCardsTop[player.PlayerIndex].EarlyInstantiatePlayerCard(prefab, source, message);
 			}
 			break;
 		case InformationBarPosition.Bottom:
-			if ((bool)Instance)
+			if (Instance)
 			{
 				id = Instance._playerInformationCardsBottom[player.PlayerIndex].EarlyInstantiatePlayerCard(prefab, source, message);
 			}
