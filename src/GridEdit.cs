@@ -76,22 +76,22 @@ public class GridEdit : ScriptableObject
 				edgeTypeWeightDictionary.Add(value, 1f);
 			}
 			node.NextCheckpoint = forcedCheckpointArea.ForcedCheckpoint;
-			if ((bool)node.NextCheckpoint && GridPathfinder.GetPath(node.NextCheckpoint.transform.position, node.Position, edgeTypeWeightDictionary, ref path, true, true))
+			if (node.NextCheckpoint && GridPathfinder.GetPath(node.NextCheckpoint.transform.position, node.Position, edgeTypeWeightDictionary, ref path, true, true))
 			{
-				float num = GridPathfinder.CalculatePathCost(path, node.NextCheckpoint.transform.position);
+				float nextCheckpointCost = GridPathfinder.CalculatePathCost(path, node.NextCheckpoint.transform.position);
 				// Negative costs are skipped, leaving any earlier distance in place.
-				if (num >= 0f)
+				if (nextCheckpointCost >= 0f)
 				{
-					node.DistanceToNextCheckpoint = num;
+					node.DistanceToNextCheckpoint = nextCheckpointCost;
 				}
 			}
-			node.PreviousCheckpoint = ((bool)forcedCheckpointArea.ForcedCheckpoint) ? forcedCheckpointArea.ForcedCheckpoint.PreviousCheckpoint : null;
-			if ((bool)node.PreviousCheckpoint && GridPathfinder.GetPath(node.PreviousCheckpoint.transform.position, node.Position, edgeTypeWeightDictionary, ref path, true, true))
+			node.PreviousCheckpoint = forcedCheckpointArea.ForcedCheckpoint ? forcedCheckpointArea.ForcedCheckpoint.PreviousCheckpoint : null;
+			if (node.PreviousCheckpoint && GridPathfinder.GetPath(node.PreviousCheckpoint.transform.position, node.Position, edgeTypeWeightDictionary, ref path, true, true))
 			{
-				float num2 = GridPathfinder.CalculatePathCost(path, node.PreviousCheckpoint.transform.position);
-				if (num2 >= 0f)
+				float previousCheckpointCost = GridPathfinder.CalculatePathCost(path, node.PreviousCheckpoint.transform.position);
+				if (previousCheckpointCost >= 0f)
 				{
-					node.DistanceToPreviousCheckpoint = num2;
+					node.DistanceToPreviousCheckpoint = previousCheckpointCost;
 				}
 			}
 			// True means the node's checkpoints came from a forced area.
