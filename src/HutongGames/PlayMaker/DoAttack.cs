@@ -10,7 +10,7 @@ namespace HutongGames.PlayMaker
 	{
 		[ActionSection("Salvo")]
 		[TooltipAttribute("The amount of seconds to wait after finishing shots/seconds")]
-		public FsmFloat WaitTimeUntillSalvoStart = (FsmFloat)0f;
+		public FsmFloat WaitTimeUntillSalvoStart = 0f;
 
 		[ActionSection("Targeting")]
 		[TooltipAttribute("The target object to aim at")]
@@ -29,9 +29,9 @@ namespace HutongGames.PlayMaker
 		{
 			base.Reset();
 			TargetObject = null;
-			TargetPosition = (FsmVector2)Vector2.zero;
-			UseSensePositionOnTargetObject = (FsmBool)true;
-			WaitTimeUntillSalvoStart = (FsmFloat)0f;
+			TargetPosition = Vector2.zero;
+			UseSensePositionOnTargetObject = true;
+			WaitTimeUntillSalvoStart = 0f;
 		}
 
 		protected override void OnValidatedEnter()
@@ -81,9 +81,9 @@ namespace HutongGames.PlayMaker
 		/// </summary>
 		private void Aim()
 		{
-			if ((bool)(Object)TargetObject.Value)
+			if (TargetObject.Value)
 			{
-				if (UseSensePositionOnTargetObject.Value && (bool)(Object)TargetObject.Value.GetComponent<AimingComponent>())
+				if (UseSensePositionOnTargetObject.Value && TargetObject.Value.GetComponent<AimingComponent>())
 				{
 					TargetPosition.Value = TargetObject.Value.GetComponent<AimingComponent>().SensePosition;
 				}
