@@ -33,11 +33,11 @@ namespace HutongGames.PlayMaker
 			VisibleState.Value = _component.IsVisible;
 			if (VisibleState.Value)
 			{
-				((Fsm)base.Fsm).Event(OnScreen);
+				Fsm.Event(OnScreen);
 			}
 			else
 			{
-				((Fsm)base.Fsm).Event(OffScreen);
+				Fsm.Event(OffScreen);
 			}
 		}
 	}
