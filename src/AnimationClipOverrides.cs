@@ -10,16 +10,16 @@ public class AnimationClipOverrides : List<KeyValuePair<AnimationClip, Animation
 		{
 			// Throws InvalidOperationException if no key clip has this name; the first match wins
 			// on duplicate names.
-			return ((IEnumerable<KeyValuePair<AnimationClip, AnimationClip>>)this).First((KeyValuePair<AnimationClip, AnimationClip> x) => ((Object)x.Key).name.Equals(name)).Value;
+			return this.First((KeyValuePair<AnimationClip, AnimationClip> x) => x.Key.name.Equals(name)).Value;
 		}
 		set
 		{
 			// Setting an unknown name is silently ignored and adds no entry; only the first
 			// matching pair is replaced.
-			int num = FindIndex((KeyValuePair<AnimationClip, AnimationClip> x) => ((Object)x.Key).name.Equals(name));
-			if (num != -1)
+			int index = FindIndex((KeyValuePair<AnimationClip, AnimationClip> x) => x.Key.name.Equals(name));
+			if (index != -1)
 			{
-				base[num] = new KeyValuePair<AnimationClip, AnimationClip>(base[num].Key, value);
+				base[index] = new KeyValuePair<AnimationClip, AnimationClip>(base[index].Key, value);
 			}
 		}
 	}
