@@ -12,7 +12,7 @@ namespace HutongGames.PlayMaker
 		public float[] TeamWeights;
 
 		[ObjectType(typeof(EntityTeam))]
-		public FsmEnum OutTargetTeam = (FsmEnum)(System.Enum)EntityTeam.ET_TEAM_1_Players;
+		public FsmEnum OutTargetTeam = EntityTeam.ET_TEAM_1_Players;
 
 		[TooltipAttribute("This is used to determine the object of A valid target without having to do a detect target fallback")]
 		public FsmGameObject OutTargetObject;
@@ -24,10 +24,10 @@ namespace HutongGames.PlayMaker
 		public FsmFloat Distance;
 
 		[TooltipAttribute("Used to check the decision every frame to make sure we are covering all newly spawned entities as well")]
-		public FsmBool EveryFrame = (FsmBool)false;
+		public FsmBool EveryFrame = false;
 
 		[TooltipAttribute("Used to decide to stop updating when a targetTeam has been found")]
-		public FsmBool StopWhenTargetTeamFound = (FsmBool)false;
+		public FsmBool StopWhenTargetTeamFound = false;
 
 		protected EntityTeam _targetTeam = EntityTeam.ET_TEAM_1_Players;
 		protected bool _targetTeamFound;
@@ -61,9 +61,9 @@ namespace HutongGames.PlayMaker
 				EntityTeam entityTeam = EnumValueCollections.ENTITY_TEAMS[i];
 				if (_component.EntityTeam != entityTeam && !(TeamWeights[i] <= 0f))
 				{
-					foreach (CoreEntity item in CoreEntity.All[entityTeam])
+					foreach (CoreEntity candidate in CoreEntity.All[entityTeam])
 					{
-						float sqrDistance = Vector2.SqrMagnitude((item.HasAimingComponent ? item.AimingComponent.SensePosition : ((Vector2)((Component)item).transform.position)) - _component.AimingComponent.SensePosition);
+						float sqrDistance = Vector2.SqrMagnitude((candidate.HasAimingComponent ? candidate.AimingComponent.SensePosition : ((Vector2)candidate.transform.position)) - _component.AimingComponent.SensePosition);
 						// Dividing by the weight makes heavier teams look closer, e.g. squared
 						// distance 100 at weight 2 scores 50.
 						float weightedDistance = sqrDistance / TeamWeights[i];
@@ -71,21 +71,21 @@ namespace HutongGames.PlayMaker
 						{
 							continue;
 						}
-						Vector2 direction = (item.HasAimingComponent ? item.AimingComponent.SensePosition : ((Vector2)((Component)item).transform.position)) - _component.AimingComponent.SensePosition;
+						Vector2 direction = (candidate.HasAimingComponent ? candidate.AimingComponent.SensePosition : ((Vector2)candidate.transform.position)) - _component.AimingComponent.SensePosition;
 						// A hit on the impassable layer means the line of sight is blocked.
 						// Blocked targets are only taken while no visible target has been found,
 						// and a visible one always replaces them.
-						if ((bool)Physics2D.Raycast(_component.AimingComponent.SensePosition, direction, Mathf.Sqrt(sqrDistance), PhysicsDefines.ImpassableLayerOnlyMask))
+						if (Physics2D.Raycast(_component.AimingComponent.SensePosition, direction, Mathf.Sqrt(sqrDistance), PhysicsDefines.ImpassableLayerOnlyMask))
 						{
 							if (!hasVisibleTarget && bestScore > weightedDistance)
 							{
-								SetTargettedTeam(entityTeam, item);
+								SetTargettedTeam(entityTeam, candidate);
 								bestScore = weightedDistance;
 							}
 						}
 						else
 						{
-							SetTargettedTeam(entityTeam, item);
+							SetTargettedTeam(entityTeam, candidate);
 							bestScore = weightedDistance;
 							hasVisibleTarget = true;
 						}
@@ -107,8 +107,8 @@ namespace HutongGames.PlayMaker
 		{
 			_targetTeam = target;
 			_targetTeamFound = true;
-			OutTargetObject.Value = ((Component)targetEntity).gameObject;
-			OutTargetPos.Value = (targetEntity.HasAimingComponent ? targetEntity.AimingComponent.SensePosition : ((Vector2)((Component)targetEntity).transform.position));
+			OutTargetObject.Value = targetEntity.gameObject;
+			OutTargetPos.Value = (targetEntity.HasAimingComponent ? targetEntity.AimingComponent.SensePosition : ((Vector2)targetEntity.transform.position));
 		}
 	}
 }
