@@ -76,8 +76,8 @@ public class RandomWaveSpawnAction : FsmStateAction
 		if (InitialEnemyEvents.Length != EnemiesToSpawn.Length)
 		{
 			Debug.LogWarning("The initial event list was not filled in (" + base.Fsm.Name + "), solution: Open the Fsm, search this action, click on Add spawnpoint, click on Remove spawnpoint.");
-			// The array is resized so that InitialEnemyEvents[num] always has a slot. A null slot
-			// means no initial event is sent.
+			// The array is resized so that InitialEnemyEvents[entityIndex] always has a slot. A null
+			// slot means no initial event is sent.
 			InitialEnemyEvents = new FsmEvent[EnemiesToSpawn.Length];
 			for (int i = 0; i < InitialEnemyEvents.Length; i++)
 			{
@@ -91,10 +91,10 @@ public class RandomWaveSpawnAction : FsmStateAction
 			{
 				// The wave key joins hierarchy path, FSM name and variable name, e.g.
 				// "Root/Spawner/FSM/WaveVar".
-				string text = ZENMERENUtility.GetPathInHierarchy(base.Owner);
-				text = text + "/" + base.Fsm.Name;
-				text = text + "/" + WaveObject.Name;
-				_createdWave = Wave.GetOrCreateWave(text, WaveObject.Name);
+				string waveKey = ZENMERENUtility.GetPathInHierarchy(base.Owner);
+				waveKey = waveKey + "/" + base.Fsm.Name;
+				waveKey = waveKey + "/" + WaveObject.Name;
+				_createdWave = Wave.GetOrCreateWave(waveKey, WaveObject.Name);
 				WaveObject.Value = _createdWave;
 			}
 			_createdWave.OnEntityRemovedFromWave += UpdateWaveEntities;
@@ -142,7 +142,7 @@ public class RandomWaveSpawnAction : FsmStateAction
 	/// </summary>
 	public int GetEntityToSpawn()
 	{
-		int num = 0;
+		int totalWeight = 0;
 		int result = -1;
 		for (int i = 0; i < EnemiesToSpawn.Length; i++)
 		{
@@ -150,11 +150,11 @@ public class RandomWaveSpawnAction : FsmStateAction
 			{
 				continue;
 			}
-			if (Random.Range(0, num + EnemiesToSpawn[i].Weight) >= num)
+			if (Random.Range(0, totalWeight + EnemiesToSpawn[i].Weight) >= totalWeight)
 			{
 				result = i;
 			}
-			num += EnemiesToSpawn[i].Weight;
+			totalWeight += EnemiesToSpawn[i].Weight;
 		}
 		_lastSelectedEntity = EnemiesToSpawn[result];
 		return result;
@@ -182,15 +182,15 @@ public class RandomWaveSpawnAction : FsmStateAction
 			}
 			return;
 		}
-		int num = ((_spawnOrder != null) ? _spawnOrder[_currentSpawnId] : GetEntityToSpawn());
+		int entityIndex = ((_spawnOrder != null) ? _spawnOrder[_currentSpawnId] : GetEntityToSpawn());
 		int validSpawnpoint = GetValidSpawnpoint();
 		SpawnPointComponent spawnPointComponent = SpawnPoints[validSpawnpoint];
-		if (EnemiesToSpawn[num] != null && EnemiesToSpawn[num].Enemy != null)
+		if (EnemiesToSpawn[entityIndex] != null && EnemiesToSpawn[entityIndex].Enemy != null)
 		{
-			CoreEntity coreEntity = spawnPointComponent.SpawnEntity(EnemiesToSpawn[num].Enemy.GetComponent<CoreEntity>());
-			if (InitialEnemyEvents[num] != null)
+			CoreEntity coreEntity = spawnPointComponent.SpawnEntity(EnemiesToSpawn[entityIndex].Enemy.GetComponent<CoreEntity>());
+			if (InitialEnemyEvents[entityIndex] != null)
 			{
-				coreEntity.GetComponent<PlayMakerFSM>().SendEvent(InitialEnemyEvents[num].Name);
+				coreEntity.GetComponent<PlayMakerFSM>().SendEvent(InitialEnemyEvents[entityIndex].Name);
 			}
 			if (_createdWave != null)
 			{
@@ -221,15 +221,15 @@ public class RandomWaveSpawnAction : FsmStateAction
 		for (int i = 0; i < SpawnPoints.Length; i++)
 		{
 			// Unity's bool conversion skips destroyed or unassigned points.
-			if ((bool)SpawnPoints[i])
+			if (SpawnPoints[i])
 			{
-				Vector3 vector = Camera.main.WorldToViewportPoint(SpawnPoints[i].transform.position);
-				bool flag = vector.x > 0f && vector.x < 1f && vector.y > 0f && vector.y < 1f;
-				if (!flag && !_validSpawnpoints.Contains(i))
+				Vector3 viewportPoint = Camera.main.WorldToViewportPoint(SpawnPoints[i].transform.position);
+				bool isOnScreen = viewportPoint.x > 0f && viewportPoint.x < 1f && viewportPoint.y > 0f && viewportPoint.y < 1f;
+				if (!isOnScreen && !_validSpawnpoints.Contains(i))
 				{
 					_validSpawnpoints.Add(i);
 				}
-				else if (flag && _validSpawnpoints.Contains(i))
+				else if (isOnScreen && _validSpawnpoints.Contains(i))
 				{
 					_validSpawnpoints.Remove(i);
 				}
