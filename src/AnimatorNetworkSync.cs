@@ -75,13 +75,13 @@ public class AnimatorNetworkSync : ZENMERENNetworkBehaviour
 
 		if(stream.IsWriting)
 		{
-			var info2 = _animator.GetCurrentAnimatorStateInfo(0);
+			var stateInfo = _animator.GetCurrentAnimatorStateInfo(0);
 
 			// Write order is hash, elapsed seconds, length; the reading branch must take them in
 			// the same order and with the same types.
-			stream.SendNext(info2.shortNameHash);
-			stream.SendNext(info2.normalizedTime * info2.length);
-			stream.SendNext(info2.length);
+			stream.SendNext(stateInfo.shortNameHash);
+			stream.SendNext(stateInfo.normalizedTime * stateInfo.length);
+			stream.SendNext(stateInfo.length);
 		}
 		else
 		{
@@ -109,10 +109,10 @@ public class AnimatorNetworkSync : ZENMERENNetworkBehaviour
 			_lastPacketTime = _currentPacketTime;
 			_currentPacketTime = info.SentServerTime;
 
-			var info2 = _animator.GetCurrentAnimatorStateInfo(0);
+			var stateInfo = _animator.GetCurrentAnimatorStateInfo(0);
 
 			// A state change is applied at once instead of waiting for the next fixed step.
-			if(_animationHash != info2.shortNameHash)
+			if(_animationHash != stateInfo.shortNameHash)
 			{
 				GoToState(_animationHash, animationProgress / _animationLength);
 				_animationTimeAtLastPacket = animationProgress;
