@@ -39,11 +39,11 @@ public class AssetReferencePool : MonoBehaviour, IPunPrefabPool
         // to make the clone start inactive, as Photon expects. The flag is restored right after.
         if (wasActive) original.SetActive(false);
 
-        var obj = Instantiate(original);
+        var instance = Instantiate(original);
         if (wasActive) original.SetActive(true);
 
-        obj.transform.SetPositionAndRotation(position, rotation);
-        return obj;
+        instance.transform.SetPositionAndRotation(position, rotation);
+        return instance;
     }
 
     // Return the reference itself for a GUID
@@ -114,9 +114,9 @@ public class AssetReferencePool : MonoBehaviour, IPunPrefabPool
             {
                 // Unlike the synchronous version, this clone is not forced inactive and takes the
                 // prefab's active state.
-                var obj = Instantiate(assetRef.Asset) as GameObject;
-                obj.transform.SetPositionAndRotation(position, rotation);
-                clbk.Invoke(obj);
+                var instance = Instantiate(assetRef.Asset) as GameObject;
+                instance.transform.SetPositionAndRotation(position, rotation);
+                clbk.Invoke(instance);
             }
             else
             {
