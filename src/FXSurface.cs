@@ -42,7 +42,7 @@ public class FXSurface : MonoBehaviour
     public static void PlayImpact(FXSurface surface, Vector2 impactPosition, Vector2 impactNormal, FXImpactProjectileType impactProjectileType = FXImpactProjectileType.Force, FXImpactType impactType = FXImpactType.NormalImpact, bool playerImpact = false, bool fallbackOnDefault = true)
     {
         FXSurfaceType type = FXSurfaceType.Default;
-        if ((bool)surface)
+        if (surface)
         {
             type = surface.SurfaceType;
         }

@@ -58,7 +58,7 @@ public class HealthBasedFmodEvent : MonoBehaviour
 
     private void OnDestroy()
     {
-        if ((bool)_healthComponent)
+        if (_healthComponent)
         {
             _healthComponent.OnHealthChangedEvent -= HealthChanged;
         }
