@@ -41,22 +41,22 @@ public class WeightedGameObjectCollection : WeightedObjectCollection<GameObject>
 {
     public GameObject SpawnWeightedObject(Vector2 position, Quaternion rotation, Vector2 scale,Transform parent=null)
     {
-        GameObject obj = GetWeightedObject();
-        if (obj)
+        GameObject prefab = GetWeightedObject();
+        if (prefab)
         {
             // Falls back to a plain Instantiate when the pool returns null; there the scale is
             // multiplied per axis into the prefab's own scale.
-            var gameObject = VFXPool.Instantiate(obj, position, rotation*obj.transform.rotation, scale, parent);	
-            if (gameObject==null)
+            var instance = VFXPool.Instantiate(prefab, position, rotation*prefab.transform.rotation, scale, parent);	
+            if (instance==null)
             {
-                gameObject = Object.Instantiate(obj,position, rotation*obj.transform.rotation, parent);
-                if (gameObject)
+                instance = Object.Instantiate(prefab,position, rotation*prefab.transform.rotation, parent);
+                if (instance)
                 {
-                    Transform transform = gameObject.transform;
+                    Transform transform = instance.transform;
                     transform.localScale = transform.localScale * scale;
                 }
             }
-            return gameObject;
+            return instance;
         }
         return null;
     }
