@@ -59,9 +59,9 @@ public class PlayerHapticController : ZENMERENNetworkBehaviour
 
 			// A zero duration makes the divisor zero, but such entries already count as expired
 			// once Time.time moves past the end.
-			float _staleness = (Time.time - _vibrationStart) / (_vibrationEnd - _vibrationStart);
+			float staleness = (Time.time - _vibrationStart) / (_vibrationEnd - _vibrationStart);
 
-			return (1 - _staleness) * _vibrationIntensity;
+			return (1 - staleness) * _vibrationIntensity;
 		}
 	}
 
@@ -117,9 +117,9 @@ public class PlayerHapticController : ZENMERENNetworkBehaviour
 			for(int index = 0; index < _activeVibes.Count; index++)
 			{
 				var vibration = _activeVibes[index];
-				float val = vibration.Consume();
+				float pulseIntensity = vibration.Consume();
 
-				if(val < 0)
+				if(pulseIntensity < 0)
 				{
 					// Step back after removal so the element shifted into this slot is not
 					// skipped.
@@ -128,7 +128,7 @@ public class PlayerHapticController : ZENMERENNetworkBehaviour
 					continue;
 				}
 
-				vibrationValue = Mathf.Max(vibrationValue, val);
+				vibrationValue = Mathf.Max(vibrationValue, pulseIntensity);
 			}
 		}
 
