@@ -33,8 +33,8 @@ public class LeaderboardContent : MonoBehaviour
         for (int i = 0; i < 10; i++)
         {
             // Each download adds ten new rows under this transform.
-            var obj = Instantiate(_leaderboardEntryPrefab, this.transform);
-            var entryUI = obj.GetComponent<LeaderboardEntry>();
+            var entryObject = Instantiate(_leaderboardEntryPrefab, this.transform);
+            var entryUI = entryObject.GetComponent<LeaderboardEntry>();
             if (entries.Count > i)
             {
                 entryUI.Initialize(entries[i], _isTimeScore);

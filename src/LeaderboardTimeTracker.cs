@@ -20,8 +20,8 @@ public class LeaderboardTimeTracker : MonoBehaviour
     /// </summary>
     public static void Initialize()
     {
-        GameObject obj = new GameObject();
-        _instance = obj.AddComponent<LeaderboardTimeTracker>();
+        GameObject trackerObject = new GameObject();
+        _instance = trackerObject.AddComponent<LeaderboardTimeTracker>();
     }
     private void Start()
     {
