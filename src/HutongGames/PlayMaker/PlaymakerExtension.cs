@@ -397,8 +397,8 @@ namespace HutongGames.PlayMaker
 			base.OnEnter();
 
 			// The transform is read before any null check, so the owner target has to resolve.
-			var gameObject = Fsm.GetOwnerDefaultTarget( SourcePosition ).transform;
-			LevelSectionBoundsObject.Value = LevelSectionBounds.GetBounds( gameObject.position );
+			var sourceTransform = Fsm.GetOwnerDefaultTarget( SourcePosition ).transform;
+			LevelSectionBoundsObject.Value = LevelSectionBounds.GetBounds( sourceTransform.position );
 			if ( LevelSectionBoundsObject.Value == null )
 			{
 				Fsm.Event( FailedToFindLevelSection );
