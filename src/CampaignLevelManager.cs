@@ -377,12 +377,12 @@ public class CampaignLevelManager : LevelManager
 		{
 			//In multiplayer or online mode, its possible player dies without camera focusing to him, 
 			//so get last dead player active in level as spawn spot
-			var spawnedPlayerCharacters = GetSortedPlayerCharacters(false).LastOrDefault();
+			var lastPlayerCharacter = GetSortedPlayerCharacters(false).LastOrDefault();
 
-			if (spawnedPlayerCharacters != null)
+			if (lastPlayerCharacter != null)
 			{
-				spawnLocation = spawnedPlayerCharacters.transform.position;
-				isPlayerCrouching = spawnedPlayerCharacters.MovementController.IsCrouching;
+				spawnLocation = lastPlayerCharacter.transform.position;
+				isPlayerCrouching = lastPlayerCharacter.MovementController.IsCrouching;
 			}
 		}
 
