@@ -299,7 +299,7 @@ public class WeaponManagerComponent : EntitySubComponent
         if (HasOwner)
         {
             // Element 2 of the instantiation data must be a bool; a different layout throws here.
-            var canResetAmmo = (bool) ((object[]) photonView.InstantiationData)[2];
+            var canResetAmmo = (bool) photonView.InstantiationData[2];
             if (canResetAmmo)
             {
                 LoadGrenadeAmmo();
@@ -826,10 +826,10 @@ public class WeaponManagerComponent : EntitySubComponent
         if (OnEquipFX != null && OnEquipFX.HasContent())
         {
             // The equip sound plays only when the weapon's audio category is not negative.
-            int audiocat = (int)newWeapon.AudioCategory;
-            if (audiocat >= 0)
+            int audioCategory = (int)newWeapon.AudioCategory;
+            if (audioCategory >= 0)
             {
-                OnEquipFX.SpawnFX(transform.position, transform.rotation, WeaponParameter, audiocat);
+                OnEquipFX.SpawnFX(transform.position, transform.rotation, WeaponParameter, audioCategory);
             }
         }
         if (IsLocal)
