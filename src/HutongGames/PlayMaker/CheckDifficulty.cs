@@ -18,15 +18,15 @@ namespace HutongGames.PlayMaker
 		{
 			// Relies on the enum's numeric order matching difficulty order; equal counts as
 			// meeting the minimum.
-			if (GameManager.GetCurrentInternalDifficulty() >= (Difficulty_Internal)(object)MinimumDifficulty.Value)
+			if (GameManager.GetCurrentInternalDifficulty() >= (Difficulty_Internal)MinimumDifficulty.Value)
 			{
-				((FsmStateAction)this).Fsm.Event(TrueEvent);
+				Fsm.Event(TrueEvent);
 			}
 			else
 			{
-				((FsmStateAction)this).Fsm.Event(FalseEvent);
+				Fsm.Event(FalseEvent);
 			}
-			((FsmStateAction)this).Finish();
+			Finish();
 		}
 	}
 }
