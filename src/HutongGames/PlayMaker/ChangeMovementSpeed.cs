@@ -8,7 +8,7 @@ namespace HutongGames.PlayMaker
 	[ActionCategory("Entity/MovementController")]
 	public class ChangeMovementSpeed : AbstractEntityAction<MovementController>
 	{
-		public FsmFloat NewMovementSpeed = (FsmFloat)0f;
+		public FsmFloat NewMovementSpeed = 0f;
 
 		public bool RevertOnExit;
 
@@ -17,7 +17,7 @@ namespace HutongGames.PlayMaker
 			// The modifier is a ratio of the base speed, e.g. new 3 with MoveSpeed 6 gives 0.5. A
 			// MoveSpeed of zero would divide by zero.
 			_component.AddMovementModifier(base.Fsm.FsmComponent, new Vector2(NewMovementSpeed.Value / _component.MoveSpeed, 0f), false, 1f, 1f);
-			((FsmStateAction)this).Finish();
+			Finish();
 		}
 
 		public override void OnExit()

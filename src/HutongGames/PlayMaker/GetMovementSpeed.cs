@@ -11,7 +11,7 @@ namespace HutongGames.PlayMaker
 		public override void Reset()
 		{
 			base.Reset();
-			MovementSpeed = (FsmFloat)0f;
+			MovementSpeed = 0f;
 		}
 
 		protected override void OnValidatedEnter()
