@@ -44,12 +44,12 @@ public class SRTParser
             {
                 case SRTReadState.Index:
 
-                    if (!int.TryParse(line, out int num))
+                    if (!int.TryParse(line, out int parsedIndex))
                     {
                         continue;
                     }
 
-                    index = num;
+                    index = parsedIndex;
                     state = SRTReadState.Time;
                     break;
 
