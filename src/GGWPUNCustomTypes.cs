@@ -101,10 +101,10 @@ public static class GGWPUNCustomTypes
                 var view = healthProxy.HealthComponent.photonView;
                 if (view)
                 {
-                    var list = new List<byte>();
-                    list.AddRange(BitConverter.GetBytes(view.ViewID));
-                    list.AddRange(BitConverter.GetBytes(healthProxy.ProxyId));
-                    return list.ToArray();
+                    var bytes = new List<byte>();
+                    bytes.AddRange(BitConverter.GetBytes(view.ViewID));
+                    bytes.AddRange(BitConverter.GetBytes(healthProxy.ProxyId));
+                    return bytes.ToArray();
                 }
             }
             return BitConverter.GetBytes(-1);
