@@ -313,13 +313,12 @@ public class VersusManagerExtension : ZENMERENNetworkBehaviour
 
     protected virtual void CelebrateWinner(CharacterClanId winningTeam)
     {
+        // RPCCelebrateWinner runs here at once and marks the end (unless a tie with SuddenDeath
+        // keeps the match running), so a later call does nothing.
         if (_gameEnded)
         {
             return;
         }
-
-        // A tie with SuddenDeath on keeps the match running, so only a deciding result marks the end here.
-        _gameEnded = winningTeam != (CharacterClanId)(-1) || !_settings.SuddenDeath;
 
         RPC(nameof(RPCCelebrateWinner), winningTeam);
     }
