@@ -154,14 +154,9 @@ namespace HutongGames.PlayMaker
                 {
                     if (Bitmask.CompareBitmask(teamPool.Key, EntityTeamFilter))
                     {
-                        // The class filter skips the whole players pool when no player has
-                        // the class, and skips individual players of other classes below.
-                        if (EntityTeamFilter == EntityTeam.ET_TEAM_1_Players && SpecificClass && !System.Linq.Enumerable.Any(teamPool.Value, (playerCharacter) => playerCharacter.ClassComponent.GetCharacterClassId() == this.CharacterClass))
-                        {
-                            continue;
-                        }
                         foreach (CoreEntity coreEntity in teamPool.Value)
                         {
+                            // The class filter skips players of other classes.
                             if (EntityTeamFilter == EntityTeam.ET_TEAM_1_Players && SpecificClass && coreEntity.ClassComponent.GetCharacterClassId() != this.CharacterClass)
                             {
                                 continue;
