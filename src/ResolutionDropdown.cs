@@ -32,13 +32,7 @@ public class ResolutionDropdown : MonoBehaviour, ISettingsControl
 		_currentResolution = new Vector2Int( Options.SelectedResolutionWidth, Options.SelectedResolutionHeight );
 		_revertableResolution = new Vector2Int( Options.SelectedResolutionWidth, Options.SelectedResolutionHeight );
 
-		// FindIndex gives -1 when the saved size is not among the screen's resolutions.
-		int index = _resolutionOptions.FindIndex( ( Resolution res ) => {
-			return res.width == _currentResolution.x && res.height == _currentResolution.y;
-		} );
-		if ( index >= 0 ) {
-			_dropdown.value = index;
-		}
+		SelectCurrentResolution();
 
 		Options.OnApply += ApplyValue;
 		Options.OnRevert += RevertValue;
@@ -58,12 +52,7 @@ public class ResolutionDropdown : MonoBehaviour, ISettingsControl
 	public void RevertValue() {
 		_currentResolution = _revertableResolution;
 
-		int index = _resolutionOptions.FindIndex( ( Resolution res ) => {
-			return res.width == _currentResolution.x && res.height == _currentResolution.y;
-		} );
-		if ( index >= 0 ) {
-			_dropdown.value = index;
-		}
+		SelectCurrentResolution();
 	}
 
 	public void ResetValue() {
@@ -71,6 +60,12 @@ public class ResolutionDropdown : MonoBehaviour, ISettingsControl
 		// no match.
 		_currentResolution = new Vector2Int( 1920, 1080 );
 
+		SelectCurrentResolution();
+	}
+
+	// FindIndex gives -1 when the size is not among the screen's resolutions; the selection then
+	// stays as it is.
+	private void SelectCurrentResolution() {
 		int index = _resolutionOptions.FindIndex( ( Resolution res ) => {
 			return res.width == _currentResolution.x && res.height == _currentResolution.y;
 		} );
