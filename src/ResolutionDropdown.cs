@@ -58,7 +58,7 @@ public class ResolutionDropdown : MonoBehaviour, ISettingsControl
 	public void ResetValue() {
 		// Reset always targets 1920 x 1080; on a screen without that size the lookup below finds
 		// no match.
-		_currentResolution = new Vector2Int( 1920, 1080 );
+		_currentResolution = new Vector2Int( Options.DEFAULT_SelectedResolutionWidth, Options.DEFAULT_SelectedResolutionHeight );
 
 		SelectCurrentResolution();
 	}
