@@ -152,8 +152,8 @@ public class StatManager : ScriptableObject
 	}
 
 	/// <summary>
-	/// Zeroes only the saved data; the live stat values in memory are left unchanged, and nothing
-	/// happens when no save exists.
+	/// Zeroes the saved data and the live stat values in memory, so a later save keeps the reset;
+	/// nothing happens when no save exists.
 	/// </summary>
 	private void ResetStats_Internal() 
 	{
@@ -167,6 +167,9 @@ public class StatManager : ScriptableObject
 		{
 			savedStats[key] = 0;
 		}
+
+		foreach (StatItem stat in _stats)
+			stat.Value = 0;
 
 		SaveData.SetString(SaveDataDefines.SavedStats, JsonUtility.ToJson(savedStats));
 	}

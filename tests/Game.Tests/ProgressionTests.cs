@@ -692,6 +692,22 @@ public class ProgressionTests : GameTest
     }
 
     [Fact]
+    public void AWinAfterTheStatsAreResetIsSavedAsTheOnlyWin()
+    {
+        SetField(Stat<VersusMatchesPlayedStatItem>("VERSUS_WINS"), "_needsToWinMatch", true);
+        StartGame();
+        ProfileManager.CompleteVersusLevel(_versusLevelA, true);
+        EngineLoop.RunFrame();
+
+        PlatformDependentStatImplementation.ResetStats();
+        ProfileManager.CompleteVersusLevel(_versusLevelA, true);
+        EngineLoop.RunFrame();
+
+        Assert.Equal(1, StatManager.GetInstantiatedStat("VERSUS_WINS").Value);
+        Assert.Equal(1, JsonUtility.FromJson<StringIntDictionary>(SaveData.GetString(SaveDataDefines.SavedStats))["VERSUS_WINS"]);
+    }
+
+    [Fact]
     public void SecretsFoundCountsTheTeethOfALinkedPairOfLevelsOnceAtTheNextStart()
     {
         _campaignLevel.LinkToNextLevel = true;
