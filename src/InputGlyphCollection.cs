@@ -222,9 +222,9 @@ public class InputGlyphCollection : ScriptableObject
 
 
                 case "D-Pad Right":
-                    return sprite_DpadLeft;
-                case "D-Pad Left":
                     return sprite_DpadRight;
+                case "D-Pad Left":
+                    return sprite_DpadLeft;
                 case "D-Pad Up":
                     return sprite_DpadUp;
                 case "D-Pad Down":

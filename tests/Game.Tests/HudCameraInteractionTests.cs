@@ -493,4 +493,13 @@ public class HudCameraInteractionTests : GameTest
         Assert.True(go);
         Assert.Equal(GameManager.Players[0].PlayerName, label.text);
     }
+
+    [Fact]
+    public void AGlyphLookedUpByTheDirectionalPadElementNameShowsThatDirection()
+    {
+        InputGlyphCollection.GenericSpriteCollection glyphs = new InputGlyphCollection.GenericSpriteCollection { sprite_DpadLeft = new Sprite(), sprite_DpadRight = new Sprite() };
+
+        Assert.Same(glyphs.sprite_DpadLeft, glyphs.GetSprite("D-Pad Left"));
+        Assert.Same(glyphs.sprite_DpadRight, glyphs.GetSprite("D-Pad Right"));
+    }
 }
