@@ -383,6 +383,43 @@ public class EnemiesAndLevelTests : GameTest
         Assert.Equal(grunts + elites, ((Wave)fsm.FsmVariables.GetFsmObject("Wave").Value).EntitiesLeft());
     }
 
+    // A spawner on the master client with the given entries, every entry at spawn point 0, included
+    // in the wave and of base difficulty, and no bonus spawns; it moves to "Done" when it finishes.
+    private static PlayMakerFSM SpecificSpawner(string name, SpawnPointComponent spawnPoint, params WeightedEnemy[] enemies)
+    {
+        ZENMERENGlobalSettings.DifficultyMultiplier_Spawns = Difficulties(0f);
+        PlayMakerFSM fsm = new GameObject(name).AddComponent<PlayMakerFSM>();
+        fsm.Fsm.Variables.ObjectVariables = new[] { new FsmObject { Name = "Wave" } };
+        fsm.Fsm.States = new[]
+        {
+            State(fsm.Fsm, "Spawn", "FINISHED", "Done", new SpecificWaveSpawnAction
+            {
+                Spawnpoints = new[] { spawnPoint },
+                WeightedEnemyValues = enemies,
+                WeightedEnemyKeys = new int[enemies.Length],
+                InitialEnemyEvents = new FsmEvent[enemies.Length],
+                IncludeInWave = Enumerable.Repeat(true, enemies.Length).ToArray(),
+                SpawnDifficulty = Enumerable.Repeat(Difficulty_Internal.Base, enemies.Length).ToArray(),
+                SpawnTimeInterval = 0f,
+                WaveObject = new FsmObject { Name = "Wave", UseVariable = true },
+            }),
+            State(fsm.Fsm, "Done", null, null),
+        };
+        return fsm;
+    }
+
+    [Fact]
+    public void SpecificWaveSpawnsEveryValidEnemyWhenAnEntryWithoutAnEnemyComesFirst()
+    {
+        SpawnPointComponent spawnPoint = WaveLevel();
+        PlayMakerFSM fsm = SpecificSpawner("Spawner", spawnPoint, new WeightedEnemy { Enemy = null, Weight = 2 }, new WeightedEnemy { Enemy = EnemyPrefab("grunt", 1f), Weight = 3 });
+
+        EngineLoop.RunFrames(8);
+
+        Assert.Equal(3, CoreEntity.All[EntityTeam.ET_TEAM_2_Enemies].Count);
+        Assert.Equal("Done", fsm.ActiveStateName);
+    }
+
     [Theory]
     [InlineData(true, "Hidden", 4f)]
     [InlineData(false, "Exposed", 0f)]

@@ -351,8 +351,8 @@ namespace HutongGames.PlayMaker
             {
                 if (WeightedEnemyValues[i].Enemy == null)
                     continue;
-                // Entries without a CoreEntity do not count toward the wave totals, yet
-                // FillSpawnOrder still walks WeightedEnemyValues by weight.
+                // Entries without a CoreEntity do not count toward the wave totals, and
+                // FillSpawnOrder skips them too.
                 if (WeightedEnemyValues[i].Enemy.GetComponent<CoreEntity>())
                 {
                     if (SpawnDifficulty[i] <= GameManager.GetCurrentInternalDifficulty() && IncludeInWave[i])
@@ -392,8 +392,9 @@ namespace HutongGames.PlayMaker
             int previousTotal = 0; //how many of the previous mobs are in the order
             for (int entityNumber = 0; entityNumber < _totalNumberOfEntitiesToSpawn; entityNumber++)
             {
-                // Skips variants with zero or negative weight so that none of them is ever added.
-                while (WeightedEnemyValues[head].Weight <= 0)
+                // Skips variants with zero or negative weight, or without an enemy or CoreEntity,
+                // so that none of them is ever added.
+                while (WeightedEnemyValues[head].Weight <= 0 || WeightedEnemyValues[head].Enemy == null || !WeightedEnemyValues[head].Enemy.GetComponent<CoreEntity>())
                 {
                     head++;
                 }
