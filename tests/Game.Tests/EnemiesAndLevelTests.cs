@@ -420,6 +420,17 @@ public class EnemiesAndLevelTests : GameTest
         Assert.Equal("Done", fsm.ActiveStateName);
     }
 
+    [Fact]
+    public void SpecificWaveWithNoUsableEnemyFinishesWithoutSpawning()
+    {
+        PlayMakerFSM fsm = SpecificSpawner("Spawner", WaveLevel(), new WeightedEnemy { Enemy = null, Weight = 2 });
+
+        EngineLoop.RunFrames(3);
+
+        Assert.Equal("Done", fsm.ActiveStateName);
+        Assert.Empty(CoreEntity.All[EntityTeam.ET_TEAM_2_Enemies]);
+    }
+
     [Theory]
     [InlineData(true, "Hidden", 4f)]
     [InlineData(false, "Exposed", 0f)]

@@ -501,6 +501,13 @@ namespace HutongGames.PlayMaker
                 }
                 return;
             }
+            // An order with no usable entries finishes without spawning.
+            if (_currentSpawnId >= _spawnOrder.Count)
+            {
+                _spawning = false;
+                this.Finish();
+                return;
+            }
             //if the amount to be spawned is based on difficulty, check if we reached the maximum
             int index = _spawnOrder[_currentSpawnId];
             // Skips entries above the current difficulty; the action finishes if only skipped
