@@ -431,6 +431,23 @@ public class EnemiesAndLevelTests : GameTest
         Assert.Empty(CoreEntity.All[EntityTeam.ET_TEAM_2_Enemies]);
     }
 
+    [Fact]
+    public void SpecificWaveBonusSpawnsBelowTopDifficultyLeaveOutHarderEnemies()
+    {
+        GameSettings.SelectedDifficulty = Difficulty.Normal;
+        PlayMakerFSM fsm = SpecificSpawner("Spawner", WaveLevel(), new WeightedEnemy { Enemy = EnemyPrefab("grunt", 4f), Weight = 1 }, new WeightedEnemy { Enemy = EnemyPrefab("elite", 0.5f), Weight = 1 });
+        ((SpecificWaveSpawnAction)fsm.Fsm.States[0].Actions[0]).SpawnDifficulty[1] = Difficulty_Internal.Hard;
+        // The bonus budget (under 4) only fits the elite, which this difficulty leaves out. The
+        // state stays, so the wave keeps the buffer the action gave it.
+        ZENMERENGlobalSettings.DifficultyMultiplier_Spawns = Difficulties(0.5f);
+        fsm.Fsm.States[0].Transitions = new FsmTransition[0];
+
+        EngineLoop.RunFrames(6);
+
+        Assert.Single(CoreEntity.All[EntityTeam.ET_TEAM_2_Enemies]);
+        Assert.Equal(1, ((Wave)fsm.FsmVariables.GetFsmObject("Wave").Value).EntitiesLeft());
+    }
+
     [Theory]
     [InlineData(true, "Hidden", 4f)]
     [InlineData(false, "Exposed", 0f)]

@@ -437,8 +437,8 @@ namespace HutongGames.PlayMaker
 
                 for (var i = 0; i < SpawnDifficulty.Length; i++)
                 {
-                    //Allow spawning for all difficulties less then the max
-                    if (SpawnDifficulty[i] <= Difficulty_Internal.Ultra)
+                    //Allow spawning for all difficulties up to the current one
+                    if (SpawnDifficulty[i] <= GameManager.GetCurrentInternalDifficulty())
                     {
                         var entity = WeightedEnemyValues[i].Enemy?.GetComponent<CoreEntity>();
                         if (entity != null && entity.CombatWeight <= _additionalCombatValue && entity.CombatWeight > 0)
