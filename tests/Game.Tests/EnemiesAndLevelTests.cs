@@ -448,6 +448,41 @@ public class EnemiesAndLevelTests : GameTest
         Assert.Equal(1, ((Wave)fsm.FsmVariables.GetFsmObject("Wave").Value).EntitiesLeft());
     }
 
+    [Fact]
+    public void WaveSpawnersCappedAtOneWithNoMinimumSpawnTheNextEnemyOnceTheWaveIsEmpty()
+    {
+        SpawnPointComponent spawnPoint = WaveLevel();
+        PlayMakerFSM specific = SpecificSpawner("Specific", spawnPoint, new WeightedEnemy { Enemy = EnemyPrefab("grunt", 1f), Weight = 2 });
+        ((SpecificWaveSpawnAction)specific.Fsm.States[0].Actions[0]).MaxAmountInWaveBasedOnDifficulty = new[] { 1, 1, 1, 1, 1 };
+        PlayMakerFSM random = new GameObject("Random").AddComponent<PlayMakerFSM>();
+        random.Fsm.Variables.ObjectVariables = new[] { new FsmObject { Name = "Wave" } };
+        random.Fsm.States = new[]
+        {
+            State(random.Fsm, "Spawn", "FINISHED", "Done", new HutongGames.PlayMaker.Actions.RandomWaveSpawnAction
+            {
+                SpawnPoints = new[] { spawnPoint },
+                EnemiesToSpawn = new[] { new WeightedEnemy { Enemy = EnemyPrefab("elite", 1f), Weight = 1 } },
+                SpawnTimeInterval = 0f,
+                MaxAmountInWave = 1,
+                TotalEnemiesToSpawn = 2,
+                WaveObject = new FsmObject { Name = "Wave", UseVariable = true },
+            }),
+            State(random.Fsm, "Done", null, null),
+        };
+
+        EngineLoop.RunFrames(4);
+        Assert.Equal(2, CoreEntity.All[EntityTeam.ET_TEAM_2_Enemies].Count);
+        foreach (CoreEntity enemy in CoreEntity.All[EntityTeam.ET_TEAM_2_Enemies].ToArray())
+        {
+            enemy.NetworkedDestroy();
+        }
+        EngineLoop.RunFrames(4);
+
+        Assert.Equal(2, CoreEntity.All[EntityTeam.ET_TEAM_2_Enemies].Count);
+        Assert.Equal("Done", specific.ActiveStateName);
+        Assert.Equal("Done", random.ActiveStateName);
+    }
+
     [Theory]
     [InlineData(true, "Hidden", 4f)]
     [InlineData(false, "Exposed", 0f)]

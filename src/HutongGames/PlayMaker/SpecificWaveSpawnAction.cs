@@ -580,19 +580,19 @@ namespace HutongGames.PlayMaker
 
         /// <summary>
         /// Runs whenever an entity leaves the wave. It resumes spawning once the live total is at
-        /// or below the min and entries remain.
+        /// or below the min (or the wave is empty, for a min below 0) and entries remain.
         /// </summary>
         private void UpdateWaveEntities()
         {
             if (MinMaxAsCombatValue)
             {
-                if (_createdWave.LiveCombatValueLeft <= MinCombatValueInWaveBasedOnDifficulty[(int)GameManager.GetCurrentInternalDifficulty()] && _currentSpawnId < _totalNumberOfEntitiesToSpawn)
+                if (_createdWave.LiveCombatValueLeft <= Mathf.Max(MinCombatValueInWaveBasedOnDifficulty[(int)GameManager.GetCurrentInternalDifficulty()], 0) && _currentSpawnId < _totalNumberOfEntitiesToSpawn)
                 {
                     _spawning = true;
                 }
             }
             else {
-                if (_createdWave.LiveEntitiesLeft <= MinAmountInWaveBasedOnDifficulty[(int)GameManager.GetCurrentInternalDifficulty()] && _currentSpawnId < _totalNumberOfEntitiesToSpawn)
+                if (_createdWave.LiveEntitiesLeft <= Mathf.Max(MinAmountInWaveBasedOnDifficulty[(int)GameManager.GetCurrentInternalDifficulty()], 0) && _currentSpawnId < _totalNumberOfEntitiesToSpawn)
                 {
                     _spawning = true;
                 }

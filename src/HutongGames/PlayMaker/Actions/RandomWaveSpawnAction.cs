@@ -249,9 +249,9 @@ public class RandomWaveSpawnAction : FsmStateAction
 
 	public void UpdateWaveEntities()
 	{
-		// Spawning resumes when live entities drop below MinAmountInWave, provided enemies remain
-		// or the mode is endless.
-		if (_createdWave.LiveEntitiesLeft < MinAmountInWave && (SpawnUntilStateEnds.Value || _currentSpawnId < TotalEnemiesToSpawn.Value))
+		// Spawning resumes when live entities drop below MinAmountInWave, or once the wave is empty
+		// when it is 0 or less, provided enemies remain or the mode is endless.
+		if (_createdWave.LiveEntitiesLeft < Mathf.Max(MinAmountInWave, 1) && (SpawnUntilStateEnds.Value || _currentSpawnId < TotalEnemiesToSpawn.Value))
 		{
 			_spawning = true;
 		}
