@@ -383,6 +383,106 @@ public class EnemiesAndLevelTests : GameTest
         Assert.Equal(grunts + elites, ((Wave)fsm.FsmVariables.GetFsmObject("Wave").Value).EntitiesLeft());
     }
 
+    // A spawner on the master client with the given entries, every entry at spawn point 0, included
+    // in the wave and of base difficulty, and no bonus spawns; it moves to "Done" when it finishes.
+    private static PlayMakerFSM SpecificSpawner(string name, SpawnPointComponent spawnPoint, params WeightedEnemy[] enemies)
+    {
+        ZENMERENGlobalSettings.DifficultyMultiplier_Spawns = Difficulties(0f);
+        PlayMakerFSM fsm = new GameObject(name).AddComponent<PlayMakerFSM>();
+        fsm.Fsm.Variables.ObjectVariables = new[] { new FsmObject { Name = "Wave" } };
+        fsm.Fsm.States = new[]
+        {
+            State(fsm.Fsm, "Spawn", "FINISHED", "Done", new SpecificWaveSpawnAction
+            {
+                Spawnpoints = new[] { spawnPoint },
+                WeightedEnemyValues = enemies,
+                WeightedEnemyKeys = new int[enemies.Length],
+                InitialEnemyEvents = new FsmEvent[enemies.Length],
+                IncludeInWave = Enumerable.Repeat(true, enemies.Length).ToArray(),
+                SpawnDifficulty = Enumerable.Repeat(Difficulty_Internal.Base, enemies.Length).ToArray(),
+                SpawnTimeInterval = 0f,
+                WaveObject = new FsmObject { Name = "Wave", UseVariable = true },
+            }),
+            State(fsm.Fsm, "Done", null, null),
+        };
+        return fsm;
+    }
+
+    [Fact]
+    public void SpecificWaveSpawnsEveryValidEnemyWhenAnEntryWithoutAnEnemyComesFirst()
+    {
+        SpawnPointComponent spawnPoint = WaveLevel();
+        PlayMakerFSM fsm = SpecificSpawner("Spawner", spawnPoint, new WeightedEnemy { Enemy = null, Weight = 2 }, new WeightedEnemy { Enemy = EnemyPrefab("grunt", 1f), Weight = 3 });
+
+        EngineLoop.RunFrames(8);
+
+        Assert.Equal(3, CoreEntity.All[EntityTeam.ET_TEAM_2_Enemies].Count);
+        Assert.Equal("Done", fsm.ActiveStateName);
+    }
+
+    [Fact]
+    public void SpecificWaveWithNoUsableEnemyFinishesWithoutSpawning()
+    {
+        PlayMakerFSM fsm = SpecificSpawner("Spawner", WaveLevel(), new WeightedEnemy { Enemy = null, Weight = 2 });
+
+        EngineLoop.RunFrames(3);
+
+        Assert.Equal("Done", fsm.ActiveStateName);
+        Assert.Empty(CoreEntity.All[EntityTeam.ET_TEAM_2_Enemies]);
+    }
+
+    [Fact]
+    public void SpecificWaveBonusSpawnsBelowTopDifficultyLeaveOutHarderEnemies()
+    {
+        GameSettings.SelectedDifficulty = Difficulty.Normal;
+        PlayMakerFSM fsm = SpecificSpawner("Spawner", WaveLevel(), new WeightedEnemy { Enemy = EnemyPrefab("grunt", 4f), Weight = 1 }, new WeightedEnemy { Enemy = EnemyPrefab("elite", 0.5f), Weight = 1 });
+        ((SpecificWaveSpawnAction)fsm.Fsm.States[0].Actions[0]).SpawnDifficulty[1] = Difficulty_Internal.Hard;
+        // The bonus budget (under 4) only fits the elite, which this difficulty leaves out. The
+        // state stays, so the wave keeps the buffer the action gave it.
+        ZENMERENGlobalSettings.DifficultyMultiplier_Spawns = Difficulties(0.5f);
+        fsm.Fsm.States[0].Transitions = new FsmTransition[0];
+
+        EngineLoop.RunFrames(6);
+
+        Assert.Single(CoreEntity.All[EntityTeam.ET_TEAM_2_Enemies]);
+        Assert.Equal(1, ((Wave)fsm.FsmVariables.GetFsmObject("Wave").Value).EntitiesLeft());
+    }
+
+    [Fact]
+    public void WaveSpawnersCappedAtOneWithNoMinimumSpawnTheNextEnemyOnceTheWaveIsEmpty()
+    {
+        SpawnPointComponent spawnPoint = WaveLevel();
+        PlayMakerFSM specific = SpecificSpawner("Specific", spawnPoint, new WeightedEnemy { Enemy = EnemyPrefab("grunt", 1f), Weight = 2 });
+        ((SpecificWaveSpawnAction)specific.Fsm.States[0].Actions[0]).MaxAmountInWaveBasedOnDifficulty = new[] { 1, 1, 1, 1, 1 };
+        PlayMakerFSM random = new GameObject("Random").AddComponent<PlayMakerFSM>();
+        random.Fsm.Variables.ObjectVariables = new[] { new FsmObject { Name = "Wave" } };
+        random.Fsm.States = new[]
+        {
+            State(random.Fsm, "Spawn", "FINISHED", "Done", new HutongGames.PlayMaker.Actions.RandomWaveSpawnAction
+            {
+                SpawnPoints = new[] { spawnPoint },
+                EnemiesToSpawn = new[] { new WeightedEnemy { Enemy = EnemyPrefab("elite", 1f), Weight = 1 } },
+                SpawnTimeInterval = 0f,
+                MaxAmountInWave = 1,
+                TotalEnemiesToSpawn = 2,
+                WaveObject = new FsmObject { Name = "Wave", UseVariable = true },
+            }),
+            State(random.Fsm, "Done", null, null),
+        };
+
+        EngineLoop.RunFrames(4);
+        Assert.Equal(2, CoreEntity.All[EntityTeam.ET_TEAM_2_Enemies].Count);
+        foreach (CoreEntity enemy in CoreEntity.All[EntityTeam.ET_TEAM_2_Enemies].ToArray())
+        {
+            enemy.NetworkedDestroy();
+        }
+        EngineLoop.RunFrames(4);
+
+        Assert.Equal(2, CoreEntity.All[EntityTeam.ET_TEAM_2_Enemies].Count);
+        Assert.Equal("Done", specific.ActiveStateName);
+        Assert.Equal("Done", random.ActiveStateName);
+    }
+
     [Theory]
     [InlineData(true, "Hidden", 4f)]
     [InlineData(false, "Exposed", 0f)]

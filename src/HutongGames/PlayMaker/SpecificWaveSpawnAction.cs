@@ -351,8 +351,8 @@ namespace HutongGames.PlayMaker
             {
                 if (WeightedEnemyValues[i].Enemy == null)
                     continue;
-                // Entries without a CoreEntity do not count toward the wave totals, yet
-                // FillSpawnOrder still walks WeightedEnemyValues by weight.
+                // Entries without a CoreEntity do not count toward the wave totals, and
+                // FillSpawnOrder skips them too.
                 if (WeightedEnemyValues[i].Enemy.GetComponent<CoreEntity>())
                 {
                     if (SpawnDifficulty[i] <= GameManager.GetCurrentInternalDifficulty() && IncludeInWave[i])
@@ -392,8 +392,9 @@ namespace HutongGames.PlayMaker
             int previousTotal = 0; //how many of the previous mobs are in the order
             for (int entityNumber = 0; entityNumber < _totalNumberOfEntitiesToSpawn; entityNumber++)
             {
-                // Skips variants with zero or negative weight so that none of them is ever added.
-                while (WeightedEnemyValues[head].Weight <= 0)
+                // Skips variants with zero or negative weight, or without an enemy or CoreEntity,
+                // so that none of them is ever added.
+                while (WeightedEnemyValues[head].Weight <= 0 || WeightedEnemyValues[head].Enemy == null || !WeightedEnemyValues[head].Enemy.GetComponent<CoreEntity>())
                 {
                     head++;
                 }
@@ -436,8 +437,8 @@ namespace HutongGames.PlayMaker
 
                 for (var i = 0; i < SpawnDifficulty.Length; i++)
                 {
-                    //Allow spawning for all difficulties less then the max
-                    if (SpawnDifficulty[i] <= Difficulty_Internal.Ultra)
+                    //Allow spawning for all difficulties up to the current one
+                    if (SpawnDifficulty[i] <= GameManager.GetCurrentInternalDifficulty())
                     {
                         var entity = WeightedEnemyValues[i].Enemy?.GetComponent<CoreEntity>();
                         if (entity != null && entity.CombatWeight <= _additionalCombatValue && entity.CombatWeight > 0)
@@ -498,6 +499,13 @@ namespace HutongGames.PlayMaker
                     Finish();
                     _createdWave.MarkWaveNotCleared();
                 }
+                return;
+            }
+            // An order with no usable entries finishes without spawning.
+            if (_currentSpawnId >= _spawnOrder.Count)
+            {
+                _spawning = false;
+                this.Finish();
                 return;
             }
             //if the amount to be spawned is based on difficulty, check if we reached the maximum
@@ -572,19 +580,19 @@ namespace HutongGames.PlayMaker
 
         /// <summary>
         /// Runs whenever an entity leaves the wave. It resumes spawning once the live total is at
-        /// or below the min and entries remain.
+        /// or below the min (or the wave is empty, for a min below 0) and entries remain.
         /// </summary>
         private void UpdateWaveEntities()
         {
             if (MinMaxAsCombatValue)
             {
-                if (_createdWave.LiveCombatValueLeft <= MinCombatValueInWaveBasedOnDifficulty[(int)GameManager.GetCurrentInternalDifficulty()] && _currentSpawnId < _totalNumberOfEntitiesToSpawn)
+                if (_createdWave.LiveCombatValueLeft <= Mathf.Max(MinCombatValueInWaveBasedOnDifficulty[(int)GameManager.GetCurrentInternalDifficulty()], 0) && _currentSpawnId < _totalNumberOfEntitiesToSpawn)
                 {
                     _spawning = true;
                 }
             }
             else {
-                if (_createdWave.LiveEntitiesLeft <= MinAmountInWaveBasedOnDifficulty[(int)GameManager.GetCurrentInternalDifficulty()] && _currentSpawnId < _totalNumberOfEntitiesToSpawn)
+                if (_createdWave.LiveEntitiesLeft <= Mathf.Max(MinAmountInWaveBasedOnDifficulty[(int)GameManager.GetCurrentInternalDifficulty()], 0) && _currentSpawnId < _totalNumberOfEntitiesToSpawn)
                 {
                     _spawning = true;
                 }
