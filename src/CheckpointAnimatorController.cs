@@ -23,9 +23,9 @@ public class CheckpointAnimatorController : MonoBehaviour
 			return;
         }
 
-		// An enabled checkpoint is shown as active straight away; otherwise the animator waits for
+		// An activated checkpoint is shown as active straight away; otherwise the animator waits for
 		// the activation event.
-		if(_checkpoint.isActiveAndEnabled)
+		if(_checkpoint.Activated)
         {
 			_animator.SetBool(CheckpointBoolParameterName, true);
 		}

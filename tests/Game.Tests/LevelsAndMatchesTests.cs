@@ -503,6 +503,26 @@ public class LevelsAndMatchesTests : GameTest
         Assert.Equal(3, Checkpoint.LastActivatedCheckpointID);
     }
 
+    [Fact]
+    public void CheckpointAnimator_ShowsTheCheckpointActiveOnlyOnceItIsActivated()
+    {
+        AddLevel("L1");
+        Boot();
+        CreateRoom(true);
+        Checkpoint.ResetLastActivatedCheckpoint();
+        // As the level scene holds it: the checkpoint with its animator, set up before the scene wakes it.
+        GameObject go = Inactive("Checkpoint1");
+        Checkpoint checkpoint = go.AddComponent<Checkpoint>();
+        checkpoint.CheckpointUniqueId = 1;
+        Animator animator = go.AddComponent<Animator>();
+        go.AddComponent<CheckpointAnimatorController>();
+        go.SetActive(true);
+
+        Assert.False(animator.GetBool("CheckpointActive"));
+        checkpoint.ActivateCheckpoint(false);
+        Assert.True(animator.GetBool("CheckpointActive"));
+    }
+
     [Theory]
     [InlineData(7, 7)]
     [InlineData(-1, 3)]

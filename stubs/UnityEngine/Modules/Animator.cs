@@ -157,6 +157,13 @@ namespace UnityEngine
             _bools[StringToHash(name)] = value;
         }
 
+        public bool GetBool(string name)
+        {
+            bool value;
+            _bools.TryGetValue(StringToHash(name), out value);
+            return value;
+        }
+
         public void SetTrigger(string name)
         {
             _bools[StringToHash(name)] = true;
