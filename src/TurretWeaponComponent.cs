@@ -101,8 +101,9 @@ public class TurretWeaponComponent : EntitySubComponent {
     }
 
     public void Release() {
-        // Releasing a turret nobody controls does nothing.
+        // Releasing a turret nobody controls only drops its claim.
         if (!CurrentController) {
+            CurrentClaim = null;
             return;
         }
 

@@ -194,6 +194,25 @@ public class EnemyMovementAndFireTests : GameTest
         Assert.True(enemy.PhysicsComponent.Grounded);
     }
 
+    [Fact]
+    public void AnEnemyThatCannotPathToItsClaimedTurretGivesTheClaimBack()
+    {
+        Floor();
+        Grid(0f, 4f, 8f, 12f);
+        CoreEntity enemy = Enemy(new Vector2(1f, 0.5f));
+        // A turret off the floor's end, which no path reaches.
+        TurretWeaponComponent turret = Entity("Turret", EntityTeam.ET_TEAM_2_Enemies, new Vector2(100f, 1f), null,
+            typeof(PhotonView), typeof(AimingComponent), typeof(WeaponManagerComponent), typeof(TurretWeaponComponent)).TurretWeaponComponent;
+        EngineLoop.RunFrames(30);
+        MoveToAndControlTurretAction take = new MoveToAndControlTurretAction { CoreEntity = new FsmOwnerDefault(), TargetEntity = new FsmGameObject(), TurretDetectionRange = new FsmFloat { Value = 200f },
+            Turret = new FsmGameObject(), TurretControlPosition = new FsmVector2(), AimToMovingDirection = new FsmBool(), FailedToFindTurret = new FsmEvent("FAILED") };
+        PlayMakerFSM fsm = Fsm(enemy, State("Take", take, "FAILED", "Failed"), State("Failed"));
+
+        RunUntil(() => fsm.ActiveStateName == "Failed", 300);
+
+        Assert.Null(turret.CurrentClaim);
+    }
+
     // A gun asset firing pooled bullets on a timer (no fire events in its clips).
     private static RangedWeapon Gun(float trailTime = 0f)
     {

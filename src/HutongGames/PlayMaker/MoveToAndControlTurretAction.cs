@@ -203,6 +203,11 @@ namespace HutongGames.PlayMaker
             if (_turret)
             {
                 _turret.OnReleased -= OnReleasedTurret;
+                // A claim that never became control is given back, so other entities can take the turret.
+                if (!_turret.CurrentController && _turret.CurrentClaim == _coreEntity)
+                {
+                    _turret.Release();
+                }
             }
             
             
