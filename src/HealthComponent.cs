@@ -162,7 +162,7 @@ public class HealthComponent : EntitySubComponent
             MaxShieldHealth += (_baseMaxShieldHealth * (GameManager.PlayerCount - 1)) * (MaxHealthScalePerAdditionalPlayer - 1f);
 
         if (OverrideStartingShieldHealth)
-            CurrentShieldHealth = StartingShieldHealth + (StartingShieldHealth * (GameManager.PlayerCount - 1)) * (MaxHealthScalePerAdditionalPlayer - 1f);
+            CurrentShieldHealth = StartingShieldHealth + (ScaleMaxHealthBasedOnPlayers ? (StartingShieldHealth * (GameManager.PlayerCount - 1)) * (MaxHealthScalePerAdditionalPlayer - 1f) : 0f);
         else
             CurrentShieldHealth = MaxShieldHealth;
 

@@ -984,6 +984,28 @@ public class PlayerAndCombatTests : GameTest
         Assert.Equal(shield, enemy.HealthComponent.CurrentShieldHealth);
     }
 
+    [Theory]
+    [InlineData(false, 100f, 100f)]
+    [InlineData(true, 140f, 140f)]
+    public void OverriddenStartingShieldScalesWithTheMaximumOnlyWhenHealthScalesWithThePlayers(bool scale, float max, float shield)
+    {
+        GameManager.SpawnLocalPlayer(true);
+        EngineLoop.RunFrames(2);
+        Assert.Equal(2, GameManager.PlayerCount);
+
+        CoreEntity enemy = Enemy(Vector2.zero, 100f, health =>
+        {
+            health._baseMaxShieldHealth = 100f;
+            health.ScaleMaxHealthBasedOnPlayers = scale;
+            health.OverrideStartingShieldHealth = true;
+            health.StartingShieldHealth = 100f;
+        });
+        EngineLoop.RunFrame();
+
+        Assert.Equal(max, enemy.HealthComponent.MaxShieldHealth, 3);
+        Assert.Equal(shield, enemy.HealthComponent.CurrentShieldHealth, 3);
+    }
+
     [Fact]
     public void ShotgunShotSpendsOneRoundForAFanOfPelletsAroundTheAim()
     {
