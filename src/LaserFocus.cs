@@ -119,6 +119,9 @@ public class LaserFocus : WeaponMod
 
         float width = Mathf.Lerp(StartWidth, MinWidth, _progress);
         float length = Length;
+        // The set is cleared once per cast, so PulseDamage sees the targets of every nozzle's
+        // beams.
+        _hitHealthcomponentProxies.Clear();
         for (int nozzleID = 0; nozzleID < _owner.AnimationComponent.GetNozzleCount(WeaponSlot); nozzleID++)
         {
 
@@ -128,10 +131,6 @@ public class LaserFocus : WeaponMod
             // follow the aim.
             float lengthRotation = Vector2.Angle(Vector2.zero, nozzleVector) + 45;
             Vector2 nozzlePosition = _owner.AnimationComponent.GetNozzlePosition(WeaponSlot, nozzleID);
-
-            // The set is cleared per nozzle, so PulseDamage only sees targets hit by the last
-            // nozzle's beams.
-            _hitHealthcomponentProxies.Clear();
 
             foreach (InstantiatedLaserBeam beam in _instantiatedLasers[nozzleID])
             {

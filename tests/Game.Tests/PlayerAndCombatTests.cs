@@ -1090,4 +1090,47 @@ public class PlayerAndCombatTests : GameTest
         player.AnimationComponent.AnimationEventHandler.FireAnimationFinished(0);
         Assert.False(flames.IsPlaying());
     }
+
+    [Fact]
+    public void FocusedLaserOfATwoNozzleWeaponDamagesWhatEachNozzlesBeamHits()
+    {
+        GameObject beam = Prefab("LaserBeam");
+        beam.AddComponent<LineRenderer>().startWidth = 0.2f;
+        LaserFocus focus = ScriptableObject.CreateInstance<LaserFocus>();
+        focus.LaserBeamDescriptions.Add(new LaserBeamDescription { LaserBeamPrefab = beam });
+        focus.Length = 10f;
+        focus.BlockedByEntities = false;
+        ParticleWeapon laser = ScriptableObject.CreateInstance<ParticleWeapon>();
+        laser.Category = WeaponCategory.Burna;
+        laser.UniqueHash = 104;
+        laser.ClipSize = 50;
+        laser.UseAnimationFireEvents = false;
+        laser.FireEventInterval = 0.1f;
+        laser.WeaponAnimations.IsMultiNozzle = true;
+        laser.AppliedWeaponMods.Add(focus);
+        CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero, Gun(WeaponCategory.Slugga, 100, 5f), laser);
+        player.PhysicsComponent.SetFreeze(true);
+        // Two muzzles, one above the other.
+        Spine.Skeleton skeleton = player.GetComponentInChildren<Spine.Unity.SkeletonMecanim>().skeleton;
+        Nozzle(skeleton, new Vector2(1f, 2f));
+        Spine.Bone upperBone = skeleton.Bones.Items[0];
+        Spine.Slot upperSlot = skeleton.Slots.Items[0];
+        Nozzle(skeleton, new Vector2(1f, -2f));
+        skeleton.Bones.Items = new[] { upperBone, skeleton.Bones.Items[0] };
+        skeleton.Slots.Items = new[] { upperSlot, skeleton.Slots.Items[0] };
+        skeleton.Bones.Count = skeleton.Slots.Count = 2;
+        CoreEntity upper = Enemy(new Vector2(4f, 2f), 50f);
+        CoreEntity lower = Enemy(new Vector2(4f, -2f), 50f);
+        Input(player).SetButton((int)RewiredConsts.Action.EquipBurna, true);
+        EngineLoop.RunFrames(2);
+        Assert.Equal(2, player.AnimationComponent.GetNozzleCount(player.WeaponManagerComponent.DefaultActiveWeapon.WeaponSlot));
+
+        Input(player).SetButton((int)RewiredConsts.Action.Shoot, true);
+        EngineLoop.RunFrames(2);
+        player.AnimationComponent.AnimationEventHandler.FireAnimationStarted(0);
+        EngineLoop.RunFrames((int)(0.5f / Time.fixedDeltaTime));
+
+        Assert.True(upper.HealthComponent.CurrentHealth < 50f);
+        Assert.True(lower.HealthComponent.CurrentHealth < 50f);
+    }
 }
