@@ -299,6 +299,18 @@ public class PlayerAndCombatTests : GameTest
         return Gun<RangedWeapon>(category, hash, damage, clipSize);
     }
 
+    // A burna asset of 50 shots firing every 0.1 s (no fire events in its clips).
+    private static ParticleWeapon Burna(int hash)
+    {
+        ParticleWeapon burna = ScriptableObject.CreateInstance<ParticleWeapon>();
+        burna.Category = WeaponCategory.Burna;
+        burna.UniqueHash = hash;
+        burna.ClipSize = 50;
+        burna.UseAnimationFireEvents = false;
+        burna.FireEventInterval = 0.1f;
+        return burna;
+    }
+
     private static T Gun<T>(WeaponCategory category, int hash, float damage, int clipSize = 6) where T : RangedWeapon
     {
         GameObject bullet = Prefab("Bullet" + hash);
@@ -1060,12 +1072,7 @@ public class PlayerAndCombatTests : GameTest
         main.simulationSpace = ParticleSystemSimulationSpace.World;
         stream.AddComponent<ParticleEffectDamage>().Damage = new DamageDescription { Damage = 4f };
         stream.AddComponent<ParticleProjectileComponent>();
-        ParticleWeapon burna = ScriptableObject.CreateInstance<ParticleWeapon>();
-        burna.Category = WeaponCategory.Burna;
-        burna.UniqueHash = 103;
-        burna.ClipSize = 50;
-        burna.UseAnimationFireEvents = false;
-        burna.FireEventInterval = 0.1f;
+        ParticleWeapon burna = Burna(103);
         burna.Projectile = stream;
         CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero, Gun(WeaponCategory.Slugga, 100, 5f), burna);
         Nozzle(player, new Vector2(1f, 1f));
@@ -1100,12 +1107,7 @@ public class PlayerAndCombatTests : GameTest
         focus.LaserBeamDescriptions.Add(new LaserBeamDescription { LaserBeamPrefab = beam });
         focus.Length = 10f;
         focus.BlockedByEntities = false;
-        ParticleWeapon laser = ScriptableObject.CreateInstance<ParticleWeapon>();
-        laser.Category = WeaponCategory.Burna;
-        laser.UniqueHash = 104;
-        laser.ClipSize = 50;
-        laser.UseAnimationFireEvents = false;
-        laser.FireEventInterval = 0.1f;
+        ParticleWeapon laser = Burna(104);
         laser.WeaponAnimations.IsMultiNozzle = true;
         laser.AppliedWeaponMods.Add(focus);
         CoreEntity player = SpawnPlayer(CharacterPrefab(), Vector2.zero, Gun(WeaponCategory.Slugga, 100, 5f), laser);
